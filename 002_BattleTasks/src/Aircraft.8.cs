@@ -1,0 +1,388 @@
+using System;
+using System.Collections.Generic;
+using DG.Tweening;
+using RSG;
+using UnityEngine;
+using UnityEngine.Purchasing.MiniJSON;
+using UnityEngine.Serialization;
+using UnityEngineExt.Utils;
+using Utils.TimerCallback;
+using RotateMode = DG.Tweening.RotateMode;
+using UnityEngineExt;
+
+
+public partial class Aircraft : Unit
+{
+    #region
+
+    public Mesh Hull => gB8LllIArr;
+
+    public float Throttle => m_throttle;
+
+    public float TotleTime
+    {
+        get
+        {
+            // The stored value is in milliseconds and read back in seconds, e.g. 83500 gives 83.5,
+            // but the setter stores its argument unscaled.
+            return JqiKw0HfyK / 1000.0f;
+        }
+        set
+        {
+            JqiKw0HfyK = value;
+        }
+    }
+
+    public int LapCount => shYK43bDGX;
+    public int Rank
+    {
+        get { return iEaL0AnQ2i; }
+        set
+        {
+            // Repeated assignment of the same rank does not raise onRankChanged.
+            if (iEaL0AnQ2i == value)
+            {
+                return;
+            }
+            iEaL0AnQ2i = value;
+            onRankChanged.Invoke();
+        }
+    }
+
+    public Aircraft Killer => mlsKvqfUha;
+    public int Kills => As5LLLcm4U;
+
+    public int Deaths => vCCLFHYaoc;
+
+    public int Impact => kCeLQVsh4E;
+
+    public int Escape
+    {
+        get { return McdLbBYqsB; }
+        set { McdLbBYqsB = value; }
+    }
+
+    public RacePathNew RacePath
+    {
+        get { return m_racePath; }
+    }
+
+    public SkillSlot LeftSkillSlot => m_leftSkillSlot;
+
+    public SkillSlot RightSkillSlot => m_rightSkillSlot;
+
+    public string AircraftId => aVWKAmXK0i;
+
+    /// <summary>
+    /// Side slots only count while On; the self skill counts whenever it is set.
+    /// </summary>
+    public bool HaveSkill(string skillID)
+    {
+        if (m_leftSkillSlot.On)
+        {
+            if(m_leftSkillSlot.Id == skillID)
+                return true;
+        }
+        if (m_selfSkill != null)
+        {
+            if (m_selfSkill.ID == skillID)
+                return true;
+        }
+        if (m_rightSkillSlot.On)
+        {
+            if(m_rightSkillSlot.Id == skillID)
+                return true;
+        }
+
+        return false;
+    }
+
+    #endregion
+    public override bool IsValid()
+    {
+        // Only a flying aircraft counts as valid; every other state, including ended ones, is
+        // rejected.
+        return  State == BattleState.Fly;
+    }
+
+    public bool IsFlying()
+    {
+        return State == BattleState.Fly;
+    }
+
+    public bool IsDead()
+    {
+        return State == BattleState.Die || State == BattleState.Disconnected;
+    }
+
+    public bool IsFinished()
+    {
+        // Relies on NotFinish and every end-of-race state being declared after all in-race states
+        // in BattleState.
+        return State >= BattleState.NotFinish;
+    }
+
+    public string SelfSkillID
+    {
+        get
+        {
+            return m_selfSkill == null ? null : m_selfSkill.ID;
+        }
+    }
+
+    public Entity Target
+    {
+        get { return R4KLAkir19; }
+        set { R4KLAkir19 = value; }
+    }
+
+    public Transform GetBulletSplashTransform()
+    {
+        var transforms = m_sparkPoints.GetChildren();
+        // The integer Range excludes its upper bound, so any child can be picked; with no children
+        // the indexing throws.
+        var index = UnityEngine.Random.Range(0, transforms.Length);
+        return transforms[index];
+    }
+
+    public void TuneEngineAudio(BattleState newState)
+    {
+        switch (newState)
+        {
+            case BattleState.PreStart:
+                break;
+            case BattleState.EndFormation:
+                MuCLPZ7OVr.Stop();
+                break;
+            case BattleState.Fly:
+                xZuLGIRIrQ = Time.time;
+                // Doppler is off on the local player's own engine while flying and comes back on
+                // at Knockout, Finish and NotFinish.
+                if (IsSelfPlayer())
+                {
+                    MuCLPZ7OVr.dopplerLevel = 0.0f;
+                }
+                MuCLPZ7OVr.Play();
+                break;
+            case BattleState.Knockout:
+                if (IsSelfPlayer())
+                {
+                    MuCLPZ7OVr.dopplerLevel = 1.0f;
+                }
+                break;
+            case BattleState.Die:
+                MuCLPZ7OVr.Stop();
+                break;
+            case BattleState.Disconnected:
+                break;
+            case BattleState.Finish:
+                if(IsSelfPlayer())
+                {
+                    MuCLPZ7OVr.dopplerLevel = 1.0f;
+                }
+
+                break;
+            case BattleState.NotFinish:
+                if(IsSelfPlayer())
+                {
+                    MuCLPZ7OVr.dopplerLevel = 1.0f;
+                }
+                break;
+            default:
+                break;
+        }
+    }
+
+    public virtual void Reset()
+    {
+        m_throttle = 0.0f;
+        mlsKvqfUha = null;
+        // Goes through ApplyShaderFeature directly, skipping the priority check, so any current
+        // look is forced back to Normal.
+        ApplyShaderFeature( CharacterShaderFeature.Normal);
+        ElFKohHQYy = 0.0f;
+        VmTKHjdmBh();
+    }
+
+    public bool ReplaceShaderTo(CharacterShaderFeature feature)
+    {
+        if (null == WNuLXt9fZk)
+        {
+            Debug.LogError("没有找到相应的材质球");
+
+            return false;
+        }
+        // The feature enum is treated as a priority order: a request ranked below the feature
+        // already applied is refused and returns false.
+        if (vJmLMt5Wh0 > feature)
+        {
+            return false;
+        }
+
+        ApplyShaderFeature(feature);
+
+        return true;
+    }
+
+    public bool RestoreShaderFrom(CharacterShaderFeature feature)
+    {
+        if (null == WNuLXt9fZk)
+        {
+            return false;
+        }
+
+        // Only the feature currently applied can be undone, so restoring a feature that was
+        // already replaced by a higher one does nothing.
+        if (vJmLMt5Wh0 != feature)
+        {
+            return false;
+        }
+
+        ApplyShaderFeature(CharacterShaderFeature.Normal);
+
+        return true;
+    }
+
+    private void ApplyShaderFeature(CharacterShaderFeature feature)
+    {
+        switch (feature)
+        {
+            case CharacterShaderFeature.Normal:
+                WNuLXt9fZk.SetOverrideTag("RenderType", "Opaque");
+                WNuLXt9fZk.SetInt("_BlendA", 1);
+                WNuLXt9fZk.SetInt("_BlendB", 0);
+                WNuLXt9fZk.SetInt("_ZWrite", 1);
+                WNuLXt9fZk.DisableKeyword("_KEYWORD_A_ON");
+                WNuLXt9fZk.DisableKeyword("_KEYWORD_B_ON");
+                WNuLXt9fZk.DisableKeyword("_ALPHATEST_ON");
+                WNuLXt9fZk.renderQueue = -1;
+
+                break;
+            case CharacterShaderFeature.CrossTravel:
+                WNuLXt9fZk.SetOverrideTag("RenderType", "Opaque");
+                WNuLXt9fZk.SetInt("_BlendA", 1);
+                WNuLXt9fZk.SetInt("_BlendB", 0);
+                WNuLXt9fZk.SetInt("_ZWrite", 1);
+                WNuLXt9fZk.DisableKeyword("_KEYWORD_A_ON");
+                WNuLXt9fZk.DisableKeyword("_KEYWORD_B_ON");
+                WNuLXt9fZk.EnableKeyword("_ALPHATEST_ON");
+                WNuLXt9fZk.renderQueue = -1;
+                break;
+            case CharacterShaderFeature.Stealth:
+                // Only Stealth swaps the main texture; switching back to Normal or CrossTravel
+                // does not set it again.
+                WNuLXt9fZk.SetTexture("_MainTex", Di4LhsyFK0);
+                WNuLXt9fZk.SetOverrideTag("RenderType", "Transparent");
+                WNuLXt9fZk.SetInt("_BlendA", 5);
+                WNuLXt9fZk.SetInt("_BlendB", 10);
+                WNuLXt9fZk.SetInt("_ZWrite", 0);
+                WNuLXt9fZk.EnableKeyword("_KEYWORD_A_ON");
+                WNuLXt9fZk.DisableKeyword("_KEYWORD_B_ON");
+                WNuLXt9fZk.DisableKeyword("_ALPHATEST_ON");
+                // Stealth draws in the transparent queue with depth writes off; Normal and
+                // CrossTravel set -1 so the shader's own queue is used.
+                WNuLXt9fZk.renderQueue = 3000;
+                break;
+            default:
+                Debug.LogError("材质特效类型不存在" + feature.ToString());
+                break;
+        }
+
+        // Recorded even for an unknown feature that changed no material state, so later priority
+        // checks compare against it.
+        vJmLMt5Wh0 = feature;
+    }
+
+    //-----------------------------------------------------
+    // 高亮
+    //-----------------------------------------------------
+    public HighLightData AddHighLight(Func<float, Color> colorFunction, float duration)
+    {
+        HighLightData highLightData = new HighLightData();
+
+        highLightData.startTime = Time.time;
+        highLightData.endTime = highLightData.startTime + duration;
+        highLightData.colorFunc = colorFunction;
+
+        kspLd5uERi.Add(highLightData);
+        return highLightData;
+    }
+
+    public void RemoveHighLight(HighLightData data)
+    {
+        kspLd5uERi.Remove(data);
+    }
+
+    private void UpdateHighLight()
+    {
+        Color resultColor = Color.black;
+        // Index advances only when an entry is kept; RemoveAt shifts the next entry into slot i,
+        // so incrementing after a removal would skip it.
+        for(int i = 0; i < kspLd5uERi.Count; )
+        {
+            HighLightData highLightData = kspLd5uERi[i];
+            // An entry stays through the frame where Time.time equals endTime and is dropped on
+            // the first frame after it.
+            if(Time.time > highLightData.endTime)
+            {
+                kspLd5uERi.RemoveAt(i);
+            }
+            else
+            {
+                // Active highlights are summed, not blended, so overlapping entries can push
+                // channels above 1. The argument runs 0 to 1 over the lifetime, e.g. start 10, end
+                // 12, now 11 gives 0.5.
+                resultColor += highLightData.colorFunc(Mathf.InverseLerp(highLightData.startTime, highLightData.endTime, Time.time));
+                i++;
+            }
+        }
+
+        // Expiry pruning runs before this check, so the list keeps shrinking even while there is
+        // no material to colour.
+        if(WNuLXt9fZk == null)
+            return;
+
+        WNuLXt9fZk.SetColor("_HighLightColor", resultColor);
+    }
+    
+    //-----------------------------------------------------
+
+    public void InitWeaponPoints()
+    {        
+        kYYLoTVvhj = transform.Find("aircraft01_custom");
+        
+        fM5LcYjgLv = kYYLoTVvhj.Find("G7");
+        K4vLWYNGHM = kYYLoTVvhj.Find("epee");
+        OjuLp8Xc1H = kYYLoTVvhj.Find("EquipPoints/LeftTail");
+        Ex1LssNGCB = kYYLoTVvhj.Find("EquipPoints/RightTail");
+        KypLjCZahw = kYYLoTVvhj.Find("beam");
+        ceLLIXLq6e = kYYLoTVvhj.Find("plane");
+
+        // Two attachments are counted only when both beam and plane exist.
+        if (KypLjCZahw != null && ceLLIXLq6e != null)
+        {
+            jsELy8BWub = 2;
+        }
+
+        // The attachment root is hidden after its children are looked up; it is searched without a
+        // null check, so it must exist.
+        kYYLoTVvhj.gameObject.SetActive(false);
+        pnNLNtnX0y = ConfigManager.GetSkillConfig("drawer04").AttackRange;
+
+        jJZLVnTpQG = transform.Find("main");
+        HNvL4sNDes = transform.Find("spark");
+
+        // Without both main and spark, the local positions and RevengePoint are left unchanged.
+        if (jJZLVnTpQG == null || HNvL4sNDes == null)
+        {
+            return;
+        }
+
+        SLvLwqP1yE = jJZLVnTpQG.localPosition;
+        Y4eLzVvYIy = HNvL4sNDes.localPosition;
+        // RevengePoint is the midpoint of the two local positions, e.g. (0,0,2) and (0,0,4) give
+        // (0,0,3).
+        RevengePoint = Vector3.Lerp(SLvLwqP1yE, Y4eLzVvYIy, 0.5f);
+    }
+
+}

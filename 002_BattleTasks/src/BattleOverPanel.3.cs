@@ -1,0 +1,270 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Protocols;
+using DG.Tweening;
+using UnityEngineExt;
+using PathologicalGames;
+
+public partial class BattleOverPanel : UIControllerBase
+{
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	void InitComponent(bool issuccess)
+	{
+		if (issuccess)
+		{
+			myvdPBG69R = DX0dnJKeti.Find("GoldAward");
+			LmSd1uch9K = DX0dnJKeti.Find("3starsAward");
+			w5tdqnCNer = DX0dnJKeti.Find("TotalStars");
+			FgBd0xXOiK = DX0dnJKeti.Find("SingleGold");
+			Transform starsholder = myvdPBG69R ? myvdPBG69R : LmSd1uch9K;
+			if (starsholder)
+			{
+				for (int i = 0; i < 3; i++)
+				{
+					H8mdEdmOHK.Add(starsholder.Find("Star" + i).Find("Stars"));
+				}
+				H8mdEdmOHK.Add(starsholder.Find("StarSuccessEntry1").Find("Stars"));
+				H8mdEdmOHK.Add(starsholder.Find("StarSuccessEntry3").Find("Stars"));
+			}
+			if (myvdPBG69R)
+			{
+				j3PdlKYEEV = myvdPBG69R.Find("ADTip").GetComponent<Text>();
+				aYKdUTIxN3 = myvdPBG69R.Find("SingleStars");
+				UNoHyNfume = myvdPBG69R.Find("ExpSlider").GetComponent<Slider>();
+				x0lHNEYByN = UNoHyNfume.transform.Find("Level").GetComponent<Text>();
+				XpuHOhYsCO = UNoHyNfume.transform.Find("Exp").GetComponent<Text>();
+				wV8HrgBPXr = UNoHyNfume.transform.Find("LastExp").GetComponent<Text>();
+				AH0HuY0C4v = UNoHyNfume.transform.Find("ADLvl").GetComponent<Text>();
+			}
+		}
+		else
+		{
+			xnNHVH6Bl3 = base.transform.Find("BackgroundHideRay");
+			isnH4CrPux = xnNHVH6Bl3.GetComponent<Button>();
+			CgtHwx0aoj = xnNHVH6Bl3.Find("Retry").GetComponent<Button>();
+			FehHzuUIHW = xnNHVH6Bl3.Find("Another").GetComponent<Button>();
+			if (P9edIxj2pS == null)
+			{
+				P9edIxj2pS = new UnityAction(OGNHesvWHr);
+			}
+			isnH4CrPux.onClick.AddListener(P9edIxj2pS);
+			if (Qdqd958QrV == null)
+			{
+				Qdqd958QrV = new UnityAction(snmHAPibsU);
+			}
+			CgtHwx0aoj.onClick.AddListener(Qdqd958QrV);
+			if (qQEdxsKXBU == null)
+			{
+				qQEdxsKXBU = new UnityAction(OLJHoI3tnC);
+			}
+			FehHzuUIHW.onClick.AddListener(qQEdxsKXBU);
+		}
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	void LoadAsset(string assetname, Transform holder)
+	{
+		GameObject asset = AssetManager.Load<GameObject>(ResourcePath.BattleOverPath + assetname + ".prefab");
+		GameObject item = Instantiate(asset, holder);
+		item.name = assetname;
+		UIManager.ReplaceString(item);
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	void LevelAward()
+	{
+		// With no basic stars the award panel stays hidden and nothing is loaded.
+		if (pQ4d8y6Z9Q.award.basic_stars <= 0)
+		{
+			return;
+		}
+		DX0dnJKeti.gameObject.SetActive(true);
+		Transform awardholder;
+		if (pQ4d8y6Z9Q.award.gold > 0)
+		{
+			LoadAsset("GoldAward", DX0dnJKeti);
+			InitComponent(true);
+			awardholder = myvdPBG69R;
+		}
+		else
+		{
+			LoadAsset("3starsAward", DX0dnJKeti);
+			InitComponent(true);
+			awardholder = LmSd1uch9K;
+		}
+		// InitComponent(true) has already filled this list from the same holder, so it is cleared
+		// first. Without the clear the list would hold ten entries, and indexes 3 and 4 would
+		// point at a second copy of Star0 and Star1.
+		H8mdEdmOHK.Clear();
+		// Index order matters. Slots 0-2 are the basic stars and slots 3 and 4 are the two success
+		// entries, so basic_stars must not exceed 3.
+		for (var x = 0; x < 3; x++)
+		{
+			H8mdEdmOHK.Add(awardholder.Find("Star" + x).Find("Stars"));
+		}
+		H8mdEdmOHK.Add(awardholder.Find("StarSuccessEntry1").Find("Stars"));
+		H8mdEdmOHK.Add(awardholder.Find("StarSuccessEntry3").Find("Stars"));
+
+		List<Transform> brightStars = new List<Transform>();
+		// The basic stars light in order from Star0. For example, 2 basic stars plus extra_stars2
+		// lights Star0, Star1 and StarSuccessEntry3.
+		for (var x = 0; x < pQ4d8y6Z9Q.award.basic_stars; x++)
+		{
+			brightStars.Add(H8mdEdmOHK[x]);
+		}
+		if (pQ4d8y6Z9Q.award.extra_stars1 > 0)
+		{
+			brightStars.Add(H8mdEdmOHK[3]);
+		}
+		if (pQ4d8y6Z9Q.award.extra_stars2 > 0)
+		{
+			brightStars.Add(H8mdEdmOHK[4]);
+		}
+		StartCoroutine(PlayBrightStars(brightStars));
+
+		CampaignConfig config = GlobalData.instance.currentLevelConfig;
+		// SubMode must parse as a GameSubMode name, or Enum.Parse throws and the rest of this
+		// method is skipped. In Outdistance mode the entry texts are left as the prefab has them.
+		if ((GameSubMode)Enum.Parse(typeof(GameSubMode), config.SubMode) != GameSubMode.Outdistance)
+		{
+			awardholder.Find("StarSuccessEntry1/Text").GetComponent<Text>().text = ParseAward(config.Star1, config.Value1);
+			awardholder.Find("StarSuccessEntry2/Text").GetComponent<Text>().text = ParseAward(config.Star4, config.Value4);
+			awardholder.Find("StarSuccessEntry3/Text").GetComponent<Text>().text = ParseAward(config.Star5, config.Value5);
+		}
+		// Only the gold prefab has the experience slider, so it is shown only when gold was
+		// awarded.
+		if (awardholder == myvdPBG69R)
+		{
+			ShowExpSlider();
+		}
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	IEnumerator PlayBrightStars(List<Transform >  brightStarList)
+	{
+		// Stars play one after another, 0.3 s each. Only the final star gets the finishing sounds.
+		for (int i = 0; i < brightStarList.Count; ++i)
+		{
+			// islast is always false here, so every star plays the "Star" clip.
+			yield return PlayStarAnimation(brightStarList[i], 0.3f, i == brightStarList.Count - 1, false);
+		}
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	IEnumerator PlayStarAnimation(Transform star, float time, bool isfinal, bool islast)
+	{
+		// Scaling starts from zero so that OutBack overshoots and then settles at full size. The
+		// sound waits for the tween to finish.
+		star.localScale = new Vector3(0, 0, 0);
+		star.gameObject.SetActive(true);
+		star.DOScale(new Vector3(1, 1, 1), time).SetEase(Ease.OutBack);
+		yield return new WaitForSeconds(time);
+		if (islast)
+		{
+			UnityEngineExt.AudioManager.PlaySoundClip("PerfectStar", false, 1f, 1, 0.5f, true);
+		}
+		else
+		{
+			UnityEngineExt.AudioManager.PlaySoundClip("Star", false, 1f, 1, 0.5f, true);
+		}
+
+		if (isfinal)
+		{
+			UnityEngineExt.AudioManager.PlaySoundClip("perfectsound", false, 1.0f, 1, 0.5f, true);
+			UnityEngineExt.AudioManager.PlaySoundClip("PerfectMusic", false, 1.0f, 1, 0.5f, true);
+		}
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	string ParseAward(string type, long value)
+	{
+		// Unknown award types return an empty string, which leaves the entry text blank.
+		string rs = "";
+		switch (type)
+		{
+			case "Diamond":
+				rs = string.Format(StringManager.GetString(FBjgNWxsoxIjxrljOxtGy.lxuFiGTvMMPGRIqAEayZ("ELpJPkBKLQs=")), value);
+				break;
+			case "Gold":
+				rs = string.Format(StringManager.GetString(FBjgNWxsoxIjxrljOxtGy.lxuFiGTvMMPGRIqAEayZ("ELpJPkBKLQs=")), value);
+				break;
+			case "Soul":
+				rs = string.Format(StringManager.GetString(FBjgNWxsoxIjxrljOxtGy.lxuFiGTvMMPGRIqAEayZ("ELpJPkBKLQs=")), value);
+				break;
+			case "Equip":
+				rs = string.Format(StringManager.GetString(FBjgNWxsoxIjxrljOxtGy.lxuFiGTvMMPGRIqAEayZ("ELpJPkBKLQs=")), value);
+				// For a value of 0 the string is formatted with no arguments, so the looked-up
+				// text must not contain a placeholder.
+				if (value == 0)
+				{
+					rs = string.Format(StringManager.GetString(FBjgNWxsoxIjxrljOxtGy.lxuFiGTvMMPGRIqAEayZ("ELpJPkBKLQs=")), new object[0]);
+				}
+				break;
+			case "Gem":
+				rs = string.Format(StringManager.GetString(FBjgNWxsoxIjxrljOxtGy.lxuFiGTvMMPGRIqAEayZ("ELpJPkBKLQs=")), value);
+				break;
+			case "anss":
+				rs = string.Format(StringManager.GetString(FBjgNWxsoxIjxrljOxtGy.lxuFiGTvMMPGRIqAEayZ("ELpJPkBKLQs=")), value);
+				break;
+		}
+		return rs;
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	void ShowExpSlider()
+	{
+		// The "+N EXP" label and its parent are hidden when no experience was gained.
+		if (pQ4d8y6Z9Q.award.exp > 0)
+		{
+			wV8HrgBPXr.transform.parent.gameObject.SetActive(true);
+			wV8HrgBPXr.text = "+" + pQ4d8y6Z9Q.award.exp + "EXP";
+		}
+		else
+		{
+			wV8HrgBPXr.transform.parent.gameObject.SetActive(false);
+			wV8HrgBPXr.text = string.Empty;
+		}
+		j3PdlKYEEV.text = "";
+
+		LevelConfig currentlevelConfig = ConfigManager.GetLevelConfig("Level:" + Singleton<PlayerManager>.Instance.LastLevel);
+		// The slider starts from the level and experience held before this battle. The final
+		// argument is the number of levels gained. For example, going from level 4 to level 6
+		// passes 2.
+		UNoHyNfume.maxValue = currentlevelConfig.UpExp;
+		UNoHyNfume.value = Singleton<PlayerManager>.Instance.LastExperience;
+		lstHiO8FBQ(Singleton<PlayerManager>.Instance.LastLevel, currentlevelConfig, Singleton<PlayerManager>.Instance.PlayerInfo.level - Singleton<PlayerManager>.Instance.LastLevel);
+		// The Award suffix picks which reward icon to show. Any other suffix leaves both icons as
+		// they are in the prefab.
+		if (currentlevelConfig.Award.EndsWith("lvgold"))
+		{
+			aYKdUTIxN3.Find("GameObject").gameObject.SetActive(false);
+			aYKdUTIxN3.Find("GameObject (1)").gameObject.SetActive(true);
+		}
+		else if (currentlevelConfig.Award.EndsWith("lvanss"))
+		{
+			aYKdUTIxN3.Find("GameObject").gameObject.SetActive(true);
+			aYKdUTIxN3.Find("GameObject (1)").gameObject.SetActive(false);
+		}
+		StartCoroutine(ShowExpSliderEntry());
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	IEnumerator ShowExpSliderEntry()
+	{
+		yield return new WaitForSeconds(0f);
+
+
+		yield return new WaitForSeconds(0f);
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	void StartResultCoroutine()
+	{
+		StartCoroutine(sQ5HhEGvmL());
+	}
+}

@@ -1,0 +1,244 @@
+using UnityEngine;
+using DG.Tweening;
+using Protocols;
+using UnityEngine.UI;
+
+public partial class BattleOverPanel : UIControllerBase
+{
+	/// <summary>
+	/// Show and Hide are paired: each listener added here is removed in Hide, so reopening the
+	/// panel never stacks duplicate handlers on BattleRoom events.
+	/// </summary>
+	public override void Show() 
+	{
+		base.Show();
+		GameMain.PlayBackgroundMusic(GlobalVar.AudioId.Rank, true);
+		G6qd2NFuFv.Clear();
+		JC0HHyQiI7();
+		OOgdhAuWCy.Clear();
+		cw2ddwPt79.Clear();
+		BZWdXWC1jB.Clear();
+		fOHdM5I0cJ.Clear();
+		homdHPZFYO.Clear();
+		lkKHZViBXh();
+		// Listeners are attached only after the lists are cleared, so a countdown arriving right
+		// away never reads leftovers from the last match.
+		BattleRoom.Instance.onCountDown.AddListener(OnUpdateCountDown);
+		BattleRoom.Instance.onSingleGameEnd.AddListener(OnSingleGameEnd);
+		BattleRoom.Instance.onBattleEnd.AddListener(OnBattleEnd);
+	}
+	
+	public override void Hide() 
+	{
+		base.Hide();
+		
+		if (null != PlayerManager.Instance.PlayerInfo)
+		{
+			// The level and experience seen on close become the starting point for the next bar
+			// animation, so the next results panel fills only the newly gained experience.
+			PlayerManager.Instance.LastLevel = PlayerManager.Instance.PlayerInfo.level;
+			PlayerManager.Instance.LastExperience = PlayerManager.Instance.PlayerInfo.experience;
+		}
+
+		for (int i = 0; i < YkUdfFIxd4.Count; i++)
+		{
+			if (null != YkUdfFIxd4[i])
+			{
+				// Passing false stops running tweens without firing their OnComplete callbacks, so
+				// no level-up chain carries on after the panel is gone.
+				YkUdfFIxd4[i].Kill(false);
+			}
+		}
+		for (int i = 0; i < akUdeaVvRR.Count; i++)
+		{
+			if (null != akUdeaVvRR[i])
+			{
+				akUdeaVvRR[i].Kill(false);
+			}
+		}
+
+		UNoHyNfume.DOKill ();
+		BattleRoom.Instance.onCountDown.RemoveListener(OnUpdateCountDown);
+		BattleRoom.Instance.onSingleGameEnd.RemoveListener(OnSingleGameEnd);
+		BattleRoom.Instance.onBattleEnd.RemoveListener(OnBattleEnd);
+	}
+
+	/// <summary>
+	/// 倒计时
+	/// </summary>
+	private void OnUpdateCountDown(BattleState state, int timeOut)
+	{
+		for (int i = 0; i < qOvHDaNMXw.Count; i++)
+		{
+			qOvHDaNMXw[i].gameObject.SetActive(false);
+			qOvHDaNMXw[i].Find("RankInfo").gameObject.SetActive(false);
+		}
+
+		if (ca9dFHy0QF)
+		{
+			xA8HItpkkV.gameObject.SetActive(true);
+			xA8HItpkkV.GetComponent<Text>().text = string.Format(StringManager.GetString(ConstText.MainText_CountDown), timeOut);
+			KsLHsR2NJf.interactable = true;
+			DxCH9HlyyT.gameObject.SetActive(true);
+		}
+		else
+		{
+			xA8HItpkkV.gameObject.SetActive(true);
+			xA8HItpkkV.GetComponent<Text>().text = string.Format(StringManager.GetString(ConstText.MainText_CountDown), timeOut);
+			KsLHsR2NJf.interactable = false;
+			DxCH9HlyyT.gameObject.SetActive(false);
+			// Once the battle-end notice has arrived, the button is enabled again even on this
+			// path, so a later countdown tick cannot lock the player out.
+			if (piedKq7dA9 != null)
+			{
+				DxCH9HlyyT.gameObject.SetActive(true);
+				KsLHsR2NJf.interactable = true;
+			}
+		}
+
+		if (timeOut <= 0)
+		{
+			// At zero the label fades over half a second after a half-second wait, and the next
+			// step runs only once the fade ends.
+			xA8HItpkkV.GetComponent<Text>().DOFade(0f, 0.5f).SetDelay(0.5f).OnComplete(yI2HcGe1aL);
+		}
+		JC0HHyQiI7();
+	}
+
+	/// <summary>
+	/// 碰撞状态丢失
+	/// </summary>
+	private void LossOfCollisionStatus(NtfKnockOutInfo result)
+	{
+		JC0HHyQiI7();
+	}
+
+	private void OnSingleGameEnd(AckSingleGameEnd ackSingleGameEnd)
+	{
+		pAPdtVJSGN = false;
+		pQ4d8y6Z9Q = ackSingleGameEnd;
+		if (ackSingleGameEnd.award.basic_stars > 0)
+		{
+			pAPdtVJSGN = true;
+		}
+		KsLHsR2NJf.interactable = true;
+		DxCH9HlyyT.gameObject.SetActive(true);
+		// In these modes the button's click handler runs at once, so the panel moves on without
+		// player input.
+		if (GameInfo.StrafeMode || GameInfo.subMode == GameSubMode.Roguelike)
+		{
+			KsLHsR2NJf.onClick.Invoke();
+		}
+	}
+
+	private void OnBattleEnd(NtfBattleEnd info)
+	{
+		Google.Protobuf.Collections.RepeatedField<BattleResult> rankList = info.result; 
+		for (int i = 0; i < rankList.Count; ++i) 
+		{
+			// Only the local player's entry is kept; if it is missing, the earlier value stays.
+			if (rankList[i].id == PlayerManager.Instance.PlayerID) 
+			{
+				AGHdgx9rHK = rankList[i];
+				break;
+			}
+		}
+		
+		Google.Protobuf.Collections.RepeatedField<BattleAward> battleInfo = info.award;
+		for (int i = 0; i < battleInfo.Count; ++i) 
+		{
+			if (battleInfo[i].id == PlayerManager.Instance.PlayerID) 
+			{
+				kfxdvCJxr4 = battleInfo[i];
+				UnityEngine.Debug.LogWarningFormat("奖励信息   championship:{0}  exp:{1}  gold:{2}", kfxdvCJxr4.fightsOfTaday, kfxdvCJxr4.exp, kfxdvCJxr4.gold);
+				for (int j = 0; j < kfxdvCJxr4.prizes.Count; ++j)
+				{
+					UnityEngine.Debug.LogWarning(kfxdvCJxr4.prizes[j]);
+				}
+				break;
+			}
+		}
+
+		piedKq7dA9 = info;
+		JC0HHyQiI7();
+		if (piedKq7dA9 != null)
+		{
+			DxCH9HlyyT.gameObject.SetActive(true);
+			KsLHsR2NJf.interactable = true;
+		}
+		else
+		{
+			KsLHsR2NJf.interactable = false;
+			DxCH9HlyyT.gameObject.SetActive(false);
+		}
+	}
+
+	/// <summary>
+	/// 刷新数据
+	/// </summary>
+	private void RefreshData(NtfBattleEnd info, AckSingleGameEnd ackSingleGameEnd)
+	{
+	}
+
+	/// <summary>
+	/// 获取等级信息
+	/// </summary>
+	private void GetLvInfo(long beforeLv, LevelConfig levelConfig, int lvNum)
+	{
+		x0lHNEYByN.text = Utility.ColorText(Palette.Yellow_Common, beforeLv.ToString());
+		// The next-level label shows the maximum text once beforeLv + 1 goes past the level cap.
+		XpuHOhYsCO.text = Utility.ColorText(Palette.White,
+			beforeLv + 1 > XuCdocA0LO ? StringManager.GetString(ConstText.STR_MAXIMUM) : (beforeLv + 1).ToString());
+		if (lvNum > 0)
+		{
+			// While more level-ups remain, the text shows a full bar, for example 500/500, rather
+			// than the current experience.
+			AH0HuY0C4v.text = levelConfig.UpExp.ToString() + StringManager.GetString(StrTokenType.STR_SLASH) +
+							  levelConfig.UpExp.ToString();
+		}
+		else
+		{
+			AH0HuY0C4v.text = PlayerManager.Instance.PlayerInfo.experience + StringManager.GetString(StrTokenType.STR_SLASH) +
+							  levelConfig.UpExp.ToString();
+		}
+	}
+
+	private void SetValueLvData(int lvNum, long addExp, long beforeLv)
+	{
+		fo valueCycle = new fo();
+		valueCycle.beforeLv = beforeLv;
+		valueCycle.lvNum = lvNum;
+		valueCycle.exp = addExp;
+		valueCycle.aeb = this;
+		valueCycle.colorTune = UNoHyNfume.transform.Find("Boom/KeyValue/Image/ExpBarFill").GetComponent<ColorTune>();
+		valueCycle.img = UNoHyNfume.transform.Find("Boom/KeyValue/Image/ExpBarFill").GetComponent<Image>();
+		LevelConfig levelConfig = ConfigManager.GetLevelConfig(Constants.Constants.battle_level_config_prefix + valueCycle.beforeLv);
+		valueCycle.boxenabled = null;
+		if (aYKdUTIxN3.Find("AddLv/Right").gameObject.activeSelf)
+		{
+			valueCycle.boxenabled = aYKdUTIxN3.Find("AddLv/Right").transform;
+		}
+		else
+		{
+			valueCycle.boxenabled = aYKdUTIxN3.Find("Boom/KeyValue/LvDataBg").transform;
+		}
+
+		UNoHyNfume.maxValue = levelConfig.UpExp;
+		GetLvInfo(valueCycle.beforeLv, levelConfig, valueCycle.lvNum);
+
+		// Each level gained fills the bar to its max first; the callback handles the next level.
+		// Leftover experience is filled only when no level-up is left.
+		if (valueCycle.lvNum > 0)
+		{
+			UNoHyNfume.DOValue(UNoHyNfume.maxValue, 1.5f).OnComplete(valueCycle.aec);
+		}
+		else if (valueCycle.exp != 0)
+		{
+			UNoHyNfume.DOValue((float)valueCycle.exp, 1.5f).OnComplete(valueCycle.aed);
+		}
+		else if (xAIdAf2rsJ)
+		{
+			nYjHtIGXto();
+		}
+	}
+}

@@ -1,0 +1,20 @@
+#if UNITY_EDITOR
+#endif
+using Protocols;
+using UnityEngine;
+using DG.Tweening;
+using Network;
+using Common;
+using WaitForSeconds = Common.WaitForSeconds;
+using WaitForSecondsRealtimeAlways = Common.WaitForSecondsRealtimeAlways;
+
+public class Player_InitData {
+    public AircraftConfig config;
+    public PlayerBattleInfo playerInfo;
+    public Vector3 spawnPos;
+    public Vector3 spawnDirection;
+    public float spawnDistance;
+    public BattleState state;
+    public int index = 0;
+    public bool enemy = false;
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class PowerUpInfo
+{
+    /// <summary>
+    /// Starts at 1; 0 means none.
+    /// </summary>
+    public int guid;            //The global id in the game
+    public string ID;           //道具中的能力ID
+    public bool eaten;          //the flag of 是否吃到
+    public GameObject gameObject;
+    public string name;
+    public int count;
+    /// <summary>
+    /// Server time at which an eaten item reappears.
+    /// </summary>
+    public long spawnTime;
+}

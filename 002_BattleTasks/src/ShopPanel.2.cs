@@ -1,0 +1,264 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Configs;
+using DG.Tweening;
+using Protocols;
+using System;
+using Google.Protobuf.Collections;
+
+public partial class ShopPanel : UIControllerBase
+{
+    private void RegisterListeners()
+    {
+        dvwm0sH4ZxL.onValueChanged.AddListener(SWom05vY5c5);
+        nTMm0jc5lmw.onValueChanged.AddListener(D1nm02w98pl);
+        m4Nm0I3whlK.onValueChanged.AddListener(b1bm0HyHYfn);
+        w1Um09vwoQm.onValueChanged.AddListener(pYqm0dm35Yh);
+        lccmUHJeyXc.GetComponent<Button>().onClick.AddListener(Quvm0g8BAtT);
+        lDimUvZ5one.onClick.AddListener(FpDm0vFXdnh);
+        wQxmUmtSUty.onClick.AddListener(Y5Fm0f3OG7P);
+        TKWmULk4PrE.onClick.AddListener(d3Mm0e8HvJ8);
+        YpgmUFDjKJv.onClick.AddListener(K4Tm0AK2qTB);
+        mG0mUPkBYGF.onClick.AddListener(W8Nm0oXeePA);
+        jhTmU3R5f2U.onClick.AddListener(i3Jm0cX1H8H);
+    }
+
+    /// <summary>
+    /// 设置商城面板显示哪些按钮
+    /// </summary>
+    /// <param name="vehicleState"></param>
+    /// <param name="givenState"></param>
+    private void SetShopPanelBtn(bool vehicleState, bool givenState, bool boxState)
+    {
+        jjIm0rxnF7j.gameObject.SetActive(vehicleState);
+        iwEmUa4uueA.gameObject.SetActive(givenState);
+        CA7m0ug7sPL.gameObject.SetActive(boxState);
+    }
+
+    private void SetContainerAnimation(Text textTxt, int lastDiamondOrGold)
+    {
+        Text text = textTxt;
+        int size = text.fontSize;
+        // Tweens from the text's font size, not its shown number, to the target over 0.2 seconds,
+        // rewriting the label each step.
+        DOTween.To(() => size, x => size = x, lastDiamondOrGold, 0.2f).OnUpdate(
+            delegate() {
+                text.text = "" + size;
+            });
+    }
+
+    private void SetVehicleList()
+    {
+        Transform parent = null;
+        // Opening the list clears the new-box flag and its marker, so Show only lights the marker
+        // again after the flag is set back to "1".
+        PlayerPrefData.NewBox = "0";
+        FIJm0xjlFbA.gameObject.SetActive(false);
+        // More than three boxes use the first container, three or fewer use the second; only the
+        // chosen one stays active.
+        if (Singleton<PlayerManager>.Instance.BoxList.Count > 3)
+        {
+            parent = qhhm0NGKHbF;
+            qhhm0NGKHbF.gameObject.SetActive(true);
+            vEBm0O9npUe.gameObject.SetActive(false);
+        }
+        else
+        {
+            parent = vEBm0O9npUe;
+            qhhm0NGKHbF.gameObject.SetActive(false);
+            vEBm0O9npUe.gameObject.SetActive(true);
+        }
+        var boxList = Singleton<PlayerManager>.Instance.BoxList;
+        ctvmSnlUgS1.Clear();
+        for (int i = 0; i < boxList.Count; i++)
+        {
+            // Copy of the loop index so each click handler keeps its own slot instead of the final
+            // loop value.
+            int index = i;
+            var tempItem = ConfigManager.GetRandItemConfig(boxList[index]);
+            GameObject tempObj = null;
+            // The pool only grows; items beyond the current box count are reused on later calls
+            // and hidden by the loop below.
+            if (dvkmSmuGmYj.Count < boxList.Count)
+            {
+                tempObj = Instantiate(pxNm0DKg7tl);
+                dvkmSmuGmYj.Add(tempObj);
+            }
+            Transform itemTrans = dvkmSmuGmYj[index].transform;
+            itemTrans.SetParent(parent, false);
+            itemTrans.Find("VehicleName").GetComponent<Text>().text = tempItem.Name;
+            Transform icon = itemTrans.Find("Icon");
+            Transform vipMark = itemTrans.Find("VIPXinTiao");
+            // The special box shows its highlight mark in place of the normal icon.
+            if (boxList[index] == GlobalMsg.instance.decreeBox)
+            {
+                icon.gameObject.SetActive(false);
+                vipMark.gameObject.SetActive(true);
+            }
+            else
+            {
+                icon.gameObject.SetActive(true);
+                vipMark.gameObject.SetActive(false);
+            }
+            // Pooled buttons keep handlers from earlier calls, so they are cleared before binding
+            // the current box.
+            dvkmSmuGmYj[index].GetComponent<Button>().onClick.RemoveAllListeners();
+            dvkmSmuGmYj[index].GetComponent<Button>().onClick.AddListener(delegate
+            {
+                BlindBoxDetailEvent(index, tempItem);
+            });
+        }
+        // Hides pooled slots left over from a larger earlier list, e.g. 5 pooled items and 3 boxes
+        // hides slots 3 and 4.
+        for (int i = boxList.Count; i < dvkmSmuGmYj.Count; i ++)
+        {
+            dvkmSmuGmYj[i].gameObject.SetActive(false);
+        }
+        // With no boxes the grid stays empty, so a single placeholder is created once and reused;
+        // later calls only toggle its visibility.
+        if (boxList.Count == 0)
+        {
+            if (bNHm04bQaBF == null)
+            {
+                bNHm04bQaBF = Instantiate(vRmm0VV443o);
+                bNHm04bQaBF.transform.SetParent(parent, false);
+            }
+            else
+            {
+                bNHm04bQaBF.gameObject.SetActive(true);
+            }
+            Text tipText = bNHm04bQaBF.transform.Find("VehicleName").GetComponent<Text>();
+            tipText.text = StringManager.GetString("添加好友");
+        }
+        else if (bNHm04bQaBF != null)
+        {
+            bNHm04bQaBF.gameObject.SetActive(false);
+        }
+    }
+
+    private void SetTipsActive(bool active)
+    {
+        YDAmSlke2FS.gameObject.SetActive(active);
+        zcDmUQyiUDT.gameObject.SetActive(active);
+        oEjmS1fTGPB.gameObject.SetActive(active);
+    }
+
+    /// <summary>
+    /// 所赠界面领取的所有物品展示
+    /// </summary>
+    private void GetAwardAnimation()
+    {
+        // Snapshot of vehicles taken before the request, keyed by id with the first entry kept for
+        // duplicates, so the reward animation can compare against the state before the award.
+        Dictionary<String, VehicleData> dictionaryVehicle = new Dictionary<String, VehicleData>();
+        RepeatedField<VehicleData> templist = Singleton<PlayerManager>.Instance.VehicleDataList;
+        for (int i = 0; i < templist.Count; i++)
+        {
+            if (!dictionaryVehicle.ContainsKey(templist[i].id))
+                dictionaryVehicle.Add(templist[i].id, templist[i]);
+        }
+        ReqGetAward tempReq = new ReqGetAward();
+
+        tempReq.award_id = WWhmS7ZkBNU;
+
+
+        // The award display and its follow-up coroutine run only when the reply arrives; 5f is
+        // passed as the request's wait time.
+        Singleton<PlayerManager>.Instance.RequestAndReceiveMessage<ReqGetAward, AckGetAward>(tempReq, 
+            msg => {
+                GlobalData.instance.ShowAward(AwardLabel.Decree, msg.awardList, () =>
+                {
+                    StartCoroutine(AwardGirlFlyToCar(msg.awardList, msg.totalDiamond, msg.totalGold, dictionaryVehicle));
+                });
+            
+        }, 5f);
+    }
+
+
+    IEnumerator AwardGirlFlyToCar()
+    {
+        yield return null;
+    }
+
+    private IEnumerator AwardGirlFlyToCar(RepeatedField<AwardItem> awardItemList,int diamond,int gold, Dictionary<String, VehicleData> dictionaryVehicle)
+    {
+        yield break;
+    }
+
+    public override void Show()
+    {
+        base.Show();
+        Utility.PanelTitleAnimation(l6YmUWNRXWY, PBJmSMsvbW5, true);
+        if (PlayerPrefData.NewBox == "1")
+        {
+            FIJm0xjlFbA.gameObject.SetActive(true);
+        }
+        else
+        {
+            FIJm0xjlFbA.gameObject.SetActive(false);
+        }
+        HmEm0ZNXyjj();
+
+        // Setting isOn false then true makes onValueChanged fire even when the toggle was already
+        // on, so the tab content is rebuilt on every Show.
+        if (GlobalData.instance.shopTog != null)
+        {
+            GlobalData.instance.shopTog.GetComponent<Toggle>().isOn = false;
+            GlobalData.instance.shopTog.GetComponent<Toggle>().isOn = true;
+        }
+        else
+        {
+            dvwm0sH4ZxL.GetComponent<Toggle>().isOn = false;
+            dvwm0sH4ZxL.GetComponent<Toggle>().isOn = true;
+        }
+
+        // Listeners added here are removed in Hide; keeping Show and Hide paired stops handlers
+        // piling up across repeated opens.
+        Singleton<PlayerManager>.Instance.onEmojiData.AddListener(mFdm0FrIByv);
+        Singleton<PlayerManager>.Instance.onWingmanDataEvent.AddListener(KqEm0QKgSQI);
+    }
+
+    public override void Hide()
+    {
+        base.Hide();
+        Utility.PanelTitleAnimation(l6YmUWNRXWY, -32, false);
+        Singleton<PlayerManager>.Instance.onEmojiData.RemoveListener(mFdm0FrIByv);
+        Singleton<PlayerManager>.Instance.onWingmanDataEvent.RemoveListener(KqEm0QKgSQI);
+    }
+
+    public override void UpdateChild()
+    {
+        base.UpdateChild();
+        // Counts each positive timer down by frame time and refreshes after every change; timers
+        // at zero or below are left alone.
+        for (int i = 0; i < PAGmUyF1RXX.Count; i++)
+        {
+            if (PAGmUyF1RXX[i] > 0)
+            {
+                PAGmUyF1RXX[i] -= Time.deltaTime;
+                UUpm0t3XXZg();
+            }
+        }
+    }
+
+    IEnumerator WaitToFly(string id)
+    {
+        UnityEngine.Debug.Log(id);
+        yield return null;
+    }
+
+    private void SetAnim()
+    {
+        // Resumes every animator at normal speed and restarts all listed effects.
+        for (int i = 0; i < n8wmSSUc76J.Length; i++)
+        {
+            n8wmSSUc76J[i].speed = 1;
+        }
+        for (int j = 0; j < F3nmSJnNqcK.Length; j++)
+        {
+            F3nmSJnNqcK[j].Play();
+        }
+    }
+}
