@@ -102,7 +102,7 @@ public class AccountPanel : MonoBehaviour {
 
 		m_AccountNameIF.onEndEdit.AddListener((o) =>
 		{
-			if (!SingletonTemplate<AccountManager>.Instance.CheckIfLegalInput(m_AccountNameIF.text))
+			if (!SingletonTemplate<ServerConnectManager>.Instance.CheckaccountFormat(m_AccountNameIF.text))
 			{
 				m_ErrorMessage.text = "ErrorAccount";
 			}
@@ -110,7 +110,7 @@ public class AccountPanel : MonoBehaviour {
 
 		m_PasswordIF.onEndEdit.AddListener((o) =>
 		{
-			if (!SingletonTemplate<AccountManager>.Instance.CheckIfLegalPassword(m_PasswordIF.text))
+			if (!SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(m_PasswordIF.text))
 			{
 				m_ErrorMessage.text = "ErrorInput";
 			}
@@ -119,18 +119,18 @@ public class AccountPanel : MonoBehaviour {
 		m_ConfirmBtn.onClick.AddListener(() =>
 		{
 			GameMain.PlaySound(GlobalVar.AudioId.Inside);
-			if (!SingletonTemplate<AccountManager>.Instance.CheckIfLegalInput(m_AccountNameIF.text))
+			if (!SingletonTemplate<ServerConnectManager>.Instance.CheckaccountFormat(m_AccountNameIF.text))
 			{
 				m_ErrorMessage.text = "ErrorAccount";
 				return;
 			}
-			if (!SingletonTemplate<AccountManager>.Instance.CheckIfLegalPassword(m_PasswordIF.text))
+			if (!SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(m_PasswordIF.text))
 			{
 				m_ErrorMessage.text = "ErrorInput";
 				return;
 			}
-			SingletonTemplate<AccountManager>.Instance.UpgradeAccount(m_AccountNameIF.text, m_PasswordIF.text, AccountType.AccountNormal,
-					PlayerPrefData.GuestAccount, Singleton<PlayerManager>.Instance.IP, AccountManager.RegisterSource.Facebook);
+			SingletonTemplate<ServerConnectManager>.Instance.GuestAccount(m_AccountNameIF.text, m_PasswordIF.text, AccountType.AccountNormal,
+					PlayerPrefData.GuestAccount, Singleton<PlayerManager>.Instance.IP, ServerConnectManager.GameQuickLogin.TouristUpgrade);
 		});
 
 		m_ChangePasswordBtn.onClick.AddListener(ChangePassword);
@@ -287,8 +287,8 @@ public class AccountPanel : MonoBehaviour {
 			}
 		}
 		UIManager.CloseUI(UIInfo.UILockPanelManual);
-		SingletonTemplate<AccountManager>.Instance.UpgradeAccount(AccessToken.CurrentAccessToken.UserId, string.Empty, AccountType.AccountFacebook,
-			PlayerPrefData.GuestAccount, Singleton<PlayerManager>.Instance.IP, AccountManager.RegisterSource.Facebook);
+		SingletonTemplate<ServerConnectManager>.Instance.GuestAccount(AccessToken.CurrentAccessToken.UserId, string.Empty, AccountType.AccountFacebook,
+			PlayerPrefData.GuestAccount, Singleton<PlayerManager>.Instance.IP, ServerConnectManager.GameQuickLogin.TouristUpgrade);
 	}
 
 	public void GetData(bool b)
@@ -399,12 +399,12 @@ public class AccountPanel : MonoBehaviour {
 
 	void OnEnable()
 	{
-		SingletonTemplate<AccountManager>.Instance.onCallBackAccountUpgrade.AddListener(UpgradeAccountCallBack);
+		SingletonTemplate<ServerConnectManager>.Instance.OnAccountUpgradeEvent.AddListener(UpgradeAccountCallBack);
 	}
 
 	void OnDisable()
 	{
-		SingletonTemplate<AccountManager>.Instance.onCallBackAccountUpgrade.RemoveListener(UpgradeAccountCallBack);
+		SingletonTemplate<ServerConnectManager>.Instance.OnAccountUpgradeEvent.RemoveListener(UpgradeAccountCallBack);
 	}
 
 	void UpgradeAccountCallBack(AckAccountUpgrade a)
@@ -444,8 +444,8 @@ public class AccountPanel : MonoBehaviour {
 				}
 				UIManager.CloseUI(UIInfo.UILockPanelManual);
 				Debug.Log("成功伐！" + Social.localUser.id);
-				SingletonTemplate<AccountManager>.Instance.UpgradeAccount(Social.localUser.id, string.Empty, AccountType.AccountGoogle,
-					PlayerPrefData.GuestAccount, Singleton<PlayerManager>.Instance.IP, AccountManager.RegisterSource.Facebook);
+				SingletonTemplate<ServerConnectManager>.Instance.GuestAccount(Social.localUser.id, string.Empty, AccountType.AccountGoogle,
+					PlayerPrefData.GuestAccount, Singleton<PlayerManager>.Instance.IP, ServerConnectManager.GameQuickLogin.TouristUpgrade);
 			});
 		}
 		GameMain.PlaySound(GlobalVar.AudioId.Inside);

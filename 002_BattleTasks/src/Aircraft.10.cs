@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using DG.Tweening;
 using Protocols;
 using UnityEngine;
-using SWS;
 using Configs;
 using System;
 using UnityEngineExt;
@@ -193,25 +192,25 @@ public partial class Aircraft : Unit
             // 1. A roll of 90 or above matches none with fewer than four slots.
             int randomNumber = UnityEngine.Random.Range(0, 100);
             bool flag = false;
-            for (int i = 0; i < KVpKeVBR6y.Count; ++i)
+            for (int i = 0; i < m_wingPlanes.Count; ++i)
             {
-                if (KVpKeVBR6y[i] != null && KVpKeVBR6y[i].SkillEnable)
+                if (m_wingPlanes[i] != null && m_wingPlanes[i].SkillEnable)
                 {
                     bool chance = randomNumber >= 30 * i && randomNumber < 30 * (i + 1);
 
                     // Once one enabled wingman takes fx, all later ones are fired with null.
                     if (flag)
                     {
-                        KVpKeVBR6y[i].UseSkill(null);
+                        m_wingPlanes[i].UseSkill(null);
                     }
                     else if (chance)
                     {
                         flag = true;
-                        KVpKeVBR6y[i].UseSkill(fx);
+                        m_wingPlanes[i].UseSkill(fx);
                     }
                     else
                     {
-                        KVpKeVBR6y[i].UseSkill(null);
+                        m_wingPlanes[i].UseSkill(null);
                     }
                 }
             }

@@ -24,7 +24,7 @@ public partial class Aircraft : Unit
             {
                 for (int i = 0; i < skill.buffConfigs.Count; i++)
                 {
-                    nlNKbdKIKh(skill, i, type);
+                    AttachBufferWithoutResult(skill, i, type);
                 }
             }
 
@@ -87,30 +87,30 @@ public partial class Aircraft : Unit
     }
 
     /// <summary>
-    /// index must be a valid slot in KVpKeVBR6y, otherwise the indexer throws. An empty entry is
+    /// index must be a valid slot in m_wingPlanes, otherwise the indexer throws. An empty entry is
     /// skipped.
     /// </summary>
     public void OnWingPlaneHitbyNet(int index, string skillId, Unit attacker, PlayerResult result, int skillIndex, EResultMask type)
     {
-        if(KVpKeVBR6y[index])
+        if(m_wingPlanes[index])
         {
-            KVpKeVBR6y[index].HitByNet(skillId, attacker, result, skillIndex, type);
+            m_wingPlanes[index].HitByNet(skillId, attacker, result, skillIndex, type);
         }
     }
 
     public void WingPlaneUseSkill(string skillID, int index, Entity target, int skillindex, Vector3 position, Quaternion rotation)
     {
-        if(KVpKeVBR6y[index])
+        if(m_wingPlanes[index])
         {
-            KVpKeVBR6y[index].UseSkillNet(skillID, skillindex, target, position, rotation);
+            m_wingPlanes[index].UseSkillNet(skillID, skillindex, target, position, rotation);
         }
     }
 
     public void WingPlaneUseSkillEnd(int index, Entity target)
     {
-        if (KVpKeVBR6y[index])
+        if (m_wingPlanes[index])
         {
-            KVpKeVBR6y[index].UseSkillEndNet(target);
+            m_wingPlanes[index].UseSkillEndNet(target);
         }
     }
 
@@ -163,9 +163,9 @@ public partial class Aircraft : Unit
                 HP -= 50f;
                 break;
             case "wingmanskill":
-                for(var i=0; i<KVpKeVBR6y.Count; i++)
+                for(var i=0; i<m_wingPlanes.Count; i++)
                 {
-                    KVpKeVBR6y[i].UseSkill(null);
+                    m_wingPlanes[i].UseSkill(null);
                 }
                 break;
             case "shield":
@@ -175,7 +175,7 @@ public partial class Aircraft : Unit
                 break;
             case "wingmaninterrect":
                 OnSkill(m_selfSkill.ID, null, null);
-                Singleton<EffectManager>.Instance.ExplosionAt(transform, transform.forward, eSZL1oM2xq, true);
+                Singleton<EffectManager>.Instance.ExplosionAt(transform, transform.forward, m_instancePool, true);
                 break;
             case "golddash":
                 PlayDoorCounter(target);
@@ -188,7 +188,7 @@ public partial class Aircraft : Unit
                 fXHarvest.SetPreview(new Vector3(Random.Range(-100, 100), Random.Range(-100, 100), 100f));
                 break;
             case "wingmanchangedefend":
-                StartCoroutine(DjfK2M1ElB());
+                StartCoroutine(PlaySkillSound());
                 break;
         }
     }
@@ -219,9 +219,9 @@ public partial class Aircraft : Unit
     {
         // Only WingPlaneDefender escorts rotate, and only while wingmanchangedefend is the
         // selected skill.
-        if (KVpKeVBR6y != null && SelfSkillID == "wingmanchangedefend")
+        if (m_wingPlanes != null && SelfSkillID == "wingmanchangedefend")
         {
-            foreach (var wingplane in KVpKeVBR6y)
+            foreach (var wingplane in m_wingPlanes)
             {
                 var A = wingplane as WingPlaneDefender;
                 if(A)

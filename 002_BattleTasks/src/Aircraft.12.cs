@@ -47,6 +47,15 @@ public partial class Aircraft : Unit
         }
     }
 
+    // The answer to a pick-up: on success the item is equipped on the aircraft that took it.
+    void EquipCB(Aircraft picker, string skillId, int index, Protocols.EResultMask result, int wingmanIndex)
+    {
+        if (result == Protocols.EResultMask.Successs && picker)
+        {
+            picker.PowerUp(skillId);
+        }
+    }
+
     public void RequireRelive(Vector3 pos, Vector3 dir)
     {
         Protocols.NtfRelive response = new Protocols.NtfRelive();

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Protocols;
 using UnityEngine.Events;
-using Brisanix.Tools;
-using Protocols.Select;
 
 /// <summary>
 /// 飞机

@@ -44,17 +44,18 @@ public partial class Aircraft : Unit
             yield return new WaitForSeconds(m_normalSkillSlot.CD);
         }
 
-        m_skillTarget = null;
+        // The normal fire routine is over, so Shoot may start it again.
+        grnLkJCGPc = null;
     }
 
     IEnumerator CameraFocus()
     {
         // Waits one frame before the first camera call.
         yield return 0;
-        CameraControl.Instance.Animate(transform, Vector3.zero, transform, CameraOffset(), 80f, 0f);
+        CameraControl.Instance.Animate(transform, Vector3.zero, transform, RandomOffset(), 80f, 0f);
         while (true)
         {
-            Vector3 offset = CameraOffset();
+            Vector3 offset = RandomOffset();
             CameraControl.Instance.Animate(transform, Vector3.zero, transform, offset, 80f, 20f);
             yield return new WaitForSeconds(20f);
         }
@@ -77,7 +78,7 @@ public partial class Aircraft : Unit
         // Repeats the sound about every 0.1 seconds for 2 seconds of game time.
         while (Time.time - startTime < 2f)
         {
-            sfxManager.PlayLocalSkill(@"Path", new List<Entity>(), GetSoundSource());
+            sfxManager.PlayLocalSkill(@"Path", new List<Entity>(), GetWingplane());
             yield return new WaitForSeconds(0.1f);
         }
     }

@@ -8,10 +8,6 @@ using UnityEngineExt;
 
 public partial class Aircraft : Unit
 {
-    public class TrackedEvent : UnityEvent<Aircraft, TrackState, float, FXBase>
-    {
-    }
-
     public virtual void Init(Player_InitData data)
     {
         // Property and weapon-point setup run before anything else here reads the player's config,
@@ -26,13 +22,13 @@ public partial class Aircraft : Unit
         m_rightSkillSlot.Init(this, ShootType.Right);
         m_normalSkillSlot.Init(this, ShootType.Normal);
 
-        MuCLPZ7OVr = gameObject.AddComponent<AudioSource>();
-        MuCLPZ7OVr.clip = AssetManager.Load(data.config.EngineSound) as AudioClip;
-        MuCLPZ7OVr.loop = true;
-        MuCLPZ7OVr.spatialBlend = 1f;
-        MuCLPZ7OVr.dopplerLevel = 1f;
-        MuCLPZ7OVr.minDistance = 5f;
-        MuCLPZ7OVr.maxDistance = 1000f;
+        m_audio = gameObject.AddComponent<AudioSource>();
+        m_audio.clip = AssetManager.Load(data.config.EngineSound) as AudioClip;
+        m_audio.loop = true;
+        m_audio.spatialBlend = 1f;
+        m_audio.dopplerLevel = 1f;
+        m_audio.minDistance = 5f;
+        m_audio.maxDistance = 1000f;
 
         // Non-NPC aircraft outside the plane-selection show get their own skill from the config;
         // an empty skill ID skips the lookup.
@@ -46,7 +42,7 @@ public partial class Aircraft : Unit
         if (data.config.WingmanID != string.Empty && !IsNpc() && GameInfo.subMode != GameSubMode.SELPLANE_SHOW && !GameInfo.StrafeMode)
         {
             WingmanConfig config = ConfigManager.GetWingmanConfig(data.config.WingmanID);
-            KVpKeVBR6y = new List<WingPlane>();
+            m_wingPlanes = new List<WingPlane>();
             m_selfSkill = ConfigManager.GetSkillConfig(config.Skill);
             // The wingman list has already been created, so an early return here leaves it empty
             // and skips all later setup in this method.
@@ -70,14 +66,14 @@ public partial class Aircraft : Unit
                 // WingPlane, or this cast throws.
                 WingPlane wingPlane = (WingPlane)wingman.AddComponent(scriptType);
                 wingPlane.Init(this, i, config);
-                KVpKeVBR6y.Add(wingman.GetComponent<WingPlane>());
+                m_wingPlanes.Add(wingman.GetComponent<WingPlane>());
             }
 
             // Only a locally run aircraft with the tracking skill listens for its own tracked
             // events.
             if (m_selfSkill.ID == Const.s_trackSkillID && !IsNetPlayer())
             {
-                onTracked.AddListener(OnSelfTracked);
+                onTracked.AddListener(OnWingmanTracked);
             }
         }
 
@@ -86,7 +82,7 @@ public partial class Aircraft : Unit
         // Preview only needs a per-instance material; path, effects and spawn data are not built.
         if (GameInfo.PreviewMode)
         {
-            WNuLXt9fZk = gameObject.GetUniqueMaterial();
+            characterMat = gameObject.GetUniqueMaterial();
             return;
         }
 
@@ -105,20 +101,20 @@ public partial class Aircraft : Unit
         }
         gameObject.layer = GameLayers.VehicleLayer;
 
-        UBUKseY9U1 = gameObject.GetComponent<MeshRenderer>();
-        UBUKseY9U1.shadowCastingMode = ShadowCastingMode.Off;
-        UBUKseY9U1.receiveShadows = false;
-        UBUKseY9U1.useLightProbes = false;
-        UBUKseY9U1.reflectionProbeUsage = ReflectionProbeUsage.Off;
+        m_meshRenderer = gameObject.GetComponent<MeshRenderer>();
+        m_meshRenderer.shadowCastingMode = ShadowCastingMode.Off;
+        m_meshRenderer.receiveShadows = false;
+        m_meshRenderer.useLightProbes = false;
+        m_meshRenderer.reflectionProbeUsage = ReflectionProbeUsage.Off;
 
-        WNuLXt9fZk = gameObject.GetUniqueMaterial();
-        WNuLXt9fZk.shader = Shader.Find(Const.s_breakableShader);
-        WNuLXt9fZk.SetTexture(Const.s_cubemapProperty, MySceneManager.Cubemap);
-        Di4LhsyFK0 = AssetManager.Load(Const.s_breakableTexture) as Texture2D;
-        SetShaderFeature(CharacterShaderFeature.Normal);
+        characterMat = gameObject.GetUniqueMaterial();
+        characterMat.shader = Shader.Find(Const.s_breakableShader);
+        characterMat.SetTexture(Const.s_cubemapProperty, MySceneManager.Cubemap);
+        cartoonTextureBackup = AssetManager.Load(Const.s_breakableTexture) as Texture2D;
+        ApplyShaderFeature(CharacterShaderFeature.Normal);
         // The fracture pool shares the breakable material set up just above, so the shader and
         // cubemap must already be assigned.
-        eSZL1oM2xq = CreateFracturePool(data.config.ModelPath + Const.s_fracturePool, WNuLXt9fZk);
+        m_instancePool = CreateFracturePool(data.config.ModelPath + Const.s_fracturePool, characterMat);
         
         m_sparkPoints = transform.Find(Const.s_sparkPoints);
 
@@ -142,14 +138,14 @@ public partial class Aircraft : Unit
         int pCount = YvYKpFoW7U.childCount / 2;
         Vector3[] pPos = new Vector3[pCount * 2];
          
-        M7nKWWmRfI = new LiveLightning(pCount, 4, 0.0f, 0.2f, Color.white, 1.0f, 0.1f, 0.3f);
-        M7nKWWmRfI.material = eventTestObj.GetComponent<MeshRenderer>().material;
+        m_lightning = new LiveLightning(pCount, 4, 0.0f, 0.2f, Color.white, 1.0f, 0.1f, 0.3f);
+        m_lightning.material = eventTestObj.GetComponent<MeshRenderer>().material;
 
         for (int i = 0; i < pPos.Length; i++)
         {
             pPos[i] = YvYKpFoW7U.GetChild(i).localPosition;
         }
-        M7nKWWmRfI.CreatePairs(eventTestObj.transform, pPos);
+        m_lightning.CreatePairs(eventTestObj.transform, pPos);
         // The peak markers are hidden once their positions have been copied into the lightning
         // pairs.
         YvYKpFoW7U.gameObject.SetActive(false);
@@ -159,28 +155,28 @@ public partial class Aircraft : Unit
             if (renderer.transform.name.StartsWith(Const.s_fracturePrefix)
                 || (renderer.transform.parent && renderer.transform.parent.name == Const.s_fractureRoot))
             {
-                uPJKj4EkWD.Add(renderer);
+                m_meshRenderers.Add(renderer);
             }
         }
 
-        YTNKIUMEVS = new Material[uPJKj4EkWD.Count];
-        for (int i = 0; i < uPJKj4EkWD.Count; i++)
+        m_materials = new Material[m_meshRenderers.Count];
+        for (int i = 0; i < m_meshRenderers.Count; i++)
         {
-            YTNKIUMEVS[i] = uPJKj4EkWD[i].material;
+            m_materials[i] = m_meshRenderers[i].material;
             // Each fracture piece gets its own horizontal texture offset, e.g. with 4 pieces: 0,
             // 0.25, 0.5 and 0.75.
-            YTNKIUMEVS[i].mainTextureOffset = new Vector2((float)i / uPJKj4EkWD.Count, 0f);
+            m_materials[i].mainTextureOffset = new Vector2((float)i / m_meshRenderers.Count, 0f);
             if (i == 0)
             {
                 // The first piece's colour is kept as the base colour for all pieces.
-                j85K9ZyAm0 = YTNKIUMEVS[i].GetColor(Const.s_colorProperty);
+                j85K9ZyAm0 = m_materials[i].GetColor(Const.s_colorProperty);
             }
         }
 
-        Hu1Kz7tGjb = GameObject.Instantiate<GameObject>(AssetManager.Load<GameObject>(Const.s_fractureObject));
-        Hu1Kz7tGjb.transform.parent = transform;
-        vwcLn1NgEV = Hu1Kz7tGjb.GetComponent<MeshRenderer>().material;
-        vwcLn1NgEV.mainTexture = AssetManager.Load<Texture2D>(data.config.ModelPath + Const.s_fractureTexture);
+        m_shadow = GameObject.Instantiate<GameObject>(AssetManager.Load<GameObject>(Const.s_fractureObject));
+        m_shadow.transform.parent = transform;
+        m_shadowMaterial = m_shadow.GetComponent<MeshRenderer>().material;
+        m_shadowMaterial.mainTexture = AssetManager.Load<Texture2D>(data.config.ModelPath + Const.s_fractureTexture);
 
         m_rubPoints = transform.Find(Const.s_rubPoints).GetChildren();
         for (int i = 0; i < m_rubPoints.Length; i++)
@@ -204,16 +200,16 @@ public partial class Aircraft : Unit
         ksSLCPhiZN = l4ALBeI8vD.emissionRate;
         lWXLikQVxk = l4ALBeI8vD.startLifetime;
 
-        gB8LllIArr = AssetManager.Load<Mesh>(data.config.ModelPath + Const.s_fractureMesh);     
+        m_mesh = AssetManager.Load<Mesh>(data.config.ModelPath + Const.s_fractureMesh);     
         y1DLRD4NAn = GameObject.Instantiate(AssetManager.Load(Const.s_fracturedModel), transform.position, transform.rotation) as GameObject;
         y1DLRD4NAn.transform.parent = transform;
-        y1DLRD4NAn.GetComponent<MeshFilter>().sharedMesh = gB8LllIArr;
+        y1DLRD4NAn.GetComponent<MeshFilter>().sharedMesh = m_mesh;
         y1DLRD4NAn.SetActive(false);
 
         n4NL3bOmnM = GameObject.Instantiate(AssetManager.Load(Const.s_aircraftTitle)) as GameObject;
         n4NL3bOmnM.transform.SetParent(transform);
-        FyZLTsg5SH = n4NL3bOmnM.GetComponent<AircraftTitle>();
-        FyZLTsg5SH.Init(data, this);
+        m_title = n4NL3bOmnM.GetComponent<AircraftTitle>();
+        m_title.Init(data, this);
 
         DKnLtocj7U = data.spawnPos;
         K1cL8sbFWL = data.spawnDirection;
@@ -223,7 +219,7 @@ public partial class Aircraft : Unit
         OtherExtensions.Shuffle(OTuLYZSfMP);
 
         ShadowManager.AddReceiver(gameObject);
-        ShadowManager.AddReceiver(Hu1Kz7tGjb);
+        ShadowManager.AddReceiver(m_shadow);
         IndirectLightManager.AddReceiver(gameObject);
 
         if (IsAIPlayer())
@@ -248,9 +244,9 @@ public partial class Aircraft : Unit
     public virtual void Start()
     {
         // The buff listener is only added when this reference has been set.
-        if (qpSKfJYdFB)
+        if (s_playerAircraft)
         { 
-            qpSKfJYdFB.onBuferStateChanged.AddListener(OnPlayerBufferStateChanged);
+            s_playerAircraft.onBuferStateChanged.AddListener(OnBufferChange);
         }
     }
 }

@@ -6,7 +6,6 @@ using DG.Tweening;
 using System;
 using UnityEngine.Events;
 using UnityEngineExt;
-using CustomExtension;
 using Protocols;
 
 public partial class Aircraft : Unit {
@@ -16,15 +15,15 @@ public partial class Aircraft : Unit {
     protected override void Update()
     {
         base.Update();
-        dCFKForhQk();
+        UpdateHighLight();
 
         // In preview mode only the base and first step run, with no flight effects or state logic.
         if (GameInfo.PreviewMode) return;
 
-        N0qK8N291V(false);
-        fgYKiPyDoB();
-        GIOKRwtp1B();
-        tRsKKaILhl();
+        ShowFlag(false);
+        RecordSafePosition();
+        LateUpdateSpark();
+        LateUpdateLight();
         PlayTrail();
 
         // Wave effects are throttled to at most one every 0.1 seconds.
@@ -34,7 +33,7 @@ public partial class Aircraft : Unit {
             sWqLfoXmo3 = Time.time;
         }
 
-        MuCLPZ7OVr.pitch = m_throttle * 0.5f;
+        m_audio.pitch = m_throttle * 0.5f;
 
         // The steps from here on run only while flying. The base update is called a second time in
         // this state.
@@ -46,10 +45,10 @@ public partial class Aircraft : Unit {
         // Guide or normal input handling applies only to the local, non-NPC aircraft.
         if (!IsNetPlayer() && !IsNpc())
         {
-            if (GameInfo.subMode == GameSubMode.GuideMatrix) { D6SK36uuyv(); }
-            else { stHK6oycjc(); }
+            if (GameInfo.subMode == GameSubMode.GuideMatrix) { UpdateSelfSkill(); }
+            else { UpdateSelfSkill(); }
         }
-        k3VKkxCrQY();
+        UpdateRaceProgress();
     }
 
     // Update is called once per frame
@@ -59,13 +58,21 @@ public partial class Aircraft : Unit {
         WxEKC0sWqK();
     }
 
+    // The shadow, the wing parts and the visibility follow the aircraft once it has moved.
+    void WxEKC0sWqK()
+    {
+        LateUpdateTransform();
+        LateUpdateWing();
+        LateUpdateBoneRenderer();
+    }
+
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public int GetWingPlaneIndex(WingPlane wing)
     {
         // Returns -1 when the wing is not in the list.
-        if (KVpKeVBR6y.Contains(wing))
+        if (m_wingPlanes.Contains(wing))
         {
-            return KVpKeVBR6y.IndexOf(wing);
+            return m_wingPlanes.IndexOf(wing);
         }
         return -1;
     }
@@ -228,7 +235,7 @@ public partial class Aircraft : Unit {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void StartLightning(float duration)
     {
-        M7nKWWmRfI.Play(duration);
+        m_lightning.Play(duration);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -286,27 +293,30 @@ public partial class Aircraft : Unit {
         }
         return false;
     }
+    // AI is the number of shots in the burst: one for a player, more for a stronger AI.
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Diagnostics.DebuggerHiddenAttribute]
     IEnumerator LeftWeaponRoutine(Unit customTarget, int AI)
     {
-        return new ef()
+        while (AI-- > 0 && m_leftSkillSlot.On && m_leftSkillSlot.Verify(false))
         {
-            xl = this,
-            customTarget = customTarget,
-            AI = AI
-        };
+            OnSkill(m_leftSkillSlot.Id, customTarget, null);
+            m_leftSkillSlot.Use();
+            yield return new WaitForSeconds(m_leftSkillSlot.CD);
+        }
+        dlyLZWo7Af = null;
     }
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Diagnostics.DebuggerHiddenAttribute]
     IEnumerator RightWeaponRoutine(Unit customTarget, int AI)
     {
-        return new eg()
+        while (AI-- > 0 && m_rightSkillSlot.On && m_rightSkillSlot.Verify(false))
         {
-            xr = this,
-            customTarget = customTarget,
-            AI = AI
-        };
+            OnSkill(m_rightSkillSlot.Id, customTarget, null);
+            m_rightSkillSlot.Use();
+            yield return new WaitForSeconds(m_rightSkillSlot.CD);
+        }
+        guQL5F3Oe0 = null;
     }
 
 
@@ -314,11 +324,7 @@ public partial class Aircraft : Unit {
     [System.Diagnostics.DebuggerHiddenAttribute]
     IEnumerator TargetWeaponRoutine(Unit target)
     {
-        return new eh()
-        {
-            xx = this,
-            target = target
-        };
+        return FireAlternateShots(target);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -329,7 +335,7 @@ public partial class Aircraft : Unit {
             return null;
         }
         // The alternating pick only works with exactly two wingmen. Any other count returns null.
-        if (KVpKeVBR6y == null || KVpKeVBR6y.Count != 2)
+        if (m_wingPlanes == null || m_wingPlanes.Count != 2)
         {
             return null;
         }
@@ -339,15 +345,15 @@ public partial class Aircraft : Unit {
         int first = OhgLgmkjJS ? 0 : 1;
         int second = OhgLgmkjJS ? 1 : 0;
 
-        if (KVpKeVBR6y[first].SkillEnable)
+        if (m_wingPlanes[first].SkillEnable)
         {
             OhgLgmkjJS = !OhgLgmkjJS;
-            return KVpKeVBR6y[first];
+            return m_wingPlanes[first];
         }
-        if (KVpKeVBR6y[second].SkillEnable)
+        if (m_wingPlanes[second].SkillEnable)
         {
             OhgLgmkjJS = !OhgLgmkjJS;
-            return KVpKeVBR6y[second];
+            return m_wingPlanes[second];
         }
         return null;
     }
@@ -361,9 +367,9 @@ public partial class Aircraft : Unit {
         {
             return 1;
         }
-        else if (SelfSkillID == "1004" && KVpKeVBR6y != null && KVpKeVBR6y.Count == 2 && CameraControl.Instance.Backward)
+        else if (SelfSkillID == "1004" && m_wingPlanes != null && m_wingPlanes.Count == 2 && CameraControl.Instance.Backward)
         {
-            foreach (var s in KVpKeVBR6y)
+            foreach (var s in m_wingPlanes)
             {
                 if (!s.SkillEnable)
                     disabled++;
@@ -382,10 +388,6 @@ public partial class Aircraft : Unit {
     [System.Diagnostics.DebuggerHiddenAttribute]
     IEnumerator NormalWeaponRoutine(Unit customTarget)
     {
-        return new ei()
-        {
-            yc = this,
-            customTarget = customTarget
-        };
+        return TriggerTimeLimit(customTarget);
     }
 }

@@ -60,7 +60,7 @@ public partial class Aircraft : Unit
         }
         // The guide event fires on every call that passes the state and mode checks, even when
         // neither slot held a skill.
-        onActionEvent(TaskID.GuideBurnSkill);
+        onActionEvent.Invoke(TaskID.GuideBurnSkill);
     }
 
     /// <summary>
@@ -96,11 +96,11 @@ public partial class Aircraft : Unit
         }
         // Only the first shadow entry with this item id is removed, so two equipped copies of one
         // item need two calls.
-        foreach (var item in LlPLOO9Mmv)
+        foreach (var item in m_alternateShots)
         {
-            if (item.ebvFYgHul5 == itemID)
+            if (item.SkillId == itemID)
             {
-                LJ7KQbxXCo(item);
+                RemoveReceiver(item);
                 break;
             }
         }
@@ -228,14 +228,14 @@ public partial class Aircraft : Unit
             childArray[i].gameObject.SetActive(false);
         }
 
-        Shadow shadow = new Shadow();
-        shadow.rPSFbRPsXg = JAmL9tE2k0;
-        shadow.OtZFkCIji4 = weaponObj;
-        shadow.ebvFYgHul5 = powerUpID;
-        LlPLOO9Mmv.Add(shadow);
+        AlternateShot shadow = new AlternateShot();
+        shadow.IsLeft = JAmL9tE2k0;
+        shadow.Effect = weaponObj;
+        shadow.SkillId = powerUpID;
+        m_alternateShots.Add(shadow);
 
-        UnityEngineExt.ShadowManager.AddReceiver(shadow.OtZFkCIji4);
-        UnityEngineExt.IndirectLightManager.AddReceiver(shadow.OtZFkCIji4);
+        UnityEngineExt.ShadowManager.AddReceiver(shadow.Effect);
+        UnityEngineExt.IndirectLightManager.AddReceiver(shadow.Effect);
 
         if (SelfSkillID == Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(42752))
         {

@@ -45,14 +45,14 @@ public partial class Aircraft : Unit {
       }
     }
 
-    R4KLAkir19 = null;
+    enMind = null;
     Energy -= GlobalVar.Const.DeadEnergyLose;
     l4ALBeI8vD.Stop();
     StopSparks();
-    M7nKWWmRfI.Stop();
+    m_lightning.Stop();
     GetComponent<BoxCollider>().enabled = false;
     Singleton<EffectManager>.Instance
-      .ExplosionAt(transform, (this as AircraftControl).Velocity, eSZL1oM2xq, true);
+      .ExplosionAt(transform, (this as AircraftControl).Velocity, m_instancePool, true);
     PlaySound(GlobalVar.AudioId.Dead, false);
     // The child is detached while the aircraft is hidden and then reattached, so hiding the
     // aircraft does not hide it.
@@ -114,20 +114,20 @@ public partial class Aircraft : Unit {
 
     switch (animType) {
       case LuminousAnimationType.HightLight:
-        WNuLXt9fZk.SetFloat("_fOne", 2f);
+        characterMat.SetFloat("_fOne", 2f);
         break;
       case LuminousAnimationType.Always:
         // This yoyos the value between 0 and 2 every half second and loops without end until it is
         // killed.
         pFML2ducyg = DOTween.To(() => value, delegate(float t) { value = t; }, 2f, time)
-          .SetLoops(-1, LoopType.Yoyo).OnUpdate(delegate { WNuLXt9fZk.SetFloat("_fOne", value); });
+          .SetLoops(-1, LoopType.Yoyo).OnUpdate(delegate { characterMat.SetFloat("_fOne", value); });
         break;
       case LuminousAnimationType.Ones:
         DOTween.To(() => value, delegate(float t) { value = t; }, 2f, time).SetLoops(2, LoopType.Yoyo)
-          .OnUpdate(delegate { WNuLXt9fZk.SetFloat("_fOne", value); });
+          .OnUpdate(delegate { characterMat.SetFloat("_fOne", value); });
         break;
       case LuminousAnimationType.Stop:
-        WNuLXt9fZk.SetFloat("_fOne", 0f);
+        characterMat.SetFloat("_fOne", 0f);
         break;
     }
   }
@@ -206,26 +206,26 @@ public partial class Aircraft : Unit {
     }
 
     if (GameInfo.subMode != GameSubMode.Strafe) {
-      Tt5r9fLNehcuJNUbtpv.DwbnkXLXHRBWwKbJXAQ component = gameObject
-        .AddComponent<Tt5r9fLNehcuJNUbtpv.DwbnkXLXHRBWwKbJXAQ>();
-      component.fEf5wp4sT4(DKnLtocj7U, K1cL8sbFWL);
+      Game.DemoController component = gameObject
+        .AddComponent<Game.DemoController>();
+      component.Init(DKnLtocj7U, K1cL8sbFWL);
     } else {
-      gameObject.AddComponent<LEKSEZLwBA0cSRyKEGD.IFKQJDLmLsNI5i7KEq1>().QPUZeXDOKW(mmsLKX4J0B);
+      gameObject.AddComponent<RaceSetup.RaceStartPlacer>().PlaceAtStart(mmsLKX4J0B);
     }
   }
 
   [MethodImpl(MethodImplOptions.NoInlining)]
   public void StartFly() {
-    rkRKdpXO8w();
+    RestoreBaseValue();
     if (State != BattleState.Disconnected) {
       State = BattleState.Fly;
     }
 
-    Tt5r9fLNehcuJNUbtpv.DwbnkXLXHRBWwKbJXAQ component = base.gameObject
-      .GetComponent<Tt5r9fLNehcuJNUbtpv.DwbnkXLXHRBWwKbJXAQ>();
+    Game.DemoController component = base.gameObject
+      .GetComponent<Game.DemoController>();
     Destroy(component);
-    LEKSEZLwBA0cSRyKEGD.IFKQJDLmLsNI5i7KEq1 component3 = gameObject
-      .GetComponent<LEKSEZLwBA0cSRyKEGD.IFKQJDLmLsNI5i7KEq1>();
+    RaceSetup.RaceStartPlacer component3 = gameObject
+      .GetComponent<RaceSetup.RaceStartPlacer>();
     Destroy(component3);
     if (IsSelfPlayer()) {
       CameraControl.Instance.Follow(base.transform);

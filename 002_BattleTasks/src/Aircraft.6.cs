@@ -44,10 +44,10 @@ public partial class Aircraft : Unit
                 Rank = rank;
             }
             // Rank 0 is the winner, so only a finishing aircraft holding rank 0 is stored in
-            // D50LSsoTFy.
+            // bestMaker.
             if (Rank == 0)
             {
-                D50LSsoTFy = this;
+                bestMaker = this;
             }
             State = BattleState.Finish;
             Debug.LogFormat("UnityAircraft::Finish({0})", name);
@@ -111,8 +111,8 @@ public partial class Aircraft : Unit
             {
                 UnityEngine.Object.Destroy(component);
             }
-            nbeIjkLxScVuJtPbBvc.gA33dWLAhKy0V57c18t componet = this.gameObject.AddComponent<nbeIjkLxScVuJtPbBvc.gA33dWLAhKy0V57c18t>();
-            componet.xaYkii8Jhr(m_racePath);
+            TrainingScene.BenchMark componet = this.gameObject.AddComponent<TrainingScene.BenchMark>();
+            componet.BuildPath(m_racePath);
         }
         else
         {
@@ -140,7 +140,7 @@ public partial class Aircraft : Unit
     {
         // The finishing-path component is removed before the formation step, and any slow motion
         // is reset to normal speed even if the state check below returns early.
-        nbeIjkLxScVuJtPbBvc.gA33dWLAhKy0V57c18t componet = this.gameObject.GetComponent<nbeIjkLxScVuJtPbBvc.gA33dWLAhKy0V57c18t>();
+        TrainingScene.BenchMark componet = this.gameObject.GetComponent<TrainingScene.BenchMark>();
         GameObject.Destroy(componet);
         if (Time.timeScale != 1f)
         {
@@ -175,6 +175,9 @@ public partial class Aircraft : Unit
     [MethodImpl(MethodImplOptions.NoInlining)]
     private IEnumerator FinishRoutine()
     {
+#if OTHER_PROGRAM
+        // Written against another program's staged races (StageInfo, RoomManager) that this game
+        // does not hold; left out.
         if (GameInfo.subMode == GameSubMode.Normal && IsSelfPlayer())
         {
             // In Normal mode the routine waits frame by frame while the current stage began
@@ -184,13 +187,15 @@ public partial class Aircraft : Unit
             {
                 yield return null;
 
-                bool isFreeWind = MySceneManager.RoomManager.GetPlayerFreeWindEnd(Singleton<PlayerManager>.Instance.UID);
+                bool isFreeWind = MySceneManager.RoomManager.GetPlayerFreeWindEnd(Singleton<PlayerManager>.Instance.PlayerID);
                 if (isFreeWind)
                 {
                     break;
                 }
             }
         }
+#endif
+        yield break;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -229,9 +234,9 @@ public partial class Aircraft : Unit
     protected override void OnDestroy()
     {
         base.OnDestroy();
-        if (KVpKeVBR6y != null && KVpKeVBR6y.Count > 0)
+        if (m_wingPlanes != null && m_wingPlanes.Count > 0)
         {
-            foreach (var item in KVpKeVBR6y)
+            foreach (var item in m_wingPlanes)
             {
                 if (item)
                 {
@@ -247,26 +252,27 @@ public partial class Aircraft : Unit
             return;
         }
 
-        WNuLXt9fZk = null;
-        YTNKIUMEVS = null;
-        vwcLn1NgEV = null;
-        M7nKWWmRfI.material = null;
+        characterMat = null;
+        m_materials = null;
+        m_shadowMaterial = null;
+        m_lightning.material = null;
 
         if (pFML2ducyg != null)
         {
             pFML2ducyg.Kill();
         }
 
-        eSZL1oM2xq.CleanUp(true);
-        eSZL1oM2xq = null;
+        m_instancePool.CleanUp(true);
+        m_instancePool = null;
 
         UnityEngineExt.ShadowManager.RemoveReceiver(this.gameObject);
-        UnityEngineExt.ShadowManager.RemoveReceiver(Hu1Kz7tGjb);
+        UnityEngineExt.ShadowManager.RemoveReceiver(m_shadow);
         UnityEngineExt.IndirectLightManager.RemoveReceiver(this.gameObject);
 
-        for (int i = 0; i < LlPLOO9Mmv.Count; i++)
+        // From the end: each call takes its entry out of the list.
+        for (int i = m_alternateShots.Count - 1; i >= 0; i--)
         {
-            LJ7KQbxXCo(LlPLOO9Mmv[i]);
+            RemoveReceiver(m_alternateShots[i]);
         }
     }
 

@@ -7,13 +7,13 @@ public partial class Aircraft : Unit {
     public static PlayerAircraft Self {
         [MethodImpl(MethodImplOptions.NoInlining)]
         get {
-            return qpSKfJYdFB;
+            return s_playerAircraft;
         }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void SetSelf(PlayerAircraft self) {
-        qpSKfJYdFB = self;
+        s_playerAircraft = self;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -28,16 +28,16 @@ public partial class Aircraft : Unit {
         if (State == BattleState.Die || HasState(BufferState.Stealth)) {
             // The shadow fades out twice as slowly as it fades in, and its strength scales with
             // light intensity up to a cap of 0.5.
-            NqnLmCM0lW = Mathf.Lerp(NqnLmCM0lW, 0, Time.smoothDeltaTime * 10);
+            m_shadowScale = Mathf.Lerp(m_shadowScale, 0, Time.smoothDeltaTime * 10);
         } else {
-            NqnLmCM0lW = Mathf.Lerp(NqnLmCM0lW, 0.5f * lightPower, Time.smoothDeltaTime * 20);
+            m_shadowScale = Mathf.Lerp(m_shadowScale, 0.5f * lightPower, Time.smoothDeltaTime * 20);
         }
 
         // Only mesh colliders give a shadow, because triangleIndex and the triangle width lookup
         // need mesh data.
         if (!Physics.Raycast(transform.position, lightDirection, out RaycastHit hit, float.PositiveInfinity, GameLayers.SolidMask) || !(hit.collider is MeshCollider)) {
-            if (Hu1Kz7tGjb.activeSelf) {
-                Hu1Kz7tGjb.SetActive(false);
+            if (m_shadow.activeSelf) {
+                m_shadow.SetActive(false);
             }
             return;
         }
@@ -71,16 +71,16 @@ public partial class Aircraft : Unit {
         //更新影子投射位置的平面法线
         cjILENPTEV = hit.normal;
 
-        if (!Hu1Kz7tGjb.activeSelf) {
-            Hu1Kz7tGjb.SetActive(true);
+        if (!m_shadow.activeSelf) {
+            m_shadow.SetActive(true);
         }
         // The shadow is pulled 0.5 back toward the light so it sits just above the surface.
-        Hu1Kz7tGjb.transform.position = hit.point - lightDirection * 0.5f;
-        Hu1Kz7tGjb.transform.rotation = Quaternion.LookRotation(hit.normal, transform.forward);
+        m_shadow.transform.position = hit.point - lightDirection * 0.5f;
+        m_shadow.transform.rotation = Quaternion.LookRotation(hit.normal, transform.forward);
 
         Vector3 projectLightDirection = Vector3.ProjectOnPlane(lightDirection, hit.normal);
-        float projAngle1 = Vector3.Dot(Hu1Kz7tGjb.transform.up, projectLightDirection);
-        float projAngle2 = Vector3.Dot(Hu1Kz7tGjb.transform.right, projectLightDirection);
+        float projAngle1 = Vector3.Dot(m_shadow.transform.up, projectLightDirection);
+        float projAngle2 = Vector3.Dot(m_shadow.transform.right, projectLightDirection);
 
         Vector3 shadowSize = new Vector3(m_bounds.size.x, m_bounds.size.z, 1);
         // The shadow is stretched along each axis by 1/sqrt(1 - d²), where d is the light's
@@ -88,7 +88,7 @@ public partial class Aircraft : Unit {
         // capped at 10x for grazing light.
         shadowSize.x *= 1 / Mathf.Max(Mathf.Sqrt(1 - projAngle2 * projAngle2), 0.1f);
         shadowSize.y *= 1 / Mathf.Max(Mathf.Sqrt(1 - projAngle1 * projAngle1), 0.1f);
-        Hu1Kz7tGjb.transform.localScale = shadowSize;
+        m_shadow.transform.localScale = shadowSize;
 
         // Angle between the aircraft's nose and the light, folded into 0..90 where 0 means the
         // nose is perpendicular to the light. It picks the column of the 8x8 shadow sprite sheet.
@@ -109,9 +109,9 @@ public partial class Aircraft : Unit {
             }
         }
         //角度映射
-        vwcLn1NgEV.SetTextureOffset(ShaderProps._MainTex, new Vector2((Mathf.Floor(angle * 7 / 90) + (1 - xIndex) / 2) / 8, Mathf.Floor(rollAngle * 7 / 90) / 8));
-        vwcLn1NgEV.SetTextureScale(ShaderProps._MainTex, new Vector2(xIndex / 8f, 0.125f));
-        vwcLn1NgEV.SetFloat(ShaderProps._ShadowStrength, NqnLmCM0lW);
+        m_shadowMaterial.SetTextureOffset(ShaderProps._MainTex, new Vector2((Mathf.Floor(angle * 7 / 90) + (1 - xIndex) / 2) / 8, Mathf.Floor(rollAngle * 7 / 90) / 8));
+        m_shadowMaterial.SetTextureScale(ShaderProps._MainTex, new Vector2(xIndex / 8f, 0.125f));
+        m_shadowMaterial.SetFloat(ShaderProps._ShadowStrength, m_shadowScale);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -119,7 +119,7 @@ public partial class Aircraft : Unit {
         // The flame colour stays the base tint up to the basic max speed. It reaches white at 1.5x
         // that speed, since the term (s / max) * 2 - 2 is clamped to 0..1.
         Color TheColor = Color.Lerp(j85K9ZyAm0, Color.white, Mathf.Clamp01((Speed / BasicMaxSpeed) * 2 - 2));
-        foreach (MeshRenderer renderer in uPJKj4EkWD) {
+        foreach (MeshRenderer renderer in m_meshRenderers) {
             renderer.material.SetColor(ShaderProps._Color, TheColor);
             Vector3 localScale = renderer.transform.localScale;
             // The flame is stretched only while boosting. For example, throttle 1.1 gives z = 2.
@@ -133,8 +133,8 @@ public partial class Aircraft : Unit {
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void LateUpdateWing() {
-        foreach (var bodyGroup in LlPLOO9Mmv) {
-            bodyGroup.OtZFkCIji4.SetActive(!HasState(BufferState.Stealth));
+        foreach (var bodyGroup in m_alternateShots) {
+            bodyGroup.Effect.SetActive(!HasState(BufferState.Stealth));
         }
     }
 
@@ -152,12 +152,12 @@ public partial class Aircraft : Unit {
             return;
         }
         bool show = !VeryFarFromCamera();
-        if (!UBUKseY9U1) {
+        if (!m_meshRenderer) {
             return;
         }
         // Unless a change is forced, this does nothing when visibility already matches, so Show or
         // Hide is not called every frame.
-        if (UBUKseY9U1.enabled == show && !change) {
+        if (m_meshRenderer.enabled == show && !change) {
             return;
         }
         if (show) {
@@ -182,7 +182,7 @@ public partial class Aircraft : Unit {
             }
         }
 
-        M7nKWWmRfI.Update();
+        m_lightning.Update();
 
         // Smoke starts below 40% HP. Emission goes from 0 at 40% up to the full base at 0.
         // Lifetime goes from 20% of its base at 40% HP up to 100% at 0.

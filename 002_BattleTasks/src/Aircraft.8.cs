@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using RSG;
 using UnityEngine;
-using UnityEngine.Purchasing.MiniJSON;
-using UnityEngine.Serialization;
-using UnityEngineExt.Utils;
-using Utils.TimerCallback;
 using RotateMode = DG.Tweening.RotateMode;
 using UnityEngineExt;
 
@@ -15,7 +10,7 @@ public partial class Aircraft : Unit
 {
     #region
 
-    public Mesh Hull => gB8LllIArr;
+    public Mesh Hull => m_mesh;
 
     public float Throttle => m_throttle;
 
@@ -132,8 +127,8 @@ public partial class Aircraft : Unit
 
     public Entity Target
     {
-        get { return R4KLAkir19; }
-        set { R4KLAkir19 = value; }
+        get { return enMind; }
+        set { enMind = value; }
     }
 
     public Transform GetBulletSplashTransform()
@@ -152,7 +147,7 @@ public partial class Aircraft : Unit
             case BattleState.PreStart:
                 break;
             case BattleState.EndFormation:
-                MuCLPZ7OVr.Stop();
+                m_audio.Stop();
                 break;
             case BattleState.Fly:
                 xZuLGIRIrQ = Time.time;
@@ -160,32 +155,32 @@ public partial class Aircraft : Unit
                 // at Knockout, Finish and NotFinish.
                 if (IsSelfPlayer())
                 {
-                    MuCLPZ7OVr.dopplerLevel = 0.0f;
+                    m_audio.dopplerLevel = 0.0f;
                 }
-                MuCLPZ7OVr.Play();
+                m_audio.Play();
                 break;
             case BattleState.Knockout:
                 if (IsSelfPlayer())
                 {
-                    MuCLPZ7OVr.dopplerLevel = 1.0f;
+                    m_audio.dopplerLevel = 1.0f;
                 }
                 break;
             case BattleState.Die:
-                MuCLPZ7OVr.Stop();
+                m_audio.Stop();
                 break;
             case BattleState.Disconnected:
                 break;
             case BattleState.Finish:
                 if(IsSelfPlayer())
                 {
-                    MuCLPZ7OVr.dopplerLevel = 1.0f;
+                    m_audio.dopplerLevel = 1.0f;
                 }
 
                 break;
             case BattleState.NotFinish:
                 if(IsSelfPlayer())
                 {
-                    MuCLPZ7OVr.dopplerLevel = 1.0f;
+                    m_audio.dopplerLevel = 1.0f;
                 }
                 break;
             default:
@@ -201,12 +196,12 @@ public partial class Aircraft : Unit
         // look is forced back to Normal.
         ApplyShaderFeature( CharacterShaderFeature.Normal);
         ElFKohHQYy = 0.0f;
-        VmTKHjdmBh();
+        RestoreBaseValue();
     }
 
     public bool ReplaceShaderTo(CharacterShaderFeature feature)
     {
-        if (null == WNuLXt9fZk)
+        if (null == characterMat)
         {
             Debug.LogError("没有找到相应的材质球");
 
@@ -214,7 +209,7 @@ public partial class Aircraft : Unit
         }
         // The feature enum is treated as a priority order: a request ranked below the feature
         // already applied is refused and returns false.
-        if (vJmLMt5Wh0 > feature)
+        if (shaderFeature > feature)
         {
             return false;
         }
@@ -226,14 +221,14 @@ public partial class Aircraft : Unit
 
     public bool RestoreShaderFrom(CharacterShaderFeature feature)
     {
-        if (null == WNuLXt9fZk)
+        if (null == characterMat)
         {
             return false;
         }
 
         // Only the feature currently applied can be undone, so restoring a feature that was
         // already replaced by a higher one does nothing.
-        if (vJmLMt5Wh0 != feature)
+        if (shaderFeature != feature)
         {
             return false;
         }
@@ -248,40 +243,40 @@ public partial class Aircraft : Unit
         switch (feature)
         {
             case CharacterShaderFeature.Normal:
-                WNuLXt9fZk.SetOverrideTag("RenderType", "Opaque");
-                WNuLXt9fZk.SetInt("_BlendA", 1);
-                WNuLXt9fZk.SetInt("_BlendB", 0);
-                WNuLXt9fZk.SetInt("_ZWrite", 1);
-                WNuLXt9fZk.DisableKeyword("_KEYWORD_A_ON");
-                WNuLXt9fZk.DisableKeyword("_KEYWORD_B_ON");
-                WNuLXt9fZk.DisableKeyword("_ALPHATEST_ON");
-                WNuLXt9fZk.renderQueue = -1;
+                characterMat.SetOverrideTag("RenderType", "Opaque");
+                characterMat.SetInt("_BlendA", 1);
+                characterMat.SetInt("_BlendB", 0);
+                characterMat.SetInt("_ZWrite", 1);
+                characterMat.DisableKeyword("_KEYWORD_A_ON");
+                characterMat.DisableKeyword("_KEYWORD_B_ON");
+                characterMat.DisableKeyword("_ALPHATEST_ON");
+                characterMat.renderQueue = -1;
 
                 break;
             case CharacterShaderFeature.CrossTravel:
-                WNuLXt9fZk.SetOverrideTag("RenderType", "Opaque");
-                WNuLXt9fZk.SetInt("_BlendA", 1);
-                WNuLXt9fZk.SetInt("_BlendB", 0);
-                WNuLXt9fZk.SetInt("_ZWrite", 1);
-                WNuLXt9fZk.DisableKeyword("_KEYWORD_A_ON");
-                WNuLXt9fZk.DisableKeyword("_KEYWORD_B_ON");
-                WNuLXt9fZk.EnableKeyword("_ALPHATEST_ON");
-                WNuLXt9fZk.renderQueue = -1;
+                characterMat.SetOverrideTag("RenderType", "Opaque");
+                characterMat.SetInt("_BlendA", 1);
+                characterMat.SetInt("_BlendB", 0);
+                characterMat.SetInt("_ZWrite", 1);
+                characterMat.DisableKeyword("_KEYWORD_A_ON");
+                characterMat.DisableKeyword("_KEYWORD_B_ON");
+                characterMat.EnableKeyword("_ALPHATEST_ON");
+                characterMat.renderQueue = -1;
                 break;
             case CharacterShaderFeature.Stealth:
                 // Only Stealth swaps the main texture; switching back to Normal or CrossTravel
                 // does not set it again.
-                WNuLXt9fZk.SetTexture("_MainTex", Di4LhsyFK0);
-                WNuLXt9fZk.SetOverrideTag("RenderType", "Transparent");
-                WNuLXt9fZk.SetInt("_BlendA", 5);
-                WNuLXt9fZk.SetInt("_BlendB", 10);
-                WNuLXt9fZk.SetInt("_ZWrite", 0);
-                WNuLXt9fZk.EnableKeyword("_KEYWORD_A_ON");
-                WNuLXt9fZk.DisableKeyword("_KEYWORD_B_ON");
-                WNuLXt9fZk.DisableKeyword("_ALPHATEST_ON");
+                characterMat.SetTexture("_MainTex", cartoonTextureBackup);
+                characterMat.SetOverrideTag("RenderType", "Transparent");
+                characterMat.SetInt("_BlendA", 5);
+                characterMat.SetInt("_BlendB", 10);
+                characterMat.SetInt("_ZWrite", 0);
+                characterMat.EnableKeyword("_KEYWORD_A_ON");
+                characterMat.DisableKeyword("_KEYWORD_B_ON");
+                characterMat.DisableKeyword("_ALPHATEST_ON");
                 // Stealth draws in the transparent queue with depth writes off; Normal and
                 // CrossTravel set -1 so the shader's own queue is used.
-                WNuLXt9fZk.renderQueue = 3000;
+                characterMat.renderQueue = 3000;
                 break;
             default:
                 Debug.LogError("材质特效类型不存在" + feature.ToString());
@@ -290,7 +285,7 @@ public partial class Aircraft : Unit
 
         // Recorded even for an unknown feature that changed no material state, so later priority
         // checks compare against it.
-        vJmLMt5Wh0 = feature;
+        shaderFeature = feature;
     }
 
     //-----------------------------------------------------
@@ -304,13 +299,13 @@ public partial class Aircraft : Unit
         highLightData.endTime = highLightData.startTime + duration;
         highLightData.colorFunc = colorFunction;
 
-        kspLd5uERi.Add(highLightData);
+        outlines.Add(highLightData);
         return highLightData;
     }
 
     public void RemoveHighLight(HighLightData data)
     {
-        kspLd5uERi.Remove(data);
+        outlines.Remove(data);
     }
 
     private void UpdateHighLight()
@@ -318,14 +313,14 @@ public partial class Aircraft : Unit
         Color resultColor = Color.black;
         // Index advances only when an entry is kept; RemoveAt shifts the next entry into slot i,
         // so incrementing after a removal would skip it.
-        for(int i = 0; i < kspLd5uERi.Count; )
+        for(int i = 0; i < outlines.Count; )
         {
-            HighLightData highLightData = kspLd5uERi[i];
+            HighLightData highLightData = outlines[i];
             // An entry stays through the frame where Time.time equals endTime and is dropped on
             // the first frame after it.
             if(Time.time > highLightData.endTime)
             {
-                kspLd5uERi.RemoveAt(i);
+                outlines.RemoveAt(i);
             }
             else
             {
@@ -339,10 +334,10 @@ public partial class Aircraft : Unit
 
         // Expiry pruning runs before this check, so the list keeps shrinking even while there is
         // no material to colour.
-        if(WNuLXt9fZk == null)
+        if(characterMat == null)
             return;
 
-        WNuLXt9fZk.SetColor("_HighLightColor", resultColor);
+        characterMat.SetColor("_HighLightColor", resultColor);
     }
     
     //-----------------------------------------------------

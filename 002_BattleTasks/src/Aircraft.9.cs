@@ -17,12 +17,12 @@ public partial class Aircraft : Unit
         // side, and the entry is removed so the next shot of the same skill finds a different one.
         if (use)
         {
-            for (int i = 0; i < LlPLOO9Mmv.Count; i++)
+            for (int i = 0; i < m_alternateShots.Count; i++)
             {
-                Nqf1DDLiZQTPRxDAnr4 weapon = LlPLOO9Mmv[i];
-                if (weapon.ebvFYgHul5 == skillConfig.ID)
+                AlternateShot weapon = m_alternateShots[i];
+                if (weapon.SkillId == skillConfig.ID)
                 {
-                    if (weapon.rPSFbRPsXg)
+                    if (weapon.IsLeft)
                     {
                         type = WeaponPoint.Left;
                     }
@@ -30,7 +30,7 @@ public partial class Aircraft : Unit
                     {
                         type = WeaponPoint.Right;
                     }
-                    RemoveReceiver(LlPLOO9Mmv[i]);
+                    RemoveReceiver(m_alternateShots[i]);
                     break;
                 }
             }
@@ -50,9 +50,9 @@ public partial class Aircraft : Unit
             // later strafe shot.
             find = fM5LcYjgLv;
             JAmL9tE2k0 = true;
-            foreach (Nqf1DDLiZQTPRxDAnr4 weapon in LlPLOO9Mmv)
+            foreach (AlternateShot weapon in m_alternateShots)
             {
-                if (weapon.rPSFbRPsXg)
+                if (weapon.IsLeft)
                 {
                     find = K4vLWYNGHM;
                     JAmL9tE2k0 = false;
@@ -122,18 +122,18 @@ public partial class Aircraft : Unit
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void RemoveReceiver(Nqf1DDLiZQTPRxDAnr4 a)
+    private void RemoveReceiver(AlternateShot a)
     {
         // The entry leaves the list even when it has no object attached. The object is destroyed
         // and then removed from the shadow and indirect light managers.
-        LlPLOO9Mmv.Remove(a);
-        if (!a.OtZFkCIji4)
+        m_alternateShots.Remove(a);
+        if (!a.Effect)
         {
             return;
         }
-        UnityEngine.Object.Destroy(a.OtZFkCIji4);
-        ShadowManager.RemoveReceiver(a.OtZFkCIji4);
-        IndirectLightManager.RemoveReceiver(a.OtZFkCIji4);
+        UnityEngine.Object.Destroy(a.Effect);
+        ShadowManager.RemoveReceiver(a.Effect);
+        IndirectLightManager.RemoveReceiver(a.Effect);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -213,9 +213,9 @@ public partial class Aircraft : Unit
         }
         else if (skillId == "Skill_Flare" || skillId == "Skill_Wingman_Flare" || skillId == "Skill_Decoy")
         {
-            if (R4KLAkir19)
+            if (enMind)
             {
-                list.Add(R4KLAkir19);
+                list.Add(enMind);
             }
         }
         else if (skillId == "Skill_ArmorPack")
@@ -280,7 +280,7 @@ public partial class Aircraft : Unit
             }
             else
             {
-                yEMKZa6jdL(skill.owner, skill.skillId, skill.skillIndex, resultType, -1);
+                RequireResult(skill.owner, skill.skillId, skill.skillIndex, resultType, -1);
             }
             return true;
         }
@@ -370,7 +370,7 @@ public partial class Aircraft : Unit
         Entity attacker = skill.owner;
         if (Time.time >= zoqLDwhe5J)
         {
-            iX2K5y5mqg(attacker);
+            PlayDoorCounter(attacker);
             // The cooldown is in milliseconds, so a value of 1500 blocks the next counter for 1.5
             // seconds.
             zoqLDwhe5J = Time.time + m_selfSkill.CD / 1000f;
@@ -383,7 +383,7 @@ public partial class Aircraft : Unit
     {
         // Wing plane hits always resolve as fly results, tagged with the wing plane's index.
         EResultMask rm = EResultMask.FLY;
-        yEMKZa6jdL(fx.owner, fx.skillId, fx.skillIndex, rm, GetWingPlaneIndex(wing));
+        RequireResult(fx.owner, fx.skillId, fx.skillIndex, rm, GetWingPlaneIndex(wing));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

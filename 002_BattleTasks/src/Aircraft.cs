@@ -7,15 +7,15 @@ using System.Runtime.CompilerServices;
 public partial class Aircraft : Unit
 {
     // Events
-    public KilledEvent onKilled;
-    public StateChangedEvent onStateChanged;
-    public TrackedEvent onTracked;
-    public RankChangedEvent onRankChanged;
-    public GeneralEvent onGeneralEvent;
-    public SkillChangedEvent onSkillChanged;
-    public AttackedEvent onAttackedEvent;
-    public ActionEvent onActionEvent;
-    public TrackAlarmEvent onTrackAlarm;
+    public KilledEvent onKilled = new KilledEvent();
+    public StateChangedEvent onStateChanged = new StateChangedEvent();
+    public TrackedEvent onTracked = new TrackedEvent();
+    public RankChangedEvent onRankChanged = new RankChangedEvent();
+    public GeneralEvent onGeneralEvent = new GeneralEvent();
+    public SkillChangedEvent onSkillChanged = new SkillChangedEvent();
+    public AttackedEvent onAttackedEvent = new AttackedEvent();
+    public ActionEvent onActionEvent = new ActionEvent();
+    public TrackAlarmEvent onTrackAlarm = new TrackAlarmEvent();
     /// <summary>
     /// The plane starts as Waiting without raising onStateChanged, because this field is set
     /// directly rather than through State.
@@ -47,7 +47,7 @@ public partial class Aircraft : Unit
     //玩家飞机
     private static PlayerAircraft s_playerAircraft;
     //副机
-    private List<WingPlane> m_wingPlanes;
+    private List<WingPlane> m_wingPlanes = new List<WingPlane>();
     //当前使用的技能
     protected SkillConfig m_selfSkill;
     private string m_selfSkillName;
@@ -60,7 +60,7 @@ public partial class Aircraft : Unit
     LiveLightning m_lightning;
     Transform m_lightningTarget;
     private MeshRenderer m_meshRenderer;
-    private List<MeshRenderer> m_meshRenderers;
+    private List<MeshRenderer> m_meshRenderers = new List<MeshRenderer>();
     private Material[] m_materials;
     private Color m_flashColor = Color.clear;
     Vector3 m_tempVector0, m_tempVector1, m_tempVector2, m_tempVector3;
@@ -133,7 +133,7 @@ public partial class Aircraft : Unit
     private Coroutine cycling_coroutine;
     private Tween tween;
     private float base_cooldown_interval;
-    private List<HighLightData> outlines;
+    private List<HighLightData> outlines = new List<HighLightData>();
     private bool revenge_candidate;
     public bool IsBackWard;
     private ParticleSystem burnParticle;
@@ -209,6 +209,61 @@ public partial class Aircraft : Unit
         {"wingL",100 },
         {"wingR",100 }
     };
+
+    // State the other parts keep under the obfuscator's names, typed as they use it.
+    List<AlternateShot> m_alternateShots = new List<AlternateShot>();
+    // The normal, left and right fire routines, and the glow tween.
+    Coroutine grnLkJCGPc, dlyLZWo7Af, guQL5F3Oe0;
+    Tween pFML2ducyg;
+    // Spawn pose and distance (Player_InitData), aircraft id, index in the room.
+    Vector3 DKnLtocj7U, K1cL8sbFWL;
+    float mmsLKX4J0B;
+    string aVWKAmXK0i;
+    int zRUFmXyAqC;
+    // Flight values from the aircraft's parameters: max HP, boost power, aim range, stability,
+    // attack, max speed, speed, acceleration, lead point, roll angle, turn rates, boost charge, aim
+    // lock time, relive time, base and speed-up factors, avatar and talents.
+    int WGcFExw60H, HJdFlk2Nt2, HhHFJxMEi9, YlTFMKvQCL, gjVFXjgd9D;
+    float zKkF1pteTU, FRbF3tGG4L, IRMFTA2Lri, F7mFLa9v4R, cUmFUCnsg4, nWMF03tHum, xJEFSqq435;
+    float NqRFGRYMhX, tRfF7JVraD, upPFtMPdCT, s6HFP8SsFw, SQxFBxNuEY, W6IFCn10S9;
+    Vector3 GcuFqQ5xQi;
+    Vector2 lX2FR8G8xB;
+    string vjjFavSrMe;
+    Dictionary<string, int> lZ5FF85V6X = new Dictionary<string, int>();
+    // HP, shield, energy and the energy last shown; a new aircraft is Idle, so its first reset
+    // fills its HP.
+    float h2HFhnBgDb, rAcFiuwOvP, ap7F6xk84y, hjMLHfgmG9;
+    BattleState xbdKgEoNdx = BattleState.Idle;
+    SpeedUpType uH3F87kPge;
+    int yZmLeVSw6J;
+    // Last hit time, total time (ms), rank, kills, deaths, impacts, escapes, finishes, laps, killer.
+    float Jl1FK87w7H, JqiKw0HfyK;
+    int iEaL0AnQ2i, As5LLLcm4U, vCCLFHYaoc, kCeLQVsh4E, McdLbBYqsB, NZ2LUgOTu6, PJDKV3JLXB, shYK43bDGX;
+    Aircraft mlsKvqfUha;
+    // Timers: self-skill cooldown, last correct direction, last pick-up, safe-position sample,
+    // wave, spark end and next spark.
+    float zoqLDwhe5J, xZuLGIRIrQ, LTtKuPHOWW, kwSKrRLTvo, sWqLfoXmo3, ElFKohHQYy, bvgKckiA7t;
+    bool W54L70NFNk, NojFnBKtqv, OhgLgmkjJS, JAmL9tE2k0, UogLrGgfyI;
+    FXBase q6tLulY6Uc;
+    // Respawn point and heading, and the pending sample.
+    Vector3 ULWKxhM7aD, l1OKyrKVL0, ToCKNqeyCH, LnKKOCmUmA;
+    // Model parts: custom model, weapon points, doors, peak points and their rest positions.
+    Transform kYYLoTVvhj, fM5LcYjgLv, K4vLWYNGHM, OjuLp8Xc1H, Ex1LssNGCB, KypLjCZahw, ceLLIXLq6e;
+    Transform HNvL4sNDes, jJZLVnTpQG, YvYKpFoW7U;
+    Vector3 SLvLwqP1yE, Y4eLzVvYIy;
+    int jsELy8BWub, vikLxgqNx8;
+    float pnNLNtnX0y;
+    // Shadow hit point and normal, flame colour, fractured model, title, wave and smoke particles.
+    Vector3 qw1LaHVxaH, cjILENPTEV;
+    Color j85K9ZyAm0;
+    GameObject y1DLRD4NAn, n4NL3bOmnM;
+    ParticleSystem kpKLvawmAH, l4ALBeI8vD;
+    float ksSLCPhiZN, lWXLikQVxk;
+    string[] OTuLYZSfMP;
+
+    // Arena standing: whether an interception put the aircraft back, and its achievement score.
+    public bool HasBeenIntercepted;
+    public float Achievement;
 
     public GameObject Shadow
     {

@@ -624,7 +624,7 @@ public class AircraftControl : Aircraft
 	// 移动至指定的点
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public bool MoveTo(Vector3 targetPosition, float positionTolerance,
-		[DefaultValue("Vector3.zero")] Vector3 targetDirection, float minDot = -1f, float targetTime = -1f, float targetSpeed = -1f)
+		[DefaultValue("Vector3.zero")] Vector3 targetDirection = default(Vector3), float minDot = -1f, float targetTime = -1f, float targetSpeed = -1f)
 	{
 		Vector3 vector = targetPosition - transform.position;
 		float magnitude = vector.magnitude;

@@ -9,7 +9,7 @@ public class AircraftPreviewTarget : Unit
 
 	public void Init(long Id, Aircraft self, Vector3 localpos, System.Action onDeath)
 	{
-		InitUnit(10011L, Id, PlaneType.aiPlayer, Id, true);
+		InitUnit(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(10011), Id, PlaneType.aiPlayer, Id, true);
 		this.self = self;
 		// worldPositionStays false makes localpos an offset from the aircraft.
 		base.transform.SetParent(this.self.transform, false);

@@ -474,7 +474,7 @@ public class AircraftTitle : MonoBehaviour
 			return;
 		}
         
-        if (m_aircraft.State == Protocols.BattleState.EndFormation) 
+        if (m_aircraft.State == BattleState.EndFormation) 
 		{
 			return;
 		}

@@ -1,9 +1,4 @@
 using UnityEngine;
-using Communication;
-using Porting;
-using Utils;
-using DataTable;
-using PVP;
 
 //属性持续型buffer行为器,属性持续类法术攻击，ROW效果就是根据Proportion和Value对Row对应属性进行加成
 public class AttrTimeBuffer : TimeBuffer
@@ -15,6 +10,13 @@ public class AttrTimeBuffer : TimeBuffer
     public float totalPercent;
     public int totalNum;
     public bool destroyClear; // 销毁清空
+
+    public AttrTimeBuffer(BufferData data)
+        : base(data)
+    {
+        addPercent = data.addPercent;
+        addNum = data.addNum;
+    }
 
     /// <summary>
     /// 添加buff内容执行

@@ -1,8 +1,4 @@
 using UnityEngine;
-using Communication;
-using Porting;
-using Utils;
-using DataTable;
 
 // 技能buffer 行为器 是 技能buffer里的一部分
 abstract public class BaseBuffer
@@ -19,6 +15,21 @@ abstract public class BaseBuffer
     public Unit applier = null;
     public float createTime = 0;
     private int mSoundRntID = -1;
+
+    protected BaseBuffer(BufferData data)
+    {
+        owner = data.owner;
+        buffId = data.ID;
+        buffIndex = data.index;
+        skillID = data.skillID;
+        skillIndex = data.skillIndex;
+        applier = data.applier;
+        propertyName = data.propertyName;
+        interval = data.interval;
+        duration = data.duration;
+        createTime = Time.time;
+    }
+
     /// <summary>
     /// buff刷新. 基础类，只刷新duration，不执行buff具体逻辑，返回true表示buff失效
     /// </summary>

@@ -7,20 +7,20 @@ public partial class BattleOverPanel : UIControllerBase
 {
 	private void ShowBattleResult()
 	{
-		DX0dnJKeti.gameObject.SetActive(true);
+		awardInfo.gameObject.SetActive(true);
 		Transform root;
 		// The day's fight count minus this battle's score is compared with the configured award
 		// threshold; below it, the reward layout is used, otherwise the plain layout.
-		if (kfxdvCJxr4.fightsOfTaday - kfxdvCJxr4.score < ConfigManager.GetConstConfig().FightsOfTodayAward)
+		if (battleAward.fightsOfTaday - battleAward.score < ConfigManager.GetConstConfig().FightsOfTodayAward)
 		{
-			GGLH0C8isa(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(48348), DX0dnJKeti);
-			AIxHqu4yHV(true);
+			LoadAsset(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(48348), awardInfo);
+			InitComponent(true);
 			root = w5tdqnCNer;
 		}
 		else
 		{
-			GGLH0C8isa(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50136), DX0dnJKeti);
-			AIxHqu4yHV(true);
+			LoadAsset(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50136), awardInfo);
+			InitComponent(true);
 			root = FgBd0xXOiK;
 		}
 
@@ -58,15 +58,15 @@ public partial class BattleOverPanel : UIControllerBase
 			}
 		}
 
-		H8mdEdmOHK.Clear();
+		starImages.Clear();
 		// Slot order matters: indices 0 to 2 are the per-score slots, 3 and 4 the two single-item
 		// slots that the prize prefixes below refer to by position.
 		for (int index = 0; index < 3; index++)
 		{
-			H8mdEdmOHK.Add(root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50478) + index).Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50558)));
+			starImages.Add(root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50478) + index).Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50558)));
 		}
-		H8mdEdmOHK.Add(root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50570)).Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50558)));
-		H8mdEdmOHK.Add(root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50652)).Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50558)));
+		starImages.Add(root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50570)).Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50558)));
+		starImages.Add(root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50652)).Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50558)));
 
 		aYKdUTIxN3 = root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50734));
 		UNoHyNfume = root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50766)).GetComponent<Slider>();
@@ -78,21 +78,21 @@ public partial class BattleOverPanel : UIControllerBase
 		wV8HrgBPXr.gameObject.SetActive(false);
 		bonusExp.gameObject.SetActive(true);
 
-		yCPdsW1KFT = new List<BattleAwardConfig>();
+		battleAwardConfigs = new List<BattleAwardConfig>();
 		// Only prizes with positive Exp count as bonus experience; when several qualify, only the
 		// first is shown.
-		foreach (string prize in kfxdvCJxr4.prizes)
+		foreach (string prize in battleAward.prizes)
 		{
 			BattleAwardConfig awardConfig = ConfigManager.GetBattleAwardConfig(prize);
 			if (awardConfig.Exp > 0L)
 			{
-				yCPdsW1KFT.Add(awardConfig);
+				battleAwardConfigs.Add(awardConfig);
 			}
 		}
-		if (yCPdsW1KFT.Count != 0)
+		if (battleAwardConfigs.Count != 0)
 		{
-			bonusExp.GetChild(0).GetComponent<Text>().text = GetAwardName(yCPdsW1KFT[0]);
-			bonusExp.GetChild(0).GetChild(0).GetComponent<Text>().text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50944) + yCPdsW1KFT[0].Exp.ToString() + Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50950);
+			bonusExp.GetChild(0).GetComponent<Text>().text = GetAwardName(battleAwardConfigs[0]);
+			bonusExp.GetChild(0).GetChild(0).GetComponent<Text>().text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50944) + battleAwardConfigs[0].Exp.ToString() + Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50950);
 		}
 		else
 		{
@@ -102,7 +102,7 @@ public partial class BattleOverPanel : UIControllerBase
 		}
 
 		List<Transform> awardSlots = new List<Transform>();
-		foreach (string prize in kfxdvCJxr4.prizes)
+		foreach (string prize in battleAward.prizes)
 		{
 			BattleAwardConfig awardConfig = ConfigManager.GetBattleAwardConfig(prize);
 			if (prize.StartsWith(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50958)) || prize.StartsWith(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50982)))
@@ -112,19 +112,19 @@ public partial class BattleOverPanel : UIControllerBase
 				// list of five.
 				for (int index = 0; index < awardConfig.Score; index++)
 				{
-					awardSlots.Add(H8mdEdmOHK[index]);
+					awardSlots.Add(starImages[index]);
 				}
 			}
 			else if (prize.StartsWith(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51002)))
 			{
-				awardSlots.Add(H8mdEdmOHK[3]);
+				awardSlots.Add(starImages[3]);
 			}
 			else if (prize.StartsWith(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51022)))
 			{
-				awardSlots.Add(H8mdEdmOHK[4]);
+				awardSlots.Add(starImages[4]);
 			}
 		}
-		StartCoroutine(xPLHSZtD06(awardSlots));
+		StartCoroutine(PlayBrightStars(awardSlots));
 
 		// The bar starts from the level and experience held before the battle, so the fill can
 		// animate from there; the last argument is how many levels were gained, zero when the
@@ -132,7 +132,7 @@ public partial class BattleOverPanel : UIControllerBase
 		LevelConfig levelConfig = ConfigManager.GetLevelConfig(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50128) + Singleton<PlayerManager>.Instance.LastLevel);
 		UNoHyNfume.maxValue = (float)levelConfig.UpExp;
 		UNoHyNfume.value = (float)Singleton<PlayerManager>.Instance.LastExperience;
-		lstHiO8FBQ(Singleton<PlayerManager>.Instance.LastLevel, levelConfig, Singleton<PlayerManager>.Instance.PlayerInfo.level - Singleton<PlayerManager>.Instance.LastLevel);
+		GetLvInfo(Singleton<PlayerManager>.Instance.LastLevel, levelConfig, Singleton<PlayerManager>.Instance.PlayerInfo.level - Singleton<PlayerManager>.Instance.LastLevel);
 
 		// The ending of the level's award id picks which of the two reward markers to show; any
 		// other ending leaves both as they were.
@@ -151,11 +151,11 @@ public partial class BattleOverPanel : UIControllerBase
 		// goes straight on.
 		if (root == w5tdqnCNer)
 		{
-			StartCoroutine(IHmHliGlH5(root));
+			StartCoroutine(PVPEF(root));
 		}
 		else
 		{
-			RH4HXhORG9();
+			ShowNextView();
 		}
 	}
 
@@ -198,10 +198,10 @@ public partial class BattleOverPanel : UIControllerBase
 	private void ShowNextView()
 	{
 		CPiHp1D1Cn.gameObject.SetActive(false);
-		GGLH0C8isa(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51436), transform);
+		LoadAsset(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51436), transform);
 		// Called with false here, where the result screen passes true, as the view switches away
 		// from the result.
-		AIxHqu4yHV(false);
+		InitComponent(false);
 		xnNHVH6Bl3.gameObject.SetActive(true);
 	}
 }

@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using Protocols;
 using DG.Tweening;
 using UnityEngineExt;
-using PathologicalGames;
 
 public partial class BattleOverPanel : UIControllerBase
 {
@@ -17,19 +16,19 @@ public partial class BattleOverPanel : UIControllerBase
 	{
 		if (issuccess)
 		{
-			myvdPBG69R = DX0dnJKeti.Find("GoldAward");
-			LmSd1uch9K = DX0dnJKeti.Find("3starsAward");
-			w5tdqnCNer = DX0dnJKeti.Find("TotalStars");
-			FgBd0xXOiK = DX0dnJKeti.Find("SingleGold");
+			myvdPBG69R = awardInfo.Find("GoldAward");
+			LmSd1uch9K = awardInfo.Find("3starsAward");
+			w5tdqnCNer = awardInfo.Find("TotalStars");
+			FgBd0xXOiK = awardInfo.Find("SingleGold");
 			Transform starsholder = myvdPBG69R ? myvdPBG69R : LmSd1uch9K;
 			if (starsholder)
 			{
 				for (int i = 0; i < 3; i++)
 				{
-					H8mdEdmOHK.Add(starsholder.Find("Star" + i).Find("Stars"));
+					starImages.Add(starsholder.Find("Star" + i).Find("Stars"));
 				}
-				H8mdEdmOHK.Add(starsholder.Find("StarSuccessEntry1").Find("Stars"));
-				H8mdEdmOHK.Add(starsholder.Find("StarSuccessEntry3").Find("Stars"));
+				starImages.Add(starsholder.Find("StarSuccessEntry1").Find("Stars"));
+				starImages.Add(starsholder.Find("StarSuccessEntry3").Find("Stars"));
 			}
 			if (myvdPBG69R)
 			{
@@ -50,17 +49,17 @@ public partial class BattleOverPanel : UIControllerBase
 			FehHzuUIHW = xnNHVH6Bl3.Find("Another").GetComponent<Button>();
 			if (P9edIxj2pS == null)
 			{
-				P9edIxj2pS = new UnityAction(OGNHesvWHr);
+				P9edIxj2pS = new UnityAction(DefeatCloseBtn_onClick);
 			}
 			isnH4CrPux.onClick.AddListener(P9edIxj2pS);
 			if (Qdqd958QrV == null)
 			{
-				Qdqd958QrV = new UnityAction(snmHAPibsU);
+				Qdqd958QrV = new UnityAction(rw_onclick);
 			}
 			CgtHwx0aoj.onClick.AddListener(Qdqd958QrV);
 			if (qQEdxsKXBU == null)
 			{
-				qQEdxsKXBU = new UnityAction(OLJHoI3tnC);
+				qQEdxsKXBU = new UnityAction(DefeatBtn_onClick);
 			}
 			FehHzuUIHW.onClick.AddListener(qQEdxsKXBU);
 		}
@@ -79,51 +78,51 @@ public partial class BattleOverPanel : UIControllerBase
 	void LevelAward()
 	{
 		// With no basic stars the award panel stays hidden and nothing is loaded.
-		if (pQ4d8y6Z9Q.award.basic_stars <= 0)
+		if (oldMsg.award.basic_stars <= 0)
 		{
 			return;
 		}
-		DX0dnJKeti.gameObject.SetActive(true);
+		awardInfo.gameObject.SetActive(true);
 		Transform awardholder;
-		if (pQ4d8y6Z9Q.award.gold > 0)
+		if (oldMsg.award.gold > 0)
 		{
-			LoadAsset("GoldAward", DX0dnJKeti);
+			LoadAsset("GoldAward", awardInfo);
 			InitComponent(true);
 			awardholder = myvdPBG69R;
 		}
 		else
 		{
-			LoadAsset("3starsAward", DX0dnJKeti);
+			LoadAsset("3starsAward", awardInfo);
 			InitComponent(true);
 			awardholder = LmSd1uch9K;
 		}
 		// InitComponent(true) has already filled this list from the same holder, so it is cleared
 		// first. Without the clear the list would hold ten entries, and indexes 3 and 4 would
 		// point at a second copy of Star0 and Star1.
-		H8mdEdmOHK.Clear();
+		starImages.Clear();
 		// Index order matters. Slots 0-2 are the basic stars and slots 3 and 4 are the two success
 		// entries, so basic_stars must not exceed 3.
 		for (var x = 0; x < 3; x++)
 		{
-			H8mdEdmOHK.Add(awardholder.Find("Star" + x).Find("Stars"));
+			starImages.Add(awardholder.Find("Star" + x).Find("Stars"));
 		}
-		H8mdEdmOHK.Add(awardholder.Find("StarSuccessEntry1").Find("Stars"));
-		H8mdEdmOHK.Add(awardholder.Find("StarSuccessEntry3").Find("Stars"));
+		starImages.Add(awardholder.Find("StarSuccessEntry1").Find("Stars"));
+		starImages.Add(awardholder.Find("StarSuccessEntry3").Find("Stars"));
 
 		List<Transform> brightStars = new List<Transform>();
 		// The basic stars light in order from Star0. For example, 2 basic stars plus extra_stars2
 		// lights Star0, Star1 and StarSuccessEntry3.
-		for (var x = 0; x < pQ4d8y6Z9Q.award.basic_stars; x++)
+		for (var x = 0; x < oldMsg.award.basic_stars; x++)
 		{
-			brightStars.Add(H8mdEdmOHK[x]);
+			brightStars.Add(starImages[x]);
 		}
-		if (pQ4d8y6Z9Q.award.extra_stars1 > 0)
+		if (oldMsg.award.extra_stars1 > 0)
 		{
-			brightStars.Add(H8mdEdmOHK[3]);
+			brightStars.Add(starImages[3]);
 		}
-		if (pQ4d8y6Z9Q.award.extra_stars2 > 0)
+		if (oldMsg.award.extra_stars2 > 0)
 		{
-			brightStars.Add(H8mdEdmOHK[4]);
+			brightStars.Add(starImages[4]);
 		}
 		StartCoroutine(PlayBrightStars(brightStars));
 
@@ -219,10 +218,10 @@ public partial class BattleOverPanel : UIControllerBase
 	void ShowExpSlider()
 	{
 		// The "+N EXP" label and its parent are hidden when no experience was gained.
-		if (pQ4d8y6Z9Q.award.exp > 0)
+		if (oldMsg.award.exp > 0)
 		{
 			wV8HrgBPXr.transform.parent.gameObject.SetActive(true);
-			wV8HrgBPXr.text = "+" + pQ4d8y6Z9Q.award.exp + "EXP";
+			wV8HrgBPXr.text = "+" + oldMsg.award.exp + "EXP";
 		}
 		else
 		{
@@ -237,7 +236,7 @@ public partial class BattleOverPanel : UIControllerBase
 		// passes 2.
 		UNoHyNfume.maxValue = currentlevelConfig.UpExp;
 		UNoHyNfume.value = Singleton<PlayerManager>.Instance.LastExperience;
-		lstHiO8FBQ(Singleton<PlayerManager>.Instance.LastLevel, currentlevelConfig, Singleton<PlayerManager>.Instance.PlayerInfo.level - Singleton<PlayerManager>.Instance.LastLevel);
+		GetLvInfo(Singleton<PlayerManager>.Instance.LastLevel, currentlevelConfig, Singleton<PlayerManager>.Instance.PlayerInfo.level - Singleton<PlayerManager>.Instance.LastLevel);
 		// The Award suffix picks which reward icon to show. Any other suffix leaves both icons as
 		// they are in the prefab.
 		if (currentlevelConfig.Award.EndsWith("lvgold"))
@@ -265,6 +264,6 @@ public partial class BattleOverPanel : UIControllerBase
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	void StartResultCoroutine()
 	{
-		StartCoroutine(sQ5HhEGvmL());
+		StartCoroutine(_TwinkleReward());
 	}
 }

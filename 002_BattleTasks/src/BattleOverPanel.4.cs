@@ -14,13 +14,13 @@ public partial class BattleOverPanel : UIControllerBase
 		base.Show();
 		GameMain.PlayBackgroundMusic(GlobalVar.AudioId.Rank, true);
 		G6qd2NFuFv.Clear();
-		JC0HHyQiI7();
+		UpdateRank();
 		OOgdhAuWCy.Clear();
 		cw2ddwPt79.Clear();
 		BZWdXWC1jB.Clear();
 		fOHdM5I0cJ.Clear();
 		homdHPZFYO.Clear();
-		lkKHZViBXh();
+		ClearPrizes();
 		// Listeners are attached only after the lists are cleared, so a countdown arriving right
 		// away never reads leftovers from the last match.
 		BattleRoom.Instance.onCountDown.AddListener(OnUpdateCountDown);
@@ -40,20 +40,20 @@ public partial class BattleOverPanel : UIControllerBase
 			PlayerManager.Instance.LastExperience = PlayerManager.Instance.PlayerInfo.experience;
 		}
 
-		for (int i = 0; i < YkUdfFIxd4.Count; i++)
+		for (int i = 0; i < myTween.Count; i++)
 		{
-			if (null != YkUdfFIxd4[i])
+			if (null != myTween[i])
 			{
 				// Passing false stops running tweens without firing their OnComplete callbacks, so
 				// no level-up chain carries on after the panel is gone.
-				YkUdfFIxd4[i].Kill(false);
+				myTween[i].Kill(false);
 			}
 		}
-		for (int i = 0; i < akUdeaVvRR.Count; i++)
+		for (int i = 0; i < myTween1.Count; i++)
 		{
-			if (null != akUdeaVvRR[i])
+			if (null != myTween1[i])
 			{
-				akUdeaVvRR[i].Kill(false);
+				myTween1[i].Kill(false);
 			}
 		}
 
@@ -89,7 +89,7 @@ public partial class BattleOverPanel : UIControllerBase
 			DxCH9HlyyT.gameObject.SetActive(false);
 			// Once the battle-end notice has arrived, the button is enabled again even on this
 			// path, so a later countdown tick cannot lock the player out.
-			if (piedKq7dA9 != null)
+			if (newMsg != null)
 			{
 				DxCH9HlyyT.gameObject.SetActive(true);
 				KsLHsR2NJf.interactable = true;
@@ -100,9 +100,9 @@ public partial class BattleOverPanel : UIControllerBase
 		{
 			// At zero the label fades over half a second after a half-second wait, and the next
 			// step runs only once the fade ends.
-			xA8HItpkkV.GetComponent<Text>().DOFade(0f, 0.5f).SetDelay(0.5f).OnComplete(yI2HcGe1aL);
+			xA8HItpkkV.GetComponent<Text>().DOFade(0f, 0.5f).SetDelay(0.5f).OnComplete(RefreshUI);
 		}
-		JC0HHyQiI7();
+		UpdateRank();
 	}
 
 	/// <summary>
@@ -110,13 +110,13 @@ public partial class BattleOverPanel : UIControllerBase
 	/// </summary>
 	private void LossOfCollisionStatus(NtfKnockOutInfo result)
 	{
-		JC0HHyQiI7();
+		UpdateRank();
 	}
 
 	private void OnSingleGameEnd(AckSingleGameEnd ackSingleGameEnd)
 	{
 		pAPdtVJSGN = false;
-		pQ4d8y6Z9Q = ackSingleGameEnd;
+		oldMsg = ackSingleGameEnd;
 		if (ackSingleGameEnd.award.basic_stars > 0)
 		{
 			pAPdtVJSGN = true;
@@ -129,6 +129,7 @@ public partial class BattleOverPanel : UIControllerBase
 		{
 			KsLHsR2NJf.onClick.Invoke();
 		}
+		OnGameEnd(ackSingleGameEnd);
 	}
 
 	private void OnBattleEnd(NtfBattleEnd info)
@@ -139,7 +140,7 @@ public partial class BattleOverPanel : UIControllerBase
 			// Only the local player's entry is kept; if it is missing, the earlier value stays.
 			if (rankList[i].id == PlayerManager.Instance.PlayerID) 
 			{
-				AGHdgx9rHK = rankList[i];
+				oldBattleResult = rankList[i];
 				break;
 			}
 		}
@@ -149,19 +150,19 @@ public partial class BattleOverPanel : UIControllerBase
 		{
 			if (battleInfo[i].id == PlayerManager.Instance.PlayerID) 
 			{
-				kfxdvCJxr4 = battleInfo[i];
-				UnityEngine.Debug.LogWarningFormat("奖励信息   championship:{0}  exp:{1}  gold:{2}", kfxdvCJxr4.fightsOfTaday, kfxdvCJxr4.exp, kfxdvCJxr4.gold);
-				for (int j = 0; j < kfxdvCJxr4.prizes.Count; ++j)
+				battleAward = battleInfo[i];
+				UnityEngine.Debug.LogWarningFormat("奖励信息   championship:{0}  exp:{1}  gold:{2}", battleAward.fightsOfTaday, battleAward.exp, battleAward.gold);
+				for (int j = 0; j < battleAward.prizes.Count; ++j)
 				{
-					UnityEngine.Debug.LogWarning(kfxdvCJxr4.prizes[j]);
+					UnityEngine.Debug.LogWarning(battleAward.prizes[j]);
 				}
 				break;
 			}
 		}
 
-		piedKq7dA9 = info;
-		JC0HHyQiI7();
-		if (piedKq7dA9 != null)
+		newMsg = info;
+		UpdateRank();
+		if (newMsg != null)
 		{
 			DxCH9HlyyT.gameObject.SetActive(true);
 			KsLHsR2NJf.interactable = true;
@@ -171,6 +172,7 @@ public partial class BattleOverPanel : UIControllerBase
 			KsLHsR2NJf.interactable = false;
 			DxCH9HlyyT.gameObject.SetActive(false);
 		}
+		ShowBattleEndAwards(info);
 	}
 
 	/// <summary>
@@ -188,7 +190,7 @@ public partial class BattleOverPanel : UIControllerBase
 		x0lHNEYByN.text = Utility.ColorText(Palette.Yellow_Common, beforeLv.ToString());
 		// The next-level label shows the maximum text once beforeLv + 1 goes past the level cap.
 		XpuHOhYsCO.text = Utility.ColorText(Palette.White,
-			beforeLv + 1 > XuCdocA0LO ? StringManager.GetString(ConstText.STR_MAXIMUM) : (beforeLv + 1).ToString());
+			beforeLv + 1 > oldLevel ? StringManager.GetString(ConstText.STR_MAXIMUM) : (beforeLv + 1).ToString());
 		if (lvNum > 0)
 		{
 			// While more level-ups remain, the text shows a full bar, for example 500/500, rather
@@ -238,7 +240,7 @@ public partial class BattleOverPanel : UIControllerBase
 		}
 		else if (xAIdAf2rsJ)
 		{
-			nYjHtIGXto();
+			ShowNextView();
 		}
 	}
 }

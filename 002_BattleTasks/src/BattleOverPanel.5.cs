@@ -78,21 +78,21 @@ public partial class BattleOverPanel : UIControllerBase
           ).SetEase(Ease.Linear).OnUpdate(OnValueChange).OnComplete(OnValueFinish);
     }
 
-    void OnBattleEnd(NtfBattleEnd battleEnd)
+    void ShowBattleEndAwards(NtfBattleEnd battleEnd)
     {
-        // A null battle-end message skips the panel entirely, without starting ShowPrizes.
+        // A null battle-end message skips the panel entirely, without starting TwinkleReward.
         if (battleEnd == null)
         {
             return;
         }
 
-        // Both message handlers pass the same ze1HCsS32F call, with only one argument set, before
-        // reading kfxdvCJxr4.
-        ze1HCsS32F(battleEnd, null);
+        // Both message handlers pass the same RefreshData call, with only one argument set, before
+        // reading battleAward.
+        RefreshData(battleEnd, null);
 
-        if (kfxdvCJxr4.prizes.Count != 0)
+        if (battleAward.prizes.Count != 0)
         {
-            RepeatedField<string> atts = kfxdvCJxr4.prizes;
+            RepeatedField<string> atts = battleAward.prizes;
             for (int i = 0; i < atts.Count; i++)
             {
                 ShowAchievement(atts[i]);
@@ -101,31 +101,31 @@ public partial class BattleOverPanel : UIControllerBase
 
         // Battle-end shows gold only when positive, while game-end shows it for any nonzero
         // amount.
-        if (kfxdvCJxr4.gold > 0)
+        if (battleAward.gold > 0)
         {
             ShowGold(null, battleEnd);
         }
 
-        if (kfxdvCJxr4.score > 0)
+        if (battleAward.score > 0)
         {
             ShowRankDelta(null, battleEnd);
         }
 
-        if (kfxdvCJxr4.medals.Count != 0)
+        if (battleAward.medals.Count != 0)
         {
-            RepeatedField<string> medals = kfxdvCJxr4.medals;
+            RepeatedField<string> medals = battleAward.medals;
             for (int j = 0; j < medals.Count; j++)
             {
                 ShowMedal(medals[j]);
             }
         }
 
-        StartCoroutine(ShowPrizes());
+        StartCoroutine(TwinkleReward());
     }
 
     void OnGameEnd(AckSingleGameEnd ack)
     {
-        ze1HCsS32F(null, ack);
+        RefreshData(null, ack);
 
         if (ack.award.gold != 0)
         {
@@ -150,7 +150,7 @@ public partial class BattleOverPanel : UIControllerBase
             }
         }
 
-        StartCoroutine(ShowPrizes());
+        StartCoroutine(TwinkleReward());
     }
 
     void ShowPrize(string att)

@@ -148,7 +148,7 @@ public partial class BattleOverPanel : UIControllerBase
                 _selfRank = rank;
                 _ranks[i].Find("Self").gameObject.SetActive(true);
                 // The first title is kept even if this method runs again with a changed state. In
-                // team mode it is replaced below once battleResult is present.
+                // team mode it is replaced below once newMsg is present.
                 if (null == _resultTitle)
                 {
                     if (ai.State == BattleState.NotFinish)
@@ -225,16 +225,16 @@ public partial class BattleOverPanel : UIControllerBase
             if (GameInfo.teamType == TeamType.Team)
             {
                 BattleResult bt = null;
-                if (battleResult != null)
+                if (newMsg != null)
                 {
                     // Without a break, the last entry with a matching id is the one used.
-                    for (int j = 0; j < battleResult.result.Count; j++)
+                    for (int j = 0; j < newMsg.result.Count; j++)
                     {
-                        if (ai.IdentID == battleResult.result[j].id)
-                            bt = battleResult.result[j];
+                        if (ai.IdentID == newMsg.result[j].id)
+                            bt = newMsg.result[j];
                     }
                     // Only the local player's own result entry decides whether their team won.
-                    if (bt != null && bt.id == Singleton<PlayerManager>.Instance.PlayerID && _battleOver.win_team == bt.camp)
+                    if (bt != null && bt.id == Singleton<PlayerManager>.Instance.PlayerID && newMsg.win_team == bt.camp)
                     {
                         _isMyTeamWin = true;
                     }
@@ -279,7 +279,7 @@ public partial class BattleOverPanel : UIControllerBase
 
         // In team mode the team outcome replaces the per-player placement title, so every existing
         // title child is removed first.
-        if (GameInfo.teamType == TeamType.Team && battleResult != null)
+        if (GameInfo.teamType == TeamType.Team && newMsg != null)
         {
             for (int i = 0; i < _resultTitleRoot.childCount; i++)
             {

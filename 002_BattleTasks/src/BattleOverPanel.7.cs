@@ -5,31 +5,30 @@ using System.Collections.Generic;
 using Protocols;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening.Plugins.Options;
 using Google.Protobuf.Collections;
 
 public partial class BattleOverPanel : UIControllerBase
 {
     private void RefreshUI()
     {
-        // Normal games with pAPdtVJSGN set hide CPiHp1D1Cn before r9AHUtfVMJ; non-normal games
+        // Normal games with pAPdtVJSGN set hide CPiHp1D1Cn before LevelAward; non-normal games
         // always hide it.
         if (GameInfo.gameType == GameType.Normal)
         {
             if (pAPdtVJSGN)
             {
                 CPiHp1D1Cn.gameObject.SetActive(false);
-                r9AHUtfVMJ();
+                LevelAward();
             }
             else
             {
-                L3qHPcD3OT();
+                ShowBattleOver();
             }
         }
         else
         {
             CPiHp1D1Cn.gameObject.SetActive(false);
-            M0SHEblwqT();
+            ShowBattleResult();
         }
     }
 
@@ -112,7 +111,7 @@ public partial class BattleOverPanel : UIControllerBase
         gold.text = ConfigManager.GetBattleAwardConfig(GameInfo.ConfigID).Gold.ToString();
         // The pre-battle count is today's fights minus score; the tween then counts up to
         // fightsOfTaday.
-        int todayfightcount = kfxdvCJxr4.fightsOfTaday - kfxdvCJxr4.score;
+        int todayfightcount = battleAward.fightsOfTaday - battleAward.score;
         int neddcount = (int)ConfigManager.GetConstConfig().FightsOfTodayAward;//今日挑战次数上限
         // A zero FightsOfTodayAward gives an infinite or NaN slider value.
         slider.value = (float)todayfightcount / (float)neddcount;
@@ -127,16 +126,16 @@ public partial class BattleOverPanel : UIControllerBase
             yield return 0;
         }
 
-        int showCount = kfxdvCJxr4.fightsOfTaday - kfxdvCJxr4.score;
-        DOTween.To(() => showCount, x => showCount = x, kfxdvCJxr4.fightsOfTaday, 0.5f)
+        int showCount = battleAward.fightsOfTaday - battleAward.score;
+        DOTween.To(() => showCount, x => showCount = x, battleAward.fightsOfTaday, 0.5f)
             .OnUpdate(() => text.text = showCount + "/" + neddcount);
-        DOValue(slider, (float)kfxdvCJxr4.fightsOfTaday / (float)neddcount, 0.5f, false)
+        slider.DOValue((float)battleAward.fightsOfTaday / (float)neddcount, 0.5f, false)
             .OnComplete(() =>
             {
-                text.text = kfxdvCJxr4.fightsOfTaday + "/" + neddcount;
+                text.text = battleAward.fightsOfTaday + "/" + neddcount;
                 // Reaching the daily limit plays the glow pulse and coin sound, then fades out the
-                // max-award group; otherwise RH4HXhORG9 runs at once.
-                if (kfxdvCJxr4.fightsOfTaday >= neddcount)
+                // max-award group; otherwise ShowNextView runs at once.
+                if (battleAward.fightsOfTaday >= neddcount)
                 {
                     // Two yoyo loops brighten to 1.5 and back, 0.5 seconds each way.
                     DOTween.To(() => colorTune.Brightness, x => colorTune.Brightness = x, 1.5f, 0.5f)
@@ -145,13 +144,13 @@ public partial class BattleOverPanel : UIControllerBase
                         .OnComplete(() =>
                         {
                             group.DOFade(0, 1).SetDelay(0.5f);
-                            RH4HXhORG9();
+                            ShowNextView();
                         });
                     Rate_img.transform.DOScale(1.1f, 0.5f).SetLoops(2, LoopType.Yoyo).SetEase(Ease.Linear);
                     GameMain.PlaySound(GlobalVar.AudioId.Coin, false);
                 }
                 else
-                    RH4HXhORG9();
+                    ShowNextView();
             });
     }
 

@@ -1,7 +1,5 @@
-using ConfigData;
 using DG.Tweening;
 using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using Protocols;
 using System;
 using System.Collections;
@@ -14,19 +12,19 @@ public partial class BattleOverPanel : UIControllerBase
     private IEnumerator _TwinkleReward()
     {
         long t = 0;
-        long rewardGold = curAward.award.gold;
+        long rewardGold = oldMsg.award.gold;
         float addDelay;
-        if (curAward.award.gold > 1000)
+        if (oldMsg.award.gold > 1000)
         {
-            addDelay = (float)curAward.award.gold * 0.003f;
+            addDelay = (float)oldMsg.award.gold * 0.003f;
         }
-        else if (curAward.award.gold < 200)
+        else if (oldMsg.award.gold < 200)
         {
             addDelay = 1;
         }
         else
         {
-            addDelay = (float)curAward.award.gold * 0.003f;
+            addDelay = (float)oldMsg.award.gold * 0.003f;
         }
         // Tween length scales at 0.003 s per gold and is clamped to 1–3 s: 500 gold gives 1.5 s,
         // 2000 gives 6 s capped to 3, and under 200 gives 1 s.
@@ -47,8 +45,8 @@ public partial class BattleOverPanel : UIControllerBase
         {
             GameMain.PlaySound(GlobalVar.AudioId.Coin, false);
         }
-        // Kept in tweens so the count can be managed later along with the others.
-        tweens.Add(tween);
+        // Kept in myTween1 so the count can be managed later along with the others.
+        myTween1.Add(tween);
         yield break;
     }
 
@@ -71,24 +69,24 @@ public partial class BattleOverPanel : UIControllerBase
 
             // Two text slots take turns: on even steps tempText moves out and cacheTempText moves
             // in, and on odd steps they swap.
-            for (int lvnum = 0; lvnum < exptList.Count; lvnum++)
+            for (int lvnum = 0; lvnum < battleAwardConfigs.Count; lvnum++)
             {
                 // Copied per loop so each OnComplete closure sees its own step.
                 int index = lvnum;
                 bool isOdd = (lvnum) % 2 == 0;
                 if (lvnum == 0)
                 {
-                    tempText.text = GetExptText(exptList[0]);
-                    tempText.transform.GetChild(0).GetComponent<Text>().text = "+" + exptList[0].Exp + "EXP";
-                    if (exptList.Count == 1)
+                    tempText.text = GetAwardName(battleAwardConfigs[0]);
+                    tempText.transform.GetChild(0).GetComponent<Text>().text = "+" + battleAwardConfigs[0].Exp + "EXP";
+                    if (battleAwardConfigs.Count == 1)
                     {
                         cacheTempText.text = "";
                         cacheTempText.transform.GetChild(0).GetComponent<Text>().text = "";
                     }
                     else
                     {
-                        cacheTempText.text = GetExptText(exptList[1]);
-                        cacheTempText.transform.GetChild(0).GetComponent<Text>().text = "+" + exptList[1].Exp + "EXP";
+                        cacheTempText.text = GetAwardName(battleAwardConfigs[1]);
+                        cacheTempText.transform.GetChild(0).GetComponent<Text>().text = "+" + battleAwardConfigs[1].Exp + "EXP";
                     }
                 }
 
@@ -102,14 +100,14 @@ public partial class BattleOverPanel : UIControllerBase
                     // The outgoing slot is parked 50 below and refilled with the entry two ahead,
                     // or cleared when none is left.
                     moveOutText.transform.localPosition = new Vector3(oritextpos.x, oritextpos.y - 50, oritextpos.z);
-                    if (index + 2 >= exptList.Count)
+                    if (index + 2 >= battleAwardConfigs.Count)
                     {
                         moveOutText.text = "";
                         moveOutText.transform.GetChild(0).GetComponent<Text>().text = "";
                         return;
                     }
-                    moveOutText.text = GetExptText(exptList[index + 2]);
-                    moveOutText.transform.GetChild(0).GetComponent<Text>().text = "+" + exptList[index + 2].Exp + "EXP";
+                    moveOutText.text = GetAwardName(battleAwardConfigs[index + 2]);
+                    moveOutText.transform.GetChild(0).GetComponent<Text>().text = "+" + battleAwardConfigs[index + 2].Exp + "EXP";
                 });
                 moveInText.transform.DOLocalMoveY(oritextpos.y, 0.2f).SetDelay(movetweendelay);
             }
@@ -119,7 +117,7 @@ public partial class BattleOverPanel : UIControllerBase
         int curLv = PlayerManager.Instance.PlayerInfo.level - PlayerManager.Instance.LastLevel;
         long lastLv = PlayerManager.Instance.LastLevel;
         long exp = PlayerManager.Instance.PlayerInfo.experience;
-        ShowExp(curLv, exp, lastLv);
+        SetValueLvData(curLv, exp, lastLv);
         yield break;
     }
 }

@@ -5,15 +5,7 @@ using System.Collections.Generic;
 using Configs;
 using Protocols;
 using DG.Tweening;
-using CodeStage.AntiCheat.ObscuredTypes;
-using ProtoTransfer;
-using Location;
-using Tool;
-using DataAccess;
 using UnityEngineExt;
-using Protocols.LogData;
-using AutoGenerate;
-using ClientDataExtension;
 
 public partial class BattleOverPanel : UIControllerBase
 {
@@ -172,6 +164,76 @@ public partial class BattleOverPanel : UIControllerBase
     private List<Tween> myTween1 = new List<Tween>();
     #endregion
 
+    // State the other parts keep under the obfuscator's names, typed as they use it.
+    // Award panels: the gold, three-star, total-stars and single-gold layouts, the stars, the
+    // experience slider and its texts.
+    private Transform myvdPBG69R, LmSd1uch9K, w5tdqnCNer, FgBd0xXOiK, aYKdUTIxN3;
+    private Slider UNoHyNfume;
+    private Text j3PdlKYEEV, x0lHNEYByN, XpuHOhYsCO, wV8HrgBPXr, AH0HuY0C4v;
+    // The retry panel and its buttons and actions.
+    private Transform xnNHVH6Bl3;
+    private Button isnH4CrPux, CgtHwx0aoj, FehHzuUIHW;
+    private UnityEngine.Events.UnityAction P9edIxj2pS, Qdqd958QrV, qQEdxsKXBU;
+    // The countdown label, the confirm button and its frame, the stars group, the rank rows, the
+    // level-up panel and the prize items.
+    private Transform xA8HItpkkV, DxCH9HlyyT, CPiHp1D1Cn, zvodSf5G3h;
+    private Button KsLHsR2NJf;
+    private List<Transform> qOvHDaNMXw = new List<Transform>();
+    private List<Transform> fOHdM5I0cJ = new List<Transform>();
+    private List<GameObject> G6qd2NFuFv = new List<GameObject>(), OOgdhAuWCy = new List<GameObject>(), cw2ddwPt79 = new List<GameObject>(), BZWdXWC1jB = new List<GameObject>(), homdHPZFYO = new List<GameObject>();
+    // Countdown may enable the button, stars were earned, stars shown, team won, next view after
+    // the bar, experience left as it is, the panel is ready.
+    private bool ca9dFHy0QF, pAPdtVJSGN, MA8dpxAnNx, WPKdk943e2, xAIdAf2rsJ, isNotUpdateExp, _bp;
+    private Aircraft HLXdZFvfAA;
+    private int IIKdLDtWlh;
+    // The standings view (UpdateRank).
+    private bool _isSingleMode, _isMyTeamWin;
+    private List<Transform> _ranks = new List<Transform>();
+    private GameObject _resultTitle, _loseTitlePrefab, _winTitlePrefab;
+    private Transform _resultTitleRoot, _waitingTip;
+    private List<Sprite> _rankImgs = new List<Sprite>();
+    private Sprite _rankImg, _enemyRankImg;
+    private List<Aircraft> _scoredAircrafts = new List<Aircraft>();
+    private Aircraft _selfAircraft;
+    private int _selfRank;
+    private long PartyScore, TeamScore;
+    private Text GoldText;
+    private Transform speedUpRoot;
+
+    // One step of the experience bar: aec goes on to the next level once the bar is full, aed
+    // ends the run once the leftover experience is in.
+    private class fo
+    {
+        public BattleOverPanel aeb;
+        public long beforeLv;
+        public int lvNum;
+        public long exp;
+        public ColorTune colorTune;
+        public Image img;
+        public Transform boxenabled;
+
+        public void aec()
+        {
+            aeb.UNoHyNfume.value = 0f;
+            aeb.SetValueLvData(lvNum - 1, exp, beforeLv + 1);
+        }
+
+        public void aed()
+        {
+            if (aeb.xAIdAf2rsJ)
+            {
+                aeb.ShowNextView();
+            }
+        }
+    }
+
+    // Keeps a picture of the result screen for sharing.
+    private void ShareResult()
+    {
+        isShare = true;
+        ScreenCapture.CaptureScreenshot(Application.persistentDataPath + "/BattleResult.png");
+    }
+
     private bool isMax = false;
     private int oldLevel;
     private Sprite box2;
@@ -298,14 +360,14 @@ public partial class BattleOverPanel : UIControllerBase
     {
         // okBtn sits on the same path as winTitle, so the win title itself acts as the confirm
         // button.
-        okBtn.onClick.AddListener(FinishedBattle);
+        okBtn.onClick.AddListener(WinBtn_onClick);
         //评分页面的确认按钮
-        resultStartOkBtn.onClick.AddListener(CloseResultStart);
+        resultStartOkBtn.onClick.AddListener(WinCloseBtn_onClick);
         //分享按钮
         //result info
         resultShareBtn.onClick.AddListener(ShareResult);
         // 确认按钮 - 黄色-结算界面
         //result info
-        resultOkBtn.onClick.AddListener(ConfirmResult);
+        resultOkBtn.onClick.AddListener(WinHomeBtn_onClick);
     }
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngineExt;
 using System.Collections;
 using DG.Tweening;
 using System;
@@ -19,16 +20,16 @@ public partial class BattleRoom : Singleton<BattleRoom>
     {
         // The send time is recorded here and the reply time in Ack_HeartBeat, so the two can be
         // compared to judge latency or a lost link.
-        lwvmTDPGeBC = Time.realtimeSinceStartup;
+        lastEscapeCheckTime = Time.realtimeSinceStartup;
         ReqAckHeartBeat pakcet = new ReqAckHeartBeat();
         pakcet.ctime = Utility.Timestamp;
-        VirmTunYxRr.Request(pakcet);
+        m_peer.Request(pakcet);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     void Ack_HeartBeat(ReqAckHeartBeat a)
     {
-        pPnmTVHLDAQ = Time.realtimeSinceStartup;
+        lastHeartBeatRecivedAt = Time.realtimeSinceStartup;
     }
 
     #region battle
@@ -39,17 +40,17 @@ public partial class BattleRoom : Singleton<BattleRoom>
         Debug.Log("BattleServerIP:" + ack.battlesvr_ip + "---BattlePort:" + ack.battlesvr_port);
 
         // clear last peer
-        if (VirmTunYxRr != null)
+        if (m_peer != null)
         {
-            VirmTunYxRr.Close(true);
+            m_peer.Close(true);
         }
         // The battle id, token and load notification are stored after Connect starts; any
         // verification that reads them has to happen after this method returns.
-        eRJmTrDnwih.Connect(ack.battlesvr_ip, ack.battlesvr_port, 3, 3f);
+        m_client.Connect(ack.battlesvr_ip, ack.battlesvr_port, 3, 3f);
         GameInfo.gameType = GameType.PVP;
-        mrtmTvM8ciL = ack.battle_id;
-        AnamTfwo5Gb = ack.token;
-        s14mTelyUaP = ack;
+        m_battle_id = ack.battle_id;
+        m_battle_token = ack.token;
+        m_battle_load = ack;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -57,7 +58,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
     {
         if (a.error_code == BattleError.Success)
         {
-            SingletonTemplate<MySceneManager>.Instance.StartPvP(s14mTelyUaP);
+            SingletonTemplate<MySceneManager>.Instance.StartPvP(m_battle_load);
         }
         else if (a.error_code == BattleError.RoomFull)
         {
@@ -67,7 +68,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
             {
                 UIManager.ShowPopup(PopupType.OK, StringManager.GetString("pvp broken nunknown"), () =>
                 {
-                    MySceneManager.Instance.LoadMainCitySceneDirectly();
+                    MySceneManager.Instance.LoadScene(SceneType.Main);
                 }
                 , null, false);
             }
@@ -79,7 +80,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
                     // alive when the popup is closed.
                     if (Singleton<PlayerManager>.Instance.IsConnected())
                     {
-                        SingletonTemplate<MySceneManager>.Instance.LoadMainCitySceneDirectly();
+                        SingletonTemplate<MySceneManager>.Instance.LoadScene(SceneType.Main);
                     }
                 }
                 , null, false);
@@ -90,7 +91,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
     [MethodImpl(MethodImplOptions.NoInlining)]
     void Ack_LoadReady(NtfLoadReady a)
     {
-        onLoadBattleSceneEvent(a);
+        onLoadBattleSceneEvent.Invoke(a);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -100,10 +101,11 @@ public partial class BattleRoom : Singleton<BattleRoom>
         {
             StartGame(a.launch_time, a.keeper_id);
 
-            // Queued states are applied only after StartGame, so they act on the spawned units.
-            for (int i = 0; i < QeAmTAEYnKY.Count; i++)
+            // Players who dropped before the start are shown disconnected only after StartGame, so
+            // it acts on the spawned units.
+            for (int i = 0; i < m_disconnectedPlayerIDList.Count; i++)
             {
-                PreAddState(QeAmTAEYnKY[i]);
+                SetDisconnected(m_disconnectedPlayerIDList[i]);
             }
         }
         else if (GameInfo.gameType == GameType.PVE)
@@ -113,10 +115,10 @@ public partial class BattleRoom : Singleton<BattleRoom>
             // already passed gives zero or a negative count.
             var t = (int)Math.Round((double)((a.next_out_time - Utility.Timestamp) / 1000.0f), 0);
             Debug.LogWarning("restart timer" + t);
-            StartCoroutine(BeginCountdown(t));
+            StartCoroutine(CountDownTimer(t));
         }
 
-        onBattleStart();
+        onBattleStart.Invoke();
 
         // A heartbeat at battle start marks the session as live straight away, without waiting for
         // the first timer tick.
@@ -141,19 +143,19 @@ public partial class BattleRoom : Singleton<BattleRoom>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerator SpawnAircraft(int index, bool enemy, PlayerBattleInfo item)
     {
-        yield return StartCoroutine(BattleGround.Instance.SpawnAircraft(index, enemy, item));
+        yield return StartCoroutine(CreateAircraft(item, index, enemy));
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerator SpawnKeeper()
     {
-        yield return StartCoroutine(BattleGround.Instance.SpawnKeeper());
+        yield return StartCoroutine(SetupKeeper());
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public IEnumerator SpawnTurrets()
     {
-        yield return StartCoroutine(BattleGround.Instance.SpawnTurrets());
+        yield return StartCoroutine(SetupTurrets());
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -226,7 +228,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         // Energy and boost are applied to every aircraft, including the local one; the pose update
         // below is only for remote human players, since the local and AI aircraft drive their own
         // movement.
-        if (aircraft == i8FmTjZcobO)
+        if (aircraft == m_control)
         {
             return;
         }
@@ -257,11 +259,11 @@ public partial class BattleRoom : Singleton<BattleRoom>
     {
         // The object is activated just before it is destroyed and the field is cleared, so a
         // second finish notification does not reach it again.
-        if (LA8mTsFufrt)
+        if (m_Keeper)
         {
-            LA8mTsFufrt.gameObject.SetActive(true);
-            Destroy(LA8mTsFufrt.gameObject);
-            LA8mTsFufrt = null;
+            m_Keeper.gameObject.SetActive(true);
+            Destroy(m_Keeper.gameObject);
+            m_Keeper = null;
         }
 
         Aircraft airplane = GetUnitByID(a.idfrom) as Aircraft;
@@ -281,14 +283,14 @@ public partial class BattleRoom : Singleton<BattleRoom>
             isFirstPlayerFinished = true;
             UnityEngine.Debug.LogFormat("Ack_FinishLine[{0}]", Singleton<PlayerManager>.Instance.ServerTime);
 
-            StartCoroutine(BattleOverCountDown(Singleton<PlayerManager>.Instance.ServerTime, (int)(GlobalVar.Const.FinishWaitTime / 1000)));
+            StartCoroutine(GameFinish(Singleton<PlayerManager>.Instance.ServerTime, (int)(GlobalVar.Const.FinishWaitTime / 1000)));
         }
 
         if (airplane != null && airplane.IsSelfPlayer())
         {
             // Records when the local player finished, the same moment StopCampaign records for a
             // campaign run.
-            lkSmT4dFn9y = Time.time;
+            m_finishShowTime = Time.time;
             StartCoroutine(ShowBattleOverPanel(null));
         }
     }
@@ -319,7 +321,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
             if (isFirstPlayerFinished == false)
             {
                 isFirstPlayerFinished = true;
-                StartCoroutine(BattleOverCountDown(Singleton<PlayerManager>.Instance.ServerTime, (int)(GlobalVar.Const.FinishWaitTime / 1000)));
+                StartCoroutine(GameFinish(Singleton<PlayerManager>.Instance.ServerTime, (int)(GlobalVar.Const.FinishWaitTime / 1000)));
             }
         }
 
@@ -344,14 +346,14 @@ public partial class BattleRoom : Singleton<BattleRoom>
             {
                 config.propConfig = SingletonTemplate<MySceneManager>.Instance.m_campaignConfig.propConfig;
             }
-            SingletonTemplate<MySceneManager>.Instance.LoadCampaignSceneDirectly(config);
+            SingletonTemplate<MySceneManager>.Instance.StartPVE(config);
         }, 5);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void StopCampaign(bool ok, bool quit)
     {
-        lkSmT4dFn9y = Time.time;
+        m_finishShowTime = Time.time;
         var mainAircraft = Aircraft.Self;
         // NPCs are cleared before the result is built; it is read only from the main aircraft and
         // the PVE mode manager.
@@ -412,13 +414,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void KnockOutCoutDown(long basetime, bool isfirst = false)
     {
-        StartCoroutine(KnockOutCountDownRoutine(basetime, isfirst));
-    }
-
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    IEnumerator KnockOutCountDownRoutine(long basetime, bool isfirst = false)
-    {
-        yield break;
+        StartCoroutine(KnockoutCountDown(basetime, isfirst));
     }
 
     #endregion

@@ -1,15 +1,12 @@
 using Configs;
-using Global;
 using Protocols;
 using SharpServer;
-using StorySystem;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using Umeng;
 using UnityEngine;
 using UnityEngine.Events;
-using Utilities;
 
 
 /// <summary>
@@ -19,9 +16,9 @@ public partial class BattleRoom : Singleton<BattleRoom>
 {
     IEnumerator Timer(long baseTime, int count = 5)
     {
-        // The comparison is against PlayerManager.Time plus count, in whatever units that clock
+        // The comparison is against the server clock plus count, in whatever units that clock
         // uses.
-        while (PlayerManager.Time < baseTime + count)
+        while (Singleton<PlayerManager>.Instance.ServerTime < baseTime + count)
             yield return null;
     }
 
@@ -79,7 +76,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         yield return new WaitForSeconds(timer);
 
         if (Aircraft.Self)
-            Aircraft.Self.onStartKnockOutFly();
+            Aircraft.Self.StartFly();
     }
 
     /// <summary>
@@ -91,8 +88,8 @@ public partial class BattleRoom : Singleton<BattleRoom>
         Debug.Log("战斗结束通知");
 
         // Notices from an earlier match carry a different launch time and are dropped; after
-        // leaving, m_beginTime is 0, so any end notice is ignored.
-        if (m_beginTime != ntf.launch_time)
+        // leaving, m_game_begin_time is 0, so any end notice is ignored.
+        if (m_game_begin_time != ntf.launch_time)
             return;
 
         // This flag is set before the results are applied, so it is already true while the panel
@@ -140,7 +137,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         if (data.player_id == Singleton<PlayerManager>.Instance.PlayerID)
         {
             // Clearing the begin time makes OnNtfBattleEnd reject this match's end notice.
-            m_beginTime = 0;
+            m_game_begin_time = 0;
         }
 
         if (unit != null)
@@ -220,7 +217,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
                 data.launch_time = ntf.battleBeginTime;
                 data.keeper_id = ntf.keeper_id;
 
-                OnBattleRecover(data);
+                Ack_BattleStart(data);
             }
             else if (SingletonTemplate<MySceneManager>.Instance.m_BattleProgress == 1f)
             {
@@ -242,13 +239,13 @@ public partial class BattleRoom : Singleton<BattleRoom>
     /// <param name="keeperId"></param>
     public void StartGame(long beginTime, long keeperId)
     {
-        m_beginTime = beginTime;
+        m_game_begin_time = beginTime;
 
         //飞行背景音乐
         GameMain.PlayBackgroundMusic(SingletonTemplate<MySceneManager>.Instance.currentMapConfig.BGMid, true);
         GameMain.SetBackgroundMusicVolume(0.5f);
 
-        m_keeper.Init(StringManager.GetString("7301"), keeperId);
+        m_Keeper.Init(StringManager.GetString("7301"), keeperId);
 
         this.KeeperId = keeperId;
 
@@ -257,7 +254,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
             m_aircrafts[i].PreStart();
         }
 
-        StartCoroutine(BattleStartSystem.Instance.StartCountDown(beginTime));
+        StartCoroutine(CountDown4NetSync(beginTime));
     }
 
     /// <summary>
@@ -267,7 +264,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
     {
         isFirstPlayerFinished = false;
 
-        m_aircraftControl = null;
+        m_control = null;
 
         m_disconnectedPlayerIDList.Clear();
 
@@ -280,7 +277,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
         m_turrets.Clear();
 
-        m_keeper = null;
+        m_Keeper = null;
 
         m_leaveList.Clear();
 
@@ -289,7 +286,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         m_unscaledTimeElapsed = 0f;
 
         m_animationProgress = 0f;
-        m_beginTime = 0;
+        m_game_begin_time = 0;
 
         Singleton<NpcManager>.Instance.Clear();
 
@@ -300,9 +297,9 @@ public partial class BattleRoom : Singleton<BattleRoom>
         StopAllCoroutines();
 
         //关闭连接
-        if (peer != null && SingletonTemplate<MySceneManager>.Instance.m_currentSceneType != SceneType.Battle)
+        if (m_peer != null && SingletonTemplate<MySceneManager>.Instance.m_currentSceneType != SceneType.Battle)
         {
-            peer.Close(true);
+            m_peer.Close(true);
         }
     }
 
@@ -321,15 +318,15 @@ public partial class BattleRoom : Singleton<BattleRoom>
                 return 1;
             else
             {
-                if (a1.FinishTime < a2.FinishTime)
+                if (a1.TotleTime < a2.TotleTime)
                     return -1;
-                else if (a1.FinishTime > a2.FinishTime)
+                else if (a1.TotleTime > a2.TotleTime)
                     return 1;
                 else
                 {
-                    if (a1.TotalDistance > a2.TotalDistance)
+                    if (a1.Distance > a2.Distance)
                         return -1;
-                    else if (a1.TotalDistance < a2.TotalDistance)
+                    else if (a1.Distance < a2.Distance)
                         return 1;
                     else
                     {
@@ -347,7 +344,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         if (GameInfo.gameType != GameType.PVP || m_aircrafts.Count <= 1)
             return;
 
-        OnRaceRankChanged();
+        AutoSpeedFactor();
     }
 
     /// <summary>
@@ -372,8 +369,8 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
             // Scores are scaled by 1000 and truncated, so values that differ by less than 0.001
             // count as equal; for example 12.3456 becomes 12345.
-            var xScore = (int)((x.TotalDistance + x.Achievement) * 1000);
-            var yScore = (int)((y.TotalDistance + y.Achievement) * 1000);
+            var xScore = (int)((x.Distance + x.Achievement) * 1000);
+            var yScore = (int)((y.Distance + y.Achievement) * 1000);
 
             if (xScore > yScore)
                 return -1;
@@ -381,10 +378,10 @@ public partial class BattleRoom : Singleton<BattleRoom>
             if (xScore < yScore)
                 return 1;
 
-            if (x.FinishTime < y.FinishTime)
+            if (x.TotleTime < y.TotleTime)
                 return -1;
 
-            if (x.FinishTime > y.FinishTime)
+            if (x.TotleTime > y.TotleTime)
                 return 1;
 
             return 0;
@@ -403,8 +400,8 @@ public partial class BattleRoom : Singleton<BattleRoom>
     {
         // The keeper is checked before the aircraft, so an aircraft that shared its id would never
         // be returned.
-        if (m_keeper != null && (id == m_keeper.IdentID))
-            return m_keeper;
+        if (m_Keeper != null && (id == m_Keeper.IdentID))
+            return m_Keeper;
 
         for (var i = 0; i < m_aircrafts.Count; i++)
         {
@@ -428,7 +425,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         MySceneManager.PowerUpManager.EatNet(aircraft, data.item_id, data.refreshtime, data.index);
     }
 
-    public IEnumerator ShowBattleOverPanel(UnityAction dataAction)
+    public IEnumerator WaitSelfFinished(UnityAction dataAction)
     {
         // The wait lasts until a local aircraft exists and the room's CurrentState is no lower
         // than that aircraft's state.

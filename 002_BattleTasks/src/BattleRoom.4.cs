@@ -18,9 +18,9 @@ public partial class BattleRoom : Singleton<BattleRoom>
             return;
         }
 
-        // Notices sent back about the unit held in i8FmTjZcobO are ignored here, and so are those
+        // Notices sent back about the unit held in m_control are ignored here, and so are those
         // for AI players.
-        if (unit == i8FmTjZcobO)
+        if (unit == m_control)
             return;
 
         if (unit.IsAIPlayer())
@@ -41,8 +41,8 @@ public partial class BattleRoom : Singleton<BattleRoom>
             return;
         }
 
-        // A wingman skill always ends here. It is replayed as a tracking call-out only when the
-        // aircraft is flying backward, and is dropped otherwise.
+        // A wingman skill always ends here. It is replayed as a tracking call-out when the
+        // aircraft is flying backward, and otherwise goes to the wingman's attack or return.
         if (data.skillType == Protocols.SkillType.Wingman && data.wingmanIndex != -1 && !(unit is Keeper))
         {
             Aircraft aircraft = unit as Aircraft;
@@ -52,6 +52,10 @@ public partial class BattleRoom : Singleton<BattleRoom>
                 data.skillType = Protocols.SkillType.Tracking;
                 data.wingmanAction = Protocols.WingmanAction.CallOut;
                 SetHarveskillPositionAndRotation(data);
+            }
+            else
+            {
+                OnNtfWingmanUseItem(data);
             }
             return;
         }
@@ -168,7 +172,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
         Debug.LogWarningFormat("There is no unit with id {0}", !unit ? "null" : unit.Name);
 
-        if (unit != null && unit != i8FmTjZcobO && !unit.IsAIPlayer())
+        if (unit != null && unit != m_control && !unit.IsAIPlayer())
         {
             Vector3 pos = Utility.PostionToVector3(data.position.x, data.position.y, data.position.z);
             Vector3 rot = Utility.PostionToVector3(data.direction.x, data.direction.y, data.direction.z);
@@ -182,11 +186,11 @@ public partial class BattleRoom : Singleton<BattleRoom>
             }
         }
 
-        // When the unit is the one in i8FmTjZcobO, only its DummyTest is moved. Respawn is not
+        // When the unit is the one in m_control, only its DummyTest is moved. Respawn is not
         // called for it above.
-        if (unit == i8FmTjZcobO)
+        if (unit == m_control)
         {
-            DummyTest dt = i8FmTjZcobO.gameObject.GetComponent<DummyTest>();
+            DummyTest dt = m_control.gameObject.GetComponent<DummyTest>();
             if (dt)
             {
                 dt.Relive(Utility.PostionToVector3(data.position.x, data.position.y, data.position.z),
@@ -198,7 +202,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
     void OnNtfDoAction(NtfDoAction data)
     {
         AircraftControl unit = GetUnitByID(data.idfrom) as AircraftControl;
-        if (unit == null || unit == i8FmTjZcobO || unit.IsAIPlayer())
+        if (unit == null || unit == m_control || unit.IsAIPlayer())
             return;
 
         // Action ids not listed here do nothing.
@@ -235,7 +239,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         // A failed escape warns with NotEnoughEnergy only when it was the local player's.
         if (data.result == false && Aircraft.Self.IdentID == data.playerID)
         {
-            Aircraft.Self.onGeneralEvent(GeneralEventType.NotEnoughEnergy);
+            Aircraft.Self.onGeneralEvent.Invoke(GeneralEventType.NotEnoughEnergy);
         }
     }
 
@@ -249,7 +253,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         ntf.progress = Mathf.RoundToInt(progress * 100);
         ntf.distance = (int)distance;
         // In CTF games no load progress is sent.
-        if (GameInfo.gameType != GameGroupType.CTF)
+        if (GameInfo.gameType != GameType.CTF)
         {
             NotifyMessage<NtfLoadReady>(ntf);
         }
@@ -259,7 +263,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
     {
         NtfLeaveBattle ntf = new NtfLeaveBattle();
         ntf.player_id = Singleton<PlayerManager>.Instance.PlayerID;
-        ntf.battle_id = mrtmTvM8ciL;
+        ntf.battle_id = m_battle_id;
         NotifyMessage<NtfLeaveBattle>(ntf);
     }
 
@@ -270,7 +274,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
         foreach (NtfPlayerMove move in data.moveList)
         {
-            ApplyMove(move, pLongAliveIDs.Contains(move.mover));
+            Ack_PlayerMove(move, pLongAliveIDs.Contains(move.mover));
         }
     }
 
@@ -307,9 +311,9 @@ public partial class BattleRoom : Singleton<BattleRoom>
         {
             return;
         }
-        defender.OnDamageNet(result.hp, result.shield, result.mp, attacker);
-        // Impact effects are skipped for the unit in i8FmTjZcobO. It still takes the damage above.
-        if (defender == i8FmTjZcobO)
+        defender.OnDamageNet(result.hp, result.shield, result.mp, attacker, null);
+        // Impact effects are skipped for the unit in m_control. It still takes the damage above.
+        if (defender == m_control)
         {
             return;
         }
@@ -329,7 +333,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
                     EffectManager.Instance.BlackGroundAt(ref rayHit);
                 }
                 EffectManager.Instance.FragmentFallAt(ref rayHit, defender.transform.forward, material
-                , damageType == CollisionDamageType.rub ? FragmentSize.small : FragmentSize.big);
+                , damageType == CollisionDamageType.rub ? FragmentSize.Little : FragmentSize.Big);
             }
         }
     }
@@ -345,6 +349,6 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
     void onNtfNewMedal(NtfNewMedal data)
     {
-        onNewMedalEvent(data);
+        onNewMedalEvent.Invoke(data);
     }
 }

@@ -1,4 +1,3 @@
-using Configs.Model;
 using Protocols;
 using SharpServer;
 using System;
@@ -13,7 +12,7 @@ using UnityEngine.Events;
 public partial class BattleRoom : Singleton<BattleRoom>
 {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnNtfStartUseItem(NtfStartUseItem ntf)
+    private void OnNtfWingmanUseItem(NtfStartUseItem ntf)
     {
         Aircraft fromP, toP;
         Vector3 position;
@@ -109,9 +108,9 @@ public partial class BattleRoom : Singleton<BattleRoom>
     void OnDestroy()
     {
         // The field is disposed only when it has been assigned.
-        if (eRJmTrDnwih != null)
+        if (m_client != null)
         {
-            eRJmTrDnwih.Dispose();
+            m_client.Dispose();
         }
     }
 
@@ -182,12 +181,12 @@ public partial class BattleRoom : Singleton<BattleRoom>
         SingletonTemplate<MySceneManager>.Inst().LoadScene(SceneType.Login);
     }
 
-    static void OnReconnectBattle()
+    static void OnBattleDisconnectedConfirmed()
     {
         // These flags are set before the Main scene loads so that scene can read them when it
         // opens and show the main panel.
         GlobalData.isLostConnectinBattle = true;
-        GlobalData.windowType = Panel.WindowType.MainPanel;
+        GlobalData.windowType = WindowType.MainPanel;
         SingletonTemplate<MySceneManager>.Inst().LoadScene(SceneType.Main);
     }
 
@@ -203,9 +202,9 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
     static void OnCancelMatch()
     {
-        // This sets the same flags as OnReconnectBattle before returning to the Main scene.
+        // This sets the same flags as OnBattleDisconnectedConfirmed before returning to the Main scene.
         GlobalData.isLostConnectinBattle = true;
-        GlobalData.windowType = Panel.WindowType.MainPanel;
+        GlobalData.windowType = WindowType.MainPanel;
         SingletonTemplate<MySceneManager>.Inst().LoadScene(SceneType.Main);
     }
 

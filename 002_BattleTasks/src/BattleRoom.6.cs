@@ -43,8 +43,8 @@ public partial class BattleRoom : Singleton<BattleRoom> {
         if (req.asset == null) yield break;
 
         var player = GameObject.Instantiate(req.asset) as GameObject;
-        if (this.PaimTNsUskY == null) this.PaimTNsUskY = new GameObject("PaimTNsUskY");
-        player.transform.parent = this.PaimTNsUskY.transform;
+        if (this.m_localBattleBird == null) this.m_localBattleBird = new GameObject("m_localBattleBird");
+        player.transform.parent = this.m_localBattleBird.transform;
         player.name = initData.playerInfo.name;
 
         // Gives this instance its own material, so painting one aircraft does not recolour the
@@ -64,7 +64,7 @@ public partial class BattleRoom : Singleton<BattleRoom> {
 
         if (initData.playerInfo.id == Singleton<PlayerManager>.Instance.PlayerID) {
             p = player.AddComponent<PlayerAircraft>();
-            this.i8FmTjZcobO = p;
+            this.m_control = p;
             Aircraft.SetSelf((PlayerAircraft)p);
             player.tag = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(322);
         } else if (GameInfo.gameType == GameType.PVE) {
@@ -152,7 +152,7 @@ public partial class BattleRoom : Singleton<BattleRoom> {
             }
             block.Init(prefabName, pool);
 
-            pHYmToVGvuY.Add(block);
+            m_turrets.Add(block);
         }
     }
 
@@ -178,9 +178,12 @@ public partial class BattleRoom : Singleton<BattleRoom> {
         yield return go;
         // Kept hidden until it is enabled elsewhere.
         go.SetActive(false);
-        this.LA8mTsFufrt = go.AddComponent<Keeper>();
+        this.m_Keeper = go.AddComponent<Keeper>();
     }
 
+#if OTHER_PROGRAM
+    // Written against another program's campaign and network API (CampaignManager, MyNetworkManger,
+    // UIEndGame, Mission, SceneKey) that this game does not hold; nothing calls it. Left out.
     /// <summary>
     /// battle reset and init
     /// </summary>
@@ -214,7 +217,7 @@ public partial class BattleRoom : Singleton<BattleRoom> {
         {
             ReqSingleGameEnd req = new ReqSingleGameEnd();
             // Needs the player's aircraft from CreateAircraft; throws if it was never spawned.
-            req.is_win = this.i8FmTjZcobO.Win;
+            req.is_win = this.m_control.Win;
             Aircraft targetAircraft = Aircraft.GetSelf<PlayerAircraft>();
             Mission mission = Mission.Get(SceneKey.Battle);
 
@@ -229,4 +232,5 @@ public partial class BattleRoom : Singleton<BattleRoom> {
             return;
         }
     }
+#endif
 }

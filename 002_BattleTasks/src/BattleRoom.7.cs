@@ -52,15 +52,15 @@ public partial class BattleRoom : Singleton<BattleRoom>
                 GameMain.PlaySound(GlobalVar.AudioId.CountDown0, false);
             }
 
-            // Enemies are removed rather than launched at zero; the loop index is not adjusted
-            // after a removal, so it relies on how RemoveAircraft changes m_aircrafts.
+            // Players who left before the launch are hidden rather than launched; their aircraft
+            // stay in m_aircrafts, so the loop index needs no adjusting.
             if (countDown == 0)
             {
                 for (int i = 0; i < m_aircrafts.Count; i++)
                 {
-                    if (Enemies.Contains(m_aircrafts[i].IdentID))
+                    if (m_leaveList.Contains(m_aircrafts[i].IdentID))
                     {
-                        RemoveAircraft(m_aircrafts[i].IdentID);
+                        SetDisconnected(m_aircrafts[i].IdentID);
                         continue;
                     }
                     m_aircrafts[i].StartFly();
@@ -119,9 +119,9 @@ public partial class BattleRoom : Singleton<BattleRoom>
             {
                 for (int i = 0; i < m_aircrafts.Count; i++)
                 {
-                    // Aircraft already at Final or later and net players are skipped, so only
+                    // Aircraft already at Finish or later and net players are skipped, so only
                     // local aircraft still flying are finished.
-                    if (m_aircrafts[i].State >= AircraftState.Final)
+                    if (m_aircrafts[i].State >= BattleState.Finish)
                     {
                         continue;
                     }
@@ -153,6 +153,8 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
     public IEnumerator ShowBattleOverPanel(UnityAction dataAction = null)
     {
+        // The panel waits for the local aircraft to finish.
+        yield return WaitSelfFinished(null);
         // Waits until FinishAnimationSeconds have passed since m_finishShowTime; if that is
         // already past, the panel opens at once.
         float tmp = GlobalVar.FinishAnimationSeconds + m_finishShowTime - Time.time;

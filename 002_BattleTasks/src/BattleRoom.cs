@@ -8,19 +8,12 @@ using UnityEngine.Events;
 
 public partial class BattleRoom : Singleton<BattleRoom>
 {
-	public delegate void CountDownEvent();
-	public delegate void SingleGameEndEvent(bool me, long playerId, int rank);
-	public delegate void BattleEndEvent(Protocols.ChoosedGameMode mode, List<Protocols.LeaderboardInfo> result, long medalId);
-	public delegate void LoadBattleSceneEvent();
-	public delegate void BattleStartEvent();
-	public delegate void NewMedalEvent(long playerId, long medalId);
-
-	public CountDownEvent onCountDown;
-	public SingleGameEndEvent onSingleGameEnd;
-	public BattleEndEvent onBattleEnd;
-	public LoadBattleSceneEvent onLoadBattleSceneEvent;
-	public BattleStartEvent onBattleStart;
-	public NewMedalEvent onNewMedalEvent;
+	public CountDownEvent onCountDown = new CountDownEvent();
+	public SingleGameEndEvent onSingleGameEnd = new SingleGameEndEvent();
+	public BattleEndEvent onBattleEnd = new BattleEndEvent();
+	public LoadBattleSceneEvent onLoadBattleSceneEvent = new LoadBattleSceneEvent();
+	public BattleStartEvent onBattleStart = new BattleStartEvent();
+	public NewMedalEvent onNewMedalEvent = new NewMedalEvent();
 
 	long m_battle_id;
 	string m_battle_token;
@@ -29,12 +22,12 @@ public partial class BattleRoom : Singleton<BattleRoom>
 	private System.Collections.Generic.List<long> m_load_ready_ids;
 
 	// 飞机
-	public List<Aircraft> m_aircraftsUnsorted;
-	public System.Collections.Generic.List<Aircraft> m_aircrafts;
+	public List<Aircraft> m_aircraftsUnsorted = new List<Aircraft>();
+	public System.Collections.Generic.List<Aircraft> m_aircrafts = new List<Aircraft>();
 
 	public System.Collections.Generic.List<Turret> Turrets { get { return m_turrets; } }
 
-	private List<Turret> m_turrets;
+	private List<Turret> m_turrets = new List<Turret>();
 
 	public long GameBeginTime { get { return m_game_begin_time; } }
 	public bool IsBattleEnd { get { return m_is_battle_end; } set { m_is_battle_end = value; } }
@@ -110,7 +103,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
 						  return;
 					  }
 					  UIManager.ShowPopup(PopupType.ConfirmPopup, StringManager.GetString("STRING_CONNECT_FAILED"),
-						  OnConnectFailedConfirmed);
+						  OnRelogin);
 				  }
 				  else if (a == PeerEventType.Unconnected)
 				  {
@@ -135,7 +128,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
 							if (!PlayerManager.Instance.IsConnected())
 							{
 								UIManager.ShowPopup(PopupType.ConfirmPopup, StringManager.GetString("STRING_DISCONNECTED"),
-									OnNotConnectedConfirmed);
+									OnReloginCenter);
 							}
 							else if (MySceneManager.Instance.m_currentSceneType == SceneType.Battle)
 							{
@@ -145,7 +138,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
 							else
 							{
 								UIManager.ShowPopup(PopupType.ConfirmPopup, StringManager.GetString("STRING_DISCONNECTED"),
-									OnDisconnectedConfirmed);
+									OnCancelMatch);
 							}
 						}
 					}
@@ -153,7 +146,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
         RegisterEventHandler();
 
-		BaseDynamic.onMapEvent.AddListener(OnMapEvent);
+		BaseDynamic.onMapEvent.AddListener(OnEnterMapEvent);
 	}
 
 	/// <summary>
@@ -174,32 +167,78 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
 	private void RegisterEventHandler()
 	{
-        m_client.AddHandler<NtfItemResult>(HandleItemResult);
-        m_client.AddHandler<Protocols.NtfItemDisappear>(HandleItemDisappear);
-		m_client.AddHandler<AckVerifyBattle>(HandleVerifyBattle);
-        m_client.AddHandler<Protocols.NtfRelive>(HandleRelive);
-		m_client.AddHandler<NtfPickItem>(HandlePickItem);
-		m_client.AddHandler<NtfStartUseItem>(HandleStartUseItem);
-        m_client.AddHandler<Protocols.NtfLoadReady>(HandleLoadReady);
-        m_client.AddHandler<NtfBattleStart>(HandleBattleStart);
-		m_client.AddHandler<NtfFinishLine>(HandleFinishLine);
-		m_client.AddHandler<Protocols.NtfBattleEnd>(HandleBattleEnd);
-        m_client.AddHandler<NtfDoAction>(HandleDoAction);
-		m_client.AddHandler<NtfEscape>(HandleEscape);
-        m_client.AddHandler<NtfLeaveBattle>(HandleLeaveBattle);
-		m_client.AddHandler<NtfReconnectBattle>(HandleReconnectBattle);
-		m_client.AddHandler<ReqAckHeartBeat>(HandleHeartBeat);
-        m_client.AddHandler<Protocols.NtfBattleData>(HandleBattleData);
-		m_client.AddHandler<ReqAckBurnItem>(HandleBurnItem);
-        m_client.AddHandler<Protocols.NtfDeath>(HandleDeath);
-        m_client.AddHandler<Protocols.NtfNewMedal>(HandleNewMedal);
-		m_client.AddHandler<NtfChangeAIControl>(HandleChangeAIControl);
-        m_client.AddHandler<NtfCollision>(HandleCollision);
+        m_client.AddHandler<NtfItemResult>(OnNtfItemResult);
+        m_client.AddHandler<Protocols.NtfItemDisappear>(OnNtfItemDisappear);
+		m_client.AddHandler<AckVerifyBattle>(Ack_VerifyBattle);
+        m_client.AddHandler<Protocols.NtfRelive>(OnNtfRelive);
+		m_client.AddHandler<NtfPickItem>(onPickItem);
+		m_client.AddHandler<NtfStartUseItem>(OnNtfStartUseItem);
+        m_client.AddHandler<Protocols.NtfLoadReady>(Ack_LoadReady);
+        m_client.AddHandler<NtfBattleStart>(Ack_BattleStart);
+		m_client.AddHandler<NtfFinishLine>(Ack_FinishLine);
+		m_client.AddHandler<Protocols.NtfBattleEnd>(OnNtfBattleEnd);
+        m_client.AddHandler<NtfDoAction>(OnNtfDoAction);
+		m_client.AddHandler<NtfEscape>(OnNtfEscape);
+        m_client.AddHandler<NtfLeaveBattle>(OnLeaveBattle);
+		m_client.AddHandler<NtfReconnectBattle>(OnReconnectBattle);
+		m_client.AddHandler<ReqAckHeartBeat>(Ack_HeartBeat);
+        m_client.AddHandler<Protocols.NtfBattleData>(OnNtfBattleData);
+		m_client.AddHandler<ReqAckBurnItem>(OnNtfAckBurnItem);
+        m_client.AddHandler<Protocols.NtfDeath>(OnNtfDeath);
+        m_client.AddHandler<Protocols.NtfNewMedal>(onNtfNewMedal);
+		m_client.AddHandler<NtfChangeAIControl>(OnNtfChangeAIControl);
+        m_client.AddHandler<NtfCollision>(OnNtfCollision);
 	}
 
 	float lastEscapeCheckTime;
 	float lastHeartBeatRecivedAt;
 	float lastHeartBeatSendAt;
+
+	// Players who dropped out of this battle, and those of them still racing when they did.
+	List<long> m_disconnectedPlayerIDList = new List<long>();
+	List<long> m_leaveList = new List<long>();
+	bool m_battleDataUploaded;
+	float m_zoomFactor = 1f;
+	float m_unscaledTimeElapsed;
+	float m_animationProgress;
+	// When the local player crossed the line; the battle-over panel opens a finish animation later.
+	float m_finishShowTime;
+
+	// The furthest state any aircraft in the room has reached.
+	public BattleState CurrentState
+	{
+		get
+		{
+			BattleState state = BattleState.None;
+			foreach (Aircraft aircraft in m_aircrafts)
+			{
+				if (aircraft != null && aircraft.State > state)
+					state = aircraft.State;
+			}
+			return state;
+		}
+	}
+
+	/// <summary>
+	/// A tracking skill (the harvest, or a wingman called out backward) is placed where its owner's
+	/// client has it; one not running here yet is started there.
+	/// </summary>
+	void SetHarveskillPositionAndRotation(NtfStartUseItem data)
+	{
+		Unit unit = GetUnitByID(data.idfrom);
+		if (unit == null)
+			return;
+		Vector3 position = Utility.PostionToVector3(data.position.x, data.position.y, data.position.z);
+		Quaternion rotation = Quaternion.Euler(Utility.PostionToVector3(data.rotation.x, data.rotation.y, data.rotation.z));
+		FXBase skill = unit.sfxManager.GetSkill(data.skillIndex);
+		if (skill == null)
+		{
+			unit.PlaySkillNet(data.skillID, ReapeatedLongToEnities(data.playerIdTo), data.skillIndex, position, rotation);
+			return;
+		}
+		skill.transform.position = position;
+		skill.transform.rotation = rotation;
+	}
 
 	public void Update()
 	{
@@ -234,7 +273,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
 		if (MySceneManager.Instance.m_currentSceneType == SceneType.Battle && Aircraft.Self)
 		{
-			if (Aircraft.Self.State >= EAircraftState.LineEnd)
+			if (Aircraft.Self.State >= BattleState.Finish)
 			{
 				if (GameInfo.subMode == Protocols.GameSubMode.Arena)
 				{

@@ -11,7 +11,7 @@ using UnityEngineExt;
 /// active at a time. Cache always points at the buttons of the active layout, so per-frame work
 /// only touches what is on screen.
 /// </summary>
-public class BattleUIBtn : MonoBehaviour
+public partial class BattleUIBtn : MonoBehaviour
 {
     private const string IconPath = "Icon";
     private const string CountPath = "Count";

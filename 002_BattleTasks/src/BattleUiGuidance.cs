@@ -1,5 +1,4 @@
 using System.Collections;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngineExt;
@@ -68,7 +67,7 @@ public class BattleUiGuidance : MonoBehaviour
         // aircraft holds skill 44554.
         if (battleGuidance.currentTaskIdIndex == TaskID.GuideMissileAtk)
         {
-            if (Aircraft.Self.HaveSkill(44554))
+            if (Aircraft.Self.HaveSkill(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(44554)))
             {
                 HandObj.SetActive(true);
             }
@@ -358,7 +357,7 @@ public class BattleUiGuidance : MonoBehaviour
 
         // handinst is copied from HandObj before both are parented and hidden, so it starts from
         // the same layout and then gets its own mirrored, tilted pose.
-        HandObj = Instantiate(AssetManager.Load(57336)) as GameObject;
+        HandObj = Instantiate(AssetManager.Load(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(57336))) as GameObject;
         handinst = Instantiate(HandObj);
         HandObj.transform.SetParent(base.transform.Find("Canvas"), false);
         handinst.transform.SetParent(base.transform.Find("Canvas"), false);
@@ -369,7 +368,7 @@ public class BattleUiGuidance : MonoBehaviour
         HandObj.SetActive(false);
         handinst.SetActive(false);
 
-        rotTips = Instantiate(AssetManager.Load(57396)) as GameObject;
+        rotTips = Instantiate(AssetManager.Load(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(57396))) as GameObject;
         rotTips.transform.SetParent(base.transform.Find("Canvas"), false);
         rotTips.SetActive(false);
         rotTips.transform.localPosition = new Vector3(0, 0, 200);

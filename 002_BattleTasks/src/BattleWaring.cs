@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Protocols;
-using ResourcesManager;
 using DG.Tweening;
 using UnityEngineExt;
 

@@ -12,6 +12,10 @@ public class BufferManager {
 
     private Dictionary<int, string> hitSounds = new Dictionary<int, string>();
 
+    public BufferManager(Unit owner) {
+        this.owner = owner;
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Update() {
         // Walks backwards so RemoveAt(i) only shifts entries already visited; a forward walk would

@@ -71,7 +71,7 @@ public class ChangePasswordPopup : UIControllerBase {
         _emailInput.onEndEdit.AddListener((string text) => {
             // Only sets the error; the text is cleared again by onValueChanged as soon as the user
             // types.
-            if (!SingletonTemplate<HttpManager>.Instance.IsInputEmail(text)) {
+            if (!SingletonTemplate<ServerConnectManager>.Instance.CheckEmail(text)) {
                 _emailErrorText.text = "Login.StillError";
             }
         });
@@ -84,7 +84,7 @@ public class ChangePasswordPopup : UIControllerBase {
         });
         
         _passwordInput.onEndEdit.AddListener((string text) => {
-            if (!SingletonTemplate<HttpManager>.Instance.IsInputStrongPassword(text)) {
+            if (!SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(text)) {
                 _passwordErrorText.text = "ChangePasswordPopup.StillPasswordError";
             }
         });
@@ -107,10 +107,10 @@ public class ChangePasswordPopup : UIControllerBase {
         _verifyCodeButton.onClick.AddListener(() => {
             GameMain.PlaySound(GlobalVar.AudioId.Inside);
             // The request goes out without checking the e-mail format first; a bad address is
-            // reported back through OutputFailed, handled in VerificationCodeError.
-            HttpManager.Instance.SendVerifyCode(_ip, _emailInput.text,
+            // reported back through OnVerifyCodeEvent, handled in VerificationCodeError.
+            SingletonTemplate<ServerConnectManager>.Instance.Login(_ip, _emailInput.text,
                 _passwordInput.text, AccountType.Email,
-                HttpManager.VerifyCodePurpose.ChangePassword, TemplateEnum.English,
+                ServerConnectManager.GameQuickLogin.GetVerifycode, TemplateEnum.English,
                 "", "", "");
         });
 
@@ -134,21 +134,21 @@ public class ChangePasswordPopup : UIControllerBase {
     public override void Show() {
         base.Show();
 
-        // Listeners on the shared HttpManager are added here and removed in Hide, so only a shown
+        // Listeners on the shared ServerConnectManager are added here and removed in Hide, so only a shown
         // popup reacts to results; adding them again without a Hide would run each handler twice.
-        SingletonTemplate<HttpManager>.Instance.OutputChangePasswordFailedResult.AddListener(OnChangePasswordFailed);
-        SingletonTemplate<HttpManager>.Instance.OutputChangePasswordResult.AddListener(OnChangePasswordResult);
-        SingletonTemplate<HttpManager>.Instance.OutputFailed.AddListener(VerificationCodeError);
+        SingletonTemplate<ServerConnectManager>.Instance.OnVerificationErrorEvent.AddListener(OnChangePasswordFailed);
+        SingletonTemplate<ServerConnectManager>.Instance.OnChangePasswordEvent.AddListener(OnChangePasswordResult);
+        SingletonTemplate<ServerConnectManager>.Instance.OnVerifyCodeEvent.AddListener(VerificationCodeError);
     }
 
     public override void Hide() {
         base.Hide();
 
-        SingletonTemplate<HttpManager>.Instance.OutputChangePasswordFailedResult.RemoveListener(OnChangePasswordFailed);
+        SingletonTemplate<ServerConnectManager>.Instance.OnVerificationErrorEvent.RemoveListener(OnChangePasswordFailed);
 
-        SingletonTemplate<HttpManager>.Instance.OutputChangePasswordResult.RemoveListener(OnChangePasswordResult);
+        SingletonTemplate<ServerConnectManager>.Instance.OnChangePasswordEvent.RemoveListener(OnChangePasswordResult);
 
-        SingletonTemplate<HttpManager>.Instance.OutputFailed.RemoveListener(VerificationCodeError);
+        SingletonTemplate<ServerConnectManager>.Instance.OnVerifyCodeEvent.RemoveListener(VerificationCodeError);
 
         // Clearing the inputs fires onValueChanged, which also empties the error texts; the popup
         // reopens blank either way.
@@ -168,14 +168,14 @@ public class ChangePasswordPopup : UIControllerBase {
 
         // All three checks run before any error is shown, so every failing field gets its message
         // in one click.
-        var email = SingletonTemplate<HttpManager>.Instance.IsInputEmail(_emailInput.text);
-        var password = SingletonTemplate<HttpManager>.Instance.IsInputStrongPassword(_passwordInput.text);
+        var email = SingletonTemplate<ServerConnectManager>.Instance.CheckEmail(_emailInput.text);
+        var password = SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(_passwordInput.text);
         var passwordAgain = (_passwordInput.text == _passwordAgainInput.text);
 
         if (email && password && passwordAgain) {
             // The verification code is not checked locally; an empty code is still sent and any
             // rejection comes back through the result events.
-            HttpManager.Instance.ChangePassword(_emailInput.text, _verifyCodeInput.text, _passwordInput.text, _ip);
+            SingletonTemplate<ServerConnectManager>.Instance.ChangePassword(_emailInput.text, _verifyCodeInput.text, _passwordInput.text, _ip);
             return;
         }
 

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
 using UnityEngineExt;
-using GameAnalyticsSDK;
 
 public class CoinPanel : UIControllerBase
 {

@@ -41,7 +41,7 @@ public class DestroySkill : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
         if (GameInfo.subMode == GameSubMode.Trial)
         {
             // In trial mode dragging is locked until the guidance reaches task index 7.
-            if (Aircraft.Self.GetComponent<BattleGuidance>().currentTaskIdIndex < 7)
+            if (Aircraft.Self.GetComponent<BattleGuidance>().currentTaskIdIndex < (TaskID)7)
                 return;
         }
         if (ShootType == ShootType.Left)

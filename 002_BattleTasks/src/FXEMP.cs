@@ -86,7 +86,7 @@ public class FXEMP : FXBase
                 continue;
             }
 
-            if (!item.IsAttackableBy(owner, true))
+            if (!item.IsAttackableBy(owner, true, false))
             {
                 continue;
             }

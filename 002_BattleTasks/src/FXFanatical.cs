@@ -45,7 +45,7 @@ public class FXFanatical : FXBase
             {
                 continue ;
             }
-            if(!item.IsAttackableBy(owner,true))
+            if(!item.IsAttackableBy(owner,true,false))
             {
                 continue;
             }

@@ -1,8 +1,5 @@
-using Core;
 using UnityEngine;
-using HighlightingSystem;
 using DG.Tweening;
-using MapMaterial;
 using Protocols;
 
 /// <summary>

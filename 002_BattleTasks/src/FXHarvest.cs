@@ -80,7 +80,7 @@ public class FXHarvest : FXBase
 		// The manager may already be gone while the scene is being torn down.
 		if (MySceneManager.PowerUpManager != null)
 		{
-			MySceneManager.PowerUpManager.TryRemoveFromHarvest(mPowerUp, destory: true);
+			MySceneManager.PowerUpManager.TryRemoveFromHarvest(mPowerUp, isdestrying: true);
 		}
 	}
 

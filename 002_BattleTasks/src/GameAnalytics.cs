@@ -1,13 +1,12 @@
 using System;
 
 using Umeng;
-using Umeng.GA;
+using static Umeng.GA;
 using Facebook.Unity;
 
 using Protocols;
 using Google.Protobuf.Collections;
 
-using Extension.Core.ValueTypeExtension;
 
 /// <summary>
 /// 统计游戏数据

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Led.Utils;
-using Led.Game;
 using Google.Protobuf;
 using Proto = Protocols;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Protocols;
 using Google.Protobuf.Collections;
 using UnityEngine.UI;
-using UnityEngine.U2D;
 
 /// <summary>
 /// Scene-level holder for battle and lobby state; the instance fields are reached through the

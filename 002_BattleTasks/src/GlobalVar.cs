@@ -9,6 +9,24 @@ public class GlobalVar
 {
     public static SoundConfig AudioId;
 
+    // Level configs are keyed "Level" + level number.
+    public const string ConfigPre_Level = "Level";
+
+    // Skill ids (SkillConfig).
+    public const string SkillID5 = "skill5";
+    public const string SkillID17 = "skill17";
+    public const string Zimiwei_Q1_Chemical = "Zimiwei_Q1_Chemical";
+    public const string HandDeckRepair = "HandDeckRepair";
+
+    // PlayerPrefData.NewPost value while a customer-service reply is unread (PlayerManager sets "1").
+    public const string strNewInfo = "1";
+
+    // PlayerPrefData.ServiceHint once the service panel was opened; the hub badge shows only for "1".
+    public static class ServicePanelTag
+    {
+        public const string News = "News";
+    }
+
     /// <summary>
     /// Config holds these times in milliseconds; Init turns them into seconds, e.g. 200 becomes
     /// 0.2.

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine.UI;
-using Utls;
 using UnityEngine;
 using Protocols;
 using UnityEngine.EventSystems;

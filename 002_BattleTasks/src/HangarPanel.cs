@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using GlobalVar;
+using static GlobalVar;
 using Protocols;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngineExt;
 
 /// <summary>
 /// Lists the language configs as clickable items; a pick that differs from the saved language saves

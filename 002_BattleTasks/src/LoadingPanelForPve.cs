@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngineExt;
 using UnityEngine.UI;
-using HotfixLogic;
 using DG.Tweening;
 
 public class LoadingPanelForPve : MonoBehaviour

@@ -8,8 +8,8 @@ using GooglePlayGames;
 using Facebook.Unity;
 using Protocols;
 using Configs;
-using LoginClient = uLtySCLGm7CyqTMYZRd.uf3faGLqFrX68Rg4bSr;
-using LoginMode = uLtySCLGm7CyqTMYZRd.uf3faGLqFrX68Rg4bSr.qu1lhEDZ4fh1wgfGc3H;
+using LoginClient = ServerConnectManager;
+using LoginMode = ServerConnectManager.GameQuickLogin;
 using StringDecoder = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w;
 
 public class LoginPanel : UIControllerBase
@@ -338,7 +338,7 @@ public class LoginPanel : UIControllerBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void Login(string account, string password, AccountType accountType, LoginMode mode, TemplateEnum template, string extra1 = "", string extra2 = "", string extra3 = "")
     {
-        SingletonTemplate<LoginClient>.Instance.R55mC3hCovp(PlayerPrefData.Ip, account, password, accountType, mode, template, extra1, extra2, extra3);
+        SingletonTemplate<LoginClient>.Instance.Login(PlayerPrefData.Ip, account, password, accountType, mode, template, extra1, extra2, extra3);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -422,10 +422,10 @@ public class LoginPanel : UIControllerBase
     {
         base.Show();
         GlobalData.windowType = WindowType.MainPanel;
-        SingletonTemplate<LoginClient>.Instance.AjGmCdHj2Ev.AddListener(OnAckPreLogin);
-        SingletonTemplate<LoginClient>.Instance.M2FmCHBAuCs.AddListener(OnLoginResult);
-        SingletonTemplate<LoginClient>.Instance.neVmCoqhBTj.AddListener(OnPeerEventType);
-        SingletonTemplate<LoginClient>.Instance.MORmCcmLes6.AddListener(UpdateLoginPanel);
+        SingletonTemplate<LoginClient>.Instance.OnPreLoginEvent.AddListener(OnAckPreLogin);
+        SingletonTemplate<LoginClient>.Instance.OnLoginEvent.AddListener(OnLoginResult);
+        SingletonTemplate<LoginClient>.Instance.OnSocketStateEvent.AddListener(OnPeerEventType);
+        SingletonTemplate<LoginClient>.Instance.OnPingStateEvent.AddListener(UpdateLoginPanel);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -433,10 +433,10 @@ public class LoginPanel : UIControllerBase
     {
         base.Hide();
         m_loginByEmailContent.gameObject.SetActive(false);
-        SingletonTemplate<LoginClient>.Instance.AjGmCdHj2Ev.RemoveListener(OnAckPreLogin);
-        SingletonTemplate<LoginClient>.Instance.M2FmCHBAuCs.RemoveListener(OnLoginResult);
-        SingletonTemplate<LoginClient>.Instance.neVmCoqhBTj.RemoveListener(OnPeerEventType);
-        SingletonTemplate<LoginClient>.Instance.MORmCcmLes6.RemoveListener(UpdateLoginPanel);
+        SingletonTemplate<LoginClient>.Instance.OnPreLoginEvent.RemoveListener(OnAckPreLogin);
+        SingletonTemplate<LoginClient>.Instance.OnLoginEvent.RemoveListener(OnLoginResult);
+        SingletonTemplate<LoginClient>.Instance.OnSocketStateEvent.RemoveListener(OnPeerEventType);
+        SingletonTemplate<LoginClient>.Instance.OnPingStateEvent.RemoveListener(UpdateLoginPanel);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -634,7 +634,7 @@ public class LoginPanel : UIControllerBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnEmailEndEdit(string value)
     {
-        if (!SingletonTemplate<LoginClient>.Instance.VL5mCQj8Ptj(value))
+        if (!SingletonTemplate<LoginClient>.Instance.CheckaccountFormat(value))
         {
             m_errorText.text = StringDecoder.Jtim2KgS1JV(74734);
         }
@@ -649,7 +649,7 @@ public class LoginPanel : UIControllerBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnPasswordEndEdit(string value)
     {
-        if (!SingletonTemplate<LoginClient>.Instance.vbDmCbKvi6b(value))
+        if (!SingletonTemplate<LoginClient>.Instance.AssertNonItemLegality(value))
         {
             m_errorText.text = StringDecoder.Jtim2KgS1JV(74754);
         }
@@ -664,12 +664,12 @@ public class LoginPanel : UIControllerBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnSubmitButtonClick()
     {
-        if (!SingletonTemplate<LoginClient>.Instance.VL5mCQj8Ptj(m_accountEMailInput.text))
+        if (!SingletonTemplate<LoginClient>.Instance.CheckaccountFormat(m_accountEMailInput.text))
         {
             m_errorText.text = StringDecoder.Jtim2KgS1JV(74734);
             return;
         }
-        if (!SingletonTemplate<LoginClient>.Instance.vbDmCbKvi6b(m_passwordInput.text))
+        if (!SingletonTemplate<LoginClient>.Instance.AssertNonItemLegality(m_passwordInput.text))
         {
             m_errorText.text = StringDecoder.Jtim2KgS1JV(74754);
             return;

@@ -1,6 +1,5 @@
 using Configs;
 using Google.Protobuf.Collections;
-using Http;
 using Protocols;
 using System;
 using System.Collections.Generic;

@@ -95,7 +95,7 @@ public class MiniMap : MonoBehaviour
             Vector3 iconPos = rect.anchoredPosition;
             rect.anchoredPosition = new Vector2(iconPos.x, yPos);
             // Position is still updated before a downed aircraft's marker is hidden.
-            if (craft.State >= Protocols.State.STATE_DIE)
+            if (craft.State >= BattleState.Die)
             {
                 arrowsdic[craft.IdentID].gameObject.SetActive(false);
                 continue;

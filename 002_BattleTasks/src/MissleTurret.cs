@@ -38,7 +38,7 @@ public class  MissleTurret : Turret
         if (distance > 700f)
             return;
 
-        if(!Aircraft.Self.IsAttackableBy(this, false))
+        if(!Aircraft.Self.IsAttackableBy(this, false, false))
             return;
 
         // rotate

@@ -43,7 +43,10 @@ public class MySceneManager : SingletonTemplate<MySceneManager>
     public static Quaternion DiamondRotation;
 
     public float BaseSpeed;
-    public Dictionary<SceneType, string> sceneTypeDic;
+    public Dictionary<SceneType, string> sceneTypeDic = new Dictionary<SceneType, string>
+    {
+        { SceneType.Login, "Login" }, { SceneType.Main, "Main" }, { SceneType.Battle, "Battle" }
+    };
 
     public bool Test;
     public bool TestOver;
@@ -137,7 +140,7 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         StringManager.Language = PlayerPrefData.Language;
         if (m_planetGameobject)
         {
-            Destroy(m_planetGameobject);
+            UnityEngine.Object.Destroy(m_planetGameobject);
         }
 
         if (m_currentSceneType == SceneType.Login)
@@ -265,7 +268,7 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             yield return rs;
             yield return LoadingAnim(0.3f);
 
-            GameObject mapGameObject = Instantiate(rs.asset) as GameObject;
+            GameObject mapGameObject = UnityEngine.Object.Instantiate(rs.asset) as GameObject;
             UnityEngineExt.EndlessTerrain.SetLayer(mapGameObject, MapSpecialType.Solid, GameLayers.SolidLayer);
             UnityEngineExt.EndlessTerrain.SetLayer(mapGameObject, MapSpecialType.SpeedUp, GameLayers.SpeedUpLayer);
             //地面投影
@@ -386,7 +389,7 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         }
         yield return rs;
 
-        m_homeMap = Instantiate(rs.asset) as GameObject;
+        m_homeMap = UnityEngine.Object.Instantiate(rs.asset) as GameObject;
         Transform rotateTrans = m_homeMap.transform.Find("rotate");
         // The sky background turns slowly around its local z axis and never stops.
         rotateTrans.DOLocalRotate(new Vector3(rotateTrans.eulerAngles.x, rotateTrans.eulerAngles.y, 1f), 30f, RotateMode.Fast)
@@ -511,9 +514,9 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         GameObject planetPrefab = AssetManager.Load<GameObject>(mapConfig.PlanetPath);
         Debug.Log("Planet asset load time: " + (Time.realtimeSinceStartup - fromTime));
 
-        m_planetGameobject = Instantiate(planetPrefab);
+        m_planetGameobject = UnityEngine.Object.Instantiate(planetPrefab);
         m_planetGameobject.transform.GetChild(0).gameObject.SetActive(false);
-        DontDestroyOnLoad(m_planetGameobject);
+        UnityEngine.Object.DontDestroyOnLoad(m_planetGameobject);
         m_planetGameobject.transform.GetChild(0).localScale = new Vector3(0.8f, 0.8f, 0.8f);
 
         // This is a fixed child path in the planet prefab. For PVE the camera is moved 5 units

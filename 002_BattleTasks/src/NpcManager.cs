@@ -5,6 +5,7 @@ using DG.Tweening;
 using Google.Protobuf;
 using Google.Protobuf.Collections;
 using UnityEngine;
+using RaceNpcs;
 
 /// <summary>
 /// Spawns computer-controlled aircraft from a pool along the player's race path, timed in waves
@@ -151,7 +152,10 @@ public class NpcManager : Singleton<NpcManager>
         // delayTime is i * 3, which spaces out aircraft in the same wave by 3 seconds.
         yield return new WaitForSeconds(delayTime);
 
-        Aircraft.Self.m_racePath.PositionFromDistance(distance, out var pos, out var quar, out var index);
+        Vector3 pos = Vector3.zero;
+        Quaternion quar = Quaternion.identity;
+        int index = 0;
+        Aircraft.Self.m_racePath.PositionFromDistance(distance, ref pos, ref quar, ref index);
         GameObject g = npc;
         g.transform.position = pos;
         g.transform.rotation = quar;
@@ -176,11 +180,14 @@ public class NpcManager : Singleton<NpcManager>
         yield return new WaitForSeconds(delayTime);
 
         //飞行方向
+        Vector3 pos = Vector3.zero;
+        Quaternion q = Quaternion.identity;
+        int index = 0;
         Aircraft.Self.m_racePath.PositionFromDistance(
             Mathf.Min(Aircraft.Self.m_racePath.MaxDistance - 1, distance),
-            out Vector3 pos,
-            out Quaternion q,
-            out int index);
+            ref pos,
+            ref q,
+            ref index);
 
         GameObject g = npc;
         g.transform.position = pos;

@@ -4,8 +4,6 @@ using Protocols;
 using DG.Tweening;
 using System;
 using Configs;
-using GlobalVar;
-using Data;
 
 /// <summary>
 /// Drives the per-frame rules of the single-player sub-modes; Update does nothing until Init has
@@ -254,7 +252,7 @@ public class PVEGameModeManager : SingletonTemplate<PVEGameModeManager>
                 for (int i = Singleton<BattleRoom>.Instance.m_aircrafts.Count - 1; i >= 0; i--)
                 {
                     Aircraft plane = Singleton<BattleRoom>.Instance.m_aircrafts[i];
-                    if (plane.State >= Aircraft.AircraftState.Die)
+                    if (plane.State >= BattleState.Die)
                         continue;
 
                     if (plane.Rank == 1)
@@ -296,7 +294,7 @@ public class PVEGameModeManager : SingletonTemplate<PVEGameModeManager>
                 break;
 
             case GameSubMode.Survival:
-                if (Aircraft.Self.State < Aircraft.AircraftState.Fight)
+                if (Aircraft.Self.State < BattleState.Fly)
                     break;
 
                 if (Aircraft.Self.Energy == Aircraft.Self.MaxEnergy && !Aircraft.Self.HaveSkill(""))

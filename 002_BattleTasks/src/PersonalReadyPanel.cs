@@ -10,7 +10,6 @@ using UnityEngine.UI;
 
 using UnityEngineExt;
 
-using Utils;
 
 /// <summary>
 /// 战役准备页

@@ -834,7 +834,7 @@ public class PlayerAircraft : AircraftControl
         }
         Transform cameraTransform = null;
         float flyingPathShift;
-        if (GetPlayerType() == PlayerType.Self)
+        if (GetPlayerType() == PlaneType.self)
         {
             cameraTransform = Camera.main.transform;
             // Distance is measured from a point 15 units ahead of the camera, plus the camera's

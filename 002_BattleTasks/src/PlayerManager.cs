@@ -10,10 +10,6 @@ using Google.Protobuf;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
-using UMC;
-using Umeng.GA;
-using Code;
-using Core;
 public class PlayerManager : Singleton<PlayerManager> {
     Client client;
     IPeer peer;
@@ -113,21 +109,21 @@ public class PlayerManager : Singleton<PlayerManager> {
     public class NewMedalEvent : UnityEvent<NtfNewMedal> { }
     public class RankAwardEvent : UnityEvent<NtfRankAwardList> { }
     public class WingmanDataEvent : UnityEvent<NtfWingmanList> { }
-    public PlyerInfoChangedEvent onPlayerInfoChanged;
-    public TopRankEvent onTopRank;
-    public FriendNewsEvent onFriendNews;
-    public EmojiDataChangedEvent onEmojiData;
-    public VehicleDataChangedEvent onVehicleDataChanged;
-    public MedalDataChangedEvent onMedalData;
-    public TeamInfoEvent onTeamInfoChanged;
-    public RefuseTeamEvent onRefuseTeam;
-    public TeamChatEvent onTeamChat;
-    public TeamMatchEvent onTeamMatch;
-    public MatchErrorEvent onMatchError;
-    public BoxEvent onBoxEvent;
-    public NewMedalEvent onNewMedalEvent;
-    public RankAwardEvent onRankAwardEvent;
-    public WingmanDataEvent onWingmanDataEvent;
+    public PlyerInfoChangedEvent onPlayerInfoChanged = new PlyerInfoChangedEvent();
+    public TopRankEvent onTopRank = new TopRankEvent();
+    public FriendNewsEvent onFriendNews = new FriendNewsEvent();
+    public EmojiDataChangedEvent onEmojiData = new EmojiDataChangedEvent();
+    public VehicleDataChangedEvent onVehicleDataChanged = new VehicleDataChangedEvent();
+    public MedalDataChangedEvent onMedalData = new MedalDataChangedEvent();
+    public TeamInfoEvent onTeamInfoChanged = new TeamInfoEvent();
+    public RefuseTeamEvent onRefuseTeam = new RefuseTeamEvent();
+    public TeamChatEvent onTeamChat = new TeamChatEvent();
+    public TeamMatchEvent onTeamMatch = new TeamMatchEvent();
+    public MatchErrorEvent onMatchError = new MatchErrorEvent();
+    public BoxEvent onBoxEvent = new BoxEvent();
+    public NewMedalEvent onNewMedalEvent = new NewMedalEvent();
+    public RankAwardEvent onRankAwardEvent = new RankAwardEvent();
+    public WingmanDataEvent onWingmanDataEvent = new WingmanDataEvent();
     public int LastLevel
     {
         get { return lastLevel; }
@@ -767,8 +763,8 @@ public class PlayerManager : Singleton<PlayerManager> {
                     // The game is paused only while the own aircraft is between Flying and Dead.
                     // invitedInPVE still marks that an invite arrived during battle.
                     if (Aircraft.Self != null
-                        && Aircraft.Self.State >= AircraftState.Flying
-                        && Aircraft.Self.State < AircraftState.Dead)
+                        && Aircraft.Self.State >= BattleState.Fly
+                        && Aircraft.Self.State < BattleState.Die)
                     {
                         GameMain.OnPauseGame();
                     }
@@ -911,8 +907,8 @@ public class PlayerManager : Singleton<PlayerManager> {
     /// </summary>
     void OnNtfPostHint(NtfPostHint ntf)
     {
-        UMC.PlayerPrefData.NewPost = "1";
-        UMC.PlayerPrefData.ServiceHint = "1";
+        PlayerPrefData.NewPost = "1";
+        PlayerPrefData.ServiceHint = "1";
     }
 
     /// <summary>

@@ -3,10 +3,6 @@
 using Protocols;
 using UnityEngine;
 using DG.Tweening;
-using Network;
-using Common;
-using WaitForSeconds = Common.WaitForSeconds;
-using WaitForSecondsRealtimeAlways = Common.WaitForSecondsRealtimeAlways;
 
 public class Player_InitData {
     public AircraftConfig config;

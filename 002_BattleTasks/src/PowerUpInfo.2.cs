@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PowerUpInfo
+public partial class PowerUpInfo
 {
     /// <summary>
     /// Starts at 1; 0 means none.
@@ -8,8 +8,6 @@ public class PowerUpInfo
     public int guid;            //The global id in the game
     public string ID;           //道具中的能力ID
     public bool eaten;          //the flag of 是否吃到
-    public GameObject gameObject;
-    public string name;
     public int count;
     /// <summary>
     /// Server time at which an eaten item reappears.

@@ -3,13 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Plain data holder for one power-up; its fields carry no checks or defaults.
 /// </summary>
-public class PowerUpInfo
+public partial class PowerUpInfo
 {
-    public int guid;
-    public string ID;
-    public int count;
-    public long spawnTime;
-    public bool eaten;
     /// <summary>
     /// Scene object showing this power-up; null until one is assigned.
     /// </summary>

@@ -4,11 +4,10 @@ using SharpServer;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnitySocketClient;
 
 /// <summary>
 /// Sign-up popup. Each field clears its own error label while typing and checks its value when
-/// editing ends, and server replies from LoginManager write their error next to the matching field.
+/// editing ends, and server replies from ServerConnectManager write their error next to the matching field.
 /// </summary>
 public class RegisterPopup : UIControllerBase
 {
@@ -66,14 +65,14 @@ public class RegisterPopup : UIControllerBase
     public override void Show()
     {
         base.Show();
-        // These listeners are on the shared LoginManager singleton. Each one added here must be
+        // These listeners are on the shared ServerConnectManager singleton. Each one added here must be
         // removed in Hide, or reopening the popup will stack duplicate handlers that fire once per
         // stacked copy.
-        SingletonTemplate<LoginManager>.Instance.OnAccountError.AddListener(GetRegisterErrorCode);
-        SingletonTemplate<LoginManager>.Instance.regularity_error.AddListener(HandlePreAccountUpgrade);
-        SingletonTemplate<LoginManager>.Instance.revelation_error.AddListener(HandlePreRegister);
-        SingletonTemplate<LoginManager>.Instance.onHandleUpgrade.AddListener(HandleAccountUpgrade);
-        SingletonTemplate<LoginManager>.Instance.OnVerifyCodeError.AddListener(HandleVerifyCodeError);
+        SingletonTemplate<ServerConnectManager>.Instance.OnAccountEvent.AddListener(GetRegisterErrorCode);
+        SingletonTemplate<ServerConnectManager>.Instance.OnUpgradeEvent.AddListener(HandlePreAccountUpgrade);
+        SingletonTemplate<ServerConnectManager>.Instance.OnRegisterEvent.AddListener(HandlePreRegister);
+        SingletonTemplate<ServerConnectManager>.Instance.OnAccountUpgradeEvent.AddListener(HandleAccountUpgrade);
+        SingletonTemplate<ServerConnectManager>.Instance.OnVerifyCodeEvent.AddListener(HandleVerifyCodeError);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -82,11 +81,11 @@ public class RegisterPopup : UIControllerBase
         base.Hide();
         // This removes the same five events that Show subscribes. Keep the two lists in step when
         // adding or removing an event.
-        SingletonTemplate<LoginManager>.Instance.OnAccountError.RemoveListener(GetRegisterErrorCode);
-        SingletonTemplate<LoginManager>.Instance.onHandleUpgrade.RemoveListener(HandleAccountUpgrade);
-        SingletonTemplate<LoginManager>.Instance.regularity_error.RemoveListener(HandlePreAccountUpgrade);
-        SingletonTemplate<LoginManager>.Instance.revelation_error.RemoveListener(HandlePreRegister);
-        SingletonTemplate<LoginManager>.Instance.OnVerifyCodeError.RemoveListener(HandleVerifyCodeError);
+        SingletonTemplate<ServerConnectManager>.Instance.OnAccountEvent.RemoveListener(GetRegisterErrorCode);
+        SingletonTemplate<ServerConnectManager>.Instance.OnAccountUpgradeEvent.RemoveListener(HandleAccountUpgrade);
+        SingletonTemplate<ServerConnectManager>.Instance.OnUpgradeEvent.RemoveListener(HandlePreAccountUpgrade);
+        SingletonTemplate<ServerConnectManager>.Instance.OnRegisterEvent.RemoveListener(HandlePreRegister);
+        SingletonTemplate<ServerConnectManager>.Instance.OnVerifyCodeEvent.RemoveListener(HandleVerifyCodeError);
         // Inputs are reset on every hide, so the popup always reopens empty.
         ClearInputs();
     }
@@ -138,18 +137,16 @@ public class RegisterPopup : UIControllerBase
         string password = pw_Enter.text;
         AccountType type = AccountType.Normal;
         string emailPassword = email_Pw_Enter.text;
-        string email = email_Enter.text;
-        string affiliateId = affiliate_Enter.text;
 
-        // platform_uid is only assigned in GetInfo. Until GetInfo runs it is null, so the Normal
-        // property branch is taken.
+        // platform_uid is only assigned in GetInfo. Until GetInfo runs it is null, so the plain
+        // register-and-login branch is taken; the platform branch registers and upgrades the guest account.
         if (platform_uid == Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(85222))
         {
-            SingletonTemplate<LoginManager>.Instance.RegisterAccount(nickname, account, password, type, LoginManager.Property.Platform, default(TemplateEnum), emailPassword, email, affiliateId);
+            SingletonTemplate<ServerConnectManager>.Instance.Login(PlayerPrefData.Ip, account, password, type, ServerConnectManager.GameQuickLogin.RegisterUpgrade, default(TemplateEnum), string.Empty, nickname, emailPassword);
         }
         else
         {
-            SingletonTemplate<LoginManager>.Instance.RegisterAccount(nickname, account, password, type, LoginManager.Property.Normal, default(TemplateEnum), emailPassword, email, affiliateId);
+            SingletonTemplate<ServerConnectManager>.Instance.Login(PlayerPrefData.Ip, account, password, type, ServerConnectManager.GameQuickLogin.FillAccountRegister, default(TemplateEnum), string.Empty, nickname, emailPassword);
         }
     }
 
@@ -253,7 +250,7 @@ public class RegisterPopup : UIControllerBase
     {
         // The error set here stays until the next keystroke, because OnUidChanged clears the label
         // on every change.
-        if (!SingletonTemplate<LoginManager>.Instance.CheckID(a))
+        if (!SingletonTemplate<ServerConnectManager>.Instance.CheckaccountFormat(a))
         {
             uid_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(83878);
         }
@@ -274,7 +271,7 @@ public class RegisterPopup : UIControllerBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnPasswordEndEdit(string a)
     {
-        if (!SingletonTemplate<LoginManager>.Instance.RegularityCheckPassWord(a))
+        if (!SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(a))
         {
             pw_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(74754);
         }
@@ -306,7 +303,7 @@ public class RegisterPopup : UIControllerBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnEmailEndEdit(string a)
     {
-        if (!SingletonTemplate<InputValidator>.Instance.CheckEmail(a))
+        if (!SingletonTemplate<ServerConnectManager>.Instance.CheckEmail(a))
         {
             email_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(85298);
         }
@@ -321,7 +318,7 @@ public class RegisterPopup : UIControllerBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnEmailPasswordEndEdit(string a)
     {
-        if (!SingletonTemplate<InputValidator>.Instance.RegularityPasswordDetected(a))
+        if (!SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(a))
         {
             email_Pw_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(85318);
         }
@@ -336,14 +333,14 @@ public class RegisterPopup : UIControllerBase
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private void OnSubmitClick()
     {
-        bool checkAccount = SingletonTemplate<LoginManager>.Instance.CheckID(uid_Enter.text);
-        bool checkPassWord = SingletonTemplate<LoginManager>.Instance.RegularityCheckPassWord(pw_Enter.text);
+        bool checkAccount = SingletonTemplate<ServerConnectManager>.Instance.CheckaccountFormat(uid_Enter.text);
+        bool checkPassWord = SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(pw_Enter.text);
         // All three results are computed before branching, so every failing field gets its message
         // in one click rather than only the first failure.
         bool samePassWord = pw_Enter.text == check_pw_Enter.text;
 
-        // Only the ID, password and confirmation are checked before sending. The e-mail fields and
-        // affiliate code go to the server as typed.
+        // Only the ID, password and confirmation are checked before sending. The e-mail password goes
+        // to the server as typed, as the verification code; the register request has no e-mail or affiliate field.
         if (checkAccount && checkPassWord && samePassWord)
         {
             SendRegister();
@@ -372,7 +369,7 @@ public class RegisterPopup : UIControllerBase
     {
         // This path checks only the ID. It does not validate the password or compare the
         // confirmation.
-        if (!SingletonTemplate<LoginManager>.Instance.CheckID(uid_Enter.text))
+        if (!SingletonTemplate<ServerConnectManager>.Instance.CheckaccountFormat(uid_Enter.text))
         {
             uid_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(83878);
         }
@@ -380,7 +377,7 @@ public class RegisterPopup : UIControllerBase
         {
             // This sends with the Direct property and empty e-mail, e-mail password and affiliate
             // values, so those fields are ignored on this button.
-            SingletonTemplate<LoginManager>.Instance.RegisterAccount(this.nickname, uid_Enter.text, pw_Enter.text, AccountType.Normal, LoginManager.Property.Direct, default(TemplateEnum), string.Empty, string.Empty, string.Empty);
+            SingletonTemplate<ServerConnectManager>.Instance.Login(PlayerPrefData.Ip, uid_Enter.text, pw_Enter.text, AccountType.Normal, ServerConnectManager.GameQuickLogin.FillAccountRegister, default(TemplateEnum), string.Empty, this.nickname, string.Empty);
         }
         GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
     }

@@ -6,7 +6,7 @@ using SharpServer;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
-internal class ServerConnectManager : SingletonTemplate<ServerConnectManager>
+public class ServerConnectManager : SingletonTemplate<ServerConnectManager>
 {
     //快速登录
     public enum GameQuickLogin
@@ -69,18 +69,18 @@ internal class ServerConnectManager : SingletonTemplate<ServerConnectManager>
 
     #endregion
 
-    public AccountEvent OnAccountEvent;
-    public AckPreRegisterEvent OnRegisterEvent;
-    public LoginEvent OnLoginEvent;
-    public PreLoginEvent OnPreLoginEvent;
-    public ChangePasswordEvent OnChangePasswordEvent;
-    public VerificationErrorEvent OnVerificationErrorEvent;
-    public VerifyCodeEvent OnVerifyCodeEvent;
-    public Upgrade OnUpgradeEvent;
-    public AccountUpgrade OnAccountUpgradeEvent;
+    public AccountEvent OnAccountEvent = new AccountEvent();
+    public AckPreRegisterEvent OnRegisterEvent = new AckPreRegisterEvent();
+    public LoginEvent OnLoginEvent = new LoginEvent();
+    public PreLoginEvent OnPreLoginEvent = new PreLoginEvent();
+    public ChangePasswordEvent OnChangePasswordEvent = new ChangePasswordEvent();
+    public VerificationErrorEvent OnVerificationErrorEvent = new VerificationErrorEvent();
+    public VerifyCodeEvent OnVerifyCodeEvent = new VerifyCodeEvent();
+    public Upgrade OnUpgradeEvent = new Upgrade();
+    public AccountUpgrade OnAccountUpgradeEvent = new AccountUpgrade();
 
-    public SocketStateEvent OnSocketStateEvent;
-    public PingStateEvent OnPingStateEvent;
+    public SocketStateEvent OnSocketStateEvent = new SocketStateEvent();
+    public PingStateEvent OnPingStateEvent = new PingStateEvent();
 
     private GameQuickLogin mQuickLogin;
     private TemplateEnum mTemplate;
@@ -120,7 +120,22 @@ internal class ServerConnectManager : SingletonTemplate<ServerConnectManager>
             mPeer.Close(true);
         }
         UIManager.ShowUI(UIInfo.UILockPanel,true);
-        mClient.Connect(wanIp, 20010, 3, 3.0f);
+        int port;
+        string host = SplitAddress(wanIp, 20010, out port);
+        mClient.Connect(host, port, 3, 3.0f);
+    }
+
+    // The login address setting is "[scheme://]host[:port]"; the port defaults to the login server's.
+    public static string SplitAddress(string address, int defaultPort, out int port)
+    {
+        string host = address.Contains("://") ? address.Substring(address.IndexOf("://") + 3) : address;
+        int colon = host.LastIndexOf(':');
+        if (colon >= 0 && int.TryParse(host.Substring(colon + 1).TrimEnd('/'), out port))
+        {
+            return host.Substring(0, colon);
+        }
+        port = defaultPort;
+        return host.TrimEnd('/');
     }
 
     //登录（登录 注册 游客升级 获取验证码 设置密码）
@@ -650,6 +665,12 @@ internal class ServerConnectManager : SingletonTemplate<ServerConnectManager>
     {
         Regex stringPattern = new Regex(@"^([a-z]+[A-Z]+[0-9]*[_.])");
         return stringPattern.IsMatch(item);
+    }
+
+    //邮箱是否合法
+    public bool CheckEmail(string email)
+    {
+        return Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
     }
 
     //账号是否合法

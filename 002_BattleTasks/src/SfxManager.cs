@@ -17,6 +17,14 @@ public class SfxManager
         get { return ownerWeapons; }
     }
 
+    public SfxManager(Unit actor)
+    {
+        o_actor = actor;
+        dicSkills = new Dictionary<int, GameObject>();
+        dicWingPlanes = new Dictionary<int, WingPlane>();
+        ownerWeapons = new List<FXBase>();
+    }
+
     public void PlayLocalSkill(string skillID, List<Entity> skillTargets, WingPlane wingplane = null)
     {
         // Local and AI players count indices upward from zero, while other actors count downward,

@@ -12,17 +12,17 @@ public partial class ShopPanel : UIControllerBase
 {
     private void RegisterListeners()
     {
-        dvwm0sH4ZxL.onValueChanged.AddListener(SWom05vY5c5);
-        nTMm0jc5lmw.onValueChanged.AddListener(D1nm02w98pl);
-        m4Nm0I3whlK.onValueChanged.AddListener(b1bm0HyHYfn);
-        w1Um09vwoQm.onValueChanged.AddListener(pYqm0dm35Yh);
-        lccmUHJeyXc.GetComponent<Button>().onClick.AddListener(Quvm0g8BAtT);
-        lDimUvZ5one.onClick.AddListener(FpDm0vFXdnh);
-        wQxmUmtSUty.onClick.AddListener(Y5Fm0f3OG7P);
-        TKWmULk4PrE.onClick.AddListener(d3Mm0e8HvJ8);
-        YpgmUFDjKJv.onClick.AddListener(K4Tm0AK2qTB);
-        mG0mUPkBYGF.onClick.AddListener(W8Nm0oXeePA);
-        jhTmU3R5f2U.onClick.AddListener(i3Jm0cX1H8H);
+        m_ToggleTab0.onValueChanged.AddListener(OnAircraftToggleChanged);
+        m_ToggleTab1.onValueChanged.AddListener(OnWingmanToggleChanged);
+        m_ToggleTab2.onValueChanged.AddListener(OnDIYToggleChanged);
+        m_ToggleTab3.onValueChanged.AddListener(OnRechargeToggleChanged);
+        lccmUHJeyXc.GetComponent<Button>().onClick.AddListener(GoldButton);
+        lDimUvZ5one.onClick.AddListener(DiamondButton);
+        wQxmUmtSUty.onClick.AddListener(LotteryButton);
+        TKWmULk4PrE.onClick.AddListener(OpenExchangeButton);
+        YpgmUFDjKJv.onClick.AddListener(VipButton);
+        mG0mUPkBYGF.onClick.AddListener(OpenDiamondsButton);
+        jhTmU3R5f2U.onClick.AddListener(CloseVipButton);
     }
 
     /// <summary>
@@ -148,6 +148,9 @@ public partial class ShopPanel : UIControllerBase
     /// <summary>
     /// 所赠界面领取的所有物品展示
     /// </summary>
+#if OTHER_PROGRAM
+    // Written against another program's award API (GlobalData.ShowAward, AwardLabel,
+    // AckGetAward.awardList/totalDiamond/totalGold); nothing calls it. Left out.
     private void GetAwardAnimation()
     {
         // Snapshot of vehicles taken before the request, keyed by id with the first entry kept for
@@ -175,6 +178,7 @@ public partial class ShopPanel : UIControllerBase
             
         }, 5f);
     }
+#endif
 
 
     IEnumerator AwardGirlFlyToCar()
@@ -184,13 +188,18 @@ public partial class ShopPanel : UIControllerBase
 
     private IEnumerator AwardGirlFlyToCar(RepeatedField<AwardItem> awardItemList,int diamond,int gold, Dictionary<String, VehicleData> dictionaryVehicle)
     {
-        yield break;
+        // The award view reads what was won from the panel.
+        this.awardItemList = awardItemList;
+        this.diamond = diamond;
+        this.gold = gold;
+        this.dictionaryVehicle = dictionaryVehicle;
+        yield return ShowAwardInfo();
     }
 
     public override void Show()
     {
         base.Show();
-        Utility.PanelTitleAnimation(l6YmUWNRXWY, PBJmSMsvbW5, true);
+        Utility.PanelTitleAnimation(m_TranPanelRect, m_PanelRectPosY, true);
         if (PlayerPrefData.NewBox == "1")
         {
             FIJm0xjlFbA.gameObject.SetActive(true);
@@ -199,7 +208,7 @@ public partial class ShopPanel : UIControllerBase
         {
             FIJm0xjlFbA.gameObject.SetActive(false);
         }
-        HmEm0ZNXyjj();
+        RefreshData();
 
         // Setting isOn false then true makes onValueChanged fire even when the toggle was already
         // on, so the tab content is rebuilt on every Show.
@@ -210,22 +219,22 @@ public partial class ShopPanel : UIControllerBase
         }
         else
         {
-            dvwm0sH4ZxL.GetComponent<Toggle>().isOn = false;
-            dvwm0sH4ZxL.GetComponent<Toggle>().isOn = true;
+            m_ToggleTab0.GetComponent<Toggle>().isOn = false;
+            m_ToggleTab0.GetComponent<Toggle>().isOn = true;
         }
 
         // Listeners added here are removed in Hide; keeping Show and Hide paired stops handlers
         // piling up across repeated opens.
-        Singleton<PlayerManager>.Instance.onEmojiData.AddListener(mFdm0FrIByv);
-        Singleton<PlayerManager>.Instance.onWingmanDataEvent.AddListener(KqEm0QKgSQI);
+        Singleton<PlayerManager>.Instance.onEmojiData.AddListener(RefreshData);
+        Singleton<PlayerManager>.Instance.onWingmanDataEvent.AddListener(Refresh131);
     }
 
     public override void Hide()
     {
         base.Hide();
-        Utility.PanelTitleAnimation(l6YmUWNRXWY, -32, false);
-        Singleton<PlayerManager>.Instance.onEmojiData.RemoveListener(mFdm0FrIByv);
-        Singleton<PlayerManager>.Instance.onWingmanDataEvent.RemoveListener(KqEm0QKgSQI);
+        Utility.PanelTitleAnimation(m_TranPanelRect, -32, false);
+        Singleton<PlayerManager>.Instance.onEmojiData.RemoveListener(RefreshData);
+        Singleton<PlayerManager>.Instance.onWingmanDataEvent.RemoveListener(Refresh131);
     }
 
     public override void UpdateChild()
@@ -233,12 +242,12 @@ public partial class ShopPanel : UIControllerBase
         base.UpdateChild();
         // Counts each positive timer down by frame time and refreshes after every change; timers
         // at zero or below are left alone.
-        for (int i = 0; i < PAGmUyF1RXX.Count; i++)
+        for (int i = 0; i < PermanentTime.Count; i++)
         {
-            if (PAGmUyF1RXX[i] > 0)
+            if (PermanentTime[i] > 0)
             {
-                PAGmUyF1RXX[i] -= Time.deltaTime;
-                UUpm0t3XXZg();
+                PermanentTime[i] -= Time.deltaTime;
+                RefreshWingMan();
             }
         }
     }
@@ -252,13 +261,13 @@ public partial class ShopPanel : UIControllerBase
     private void SetAnim()
     {
         // Resumes every animator at normal speed and restarts all listed effects.
-        for (int i = 0; i < n8wmSSUc76J.Length; i++)
+        for (int i = 0; i < m_EffectAnimators.Length; i++)
         {
-            n8wmSSUc76J[i].speed = 1;
+            m_EffectAnimators[i].speed = 1;
         }
-        for (int j = 0; j < F3nmSJnNqcK.Length; j++)
+        for (int j = 0; j < m_EffectParticles.Length; j++)
         {
-            F3nmSJnNqcK[j].Play();
+            m_EffectParticles[j].Play();
         }
     }
 }

@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngineExt;
-using UnityUtility;
 using Random = UnityEngine.Random;
 
 public partial class ShopPanel : UIControllerBase {
@@ -24,37 +23,37 @@ public partial class ShopPanel : UIControllerBase {
     private void RefreshAircraftList() {
         // Aircraft entries are styled only while the shop shows its own list (None). Any other
         // jump panel leaves them as they are.
-        if (hXfmUD9k72y != PanelIndex.None)
+        if (m_PanelIndex != PanelIndex.None)
         {
             return;
         }
         //租赁时间
-        for (int i = 0; i < kPYmUYarnCQ.Count; i++)
+        for (int i = 0; i < m_AircraftShops.Count; i++)
         {
             // The rent state is matched by comparing text with the localized strings: 14 is the
             // permanent text and 15 the expired or not-owned text. If two of these localized
             // strings were equal, the branches would mix.
-            if (RentTime(kPYmUYarnCQ[i])==StringManager.GetString(14))
+            if (RentTime(m_AircraftShops[i])==StringManager.GetString(14))
             {
-                zcMmUZBKyOn[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(false);
-                zcMmUZBKyOn[i].transform.Find("effect/effect1").GetComponent<Image>().enabled=true;
-                zcMmUZBKyOn[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled=true;
-                zcMmUZBKyOn[i].transform.Find("MarkNew/Text").GetComponent<Text>().text=RentTime(kPYmUYarnCQ[i]);
+                m_EmojiItems[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(false);
+                m_EmojiItems[i].transform.Find("effect/effect1").GetComponent<Image>().enabled=true;
+                m_EmojiItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled=true;
+                m_EmojiItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().text=RentTime(m_AircraftShops[i]);
                 continue;
             }
-            if (RentTime(kPYmUYarnCQ[i])==StringManager.GetString(15))
+            if (RentTime(m_AircraftShops[i])==StringManager.GetString(15))
             {
-                zcMmUZBKyOn[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(true);
-                zcMmUZBKyOn[i].transform.Find("effect/effect1").GetComponent<Image>().enabled=false;
-                zcMmUZBKyOn[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled=false;
+                m_EmojiItems[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(true);
+                m_EmojiItems[i].transform.Find("effect/effect1").GetComponent<Image>().enabled=false;
+                m_EmojiItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled=false;
                 continue;
             }
             // The entry still has time left. Its remaining-time text is shown in the mark, like
             // the permanent case.
-            zcMmUZBKyOn[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(false);
-            zcMmUZBKyOn[i].transform.Find("effect/effect1").GetComponent<Image>().enabled=true;
-            zcMmUZBKyOn[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled=true;
-            zcMmUZBKyOn[i].transform.Find("MarkNew/Text").GetComponent<Text>().text=RentTime(kPYmUYarnCQ[i]);
+            m_EmojiItems[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(false);
+            m_EmojiItems[i].transform.Find("effect/effect1").GetComponent<Image>().enabled=true;
+            m_EmojiItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled=true;
+            m_EmojiItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().text=RentTime(m_AircraftShops[i]);
         }
     }
 
@@ -63,39 +62,39 @@ public partial class ShopPanel : UIControllerBase {
     /// it is None.
     /// </summary>
     private void RefreshAirCraftInfo(PanelIndex jumpPanel) {
-        hXfmUD9k72y = jumpPanel;
+        m_PanelIndex = jumpPanel;
         lccmUHJeyXc.gameObject.SetActive(false);
         hxSmUcO6eDU.alpha = 0;
         if (jumpPanel == PanelIndex.None)
         {
             //刷新飞机
-            for (int i = 0; i < kPYmUYarnCQ.Count; i++) {
-                RefreshBag(kPYmUYarnCQ[i], zcMmUZBKyOn[i], ItemType.Aircraft);
+            for (int i = 0; i < m_AircraftShops.Count; i++) {
+                RefreshBag(m_AircraftShops[i], m_EmojiItems[i], ItemType.Aircraft);
             }
             RefreshAircraftList();
             return;
         }
         if (jumpPanel == PanelIndex.DIY)
         {
-            for (int i = 0; i < Lp6mUkpVkNc.Count; i++)
+            for (int i = 0; i < m_WingmanShops.Count; i++)
             {
                 // A wingman in this set is shown as permanent (string 14) and marked as free to
                 // use. Any other wingman shows the time title and no mark.
-                if (!vxCmUNSUcCk.Contains(Lp6mUkpVkNc[i].ItemID))
+                if (!m_HasOwnPrefents.Contains(m_WingmanShops[i].ItemID))
                 {
                     //不含
-                    skMmU5IPHvh[i].transform.Find("effect/effect1").GetComponent<Image>().enabled=false;
-                    skMmU5IPHvh[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled=false;
-                    skMmU5IPHvh[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(true);
-                    RefreshBag(Lp6mUkpVkNc[i], skMmU5IPHvh[i], ItemType.Wingman);
+                    m_PackItems[i].transform.Find("effect/effect1").GetComponent<Image>().enabled=false;
+                    m_PackItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled=false;
+                    m_PackItems[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(true);
+                    RefreshBag(m_WingmanShops[i], m_PackItems[i], ItemType.Wingman);
                     continue;
                 }
 
-                skMmU5IPHvh[i].transform.Find("effect/effect1").GetComponent<Image>().enabled=true;
-                skMmU5IPHvh[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled=true;
-                skMmU5IPHvh[i].transform.Find("MarkNew/Text").GetComponent<Text>().text=StringManager.GetString(14);
-                skMmU5IPHvh[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(false);
-                RefreshBag(Lp6mUkpVkNc[i], skMmU5IPHvh[i], ItemType.Wingman);
+                m_PackItems[i].transform.Find("effect/effect1").GetComponent<Image>().enabled=true;
+                m_PackItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled=true;
+                m_PackItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().text=StringManager.GetString(14);
+                m_PackItems[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(false);
+                RefreshBag(m_WingmanShops[i], m_PackItems[i], ItemType.Wingman);
             }
         }
     }
@@ -138,13 +137,13 @@ public partial class ShopPanel : UIControllerBase {
         {
             //第二条price
             bag.transform.Find("Price/diamond/price").GetComponent<Text>().text = price[1];
-            bag.transform.Find("Price/diamond/icon").GetComponent<Image>().overrideSprite = ftfmUuWXA2D;
+            bag.transform.Find("Price/diamond/icon").GetComponent<Image>().overrideSprite = m_SpriteDiamond;
         }
         // 如果是金币
         else if (config.Price[0] == 'G')
         {
             bag.transform.Find("Price/diamond/price").GetComponent<Text>().text = price[0];
-            bag.transform.Find("Price/diamond/icon").GetComponent<Image>().overrideSprite = YUBmUrARiUj;
+            bag.transform.Find("Price/diamond/icon").GetComponent<Image>().overrideSprite = m_SpriteGold;
         }
         //头像
         Sprite sprite = AtlasManager.LoadSprite(config.Icon);
@@ -157,26 +156,29 @@ public partial class ShopPanel : UIControllerBase {
         {
             bag.transform.Find("Button").GetComponent<Button>().onClick.AddListener(() =>
             {
-                AudioManager.PlaySound(1004);
-                ShowDetail(config);
+                GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
+                InitLocalConfigItem(config);
             });
         }
         else if (itemType == ItemType.Wingman)
         {
             bag.transform.Find("Button").GetComponent<Button>().onClick.AddListener(() =>
             {
+#if OTHER_PROGRAM
+                // Another program's item dialog (UIManager.OpenDialog, ItemDetailDialog); left out.
                 ItemDetailDialog dialog = UIManager.OpenDialog<ItemDetailDialog>(PanelIndex.ItemDetailDialog);
                 dialog.InitView(BuyConfirm, (ItemType)config.ItemType, config.ItemID);
-                AudioManager.PlaySound(1004);
-                ShowDetail(config);
+#endif
+                GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
+                InitLocalConfigItem(config);
             });
         }
         else if (itemType == ItemType.Skin)
         {
             bag.transform.Find("Button").GetComponent<Button>().onClick.AddListener(() =>
             {
-                AudioManager.PlaySound(1004);
-                ShowDetail(config);
+                GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
+                InitLocalConfigItem(config);
             });
         }
     }
@@ -190,9 +192,9 @@ public partial class ShopPanel : UIControllerBase {
     {
         int index = -1;
         string result = string.Empty;
-        for (int i = 0; i < vG6mUIjoyIW.Count; i++)
+        for (int i = 0; i < m_VehicleExclusion.Count; i++)
         {
-            if (vG6mUIjoyIW[i] == config.ItemID)
+            if (m_VehicleExclusion[i] == config.ItemID)
             {
                 index = i;
                 break;
@@ -208,11 +210,11 @@ public partial class ShopPanel : UIControllerBase {
 
         // The GlobalData.perpetual value is checked before the <= 0 test, so the permanent case is
         // caught even if that value is zero or negative.
-        if (GlobalData.perpetual == PAGmUyF1RXX[index])
+        if (GlobalData.perpetual == PermanentTime[index])
         {
             result = StringManager.GetString(14);
         }
-        else if (PAGmUyF1RXX[index] <= 0)
+        else if (PermanentTime[index] <= 0)
         {
             result = StringManager.GetString(15);
         }
@@ -220,14 +222,17 @@ public partial class ShopPanel : UIControllerBase {
         {
             // Positive remaining time is cast to long for GetTimeStr and placed into the format
             // string 16.
-            result = string.Format(StringManager.GetString(16), Utility.GetTimeStr((long)PAGmUyF1RXX[index]));
+            result = string.Format(StringManager.GetString(16), Utility.GetTimeStr((long)PermanentTime[index]));
         }
         return result;
     }
 
     private void Refresh131(Protocols.NtfWingmanList msg)
     {
+#if OTHER_PROGRAM
+        // Another program's wingman notice (NtfWingmanList.AircraftID); left out.
         GlobalData.actingAircraftID = msg.AircraftID;
+#endif
         RefreshAircraftList();
     }
     
@@ -239,20 +244,20 @@ public partial class ShopPanel : UIControllerBase {
     {
         // Rebuilds the wingman state before the free-to-use markers below are restyled. Unlike the
         // DIY path, it does not refresh the name, price or click action.
-        HmEm0ZNXyjj();
-        for (int i = 0; i < Lp6mUkpVkNc.Count; i++) {
-            if (vxCmUNSUcCk.Contains(Lp6mUkpVkNc[i].ItemID))
+        RefreshData();
+        for (int i = 0; i < m_WingmanShops.Count; i++) {
+            if (m_HasOwnPrefents.Contains(m_WingmanShops[i].ItemID))
             {
-                skMmU5IPHvh[i].transform.Find("effect/effect1").GetComponent<Image>().enabled = true;
-                skMmU5IPHvh[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(false);
-                skMmU5IPHvh[i].transform.Find("MarkNew/Text").GetComponent<Text>().text = StringManager.GetString(14);
-                skMmU5IPHvh[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled = true;
+                m_PackItems[i].transform.Find("effect/effect1").GetComponent<Image>().enabled = true;
+                m_PackItems[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(false);
+                m_PackItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().text = StringManager.GetString(14);
+                m_PackItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled = true;
             }
             else
             {
-                skMmU5IPHvh[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(true);
-                skMmU5IPHvh[i].transform.Find("effect/effect1").GetComponent<Image>().enabled = false;
-                skMmU5IPHvh[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled = false;
+                m_PackItems[i].transform.Find("Imageliu/TimeTitle").gameObject.SetActive(true);
+                m_PackItems[i].transform.Find("effect/effect1").GetComponent<Image>().enabled = false;
+                m_PackItems[i].transform.Find("MarkNew/Text").GetComponent<Text>().enabled = false;
             }
         }
     }

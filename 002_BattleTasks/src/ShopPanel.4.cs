@@ -74,9 +74,9 @@ public partial class ShopPanel : UIControllerBase {
             else
             {
                 t_str = StringManager.GetString("str_95406");
-                t_action = OnGoldShortage;
+                t_action = GoldPanel;
             }
-            m_BuyPopupBtn.transform.Find("str_95482").GetComponent<Image>().overrideSprite = diamondSp;
+            m_BuyPopupBtn.transform.Find("str_95482").GetComponent<Image>().overrideSprite = m_SpriteDiamond;
             m_BuyPopupBtn.transform.Find("str_95502").GetComponent<Text>().text = t_price[0].ToString();
         }
         else if (t_config.Price[0] == 'D')
@@ -89,9 +89,9 @@ public partial class ShopPanel : UIControllerBase {
             else
             {
                 t_str = StringManager.GetString("str_95534");
-                t_action = OnDiamondShortage;
+                t_action = DiamondPanel;
             }
-            m_BuyPopupBtn.transform.Find("str_95482").GetComponent<Image>().overrideSprite = goldSp;
+            m_BuyPopupBtn.transform.Find("str_95482").GetComponent<Image>().overrideSprite = m_SpriteGold;
             m_BuyPopupBtn.transform.Find("str_95502").GetComponent<Text>().text = t_price[1].ToString();
         }
 
@@ -232,8 +232,8 @@ public partial class ShopPanel : UIControllerBase {
 
     private void OnAircraftToggleChanged(bool t_isOn)
     {
-        GlobalData.instance.shopTog = m_TogBtnAircraft;
-        var t_text = m_TogBtnAircraft.GetComponentInChildren<Text>();
+        GlobalData.instance.shopTog = m_ToggleTab0;
+        var t_text = m_ToggleTab0.GetComponentInChildren<Text>();
         // When a tab turns off, its label is only dimmed and shrunk. The tab that turns on shows
         // its own content.
         if (!t_isOn)
@@ -245,13 +245,13 @@ public partial class ShopPanel : UIControllerBase {
         ShowItem(t_isOn, !t_isOn, !t_isOn);
         SetText(t_text, 60);
         t_text.color = Color.white;
-        ShowPlanePanel(PanelIndex.Aircraft);
+        RefreshAirCraftInfo(PanelIndex.Aircraft);
     }
 
     private void OnWingmanToggleChanged(bool t_isOn)
     {
-        GlobalData.instance.shopTog = m_TogBtnWingman;
-        var t_text = m_TogBtnWingman.GetComponentInChildren<Text>();
+        GlobalData.instance.shopTog = m_ToggleTab1;
+        var t_text = m_ToggleTab1.GetComponentInChildren<Text>();
         if (!t_isOn)
         {
             t_text.color = new Color(1, 1, 1, 0.3f);
@@ -261,13 +261,13 @@ public partial class ShopPanel : UIControllerBase {
         ShowItem(!t_isOn, t_isOn, !t_isOn);
         SetText(t_text, 60);
         t_text.color = Color.white;
-        ShowPlanePanel(PanelIndex.Wingman);
+        RefreshAirCraftInfo(PanelIndex.Wingman);
     }
 
     private void OnDIYToggleChanged(bool t_isOn)
     {
-        GlobalData.instance.shopTog = m_TogBtnDIY;
-        var t_text = m_TogBtnDIY.GetComponentInChildren<Text>();
+        GlobalData.instance.shopTog = m_ToggleTab2;
+        var t_text = m_ToggleTab2.GetComponentInChildren<Text>();
         if (!t_isOn)
         {
             SetText(t_text, 42);
@@ -277,17 +277,17 @@ public partial class ShopPanel : UIControllerBase {
         ShowItem(!t_isOn, !t_isOn, t_isOn);
         t_text.color = Color.white;
         SetText(t_text, 60);
-        ShowPlanePanel(PanelIndex.DIY);
+        RefreshAirCraftInfo(PanelIndex.DIY);
     }
 
     private void OnRechargeToggleChanged(bool t_isOn)
     {
-        GlobalData.instance.shopTog = m_TogBtnRecharge;
+        GlobalData.instance.shopTog = m_ToggleTab3;
         // The pay list follows this toggle in both directions. Items are built only when the tab
         // turns on.
         m_PayItemListPanel.gameObject.SetActive(t_isOn);
         ShowItem(!t_isOn, !t_isOn, !t_isOn);
-        var t_text = m_TogBtnRecharge.GetComponentInChildren<Text>();
+        var t_text = m_ToggleTab3.GetComponentInChildren<Text>();
         if (!t_isOn)
         {
             SetText(t_text, 42);

@@ -42,7 +42,7 @@ public partial class ShopPanel : UIControllerBase
         YpgmUFDjKJv.enabled = false;
         O7umUhk9r7l.gameObject.SetActive(true);
         HypmU8mki2P.gameObject.SetActive(true);
-        GfUm0ClGgRX();
+        SetVehicleList();
         GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
     }
 
@@ -50,18 +50,18 @@ public partial class ShopPanel : UIControllerBase
     {
         E74mUKAvSLw.gameObject.SetActive(false);
         ShKmSEDTs5P.gameObject.SetActive(false);
-        T4Um03Jxl50(false);
+        SetTipsActive(false);
         GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
     }
 
     void OpenDiamondsButton()
     {
         // Unity's overloaded bool check is false for a destroyed object, so the preview is only
-        // hidden and T4Um03Jxl50 only called while it still exists.
+        // hidden and SetTipsActive only called while it still exists.
         if (ShKmSEDTs5P)
         {
             ShKmSEDTs5P.SetActive(false);
-            T4Um03Jxl50(false);
+            SetTipsActive(false);
         }
 
         CxbmU1sCsSV.gameObject.SetActive(false);
@@ -73,7 +73,7 @@ public partial class ShopPanel : UIControllerBase
         if (ShKmSEDTs5P)
         {
             ShKmSEDTs5P.SetActive(false);
-            T4Um03Jxl50(false);
+            SetTipsActive(false);
         }
 
         mrxmU6pHIWf.gameObject.SetActive(false);
@@ -148,10 +148,10 @@ public partial class ShopPanel : UIControllerBase
             panel.YpgmUFDjKJv.enabled = true;
             panel.E74mUKAvSLw.gameObject.SetActive(true);
             panel.TKWmULk4PrE.gameObject.SetActive(true);
-            panel.T4Um03Jxl50(true);
+            panel.SetTipsActive(true);
             // The coroutine runs on the panel, so destroying or deactivating the panel stops the
             // preview before its second step.
-            panel.StartCoroutine(panel.Aggm0Tu1cVq(panel.WWhmS7ZkBNU));
+            panel.StartCoroutine(panel.WaitToFly(panel.WWhmS7ZkBNU));
             panel.EMdmUbGIwCi.text = randItemConfig.Name;
             GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
         }
@@ -230,35 +230,35 @@ public partial class ShopPanel : UIControllerBase
             // one plain material everywhere and has its model animations switched on.
             if (id == Name.Ui.Selected)
             {
-                mainRenderer.material = panel.s1MmSq5h9yr;
+                mainRenderer.material = panel.m_Material0;
                 // Reading materials returns this renderer's own material instances, so copying
                 // properties into them leaves the shared source material unchanged.
                 for (int i = 0; i < modelRenderer.materials.Length; i++)
-                    modelRenderer.materials[i].CopyPropertiesFromMaterial(panel.s1MmSq5h9yr);
+                    modelRenderer.materials[i].CopyPropertiesFromMaterial(panel.m_Material0);
 
-                dayRenderer.material = panel.rKgmS0WqalK;
-                lightRenderer.material = panel.rKgmS0WqalK;
-                wholeRenderer.material = panel.rKgmS0WqalK;
-                normalLightRenderer.material = panel.rKgmS0WqalK;
-                eyesRenderer.material = panel.wVqmSUublCs;
-                stepRenderer.material = panel.wVqmSUublCs;
-                earsRenderer.material = panel.wVqmSUublCs;
-                backbeatRenderer.material = panel.wVqmSUublCs;
+                dayRenderer.material = panel.m_Material1;
+                lightRenderer.material = panel.m_Material1;
+                wholeRenderer.material = panel.m_Material1;
+                normalLightRenderer.material = panel.m_Material1;
+                eyesRenderer.material = panel.m_Material2;
+                stepRenderer.material = panel.m_Material2;
+                earsRenderer.material = panel.m_Material2;
+                backbeatRenderer.material = panel.m_Material2;
             }
             else
             {
-                mainRenderer.material = panel.XALmSPxUCRo;
+                mainRenderer.material = panel.m_Material3;
                 for (int i = 0; i < modelRenderer.materials.Length; i++)
-                    modelRenderer.materials[i].CopyPropertiesFromMaterial(panel.XALmSPxUCRo);
+                    modelRenderer.materials[i].CopyPropertiesFromMaterial(panel.m_Material3);
 
-                dayRenderer.material = panel.XALmSPxUCRo;
-                lightRenderer.material = panel.XALmSPxUCRo;
-                wholeRenderer.material = panel.XALmSPxUCRo;
-                normalLightRenderer.material = panel.XALmSPxUCRo;
-                eyesRenderer.material = panel.XALmSPxUCRo;
-                stepRenderer.material = panel.XALmSPxUCRo;
-                earsRenderer.material = panel.XALmSPxUCRo;
-                backbeatRenderer.material = panel.XALmSPxUCRo;
+                dayRenderer.material = panel.m_Material3;
+                lightRenderer.material = panel.m_Material3;
+                wholeRenderer.material = panel.m_Material3;
+                normalLightRenderer.material = panel.m_Material3;
+                eyesRenderer.material = panel.m_Material3;
+                stepRenderer.material = panel.m_Material3;
+                earsRenderer.material = panel.m_Material3;
+                backbeatRenderer.material = panel.m_Material3;
                 modelAnimator.enabled = true;
                 modelAnimation.enabled = true;
             }
@@ -272,11 +272,11 @@ public partial class ShopPanel : UIControllerBase
         {
             // Animator speed 0 freezes the pose rather than resetting it, so the preview stays on
             // its current frame.
-            for (int i = 0; i < panel.n8wmSSUc76J.Length; i++)
-                panel.n8wmSSUc76J[i].speed = 0f;
+            for (int i = 0; i < panel.m_EffectAnimators.Length; i++)
+                panel.m_EffectAnimators[i].speed = 0f;
 
-            for (int i = 0; i < panel.F3nmSJnNqcK.Length; i++)
-                panel.F3nmSJnNqcK[i].Stop();
+            for (int i = 0; i < panel.m_EffectParticles.Length; i++)
+                panel.m_EffectParticles[i].Stop();
 
             // Only the selected id has its model animations disabled after the wait; other ids
             // keep them running.
@@ -333,9 +333,9 @@ public partial class ShopPanel : UIControllerBase
                     // The reward widget is hidden before the award animation starts, and the shop
                     // refresh runs right after the coroutine is started, not after it finishes.
                     panel.TKWmULk4PrE.gameObject.SetActive(false);
-                    panel.StartCoroutine(panel.EOGm0Rpipbi(ack.award_list, ack.diamond, ack.gold, dictionaryVehicle));
+                    panel.StartCoroutine(panel.AwardGirlFlyToCar(ack.award_list, ack.diamond, ack.gold, dictionaryVehicle));
                     GameAnalytics.GetAward(ack.award_list);
-                    panel.qJ6m06nAhEL();
+                    panel.RefreshData();
                     break;
                 case ItemError.NotEnough:
                     Debug.LogError(Name.Ui.Log);

@@ -12,6 +12,10 @@ using System;
 
 public partial class ShopPanel : UIControllerBase
 {
+#if OTHER_PROGRAM
+    // OnMsgNotify, GetVehicleInfo and BuyVehicle were written against another program's shop
+    // (MessageNotify, GameMain.PlayerData, ConstDefine, NetWorkHelper, CS_* messages, vehicles with
+    // Id/Number); nothing here calls them. Left out.
     void OnMsgNotify(MessageNotify msg)
     {
         switch (msg.notify)
@@ -22,6 +26,7 @@ public partial class ShopPanel : UIControllerBase
                 break;
         }
     }
+#endif
     #region open box anim
     IEnumerator OpenBoxAnim()
     {
@@ -36,6 +41,7 @@ public partial class ShopPanel : UIControllerBase
         GameMain.PlaySound(GlobalVar.AudioId.OpenBox, false);
     }
     #endregion
+#if OTHER_PROGRAM
     IEnumerator GetVehicleInfo(Action<int> callback)
     {
         int diamond = 0;
@@ -303,4 +309,5 @@ public partial class ShopPanel : UIControllerBase
         }
     }
     #endregion
+#endif
 }

@@ -22,7 +22,7 @@ public partial class ShopPanel : UIControllerBase
         obj_awardPanel.SetActive(true);
         bool hasEmoji = false;
         int avatarIndex = -1;
-        List<string> avatarIds = ConfigManager.GetAvatarIds();
+        string[] avatarIds = ConfigManager.GetAvatarIds();
         // The loop below only calls Contains on this copy of the avatar id list.
         List<string> avatarIdList = new List<string>(avatarIds);
         ShopConfig shopInfo = null;
@@ -135,8 +135,8 @@ public partial class ShopPanel : UIControllerBase
                 AircraftConfig aircraftInfo = ConfigManager.GetAircraftConfig(shopInfo.ItemID);
                 txt_aircraftName.text = shopInfo.Name;
                 tra_skinInfo.transform.parent.gameObject.SetActive(false);
-                aircraft.Load(aircraftInfo.ID, 0, false, true);
-                aircraft.GetAircraftItems().SetPaint(aircraftInfo.ID, string.Empty, string.Empty);
+                m_AircraftPreview.Load(aircraftInfo.ID, 0, false, true);
+                m_AircraftPreview.GetAircraftItems().SetPaint(aircraftInfo.ID, string.Empty, string.Empty);
                 if (!string.IsNullOrEmpty(awardInfo.trialTime))
                 {
                     txt_skinTrialText.gameObject.SetActive(true);
@@ -185,8 +185,8 @@ public partial class ShopPanel : UIControllerBase
                 AircraftConfig aircraftInfo = ConfigManager.GetAircraftConfig(aircraftId);
                 txt_skinAircraftName.text = "((STR|awardNameLeft))" + aircraftInfo.ShowName + "((STR|awardNameRight))";
                 txt_skinName.text = shopInfo.Name;
-                aircraft.Load(aircraftInfo.ID, 0, false, true);
-                AircraftSkin aircraftItems = aircraft.GetAircraftItems();
+                m_AircraftPreview.Load(aircraftInfo.ID, 0, false, true);
+                AircraftSkin aircraftItems = m_AircraftPreview.GetAircraftItems();
                 aircraftItems.SetPaint(aircraftInfo.ID, skinId, string.Empty);
                 // DictionaryVehicle maps an aircraft id to an index in VehicleDataList. The skin
                 // can only be equipped when that vehicle exists and is usable.

@@ -118,6 +118,185 @@ public partial class ShopPanel : UIControllerBase
     private AircraftPreview m_AircraftPreview;
     private string m_SelectedName;
     private float m_PanelRectPosY;
+
+    // State the other parts keep under the obfuscator's names, typed as they use it.
+    // The shop button bar, its panels and the box (decree) view.
+    private Transform CA7m0ug7sPL, iwEmUa4uueA, jjIm0rxnF7j, lccmUHJeyXc, i8YmUexVKMn, lFymUn7ro2w, qhhm0NGKHbF, vEBm0O9npUe;
+    private Transform CxbmU1sCsSV, E74mUKAvSLw, HypmU8mki2P, O7umUhk9r7l, mrxmU6pHIWf, wK3m0whGEiP, FIJm0xjlFbA;
+    private Transform YDAmSlke2FS, zcDmUQyiUDT, oEjmS1fTGPB;
+    private Button TKWmULk4PrE, YpgmUFDjKJv, lDimUvZ5one, wQxmUmtSUty, mG0mUPkBYGF, jhTmU3R5f2U;
+    private Text EMdmUbGIwCi;
+    private CanvasGroup hxSmUcO6eDU;
+    private GameObject ShKmSEDTs5P, bNHm04bQaBF, vRmm0VV443o, pxNm0DKg7tl;
+    private List<GameObject> dvkmSmuGmYj = new List<GameObject>(), ctvmSnlUgS1 = new List<GameObject>();
+    // The box chosen for an award.
+    private string WWhmS7ZkBNU;
+    // Shop lists: aircraft and wingman configs and their cards, what the player owns, and the
+    // time left on each owned vehicle (GlobalData.perpetual for a permanent one).
+    private Transform m_AircraftItemDetail, m_AircraftShopPanel, m_PayItemListPanel;
+    private List<ShopConfig> m_AircraftShops = new List<ShopConfig>(), m_WingmanShops = new List<ShopConfig>();
+    private List<GameObject> m_EmojiItems = new List<GameObject>(), m_PackItems = new List<GameObject>(), m_EmojiIconCache = new List<GameObject>();
+    private List<string> m_VehicleExclusion = new List<string>(), m_HasOwnEmojis = new List<string>(), m_HasOwnPrefents = new List<string>(), vehicleWithSkinExclusion = new List<string>();
+    private List<float> PermanentTime = new List<float>();
+    private string[] m_EmojiIDs;
+    private GameObject m_EmojiCardView, m_ShopCardItem, m_ShopItem;
+    private Button m_BuyPopupBtn;
+    private Text m_BuyPopupDesText, m_BuyPopupCountText;
+    // The award view and what was won.
+    private GameObject obj_awardEffect, obj_awardPanel;
+    private Transform tra_awardTitle, tra_diamondEffect, tra_goldEffect, tra_emojiAward, tra_itemAward, tra_skinInfo;
+    private Text txt_aircraftName, txt_awardPriceText, txt_emojiDesc, txt_emojiName, txt_emojiPriceText, txt_skinAircraftName, txt_skinName, txt_skinTrialText;
+    private Image img_avatar, img_emojiAvatar, img_emojiIcon;
+    private Button btn_avatarBtn, btn_emojiAvatarBtn, btn_skinDetialEquip;
+    private Google.Protobuf.Collections.RepeatedField<AwardItem> awardItemList;
+    private int gold, diamond;
+    private Dictionary<string, VehicleData> dictionaryVehicle;
+
+    // Child names of the box card view, the selected card's id and the message for a box that
+    // cannot be paid.
+    private static class Name
+    {
+        public static class Ui
+        {
+            public const string Element = "Element";
+            public const string Extent = "Extent";
+            public const string Day = "Day";
+            public const string Light = "Light";
+            public const string Whole = "Whole";
+            public const string NormalLight = "NormalLight";
+            public const string Eyes = "Eyes";
+            public const string Step = "Step";
+            public const string Ears = "Ears";
+            public const string Backbeat = "Backbeat";
+            public const string Selected = "Selected";
+            public const string Log = "Not enough to open the box";
+        }
+    }
+
+    // Tab labels: 60 for the open tab, 42 for the others.
+    private void SetText(Text text, int fontSize)
+    {
+        text.fontSize = fontSize;
+    }
+
+    // Shows the aircraft, wingman or DIY list.
+    private void ShowItem(bool aircraft, bool wingman, bool diy)
+    {
+        foreach (GameObject go in m_EmojiItems)
+            go.SetActive(aircraft);
+        foreach (GameObject go in m_PackItems)
+            go.SetActive(wingman);
+        m_AircraftItemDetail.gameObject.SetActive(diy);
+    }
+
+    // The price of every listed item from its config.
+    private void RefreshPrices()
+    {
+        for (int i = 0; i < m_AircraftShops.Count && i < m_EmojiItems.Count; i++)
+        {
+            string[] price = Utility.GetMoney(m_AircraftShops[i].Price);
+            Text text = m_EmojiItems[i].GetComponentInChildren<Text>();
+            if (text != null)
+                text.text = m_AircraftShops[i].Price.Length > 0 && m_AircraftShops[i].Price[0] == 'D' ? price[1] : price[0];
+        }
+    }
+
+    // The recharge tab lists the items bought with money (price "C...").
+    private void InitRechargeItems()
+    {
+        foreach (Transform child in m_PayItemListPanel)
+            Destroy(child.gameObject);
+        foreach (string id in ConfigManager.GetShopIds())
+        {
+            ShopConfig config = ConfigManager.GetShopConfig(id);
+            if (string.IsNullOrEmpty(config.Price) || config.Price[0] != 'C')
+                continue;
+            GameObject item = Instantiate(m_ShopItem);
+            item.transform.SetParent(m_PayItemListPanel, false);
+            item.name = config.ID;
+        }
+    }
+
+    private void BuyEmojiPackWithGold(ShopConfig config, string[] price)
+    {
+        ReqBuyItem(config.ID, 1, config.Type, int.Parse(price[0]), 0, 0, ItemPackage.Gold);
+    }
+
+    private void BuyEmojiPackWithDiamond(ShopConfig config, string[] price)
+    {
+        ReqBuyItem(config.ID, 1, config.Type, 0, int.Parse(price[1]), 0, ItemPackage.Diamond);
+    }
+
+    // A bought item refreshes what the player owns; a refusal is reported.
+    private void AckBuyItem(AckBuyItem ack, string id, int count, int goldPrice, int diamondPrice)
+    {
+        if (ack.error_code == ItemError.Success)
+            RefreshData();
+        else
+            Debug.LogWarningFormat("buy {0} x{1} refused: {2}", id, count, ack.error_code);
+    }
+
+    // A box picked from the list: its card is shown (BoxItemState.Select).
+    private void BlindBoxDetailEvent(int index, RandItemConfig config)
+    {
+        var boxes = new BoxListState { boxList = Singleton<PlayerManager>.Instance.BoxList, panel = this };
+        new BoxItemState { index = index, randItemConfig = config, boxes = boxes }.Select();
+    }
+
+    // Asks before buying; yes runs the purchase.
+    private void ShowBuyConfirm(string text, System.Action buy)
+    {
+        UIManager.ShowPopup(PopupType.ChoosePopup, text, buy);
+    }
+
+    // The award view's equip buttons: fly the aircraft, put on the skin, take the avatar.
+    private void OnAwardAircraftClick(AircraftConfig aircraft)
+    {
+        var req = new ReqSelectVehicle { vehicle_id = aircraft.ID, vehicle_index = 0 };
+        Singleton<PlayerManager>.Instance.RequestAndReceiveMessage<ReqSelectVehicle, AckSelectVehicle>(req, ack => { }, 5f);
+        obj_awardPanel.SetActive(false);
+    }
+
+    private void OnAwardSkinClick(int vehicleIndex, string skinId, string aircraftId)
+    {
+        var req = new ReqSetVehiclePaint { vehicle_id = aircraftId, vehicle_index = vehicleIndex, paintData = new PaintData { id = skinId } };
+        Singleton<PlayerManager>.Instance.RequestAndReceiveMessage<ReqSetVehiclePaint, AckSetVehiclePaint>(req, ack => { }, 5f);
+        obj_awardPanel.SetActive(false);
+    }
+
+    private void OnAwardAvatarClick(AvatarConfig avatar)
+    {
+        if (avatar != null)
+            Singleton<PlayerManager>.Instance.SendChangeAvatarMessage(avatar.ID, Singleton<PlayerManager>.Instance.PlayerInfo.name);
+        obj_awardPanel.SetActive(false);
+    }
+
+    private void OnEmojiAwardAvatarClick(AvatarConfig avatar)
+    {
+        OnAwardAvatarClick(avatar);
+    }
+
+    // The award view starts with everything hidden.
+    private void ResetAwardPanel()
+    {
+        tra_emojiAward.gameObject.SetActive(false);
+        tra_itemAward.gameObject.SetActive(false);
+        tra_awardTitle.gameObject.SetActive(true);
+        SetAwardMask(true);
+    }
+
+    // While the mask is on, the award cannot be touched.
+    private void SetAwardMask(bool on)
+    {
+        if (obj_awardEffect)
+            obj_awardEffect.SetActive(on);
+    }
+
+    private System.Collections.IEnumerator PlayAwardOpenAnim()
+    {
+        SetAnim();
+        yield return null;
+    }
     #endregion
 
     /// <summary>
@@ -256,7 +435,7 @@ public partial class ShopPanel : UIControllerBase
         m_SpriteDiamond = AtlasManager.LoadSprite(ResourcePath.CommonIco(CommonIcoID.Diamond));
 
         // Items are set up only after the gold and diamond icons are loaded.
-        InitializeItems();
+        InitAircraftItemPanel();
 
         // All five pop-ups are registered as pop-ups only after their fields have been looked up,
         // so every field they use is already set.

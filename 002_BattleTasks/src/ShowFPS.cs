@@ -1,6 +1,6 @@
 using System.Text;
-using UnityEngine;
 using StringLeakTest;
+using UnityEngine;
 
 
 // Draws frame statistics with OnGUI.

@@ -67,7 +67,7 @@ public struct SkillSlot
             AttackRange = 0;
         }
         // When the last use is spent, Id is already empty here, so listeners receive an empty id.
-        wAircraft.onSkillChanged(Id, this, SkillAction.Use);
+        wAircraft.onSkillChanged.Invoke(Id, this, SkillAction.Use);
     }
 
     public bool Burn()
@@ -95,7 +95,7 @@ public struct SkillSlot
         AimLocked = false;
         Id = string.Empty;
         AttackRange = 0;
-        wAircraft.onSkillChanged(Id, this, SkillAction.Burn);
+        wAircraft.onSkillChanged.Invoke(Id, this, SkillAction.Burn);
         return true;
     }
 
@@ -106,7 +106,7 @@ public struct SkillSlot
         AimLocked = false;
         Id = string.Empty;
         AttackRange = 0;
-        wAircraft.onSkillChanged(Id, this, SkillAction.Lose);
+        wAircraft.onSkillChanged.Invoke(Id, this, SkillAction.Lose);
     }
 
     public void Set(string id, int count = 1)
@@ -133,7 +133,7 @@ public struct SkillSlot
         sightBead = (SightBead)regSkillConfig.SightBead;
         Count += count;
         SetTime = Time.time;
-        wAircraft.onSkillChanged(Id, this, SkillAction.Eat);
+        wAircraft.onSkillChanged.Invoke(Id, this, SkillAction.Eat);
     }
 
     public void SetAimLocked(bool locked)
@@ -141,7 +141,7 @@ public struct SkillSlot
         if (AimLocked != locked)
         {
             AimLocked = locked;
-            wAircraft.onSkillChanged(Id, this, SkillAction.Lock);
+            wAircraft.onSkillChanged.Invoke(Id, this, SkillAction.Lock);
         }
     }
 }

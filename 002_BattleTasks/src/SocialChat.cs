@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using Protocols;
 using UnityEngineExt;
-using GlobalVar = Configs.GlobalVar;
 
 //聊天界面
 

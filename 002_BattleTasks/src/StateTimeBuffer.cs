@@ -1,14 +1,22 @@
 using UnityEngine;
-using Communication;
-using Porting;
-using Utils;
-using DataTable;
-using Decision;
 
 //状态改变类buffer，如硬直
 public class StateTimeBuffer : TimeBuffer 
 {
     public BufferState bufferState;
+
+    // A buffer from the BuffConfig table names its state in data.state.
+    public StateTimeBuffer(BufferData data)
+        : base(data)
+    {
+        System.Enum.TryParse(data.state, out bufferState);
+    }
+
+    public StateTimeBuffer(BufferData data, BufferState state)
+        : base(data)
+    {
+        bufferState = state;
+    }
 
     /// <summary>
     /// 执行状态添加

@@ -1,4 +1,4 @@
-using GlobalVar;
+using static GlobalVar;
 using Protocols;
 using System.Collections.Generic;
 using UnityEngine;

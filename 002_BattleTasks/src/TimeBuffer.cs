@@ -4,6 +4,12 @@
 public class TimeBuffer : BaseBuffer
 {
     private float _intervalTimer = 0;
+
+    public TimeBuffer(BufferData data)
+        : base(data)
+    {
+    }
+
     /// <summary>
     /// 刷新buff。
     /// </summary>

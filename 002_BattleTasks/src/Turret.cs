@@ -13,7 +13,7 @@ public abstract class Turret : Unit{
         // Facing is taken from the spawn rotation, before any later movement.
         forwards = originRotation * Vector3.forward;
 
-        InitUnit(name, 0L, PlaneType.aiPlayer);
+        InitUnit(name, 0L, PlaneType.aiPlayer, -1, true);
 
         Transform[] weaponPoints = transform.GetComponentsInChildren<Transform>();
 

@@ -21,7 +21,7 @@ public class UIManager : MonoBehaviour {
     [HideInInspector]
     public Camera UICamera;
     public Transform m_StartUpPanel;
-    public UIchanged uiChanged;
+    public UIchanged uiChanged = new UIchanged();
 
     private Transform bottomUI;
     private Transform screenCenter;
@@ -47,7 +47,7 @@ public class UIManager : MonoBehaviour {
     {
     }
 
-    public LoadingProgress loadingProgress; 
+    public LoadingProgress loadingProgress = new LoadingProgress();
 
     //HintPopup
     private GameObject hintpopupPrefab;

@@ -283,7 +283,7 @@ public abstract class Unit : Entity
 
   public virtual void PlaySkillNet(string skillID, List<Entity> targets, int skillIndex, Vector3 position, Quaternion rotation)
   {
-    this.sfxManager.PlayRemoteSkill(skillID, skillIndex, targets, position, rotation, (Vector3?) null);
+    this.sfxManager.PlayRemoteSkill(skillID, skillIndex, targets, position, rotation, null);
   }
 
   protected override void OnDestroy()

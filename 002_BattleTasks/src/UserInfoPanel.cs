@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Protocols;
-using ConfigUtility;
 using DG.Tweening;
 using Google.Protobuf.Collections;
 using System;

@@ -46,7 +46,7 @@ public class WingPlaneRepairer : WingPlane
 		base.Update();
 		// Repair logic runs only while the owner flies and only for skill 44706; the beam still
 		// faces the shot camera every frame.
-		if (this.m_owner.State == BattleState.Fly && this.m_skill.ID == 44706)
+		if (this.m_owner.State == BattleState.Fly && this.m_skill.ID == Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(44706))
 		{
 			// At full health the cooldown is cleared and, if the wing is turned out, it turns back
 			// and fades out.
@@ -189,7 +189,7 @@ public class WingPlaneRepairer : WingPlane
 		{
 			return;
 		}
-		if (this.m_skill.ID != 44706)
+		if (this.m_skill.ID != Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(44706))
 		{
 			return;
 		}

@@ -13,7 +13,7 @@ namespace Protocols
     /// from 1 to Count, given in the ordinal order of the messages' full names, so both sides that
     /// are built from the same .proto files agree on it. 0 is never an id.
     /// </summary>
-    public sealed class MessageTable
+    public sealed class MessageTable : SharpServer.IMessageTable
     {
         static readonly MessageTable instance = new MessageTable(new[]
         {

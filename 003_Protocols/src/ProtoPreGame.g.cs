@@ -43,73 +43,75 @@ namespace Protocols {
             "cy5BY2NvdW50VXBncmFkZUVycm9yIj4KFFJlcVByZUNoYW5nZVBhc3N3b3Jk",
             "EhIKCmFjY291bnRfaWQYASABKAkSEgoKdmVyaWZ5Y29kZRgCIAEoCSJYChRB",
             "Y2tQcmVDaGFuZ2VQYXNzd29yZBIyCgplcnJvcl9jb2RlGAEgASgOMh4uUHJv",
-            "dG9jb2xzLkNoYW5nZVBhc3N3b3JkRXJyb3ISDAoEc2FsdBgCIAEoCSI+Cg9B",
+            "dG9jb2xzLkNoYW5nZVBhc3N3b3JkRXJyb3ISDAoEc2FsdBgCIAEoCSJvCg9B",
             "Y2tDaGVja1ZlcnNpb24SKwoKZXJyb3JfY29kZRgBIAEoDjIXLlByb3RvY29s",
-            "cy5WZXJzaW9uRXJyb3IipgEKC1JlcVJlZ2lzdGVyEg8KB2FjY291bnQYASAB",
-            "KAkSKwoLYWNjb3VudFR5cGUYAiABKA4yFi5Qcm90b2NvbHMuQWNjb3VudFR5",
-            "cGUSEAoIcGFzc3dvcmQYAyABKAkSEgoKdmVyaWZ5Y29kZRgEIAEoCRIQCghw",
-            "ZXJzb25JRBgFIAEoCRISCgpwZXJzb25OYW1lGAYgASgJEg0KBUNEa2V5GAcg",
-            "ASgJIjoKC0Fja1JlZ2lzdGVyEisKCmVycm9yX2NvZGUYASABKA4yFy5Qcm90",
-            "b2NvbHMuQWNjb3VudEVycm9yIpABCgtSZXFQcmVMb2dpbhIPCgdhY2NvdW50",
+            "cy5WZXJzaW9uRXJyb3ISGAoQbWFpbnRhaW5pbmdfdGltZRgCIAEoAxIVCg1k",
+            "dXJhdGlvbl90aW1lGAMgASgFIqYBCgtSZXFSZWdpc3RlchIPCgdhY2NvdW50",
             "GAEgASgJEisKC2FjY291bnRUeXBlGAIgASgOMhYuUHJvdG9jb2xzLkFjY291",
-            "bnRUeXBlEg0KBW1vZGVsGAMgASgJEgoKAmlwGAQgASgJEhAKCFBsYXRmb3Jt",
-            "GAUgASgJEhYKDnN5c3RlbV92ZXJzaW9uGAYgASgJIpgBCgtBY2tQcmVMb2dp",
-            "bhIpCgplcnJvcl9jb2RlGAEgASgOMhUuUHJvdG9jb2xzLkxvZ2luRXJyb3IS",
-            "KwoLYWNjb3VudFR5cGUYAiABKA4yFi5Qcm90b2NvbHMuQWNjb3VudFR5cGUS",
-            "DAoEc2FsdBgDIAEoCRIRCgl0aW1lc3RhbXAYBCABKAMSEAoIZ3Vlc3RfaWQY",
-            "BSABKAkiUQoIUmVxTG9naW4SDwoHYWNjb3VudBgBIAEoCRIOCgZkaWdlc3QY",
-            "AiABKAkSEwoLZGV2aWNlTW9kZWwYAyABKAkSDwoHdmVyc2lvbhgEIAEoCSJ8",
-            "CghBY2tMb2dpbhIpCgplcnJvcl9jb2RlGAEgASgOMhUuUHJvdG9jb2xzLkxv",
-            "Z2luRXJyb3ISEwoLd29ybGRzdnJfaXAYAiABKAkSFQoNd29ybGRzdnJfcG9y",
-            "dBgDIAEoBRIKCgJpZBgEIAEoAxINCgV0b2tlbhgFIAEoCSI8ChFSZXFDaGFu",
-            "Z2VQYXNzd29yZBISCgphY2NvdW50X2lkGAEgASgJEhMKC25ld1Bhc3N3b3Jk",
-            "GAIgASgJIkcKEUFja0NoYW5nZVBhc3N3b3JkEjIKCmVycm9yX2NvZGUYASAB",
-            "KA4yHi5Qcm90b2NvbHMuQ2hhbmdlUGFzc3dvcmRFcnJvciq9BAoLQWNjb3Vu",
-            "dFR5cGUSFAoQQWNjb3VudFR5cGVfTm9uZRAAEhUKEUFjY291bnRUeXBlX0d1",
-            "ZXN0EAISHAoYQWNjb3VudFR5cGVfR3Vlc3RBY2NvdW50EAISHgoaQWNjb3Vu",
-            "dFR5cGVfVG91cmlzdEFjY291bnQQAhIcChhBY2NvdW50VHlwZV9BY2NvdW50",
-            "R3Vlc3QQAhIXChNBY2NvdW50VHlwZV9TZWxyZVpvEAMSHgoaQWNjb3VudFR5",
-            "cGVfU2VscmVab0FjY291bnQQAxIdChlBY2NvdW50VHlwZV9BY2NvdW50Tm9y",
-            "bWFsEAMSFgoSQWNjb3VudFR5cGVfTm9ybWFsEAMSFQoRQWNjb3VudFR5cGVf",
-            "RW1haWwQAxIaChZBY2NvdW50VHlwZV9Hb29nbGVQbGF5EGQSIQodQWNjb3Vu",
-            "dFR5cGVfR29vZ2xlUGxheUFjY291bnQQZBIdChlBY2NvdW50VHlwZV9BY2Nv",
-            "dW50R29vZ2xlEGQSGgoWQWNjb3VudFR5cGVfR2FtZUNlbnRlchBlEiEKHUFj",
-            "Y291bnRUeXBlX0dhbWVDZW50ZXJBY2NvdW50EGUSIQodQWNjb3VudFR5cGVf",
-            "QWNjb3VudEdhbWVDZW50ZXIQZRIYChRBY2NvdW50VHlwZV9GYWNlYm9vaxBm",
-            "Eh8KG0FjY291bnRUeXBlX0ZhY2Vib29rQWNjb3VudBBmEh8KG0FjY291bnRU",
-            "eXBlX0FjY291bnRGYWNlYm9vaxBmGgIQASqVAgoKTG9naW5FcnJvchIWChJM",
-            "b2dpbkVycm9yX0NvcnJlY3QQABIWChJMb2dpbkVycm9yX1N1Y2Nlc3MQABIa",
-            "ChZMb2dpbkVycm9yX0xvZ2luRmFpbGVkEAESFQoRTG9naW5FcnJvcl9Mb2Nr",
-            "ZWQQAhIcChhMb2dpbkVycm9yX1Bhc3N3b3JkRXJyb3IQAxIkCiBMb2dpbkVy",
-            "cm9yX0FjY291bnRPclBhc3N3b3JkRmFpbBADEhkKFUxvZ2luRXJyb3JfU2Vy",
-            "dmVyQnVzeRAEEiEKHUxvZ2luRXJyb3JfVW5yZWNvZ25pemVkQ2xpZW50EAUS",
-            "HgoaTG9naW5FcnJvcl9BY2NvdW50Tm90RXhpc3QQBhoCEAEqoQMKDEFjY291",
-            "bnRFcnJvchIYChRBY2NvdW50RXJyb3JfU3VjY2VzcxAAEh0KGUFjY291bnRF",
-            "cnJvcl9BY2NvdW50RXhpc3QQARIWChJBY2NvdW50RXJyb3JfRXhpc3QQARIj",
-            "Ch9BY2NvdW50RXJyb3JfQWNjb3VudEZvcm1hdEVycm9yEAISHwobQWNjb3Vu",
-            "dEVycm9yX0FjY291bnRJbGxlZ2FsEAISJwojQWNjb3VudEVycm9yX0FjY291",
-            "bnRPclBhc3N3b3JkRXJyb3IQAxIiCh5BY2NvdW50RXJyb3JfVmVyaWZpY2F0",
-            "aW9uRXJyb3IQBBIjCh9BY2NvdW50RXJyb3JfVmVyaWZ5Q29kZU5vdEVxdWFs",
-            "EAQSIQodQWNjb3VudEVycm9yX1Bob25lTnVtYmVyRXJyb3IQBRIhCh1BY2Nv",
-            "dW50RXJyb3JfUGhvbmVOdW1iZXJFeGlzdBAGEhwKGEFjY291bnRFcnJvcl9O",
-            "aWNrSWxsZWdhbBAHEiAKHEFjY291bnRFcnJvcl9QYXNzd29yZElsbGVnYWwQ",
-            "CBoCEAEq2gEKE0FjY291bnRVcGdyYWRlRXJyb3ISHwobQWNjb3VudFVwZ3Jh",
-            "ZGVFcnJvcl9TdWNjZXNzEAASJgoiQWNjb3VudFVwZ3JhZGVFcnJvcl9VcEdy",
-            "YWRlU3VjY2VzcxAAEiYKIkFjY291bnRVcGdyYWRlRXJyb3JfRXF1aXBtZW50",
-            "RXJyb3IQARInCiNBY2NvdW50VXBncmFkZUVycm9yX0Vycm9yZW1haWxFeGlz",
-            "dBACEiUKIUFjY291bnRVcGdyYWRlRXJyb3JfTmlja25hbWVFeGlzdBACGgIQ",
-            "ASqNAQoTQ2hhbmdlUGFzc3dvcmRFcnJvchIeChpDaGFuZ2VQYXNzd29yZEVy",
-            "cm9yX1N1Y2VzcxAAEi0KKUNoYW5nZVBhc3N3b3JkRXJyb3JfVmVyaWZpY2F0",
-            "aW9uU3VjY2VlZGVkEAASIwofQ2hhbmdlUGFzc3dvcmRFcnJvcl9TYW1lQWNj",
-            "b3VudBABGgIQASr/AQoPVmVyaWZ5Q29kZUVycm9yEhsKF1ZlcmlmeUNvZGVF",
-            "cnJvcl9TdWNjZXNzEAASJAogVmVyaWZ5Q29kZUVycm9yX1Bob25lTnVtYmVy",
-            "RXJyb3IQARIeChpWZXJpZnlDb2RlRXJyb3JfU2VuZEZhaWxlZBACEiAKHFZl",
-            "cmlmeUNvZGVFcnJvcl9TZW5kVG9vT2Z0ZW4QAxIbChdWZXJpZnlDb2RlRXJy",
-            "b3JfTWF4U2VuZBAEEigKJFZlcmlmeUNvZGVFcnJvcl9FbWFpbEFuZE5hbWVO",
-            "b3RFcnJvchAFEiAKHFZlcmlmeUNvZGVFcnJvcl9BY2NvdW50RXhpc3QQBipK",
-            "CgxWZXJzaW9uRXJyb3ISFQoRVmVyc2lvbkVycm9yX05vbmUQABIjCh9WZXJz",
-            "aW9uRXJyb3JfVmVyc2lvbk5lZWRVcGdyYWRlEAEqKAoMVGVtcGxhdGVFbnVt",
-            "EhgKFFRlbXBsYXRlRW51bV9FbmdsaXNoEABiBnByb3RvMw=="));
+            "bnRUeXBlEhAKCHBhc3N3b3JkGAMgASgJEhIKCnZlcmlmeWNvZGUYBCABKAkS",
+            "EAoIcGVyc29uSUQYBSABKAkSEgoKcGVyc29uTmFtZRgGIAEoCRINCgVDRGtl",
+            "eRgHIAEoCSI6CgtBY2tSZWdpc3RlchIrCgplcnJvcl9jb2RlGAEgASgOMhcu",
+            "UHJvdG9jb2xzLkFjY291bnRFcnJvciKQAQoLUmVxUHJlTG9naW4SDwoHYWNj",
+            "b3VudBgBIAEoCRIrCgthY2NvdW50VHlwZRgCIAEoDjIWLlByb3RvY29scy5B",
+            "Y2NvdW50VHlwZRINCgVtb2RlbBgDIAEoCRIKCgJpcBgEIAEoCRIQCghQbGF0",
+            "Zm9ybRgFIAEoCRIWCg5zeXN0ZW1fdmVyc2lvbhgGIAEoCSKYAQoLQWNrUHJl",
+            "TG9naW4SKQoKZXJyb3JfY29kZRgBIAEoDjIVLlByb3RvY29scy5Mb2dpbkVy",
+            "cm9yEisKC2FjY291bnRUeXBlGAIgASgOMhYuUHJvdG9jb2xzLkFjY291bnRU",
+            "eXBlEgwKBHNhbHQYAyABKAkSEQoJdGltZXN0YW1wGAQgASgDEhAKCGd1ZXN0",
+            "X2lkGAUgASgJIlEKCFJlcUxvZ2luEg8KB2FjY291bnQYASABKAkSDgoGZGln",
+            "ZXN0GAIgASgJEhMKC2RldmljZU1vZGVsGAMgASgJEg8KB3ZlcnNpb24YBCAB",
+            "KAkifAoIQWNrTG9naW4SKQoKZXJyb3JfY29kZRgBIAEoDjIVLlByb3RvY29s",
+            "cy5Mb2dpbkVycm9yEhMKC3dvcmxkc3ZyX2lwGAIgASgJEhUKDXdvcmxkc3Zy",
+            "X3BvcnQYAyABKAUSCgoCaWQYBCABKAMSDQoFdG9rZW4YBSABKAkiPAoRUmVx",
+            "Q2hhbmdlUGFzc3dvcmQSEgoKYWNjb3VudF9pZBgBIAEoCRITCgtuZXdQYXNz",
+            "d29yZBgCIAEoCSJHChFBY2tDaGFuZ2VQYXNzd29yZBIyCgplcnJvcl9jb2Rl",
+            "GAEgASgOMh4uUHJvdG9jb2xzLkNoYW5nZVBhc3N3b3JkRXJyb3IiIgoPUmVx",
+            "Q2hlY2tWZXJzaW9uEg8KB3ZlcnNpb24YASABKAkqvQQKC0FjY291bnRUeXBl",
+            "EhQKEEFjY291bnRUeXBlX05vbmUQABIVChFBY2NvdW50VHlwZV9HdWVzdBAC",
+            "EhwKGEFjY291bnRUeXBlX0d1ZXN0QWNjb3VudBACEh4KGkFjY291bnRUeXBl",
+            "X1RvdXJpc3RBY2NvdW50EAISHAoYQWNjb3VudFR5cGVfQWNjb3VudEd1ZXN0",
+            "EAISFwoTQWNjb3VudFR5cGVfU2VscmVabxADEh4KGkFjY291bnRUeXBlX1Nl",
+            "bHJlWm9BY2NvdW50EAMSHQoZQWNjb3VudFR5cGVfQWNjb3VudE5vcm1hbBAD",
+            "EhYKEkFjY291bnRUeXBlX05vcm1hbBADEhUKEUFjY291bnRUeXBlX0VtYWls",
+            "EAMSGgoWQWNjb3VudFR5cGVfR29vZ2xlUGxheRBkEiEKHUFjY291bnRUeXBl",
+            "X0dvb2dsZVBsYXlBY2NvdW50EGQSHQoZQWNjb3VudFR5cGVfQWNjb3VudEdv",
+            "b2dsZRBkEhoKFkFjY291bnRUeXBlX0dhbWVDZW50ZXIQZRIhCh1BY2NvdW50",
+            "VHlwZV9HYW1lQ2VudGVyQWNjb3VudBBlEiEKHUFjY291bnRUeXBlX0FjY291",
+            "bnRHYW1lQ2VudGVyEGUSGAoUQWNjb3VudFR5cGVfRmFjZWJvb2sQZhIfChtB",
+            "Y2NvdW50VHlwZV9GYWNlYm9va0FjY291bnQQZhIfChtBY2NvdW50VHlwZV9B",
+            "Y2NvdW50RmFjZWJvb2sQZhoCEAEqlQIKCkxvZ2luRXJyb3ISFgoSTG9naW5F",
+            "cnJvcl9Db3JyZWN0EAASFgoSTG9naW5FcnJvcl9TdWNjZXNzEAASGgoWTG9n",
+            "aW5FcnJvcl9Mb2dpbkZhaWxlZBABEhUKEUxvZ2luRXJyb3JfTG9ja2VkEAIS",
+            "HAoYTG9naW5FcnJvcl9QYXNzd29yZEVycm9yEAMSJAogTG9naW5FcnJvcl9B",
+            "Y2NvdW50T3JQYXNzd29yZEZhaWwQAxIZChVMb2dpbkVycm9yX1NlcnZlckJ1",
+            "c3kQBBIhCh1Mb2dpbkVycm9yX1VucmVjb2duaXplZENsaWVudBAFEh4KGkxv",
+            "Z2luRXJyb3JfQWNjb3VudE5vdEV4aXN0EAYaAhABKqEDCgxBY2NvdW50RXJy",
+            "b3ISGAoUQWNjb3VudEVycm9yX1N1Y2Nlc3MQABIdChlBY2NvdW50RXJyb3Jf",
+            "QWNjb3VudEV4aXN0EAESFgoSQWNjb3VudEVycm9yX0V4aXN0EAESIwofQWNj",
+            "b3VudEVycm9yX0FjY291bnRGb3JtYXRFcnJvchACEh8KG0FjY291bnRFcnJv",
+            "cl9BY2NvdW50SWxsZWdhbBACEicKI0FjY291bnRFcnJvcl9BY2NvdW50T3JQ",
+            "YXNzd29yZEVycm9yEAMSIgoeQWNjb3VudEVycm9yX1ZlcmlmaWNhdGlvbkVy",
+            "cm9yEAQSIwofQWNjb3VudEVycm9yX1ZlcmlmeUNvZGVOb3RFcXVhbBAEEiEK",
+            "HUFjY291bnRFcnJvcl9QaG9uZU51bWJlckVycm9yEAUSIQodQWNjb3VudEVy",
+            "cm9yX1Bob25lTnVtYmVyRXhpc3QQBhIcChhBY2NvdW50RXJyb3JfTmlja0ls",
+            "bGVnYWwQBxIgChxBY2NvdW50RXJyb3JfUGFzc3dvcmRJbGxlZ2FsEAgaAhAB",
+            "KtoBChNBY2NvdW50VXBncmFkZUVycm9yEh8KG0FjY291bnRVcGdyYWRlRXJy",
+            "b3JfU3VjY2VzcxAAEiYKIkFjY291bnRVcGdyYWRlRXJyb3JfVXBHcmFkZVN1",
+            "Y2Nlc3MQABImCiJBY2NvdW50VXBncmFkZUVycm9yX0VxdWlwbWVudEVycm9y",
+            "EAESJwojQWNjb3VudFVwZ3JhZGVFcnJvcl9FcnJvcmVtYWlsRXhpc3QQAhIl",
+            "CiFBY2NvdW50VXBncmFkZUVycm9yX05pY2tuYW1lRXhpc3QQAhoCEAEqjQEK",
+            "E0NoYW5nZVBhc3N3b3JkRXJyb3ISHgoaQ2hhbmdlUGFzc3dvcmRFcnJvcl9T",
+            "dWNlc3MQABItCilDaGFuZ2VQYXNzd29yZEVycm9yX1ZlcmlmaWNhdGlvblN1",
+            "Y2NlZWRlZBAAEiMKH0NoYW5nZVBhc3N3b3JkRXJyb3JfU2FtZUFjY291bnQQ",
+            "ARoCEAEq/wEKD1ZlcmlmeUNvZGVFcnJvchIbChdWZXJpZnlDb2RlRXJyb3Jf",
+            "U3VjY2VzcxAAEiQKIFZlcmlmeUNvZGVFcnJvcl9QaG9uZU51bWJlckVycm9y",
+            "EAESHgoaVmVyaWZ5Q29kZUVycm9yX1NlbmRGYWlsZWQQAhIgChxWZXJpZnlD",
+            "b2RlRXJyb3JfU2VuZFRvb09mdGVuEAMSGwoXVmVyaWZ5Q29kZUVycm9yX01h",
+            "eFNlbmQQBBIoCiRWZXJpZnlDb2RlRXJyb3JfRW1haWxBbmROYW1lTm90RXJy",
+            "b3IQBRIgChxWZXJpZnlDb2RlRXJyb3JfQWNjb3VudEV4aXN0EAYqSgoMVmVy",
+            "c2lvbkVycm9yEhUKEVZlcnNpb25FcnJvcl9Ob25lEAASIwofVmVyc2lvbkVy",
+            "cm9yX1ZlcnNpb25OZWVkVXBncmFkZRABKigKDFRlbXBsYXRlRW51bRIYChRU",
+            "ZW1wbGF0ZUVudW1fRW5nbGlzaBAAYgZwcm90bzM="));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
           new pbr::GeneratedClrTypeInfo(new[] {typeof(global::Protocols.AccountType), typeof(global::Protocols.LoginError), typeof(global::Protocols.AccountError), typeof(global::Protocols.AccountUpgradeError), typeof(global::Protocols.ChangePasswordError), typeof(global::Protocols.VerifyCodeError), typeof(global::Protocols.VersionError), typeof(global::Protocols.TemplateEnum), }, null, new pbr::GeneratedClrTypeInfo[] {
@@ -123,7 +125,7 @@ namespace Protocols {
             new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.AckAccountUpgrade), global::Protocols.AckAccountUpgrade.Parser, new[]{ "error_code" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.ReqPreChangePassword), global::Protocols.ReqPreChangePassword.Parser, new[]{ "account_id", "verifycode" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.AckPreChangePassword), global::Protocols.AckPreChangePassword.Parser, new[]{ "error_code", "salt" }, null, null, null, null),
-            new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.AckCheckVersion), global::Protocols.AckCheckVersion.Parser, new[]{ "error_code" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.AckCheckVersion), global::Protocols.AckCheckVersion.Parser, new[]{ "error_code", "maintaining_time", "duration_time" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.ReqRegister), global::Protocols.ReqRegister.Parser, new[]{ "account", "accountType", "password", "verifycode", "personID", "personName", "CDkey" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.AckRegister), global::Protocols.AckRegister.Parser, new[]{ "error_code" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.ReqPreLogin), global::Protocols.ReqPreLogin.Parser, new[]{ "account", "accountType", "model", "ip", "Platform", "system_version" }, null, null, null, null),
@@ -131,7 +133,8 @@ namespace Protocols {
             new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.ReqLogin), global::Protocols.ReqLogin.Parser, new[]{ "account", "digest", "deviceModel", "version" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.AckLogin), global::Protocols.AckLogin.Parser, new[]{ "error_code", "worldsvr_ip", "worldsvr_port", "id", "token" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.ReqChangePassword), global::Protocols.ReqChangePassword.Parser, new[]{ "account_id", "newPassword" }, null, null, null, null),
-            new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.AckChangePassword), global::Protocols.AckChangePassword.Parser, new[]{ "error_code" }, null, null, null, null)
+            new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.AckChangePassword), global::Protocols.AckChangePassword.Parser, new[]{ "error_code" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Protocols.ReqCheckVersion), global::Protocols.ReqCheckVersion.Parser, new[]{ "version" }, null, null, null, null)
           }));
     }
     #endregion
@@ -2110,7 +2113,7 @@ namespace Protocols {
   }
 
   /// <summary>
-  /// message index 10; sent by the server unasked
+  /// message index 10; the answer to ReqCheckVersion, and sent unasked after a ReqLogin from an old client
   /// </summary>
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
   public sealed partial class AckCheckVersion : pb::IMessage<AckCheckVersion>
@@ -2143,6 +2146,8 @@ namespace Protocols {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public AckCheckVersion(AckCheckVersion other) : this() {
       error_code_ = other.error_code_;
+      maintaining_time_ = other.maintaining_time_;
+      duration_time_ = other.duration_time_;
       _unknownFields = pb::UnknownFieldSet.Clone(other._unknownFields);
     }
 
@@ -2162,6 +2167,34 @@ namespace Protocols {
       }
     }
 
+    /// <summary>Field number for the "maintaining_time" field.</summary>
+    public const int maintaining_timeFieldNumber = 2;
+    private long maintaining_time_;
+    /// <summary>
+    /// start of the next maintenance (Utility.Timestamp ms), 0: none planned
+    /// </summary>
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public long maintaining_time {
+      get { return maintaining_time_; }
+      set {
+        maintaining_time_ = value;
+      }
+    }
+
+    /// <summary>Field number for the "duration_time" field.</summary>
+    public const int duration_timeFieldNumber = 3;
+    private int duration_time_;
+    /// <summary>
+    /// its length in minutes
+    /// </summary>
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public int duration_time {
+      get { return duration_time_; }
+      set {
+        duration_time_ = value;
+      }
+    }
+
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public override bool Equals(object other) {
       return Equals(other as AckCheckVersion);
@@ -2176,6 +2209,8 @@ namespace Protocols {
         return true;
       }
       if (error_code != other.error_code) return false;
+      if (maintaining_time != other.maintaining_time) return false;
+      if (duration_time != other.duration_time) return false;
       return Equals(_unknownFields, other._unknownFields);
     }
 
@@ -2183,6 +2218,8 @@ namespace Protocols {
     public override int GetHashCode() {
       int hash = 1;
       if (error_code != global::Protocols.VersionError.None) hash ^= error_code.GetHashCode();
+      if (maintaining_time != 0L) hash ^= maintaining_time.GetHashCode();
+      if (duration_time != 0) hash ^= duration_time.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -2208,6 +2245,14 @@ namespace Protocols {
         output.WriteRawTag(8);
         output.WriteEnum((int) error_code);
       }
+      if (maintaining_time != 0L) {
+        output.WriteRawTag(16);
+        output.WriteInt64(maintaining_time);
+      }
+      if (duration_time != 0) {
+        output.WriteRawTag(24);
+        output.WriteInt32(duration_time);
+      }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(ref output);
       }
@@ -2219,6 +2264,12 @@ namespace Protocols {
       int size = 0;
       if (error_code != global::Protocols.VersionError.None) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) error_code);
+      }
+      if (maintaining_time != 0L) {
+        size += 1 + pb::CodedOutputStream.ComputeInt64Size(maintaining_time);
+      }
+      if (duration_time != 0) {
+        size += 1 + pb::CodedOutputStream.ComputeInt32Size(duration_time);
       }
       if (_unknownFields != null) {
         size += _unknownFields.CalculateSize();
@@ -2233,6 +2284,12 @@ namespace Protocols {
       }
       if (other.error_code != global::Protocols.VersionError.None) {
         error_code = other.error_code;
+      }
+      if (other.maintaining_time != 0L) {
+        maintaining_time = other.maintaining_time;
+      }
+      if (other.duration_time != 0) {
+        duration_time = other.duration_time;
       }
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
     }
@@ -2259,6 +2316,14 @@ namespace Protocols {
             break;
           case 8: {
             error_code = (global::Protocols.VersionError) input.ReadEnum();
+            break;
+          }
+          case 16: {
+            maintaining_time = input.ReadInt64();
+            break;
+          }
+          case 24: {
+            duration_time = input.ReadInt32();
             break;
           }
         }
@@ -3125,6 +3190,165 @@ namespace Protocols {
             break;
           case 8: {
             error_code = (global::Protocols.ChangePasswordError) input.ReadEnum();
+            break;
+          }
+        }
+      }
+    }
+    #endif
+
+  }
+
+  /// <summary>
+  /// message index 19; Server.Register at start: the client version, answered with AckCheckVersion
+  /// </summary>
+  [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
+  public sealed partial class ReqCheckVersion : pb::IMessage<ReqCheckVersion>
+  #if !GOOGLE_PROTOBUF_REFSTRUCT_COMPATIBILITY_MODE
+      , pb::IBufferMessage
+  #endif
+  {
+    private static readonly pb::MessageParser<ReqCheckVersion> _parser = new pb::MessageParser<ReqCheckVersion>(() => new ReqCheckVersion());
+    private pb::UnknownFieldSet _unknownFields;
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public static pb::MessageParser<ReqCheckVersion> Parser { get { return _parser; } }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public static pbr::MessageDescriptor Descriptor {
+      get { return global::Protocols.ProtoPreGameReflection.Descriptor.MessageTypes[19]; }
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    pbr::MessageDescriptor pb::IMessage.Descriptor {
+      get { return Descriptor; }
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public ReqCheckVersion() {
+      OnConstruction();
+    }
+
+    partial void OnConstruction();
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public ReqCheckVersion(ReqCheckVersion other) : this() {
+      version_ = other.version_;
+      _unknownFields = pb::UnknownFieldSet.Clone(other._unknownFields);
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public ReqCheckVersion Clone() {
+      return new ReqCheckVersion(this);
+    }
+
+    /// <summary>Field number for the "version" field.</summary>
+    public const int versionFieldNumber = 1;
+    private string version_ = "";
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public string version {
+      get { return version_; }
+      set {
+        version_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
+      }
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public override bool Equals(object other) {
+      return Equals(other as ReqCheckVersion);
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public bool Equals(ReqCheckVersion other) {
+      if (ReferenceEquals(other, null)) {
+        return false;
+      }
+      if (ReferenceEquals(other, this)) {
+        return true;
+      }
+      if (version != other.version) return false;
+      return Equals(_unknownFields, other._unknownFields);
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public override int GetHashCode() {
+      int hash = 1;
+      if (version.Length != 0) hash ^= version.GetHashCode();
+      if (_unknownFields != null) {
+        hash ^= _unknownFields.GetHashCode();
+      }
+      return hash;
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public override string ToString() {
+      return pb::JsonFormatter.ToDiagnosticString(this);
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public void WriteTo(pb::CodedOutputStream output) {
+    #if !GOOGLE_PROTOBUF_REFSTRUCT_COMPATIBILITY_MODE
+      output.WriteRawMessage(this);
+    #endif
+    }
+
+    #if !GOOGLE_PROTOBUF_REFSTRUCT_COMPATIBILITY_MODE
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    void pb::IBufferMessage.InternalWriteTo(ref pb::WriteContext output) {
+      if (version.Length != 0) {
+        output.WriteRawTag(10);
+        output.WriteString(version);
+      }
+      if (_unknownFields != null) {
+        _unknownFields.WriteTo(ref output);
+      }
+    }
+    #endif
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public int CalculateSize() {
+      int size = 0;
+      if (version.Length != 0) {
+        size += 1 + pb::CodedOutputStream.ComputeStringSize(version);
+      }
+      if (_unknownFields != null) {
+        size += _unknownFields.CalculateSize();
+      }
+      return size;
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public void MergeFrom(ReqCheckVersion other) {
+      if (other == null) {
+        return;
+      }
+      if (other.version.Length != 0) {
+        version = other.version;
+      }
+      _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
+    }
+
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    public void MergeFrom(pb::CodedInputStream input) {
+    #if !GOOGLE_PROTOBUF_REFSTRUCT_COMPATIBILITY_MODE
+      input.ReadRawMessage(this);
+    #endif
+    }
+
+    #if !GOOGLE_PROTOBUF_REFSTRUCT_COMPATIBILITY_MODE
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    void pb::IBufferMessage.InternalMergeFrom(ref pb::ParseContext input) {
+      uint tag;
+      while ((tag = input.ReadTag()) != 0) {
+      if ((tag & 7) == 4) {
+        // Abort on any end group tag.
+        return;
+      }
+      switch(tag) {
+          default:
+            _unknownFields = pb::UnknownFieldSet.MergeFieldFrom(_unknownFields, ref input);
+            break;
+          case 10: {
+            version = input.ReadString();
             break;
           }
         }

@@ -1,18 +1,15 @@
-namespace BattleTasks
-{
-	using ClientConfigs;
-	using EN;
 	using System.Collections;
 	using System.Collections.Generic;
-	using Framework;
 	using DG.Tweening;
-	using Framework.Data;
-	using EN.Bag;
 	using UnityEngine;
 	using UnityEngine.UI;
 
 	public partial class BattleOverPanel : UIControllerBase
 	{
+        // Experience each award card adds, and the award boxes, by card index.
+        private List<long> MonsterExperienceList = new List<long>();
+        private List<int> BoxNumberList = new List<int>();
+
         /// <summary>
         /// 奖励飘出
         /// </summary>
@@ -89,17 +86,16 @@ namespace BattleTasks
 
                          long Exp_BeforeChange = Singleton<PlayerManager>.Instance.PlayerInfo.experience;
 
-                         BattleExp1(LevelChange, Exp_BeforeChange, LastLevel);
+                         SetValueLvData(LevelChange, Exp_BeforeChange, LastLevel);
                      }
 
 
                  });
                 // The count tweens are kept in their own list, apart from the slide tweens.
-                _expTweenList.Add(tween2);
+                myTween1.Add(tween2);
 
             });
-            _doTweenList.Add(tween);
+            myTween.Add(tween);
 			yield break;
 		}
 	}
-}

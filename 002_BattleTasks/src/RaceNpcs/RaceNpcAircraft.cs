@@ -5,7 +5,7 @@ using UnityEngine.Events;
 
 namespace RaceNpcs
 {
-	internal class RaceNpcAircraft : AircraftControl
+	internal class RaceAircraft : AircraftControl
 	{
 		private int forwardSpeed;
 
@@ -23,8 +23,10 @@ namespace RaceNpcs
             backwardSpeed = (int)(BasicMaxSpeed * 1.3);
         }
 
-		public void Spawn(int index, bool forward)
+		// NpcManager asks for the reverse-direction spawn with reverse true.
+		public void SwitchPlaneID(int index, bool reverse)
         {
+            bool forward = !reverse;
             if (forward)
             {
                 BasicMaxSpeed = forwardSpeed;

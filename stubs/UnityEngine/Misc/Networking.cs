@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UnityWebRequest (UnityEngine.Networking): a real HTTP GET through HttpClient, for running the game's code outside Unity.
+// Stand-in for the Unity engine's UnityWebRequest (UnityEngine.Networking): a real HTTP GET through HttpClient to loopback hosts only, for running the game's code outside Unity.
 using System;
 using System.Net.Http;
 using System.Text;
@@ -37,6 +37,13 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var operation = new UnityWebRequestAsyncOperation();
+            // Only loopback (the stand-in servers) is reached; any other host fails as an unreachable one does.
+            if (!Uri.TryCreate(m_url, UriKind.Absolute, out Uri uri) || !uri.IsLoopback)
+            {
+                isNetworkError = true;
+                EngineLoop.Post(operation.Complete);
+                return operation;
+            }
             Task.Run(async () =>
             {
                 using (var cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource())

@@ -49,14 +49,13 @@ namespace UnityEngine
             }
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                // Views (GameObject prefabs) come later, from the view loader.
-                return null;
+                return ViewLoader.Load("Resources/" + path, type);
             }
             return Placeholder(type, name);
         }
 
         // Art is not shipped: a blank object of the asked type, named after the path's last part.
-        private static Object Placeholder(Type type, string name)
+        internal static Object Placeholder(Type type, string name)
         {
             Object asset;
             if (type == typeof(Sprite))

@@ -57,6 +57,12 @@ namespace UnityEngine.SocialPlatforms.Impl
             callback(authenticated);
         }
 
+        // As Unity's LocalUser; a platform's sign-out calls it with false.
+        public void SetAuthenticated(bool value)
+        {
+            authenticated = value;
+        }
+
         // Stand-in only: the signed-in account a test chooses.
         public void SetUserName(string name)
         {

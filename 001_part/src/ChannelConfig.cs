@@ -1,0 +1,7 @@
+public class ChannelConfig
+{
+    public string ID;
+    public string Domain;
+    public string UpdateDomain;
+    public string DefaultLanguage;
+}

@@ -1,0 +1,6 @@
+public class EmojiConfig
+{
+    public string ID;
+    public string Name;
+    public string Icon;
+}

@@ -1,0 +1,6 @@
+public class EmojiPackConfig
+{
+    public string ID;
+    public string Name;
+    public string Desc;
+}

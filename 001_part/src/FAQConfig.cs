@@ -1,0 +1,6 @@
+public class FAQConfig
+{
+    public string ID;
+    public string Title;
+    public string Content;
+}

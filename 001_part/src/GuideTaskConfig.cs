@@ -1,0 +1,6 @@
+public class GuideTaskConfig
+{
+    public string ID;
+    public string Desc;
+    public long Delay;
+}

@@ -1,0 +1,7 @@
+public class HomePageConfig
+{
+    public string ID;
+    public string Icon;
+    public string URL;
+    public long Chinese;
+}

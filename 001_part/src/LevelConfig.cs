@@ -1,0 +1,6 @@
+public class LevelConfig
+{
+    public string ID;
+    public long UpExp;
+    public string Award;
+}

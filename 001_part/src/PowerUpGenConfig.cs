@@ -1,0 +1,5 @@
+public class PowerUpGenConfig
+{
+    public string ID;
+    public string GenItem;
+}

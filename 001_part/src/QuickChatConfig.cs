@@ -1,0 +1,5 @@
+public class QuickChatConfig
+{
+    public string ID;
+    public string Desc;
+}

@@ -1,0 +1,5 @@
+public class RandItemConfig
+{
+    public string ID;
+    public string Name;
+}

@@ -1,0 +1,31 @@
+public class SkillConfig
+{
+    public string ID;
+    public string Name;
+    public string Desc;
+    public string Icon;
+    public string IconUI;
+    public string MiniIcon;
+    public string Prefab;
+    public string Script;
+    public long SightBead;
+    public long SpawnPoint;
+    public long Upgradable;
+    public long CD;
+    public long Consume;
+    public long EnergyCharge;
+    public long AttackRange;
+    public long Damage;
+    public long DamageDelta;
+    public long DamageRadius;
+    public long DamageRadiusDelta;
+    public long DamageAngle;
+    public long DamageInterval;
+    public long Duration;
+    public long DurationDelta;
+    public long BeginTime;
+    public long EndTime;
+    public long MoveSpeed;
+    public long HitCamMotion;
+    public long TargetEnergyLose;
+}

@@ -1,0 +1,5 @@
+public class TipsConfig
+{
+    public string ID;
+    public string Desc;
+}

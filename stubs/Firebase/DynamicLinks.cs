@@ -1,0 +1,77 @@
+// Stand-in for Firebase Dynamic Links and Invites for Unity (Firebase.DynamicLinks, Firebase.Invites): the long link is built
+// from its parts; no service stands behind it, so no invite ever arrives.
+using System;
+
+namespace Firebase.DynamicLinks
+{
+    public class AndroidParameters
+    {
+        public AndroidParameters(string packageName)
+        {
+            PackageName = packageName;
+        }
+
+        public string PackageName { get; set; }
+    }
+
+    public class IOSParameters
+    {
+        public IOSParameters(string bundleId)
+        {
+            BundleId = bundleId;
+        }
+
+        public string BundleId { get; set; }
+        public string AppStoreId { get; set; }
+    }
+
+    public class DynamicLinkComponents
+    {
+        private readonly Uri m_link;
+        private readonly string m_domainUriPrefix;
+
+        public DynamicLinkComponents(Uri link, string domainUriPrefix)
+        {
+            m_link = link;
+            m_domainUriPrefix = domainUriPrefix;
+        }
+
+        public AndroidParameters AndroidParameters { get; set; }
+        public IOSParameters IOSParameters { get; set; }
+
+        // The manual long form: prefix/?link=...&apn=...&ibi=...&isi=...
+        public Uri LongDynamicLink
+        {
+            get
+            {
+                string url = m_domainUriPrefix.TrimEnd('/') + "/?link=" + Uri.EscapeDataString(m_link.ToString());
+                if (AndroidParameters != null)
+                {
+                    url += "&apn=" + Uri.EscapeDataString(AndroidParameters.PackageName);
+                }
+                if (IOSParameters != null)
+                {
+                    url += "&ibi=" + Uri.EscapeDataString(IOSParameters.BundleId);
+                    if (!string.IsNullOrEmpty(IOSParameters.AppStoreId))
+                    {
+                        url += "&isi=" + Uri.EscapeDataString(IOSParameters.AppStoreId);
+                    }
+                }
+                return new Uri(url);
+            }
+        }
+    }
+}
+
+namespace Firebase.Invites
+{
+    public class InviteReceivedEventArgs : EventArgs
+    {
+        public Uri DeepLink { get; internal set; }
+    }
+
+    public static class FirebaseInvites
+    {
+        public static event EventHandler<InviteReceivedEventArgs> InviteReceived;
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for the game's servers: the console start of the login, world and battle services.
+using System;
+using System.Threading;
+
+namespace StandInServer
+{
+    public static class Program
+    {
+        // Options: --port <login port> (default 20010), --assets <folder with Config/>.
+        public static void Main(string[] args)
+        {
+            int port = 20010;
+            string assets = null;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--port")
+                {
+                    port = int.Parse(args[i + 1]);
+                }
+                else if (args[i] == "--assets")
+                {
+                    assets = args[i + 1];
+                }
+            }
+            var server = new GameServer();
+            server.Start(port, assets);
+            Console.WriteLine("login " + GameServer.Host + ":" + server.LoginPort + ", world :" + server.WorldPort + ", battle :" + server.BattlePort);
+            var stop = new ManualResetEventSlim();
+            Console.CancelKeyPress += (s, e) =>
+            {
+                e.Cancel = true;
+                stop.Set();
+            };
+            stop.Wait();
+            server.Stop();
+        }
+    }
+}

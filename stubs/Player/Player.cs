@@ -1,0 +1,109 @@
+// Stand-in for the Unity player: loads the start view (the object the first scene holds), runs frames at a fixed
+// step and prints the log; typed commands stand in for the screen and the touch.
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Player
+{
+    public const float Step = 1f / 30f;
+    // The objects the first scene holds, in the order they wake: the main camera, the event system, then GameMain.
+    public static readonly string[] StartViews = { "Scenes/Start/Main Camera", "Scenes/Start/EventSystem", "Scenes/Start/GameMain" };
+
+    // The first scene: its objects built from the start views, then awake and running.
+    public static void Start()
+    {
+        foreach (string path in StartViews)
+        {
+            var view = (GameObject)ViewLoader.Load(path, typeof(GameObject));
+            UnityEngine.Object.Instantiate(view).name = view.name;
+        }
+    }
+
+    // Runs frames until the condition holds or the seconds of frames have passed; true when it holds.
+    public static bool RunUntil(Func<bool> condition, float seconds)
+    {
+        for (float t = 0f; t < seconds; t += Step)
+        {
+            if (condition())
+            {
+                return true;
+            }
+            EngineLoop.RunFrame(Step);
+            Thread.Sleep(1);
+        }
+        return condition();
+    }
+
+    // One typed command; false for quit.
+    public static bool Execute(string line)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return true;
+        }
+        bool done = true;
+        switch (words[0])
+        {
+            case "click":
+                done = words.Length > 1 && UIInput.Click(words[1]);
+                break;
+            case "type":
+                done = words.Length > 1 && UIInput.Type(words[1], words.Length > 2 ? words[2] : string.Empty);
+                break;
+            case "toggle":
+                done = words.Length > 2 && UIInput.SetToggle(words[1], words[2] == "on");
+                break;
+            case "wait":
+                RunUntil(() => false, words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f);
+                break;
+            case "show":
+                string prefix = words.Length > 1 ? words[1] : string.Empty;
+                Console.Write(string.Concat(UIInput.Describe().Split('\n').Where(l => l.Length > 0 && l.StartsWith(prefix)).Select(l => l + "\n")));
+                break;
+            case "quit":
+                return false;
+            default:
+                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | wait SECONDS | show [PATH] | quit");
+                break;
+        }
+        if (!done)
+        {
+            Console.WriteLine("not on screen: " + line);
+        }
+        return true;
+    }
+
+    public static void Main()
+    {
+        var commands = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                commands.Add(line);
+            }
+            commands.CompleteAdding();
+        }) { IsBackground = true }.Start();
+        Start();
+        while (!commands.IsCompleted)
+        {
+            if (commands.TryTake(out string line))
+            {
+                if (!Execute(line))
+                {
+                    break;
+                }
+                continue;
+            }
+            EngineLoop.RunFrame(Step);
+            Thread.Sleep((int)(Step * 1000));
+        }
+        Application.Quit();
+    }
+}

@@ -1,0 +1,121 @@
+// Stand-in for the screen and the touch (the stand-in's own, Unity has no such class): clicks, typing and toggling
+// delivered to the UI by object path as Unity's event system delivers them, and a listing of the UI on screen.
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public static class UIInput
+    {
+        // A press and release on the object: pointer down, up and click go to the nearest object up from it that
+        // handles each, as on a touch. False when the object is not on screen or a CanvasGroup stops the touch.
+        public static bool Click(string path)
+        {
+            GameObject target = Reachable(path);
+            if (target == null)
+            {
+                return false;
+            }
+            var data = new PointerEventData(EventSystem.current) { pointerId = 0, pointerEnter = target };
+            data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+            return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null | data.pointerPress != null;
+        }
+
+        // Typing into an input field: the text changes (onValueChanged), then editing ends (onEndEdit).
+        public static bool Type(string path, string text)
+        {
+            InputField field = Reachable(path)?.GetComponent<InputField>();
+            if (field == null || !field.IsActive() || !field.IsInteractable())
+            {
+                return false;
+            }
+            field.text = text;
+            field.onEndEdit.Invoke(field.text);
+            return true;
+        }
+
+        public static bool SetToggle(string path, bool on)
+        {
+            Toggle toggle = Reachable(path)?.GetComponent<Toggle>();
+            if (toggle == null || !toggle.IsActive() || !toggle.IsInteractable())
+            {
+                return false;
+            }
+            toggle.isOn = on;
+            return true;
+        }
+
+        // One line per active object that shows a text or takes input: its path, then what it holds.
+        public static string Describe()
+        {
+            var result = new StringBuilder();
+            foreach (GameObject go in GameObject.s_all.ToArray())
+            {
+                if (go.transform.parent == null && go.activeInHierarchy)
+                {
+                    Describe(go.transform, go.name, result);
+                }
+            }
+            return result.ToString();
+        }
+
+        private static void Describe(Transform t, string path, StringBuilder result)
+        {
+            var parts = new List<string>();
+            foreach (Component c in t.gameObject.GetComponents<Behaviour>())
+            {
+                if (c is Text text && text.enabled)
+                {
+                    parts.Add("Text \"" + text.text.Replace("\n", "\\n") + "\"");
+                }
+                else if (c is InputField field)
+                {
+                    parts.Add("InputField \"" + field.text + "\"");
+                }
+                else if (c is Slider slider)
+                {
+                    parts.Add("Slider " + slider.value);
+                }
+                else if (c is Toggle toggle)
+                {
+                    parts.Add("Toggle " + (toggle.isOn ? "on" : "off"));
+                }
+                else if (c is Selectable)
+                {
+                    parts.Add(c.GetType().Name);
+                }
+                if (c is Selectable selectable && !selectable.IsInteractable())
+                {
+                    parts.Add("(disabled)");
+                }
+            }
+            if (parts.Count > 0)
+            {
+                result.Append(path).Append("  ").Append(string.Join(" ", parts)).Append('\n');
+            }
+            foreach (Transform child in t.m_children.ToArray())
+            {
+                if (child.gameObject.activeInHierarchy)
+                {
+                    Describe(child, path + "/" + child.name, result);
+                }
+            }
+        }
+
+        private static GameObject Reachable(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                if (group != null && group.enabled && !group.blocksRaycasts)
+                {
+                    return null;
+                }
+            }
+            return target;
+        }
+    }
+}
