@@ -54,8 +54,8 @@ public class GlobalData : MonoBehaviour {
     [HideInInspector]
     public List<float> ltTimer = new List<float>();
     [HideInInspector]
-    public RepeatedField<PlayerInfo> ltFriendId;
-    public Dictionary<long, GameObject> dicFriendItemInvitePanel;
+    public RepeatedField<PlayerInfo> ltFriendId = new RepeatedField<PlayerInfo>();
+    public Dictionary<long, GameObject> dicFriendItemInvitePanel = new Dictionary<long, GameObject>();
 
     public bool firstBlood;
 

@@ -23,8 +23,9 @@ public static class Player
         }
     }
 
-    // Runs frames until the condition holds or the seconds of frames have passed; true when it holds.
-    public static bool RunUntil(Func<bool> condition, float seconds)
+    // Runs frames until the condition holds or the seconds of frames have passed; true when it holds. Frames run
+    // as fast as they can, or in step with the clock for a person at the keyboard.
+    public static bool RunUntil(Func<bool> condition, float seconds, bool realTime = false)
     {
         for (float t = 0f; t < seconds; t += Step)
         {
@@ -33,7 +34,7 @@ public static class Player
                 return true;
             }
             EngineLoop.RunFrame(Step);
-            Thread.Sleep(1);
+            Thread.Sleep(realTime ? (int)(Step * 1000) : 1);
         }
         return condition();
     }
@@ -59,7 +60,7 @@ public static class Player
                 done = words.Length > 2 && UIInput.SetToggle(words[1], words[2] == "on");
                 break;
             case "wait":
-                RunUntil(() => false, words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f);
+                RunUntil(() => false, words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, true);
                 break;
             case "show":
                 string prefix = words.Length > 1 ? words[1] : string.Empty;
