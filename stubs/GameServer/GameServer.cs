@@ -46,8 +46,9 @@ namespace StandInServer
             World = new WorldService(this);
             Battle = new BattleService(this);
             LoginPort = Listen(loginPort, Login);
-            WorldPort = Listen(0, World);
-            BattlePort = Listen(0, Battle);
+            // A restart after Stop listens on the same world and battle ports again.
+            WorldPort = Listen(WorldPort, World);
+            BattlePort = Listen(BattlePort, Battle);
         }
 
         public void Stop()

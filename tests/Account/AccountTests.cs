@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using Protocols;
+using SharpServer;
+using StandInServer;
 using UnityEngine;
 using UnityEngine.SocialPlatforms.Impl;
 using UnityEngine.UI;
@@ -26,6 +29,17 @@ namespace Tests
             HintPopup hints = GameObject.Find("GameMain/popUI").GetComponentInChildren<HintPopup>();
             Transform last = hints == null || hints.transform.childCount == 0 ? null : hints.transform.GetChild(hints.transform.childCount - 1);
             return last == null ? null : last.Find("BG/Text").GetComponent<Text>().text;
+        }
+
+        private static List<string> Hints()
+        {
+            HintPopup hints = GameObject.Find("GameMain/popUI").GetComponentInChildren<HintPopup>();
+            var texts = new List<string>();
+            foreach (Text text in hints == null ? new Text[0] : hints.GetComponentsInChildren<Text>())
+            {
+                texts.Add(text.text);
+            }
+            return texts;
         }
 
         private static PlayerManager Players
@@ -83,6 +97,157 @@ namespace Tests
                     Assert.Equal("#74674", Hint());
                 }
                 Assert.False(Players.IsConnected());
+            }
+        }
+
+        [Fact]
+        public void J08_TheNextStartLogsTheKeptGuestInAndAFailedOneOffersTheCardAndTheSwitch()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                GuestToPilotCreation(game);
+                CreatePilot(game, "Ace");
+                Assert.True(game.RunUntil(() => Players.PlayerInfo.name == "Ace", Net));
+                long id = Players.PlayerID;
+
+                game.Start();
+                Assert.Null(GameObject.Find(Types + "#73354"));
+                Assert.True(game.RunUntil(() => Players.IsConnected() && Players.PlayerID == id, Net), "no auto-login");
+
+                game.Server.Stop();
+                game.Start();
+                Assert.True(game.RunUntil(() => GameObject.Find(Login + "#73558") != null, Net), "no last-login card");
+                Assert.Equal(id.ToString(), GameObject.Find(Login + "#73558/#73614").GetComponent<Text>().text);
+                Assert.True(Game.Click(Login + "#73558/#73590"));
+                Assert.Null(GameObject.Find(Login + "#73558"));
+                Assert.True(GameObject.Find(Types + "#73354").activeInHierarchy);
+            }
+        }
+
+        [Fact]
+        public void J17_ABlankLongOrTakenNameIsRefused()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                GuestToPilotCreation(game);
+                CreatePilot(game, "Ace");
+                Assert.True(game.RunUntil(() => Players.PlayerInfo.name == "Ace", Net));
+
+                // Another device: a new guest.
+                PlayerPrefData.GuestAccount = PlayerPrefData.AccountUserName = string.Empty;
+                game.Start();
+                GuestToPilotCreation(game);
+                Assert.True(Game.Click(Role + "NormalInfoTrans/StartGameBtn"));
+                Assert.True(UIInput.Type(RoleName, "   "));
+                Assert.False(GameObject.Find(Role + "CreatRoleTrans/SubmitBtn").GetComponent<Button>().interactable);
+                Assert.True(UIInput.Type(RoleName, "Abcdefghijklmnopq"));
+                Assert.Equal(StringManager.GetString("822"), GameObject.Find(Role + "CreatRoleTrans/Error/ErrorMsg").GetComponent<Text>().text);
+                Assert.False(GameObject.Find(Role + "CreatRoleTrans/SubmitBtn").GetComponent<Button>().interactable);
+
+                Assert.True(UIInput.Type(RoleName, "Ace"));
+                Assert.True(Game.Click(Role + "CreatRoleTrans/SubmitBtn"));
+                Assert.True(Game.Click(Role + "NormalInfoTrans/RoleInfoBtn"));
+                Assert.True(game.RunUntil(() => Hint() == RenameError.RoleExist.ToString(), Net), "no name error");
+                Assert.True(Game.Shown<CreatRolePanel>());
+            }
+        }
+
+        [Fact]
+        public void J11J12_NotSignedInGivesTheFailureHintAndAGooglePlayUserReachesTheServer()
+        {
+            var user = (LocalUser)Social.localUser;
+            using (var game = new Game())
+            {
+                try
+                {
+                    game.Start();
+                    Assert.True(UIInput.SetToggle(Agree, true));
+                    Assert.True(Game.Click(Types + "#73328"));
+                    Assert.True(game.RunUntil(() => Hint() == "#74386 #74442"), "no Facebook failure");
+                    Assert.True(Game.Click(Types + "#73248"));
+                    Assert.Equal("#74386 #74636", Hint());
+
+                    user.AuthenticateAnswer = true;
+                    user.SetUserID("g-4711");
+                    user.SetUserName("Gina");
+                    Assert.True(Game.Click(Types + "#73248"));
+                    Assert.True(game.RunUntil(() => Game.Shown<CreatRolePanel>(), Net), "no pilot creation");
+                    Assert.Equal((int)AccountType.GooglePlay, PlayerPrefData.AccountType);
+                    Assert.Equal("Gina", PlayerPrefData.AccountUserName);
+                }
+                finally
+                {
+                    user.AuthenticateAnswer = false;
+                    user.SetAuthenticated(false);
+                }
+            }
+        }
+
+        [Fact]
+        public void J05_TheLobbyKeepsTheClockAndLogsInAgainAfterADrop()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                GuestToPilotCreation(game);
+                long id = Players.PlayerID;
+                Assert.True(game.RunUntil(() => Players.ServerTime > 0, Net), "no clock sync");
+
+                game.Server.Stop();
+                Assert.True(game.RunUntil(() => !Players.IsConnected(), Net));
+                Assert.Equal("Connection lost. Reconnecting…", Hint());
+                game.Server.Start(game.Server.LoginPort);
+                Assert.True(game.RunUntil(() => Players.IsConnected(), Net), "no reconnect");
+                Assert.Equal(id, Players.PlayerID);
+            }
+        }
+
+        // Another device logs in as the same guest through the login and world servers; its two clients.
+        private static Client[] LoginElsewhere(string guest)
+        {
+            var clients = new Client[2];
+            clients[1] = new Client("Elsewhere", 65536, 65536, 32000, (type, peer) => { });
+            clients[0] = new Client("ElsewhereLogin", 65536, 65536, 32000, (type, peer) =>
+            {
+                if (type != PeerEventType.Connected)
+                {
+                    return;
+                }
+                peer.RequestAndReceive<ReqPreLogin, AckPreLogin>(new ReqPreLogin { account = guest, accountType = AccountType.Guest }, pre =>
+                {
+                    string digest = BCrypt.Net.BCrypt.HashPassword(BCrypt.Net.BCrypt.HashPassword(string.Empty, pre.salt) + pre.timestamp);
+                    peer.RequestAndReceive<ReqLogin, AckLogin>(new ReqLogin { account = guest, digest = digest, version = Utility.GetClientVersion() }, ack =>
+                    {
+                        clients[1].Dispose();
+                        clients[1] = new Client("Elsewhere", 65536, 65536, 32000, (t, world) =>
+                        {
+                            if (t == PeerEventType.Connected)
+                            {
+                                world.Request(new ReqVerifyWorld { id = ack.id, token = ack.token });
+                            }
+                        });
+                        clients[1].Connect(ack.worldsvr_ip, ack.worldsvr_port, 0, 0f);
+                    }, 30f);
+                }, 30f);
+            });
+            clients[0].Connect(GameServer.Host, int.Parse(PlayerPrefData.Ip.Split(':')[1]), 0, 0f);
+            return clients;
+        }
+
+        [Fact]
+        public void J05_ALoginElsewhereKicksThisOne()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                GuestToPilotCreation(game);
+                Client[] elsewhere = LoginElsewhere(PlayerPrefData.GuestAccount);
+                Assert.True(game.RunUntil(() => Hints().Contains("Your account logged in elsewhere."), Net), "not kicked");
+                Assert.Null(Players.PlayerData);
+                elsewhere[0].Dispose();
+                elsewhere[1].Dispose();
             }
         }
     }
