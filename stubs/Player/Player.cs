@@ -59,6 +59,16 @@ public static class Player
             case "toggle":
                 done = words.Length > 2 && UIInput.SetToggle(words[1], words[2] == "on");
                 break;
+            case "key":
+                KeyCode key = default(KeyCode);
+                done = words.Length > 1 && Enum.TryParse(words[1], out key);
+                if (done)
+                {
+                    Input.SetKey(key, true);
+                    RunUntil(() => false, Step * 2, true);
+                    Input.SetKey(key, false);
+                }
+                break;
             case "wait":
                 RunUntil(() => false, words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, true);
                 break;
@@ -69,7 +79,7 @@ public static class Player
             case "quit":
                 return false;
             default:
-                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | wait SECONDS | show [PATH] | quit");
+                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | key KEYCODE | wait SECONDS | show [PATH] | quit");
                 break;
         }
         if (!done)
@@ -92,7 +102,7 @@ public static class Player
             commands.CompleteAdding();
         }) { IsBackground = true }.Start();
         Start();
-        while (!commands.IsCompleted)
+        while (!commands.IsCompleted && !Application.QuitRequested)
         {
             if (commands.TryTake(out string line))
             {

@@ -250,5 +250,23 @@ namespace Tests
                 elsewhere[1].Dispose();
             }
         }
+
+        [Fact]
+        public void J04_TheBackKeyAsksAndQuits()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                Input.SetKey(KeyCode.Escape, true);
+                Assert.True(game.RunUntil(() => GameObject.Find("GameMain/ScreenCenter/ChoosePopup(Clone)") != null, 1f), "no quit prompt");
+                Input.SetKey(KeyCode.Escape, false);
+                Assert.Equal("Press back again to quit.", GameObject.Find("GameMain/ScreenCenter/ChoosePopup(Clone)/Content/Text").GetComponent<Text>().text);
+                // The code's yes is the left button (BtnCancel), drawn with the confirm sprite.
+                Application.QuitRequested = false;
+                Assert.True(Game.Click("GameMain/ScreenCenter/ChoosePopup(Clone)/Content/BtnCancel"));
+                Assert.True(Application.QuitRequested);
+                Application.QuitRequested = false;
+            }
+        }
     }
 }

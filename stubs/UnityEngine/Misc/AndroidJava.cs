@@ -19,9 +19,10 @@ namespace UnityEngine
             return Empty<T>();
         }
 
+        // The display's DisplayMetrics density is the screen's.
         public T Get<T>(string fieldName)
         {
-            return Empty<T>();
+            return fieldName == "xdpi" || fieldName == "ydpi" ? (T)(object)Screen.dpi : Empty<T>();
         }
 
         public T GetStatic<T>(string fieldName)

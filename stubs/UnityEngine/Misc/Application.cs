@@ -37,9 +37,10 @@ namespace UnityEngine
             get { return dataPath + "/StreamingAssets"; }
         }
 
+        // The platform the game targets.
         public static RuntimePlatform platform
         {
-            get { return RuntimePlatform.LinuxPlayer; }
+            get { return RuntimePlatform.Android; }
         }
 
         public static NetworkReachability internetReachability
