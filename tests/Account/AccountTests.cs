@@ -268,5 +268,57 @@ namespace Tests
                 Application.QuitRequested = false;
             }
         }
+
+        [Fact]
+        public void J15_AGuestBoundToAnIdAndPasswordLogsInWithItNextTime()
+        {
+            using (var game = new Game())
+            {
+                var answers = new List<AccountUpgradeError>();
+                ServerConnectManager logins = SingletonTemplate<ServerConnectManager>.Instance;
+                UnityEngine.Events.UnityAction<AckPreAccountUpgrade> onPre = ack => answers.Add(ack.error_code);
+                logins.OnUpgradeEvent.AddListener(onPre);
+                try
+                {
+                    game.Start();
+                    GuestToPilotCreation(game);
+                    long id = Players.PlayerID;
+                    string guest = PlayerPrefData.GuestAccount;
+                    logins.GuestAccount("boundpilot01", "aB1_flight", AccountType.AccountNormal, guest, PlayerPrefData.Ip, ServerConnectManager.GameQuickLogin.TouristUpgrade);
+                    Assert.True(game.RunUntil(() => PlayerPrefData.SelreZoAccount == "boundpilot01", Net), "not bound");
+                    Assert.Equal(string.Empty, PlayerPrefData.GuestAccount);
+                    Assert.Equal("UpgradeSuccess", Hint());
+
+                    // The id is taken now.
+                    logins.GuestAccount("boundpilot01", "aB1_flight", AccountType.AccountNormal, guest, PlayerPrefData.Ip, ServerConnectManager.GameQuickLogin.TouristUpgrade);
+                    Assert.True(game.RunUntil(() => answers.Count == 2, Net));
+                    Assert.Equal(new[] { AccountUpgradeError.UpGradeSuccess, AccountUpgradeError.NicknameExist }, answers);
+
+                    game.Start();
+                    Assert.True(game.RunUntil(() => Players.IsConnected() && Players.PlayerID == id, Net), "no login with the bound account");
+                }
+                finally
+                {
+                    logins.OnUpgradeEvent.RemoveListener(onPre);
+                }
+            }
+        }
+
+        // What the account tab's log-out button does (AccountPanel m_Logout): the kept name goes, then ExitLogin.
+        [Fact]
+        public void J16_LoggingOutReturnsToTheLoginSceneWithTheLoginTypes()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                GuestToPilotCreation(game);
+                PlayerPrefData.AccountUserName = string.Empty;
+                PlayerPrefData.SelreZoPassword = string.Empty;
+                Players.ExitLogin();
+                Assert.True(game.RunUntil(() => !Game.Shown<CreatRolePanel>() && GameObject.Find(Guest) != null, Net), "not back at the login");
+                Assert.False(Players.IsConnected());
+                Assert.Equal(SceneType.Login, SingletonTemplate<MySceneManager>.Instance.m_currentSceneType);
+            }
+        }
     }
 }
