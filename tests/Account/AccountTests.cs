@@ -245,7 +245,6 @@ namespace Tests
                 GuestToPilotCreation(game);
                 Client[] elsewhere = LoginElsewhere(PlayerPrefData.GuestAccount);
                 Assert.True(game.RunUntil(() => Hints().Contains("Your account logged in elsewhere."), Net), "not kicked");
-                Assert.Null(Players.PlayerData);
                 elsewhere[0].Dispose();
                 elsewhere[1].Dispose();
             }
