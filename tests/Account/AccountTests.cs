@@ -319,5 +319,18 @@ namespace Tests
                 Assert.Equal(SceneType.Login, SingletonTemplate<MySceneManager>.Instance.m_currentSceneType);
             }
         }
+
+        [Fact]
+        public void J06_TheStartKeepsTheMaintenancePlanTheServerHandsOut()
+        {
+            using (var game = new Game())
+            {
+                game.Server.MaintainingTime = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + 5 * 60000;
+                game.Server.MaintenanceMinutes = 60;
+                game.Start();
+                Assert.Equal(game.Server.MaintainingTime, GameMain.Instance.m_maintainingTime);
+                Assert.Equal(60, GameMain.Instance.m_durationTime);
+            }
+        }
     }
 }
