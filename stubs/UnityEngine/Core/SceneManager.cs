@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's UnityEngine.SceneManagement: engine scenes are not written, so loading one
-// destroys the scene's objects, keeps the DontDestroyOnLoad ones and raises sceneLoaded, for running the game's code outside Unity.
+// destroys the scene's objects, keeps the DontDestroyOnLoad ones, builds the objects the scene holds from the views
+// under Assets/Scenes/<name>/ (if any) and raises sceneLoaded, for running the game's code outside Unity.
 using System;
+using System.IO;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -55,6 +57,12 @@ namespace UnityEngine.SceneManagement
                 }
             }
             s_active = new Scene(name);
+            string scene = Path.Combine(Application.dataPath, "Scenes", name);
+            foreach (string file in Directory.Exists(scene) ? Directory.GetFiles(scene, "*.prefab") : new string[0])
+            {
+                var view = (GameObject)ViewLoader.Load("Scenes/" + name + "/" + Path.GetFileNameWithoutExtension(file), typeof(GameObject));
+                Object.Instantiate(view).name = view.name;
+            }
             sceneLoaded?.Invoke(s_active, LoadSceneMode.Single);
         }
 

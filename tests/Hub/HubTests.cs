@@ -1,0 +1,71 @@
+using System;
+using System.Linq;
+using Protocols;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    // The hub reached as a returning player: a first guest login makes the pilot (the role and the finished tutorial,
+    // through the game's own requests to the stand-in server), then a new start logs in again and lands in Main.
+    public static class Hub
+    {
+        public const string Login = "GameMain/bottomUI/LoginPanel(Clone)/#73204/";
+        public const string Main = "GameMain/bottomUI/MainPanel(Clone)/";
+        public const string Title = "GameMain/bottomUI/TitlePanel(Clone)/";
+
+        public static void Enter(Game game, string name = "Pilot")
+        {
+            game.Start();
+            GuestLogin(game);
+            PlayerManager players = Singleton<PlayerManager>.Instance;
+            Assert.True(game.RunUntil(players.IsConnected, 120));
+            string avatar = players.AvatarDataList[0].id;
+            bool done = false;
+            players.RequestAndReceiveMessage<ReqCreateRole, AckCreateRole>(new ReqCreateRole { name = name, avatar = avatar, vehicle_id = players.PlayerInfo.vehicle_id }, ack =>
+                players.RequestAndReceiveMessage<ReqAckGuidance, ReqAckGuidance>(new ReqAckGuidance { guidance_finshed = true }, g => done = true));
+            Assert.True(game.RunUntil(() => done));
+            // The new start logs in again by itself (LoginPanel.AutoLogin, the guest account kept in prefs).
+            game.Start();
+            Assert.True(game.RunUntil(() => Game.Shown<MainPanel>() && Game.Shown<TitlePanel>(), 120), "the hub is not shown");
+        }
+
+        private static void GuestLogin(Game game)
+        {
+            UIInput.SetToggle(Login + "#73378/#73416/#73454", true);
+            Assert.True(Game.Click(Login + "#73354"));
+        }
+    }
+
+    [Collection("Engine")]
+    public class HubTests
+    {
+        private static string Text(string path)
+        {
+            return GameObject.Find(path).GetComponent<Text>().text;
+        }
+
+        // J18: the hub shows the pilot from the server's state; an arrow selects the next aircraft there.
+        [Fact]
+        public void TheHubShowsThePilotAndTheArrowsSelectTheNextAircraft()
+        {
+            using (var game = new Game())
+            {
+                Hub.Enter(game);
+                PlayerManager players = Singleton<PlayerManager>.Instance;
+                Assert.Equal("Pilot", Text(Hub.Main + "Title/PlayerNameText"));
+                Assert.Equal("1", Text(Hub.Main + "Title/Text1"));
+                Assert.Equal("0", Text(Hub.Title + "TipGrid/CurrentInfo/GoldGrid/AlreadyHave/GoldText"));
+                Assert.Equal(ConfigManager.GetAircraftConfig(players.PlayerInfo.vehicle_id).ShowName, Text(Hub.Main + "LevelText"));
+
+                string before = players.PlayerInfo.vehicle_id;
+                int index = players.VehicleDataList.IndexOf(players.VehicleDataList.First(v => v.id == before));
+                string next = players.VehicleDataList[(index + 1) % players.VehicleDataList.Count].id;
+                Assert.True(Game.Click(Hub.Main + "RightButton"));
+                Assert.True(game.RunUntil(() => players.PlayerInfo.vehicle_id == next && Text(Hub.Main + "LevelText") == ConfigManager.GetAircraftConfig(next).ShowName, 60));
+            }
+        }
+    }
+}
