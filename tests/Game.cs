@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using StandInServer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -31,6 +32,8 @@ namespace Tests
         public void Start()
         {
             EngineLoop.Reset();
+            // The scene manager is a plain-class singleton that a new process would make anew (it keeps the last scene).
+            typeof(SingletonTemplate<MySceneManager>).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Application.persistentDataPath = Prefs;
             global::Player.Start();
             Assert.True(RunUntil(() => Shown<LoginPanel>()), "the login panel is not shown");

@@ -49,7 +49,7 @@ namespace Tests
 
         // J18: the hub shows the pilot from the server's state; an arrow selects the next aircraft there.
         [Fact]
-        public void TheHubShowsThePilotTheArrowsSelectTheNextAircraftAndTheSkillButtonOpensTheOverview()
+        public void TheHubShowsThePilotAndTheArrowsSelectTheNextAircraft()
         {
             using (var game = new Game())
             {
@@ -65,10 +65,17 @@ namespace Tests
                 string next = players.VehicleDataList[(index + 1) % players.VehicleDataList.Count].id;
                 Assert.True(Game.Click(Hub.Main + "RightButton"));
                 Assert.True(game.RunUntil(() => players.PlayerInfo.vehicle_id == next && Text(Hub.Main + "LevelText") == ConfigManager.GetAircraftConfig(next).ShowName, 60));
+            }
+        }
 
-                // J23 (one start of the hub a run: a second start after the Main scene loses the loading screens): the
-                // skill button opens the overview of SkillConfig's upgradable skills, the first chosen; with fewer than
-                // 50 diamonds the upgrade button takes no click.
+        // J23: the skill button opens the overview of SkillConfig's upgradable skills, the first one chosen; with fewer
+        // than 50 diamonds the upgrade button takes no click.
+        [Fact]
+        public void TheSkillButtonOpensTheSkillOverview()
+        {
+            using (var game = new Game())
+            {
+                Hub.Enter(game);
                 Assert.True(Game.Click(Hub.Main + "BottomBtns/SkillBtn"));
                 Assert.True(game.RunUntil(() => Game.Shown<SkillPanelScript>()));
                 const string panel = "GameMain/bottomUI/SkillPanel(Clone)/";
