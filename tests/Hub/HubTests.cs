@@ -85,5 +85,33 @@ namespace Tests
                 Assert.False(GameObject.Find(panel + "RightPanel/Button_Upgrade").GetComponent<Button>().interactable);
             }
         }
+
+        // J20: the hangar shows the selected aircraft; its arrow selects the next one (ReqSelectVehicle), the list
+        // behind BtnSelect holds every owned aircraft and a row selects its aircraft.
+        [Fact]
+        public void TheHangarSelectsAircraftByArrowAndFromTheList()
+        {
+            using (var game = new Game())
+            {
+                Hub.Enter(game);
+                PlayerManager players = Singleton<PlayerManager>.Instance;
+                Assert.True(Game.Click(Hub.Main + "BottomBtns/HangarBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<HangarPanel>()));
+                const string panel = "GameMain/bottomUI/HangarPanel(Clone)/";
+                string first = players.PlayerInfo.vehicle_id;
+                Assert.Equal(ConfigManager.GetAircraftConfig(first).ShowName, Text(panel + "ShowName"));
+
+                string next = players.VehicleDataList[(players.VehicleDataList.IndexOf(players.VehicleDataList.First(v => v.id == first)) + 1) % players.VehicleDataList.Count].id;
+                Assert.True(Game.Click(panel + "RightBtton"));
+                Assert.True(game.RunUntil(() => players.PlayerInfo.vehicle_id == next && Text(panel + "ShowName") == ConfigManager.GetAircraftConfig(next).ShowName, 60));
+
+                Assert.True(Game.Click(panel + "BtnSelect"));
+                Transform list = GameObject.Find("GameMain/ScreenCenter/LineList/AircraftList/Viewport/Content").transform;
+                Assert.Equal(players.VehicleDataList.Count, list.childCount);
+                Assert.Equal(ConfigManager.GetAircraftConfig(first).ShowName, list.GetChild(0).Find("bg_content/Text").GetComponent<Text>().text);
+                Assert.True(Game.Click("GameMain/ScreenCenter/LineList/AircraftList/Viewport/Content/HangarAircraftItem(Clone)"));
+                Assert.True(game.RunUntil(() => players.PlayerInfo.vehicle_id == first && Text(panel + "ShowName") == ConfigManager.GetAircraftConfig(first).ShowName, 60));
+            }
+        }
     }
 }
