@@ -157,8 +157,10 @@ public class UserInfoPanel : UIControllerBase
 		m_avatorTrans = m_selectAvatorTrans.Find ("Avator");
 		m_avatorItemTemplate = m_avatorTrans.Find ("AvatarItem");
 		m_UserRenameBtn = m_selectAvatorTrans.Find ("RenameButton").GetComponent <Button> ();
-		m_otherRecordToggle = transform.Find ("Toggle_Mainland").GetComponent <Toggle> ();
-		m_otherInfoToggle = transform.Find ("Toggle_BOT").GetComponent <Toggle> ();
+		// Another player's tabs sit in a group of their own, as the own tabs sit in Summary: SetUserInfoPanel shows
+		// and hides their parent.
+		m_otherRecordToggle = transform.Find ("OtherTabs/Toggle_Mainland").GetComponent <Toggle> ();
+		m_otherInfoToggle = transform.Find ("OtherTabs/Toggle_BOT").GetComponent <Toggle> ();
 		// The current-vehicle name has exactly three star images, named Image_star0 to
 		// Image_star2.
 		for (int i = 0; i < 3; i++)

@@ -113,5 +113,27 @@ namespace Tests
                 Assert.True(game.RunUntil(() => players.PlayerInfo.vehicle_id == first && Text(panel + "ShowName") == ConfigManager.GetAircraftConfig(first).ShowName, 60));
             }
         }
+
+        // J19: the head opens the own profile with the id to copy; a new name goes to the server (ReqChangeNickAvatar).
+        [Fact]
+        public void TheProfileCopiesTheIdAndChangesTheName()
+        {
+            using (var game = new Game())
+            {
+                Hub.Enter(game);
+                PlayerManager players = Singleton<PlayerManager>.Instance;
+                Assert.True(Game.Click(Hub.Main + "Title/HeadIcon/Plane"));
+                Assert.True(game.RunUntil(() => Game.Shown<UserInfoPanel>()));
+                const string panel = "GameMain/bottomUI/UserInfoPanel(Clone)/";
+                Assert.Equal("Pilot", Text(panel + "UserDetailsProfile/UserName"));
+                Assert.True(Game.Click(panel + "UserDetailsProfile/CopyButton"));
+                Assert.Equal(players.PlayerID.ToString(), UniClipboard.GetText());
+
+                Assert.True(UIInput.SetToggle(panel + "Summary/Toggle_SelectAvatar", true));
+                Assert.True(UIInput.Type(panel + "Detail/SelectAvatar/CurrentName/Value", "Ace"));
+                Assert.True(Game.Click(panel + "Detail/SelectAvatar/RenameButton"));
+                Assert.True(game.RunUntil(() => players.PlayerInfo.name == "Ace", 60));
+            }
+        }
     }
 }
