@@ -135,5 +135,23 @@ namespace Tests
                 Assert.True(game.RunUntil(() => players.PlayerInfo.name == "Ace", 60));
             }
         }
+
+        // J19's rule: the server refuses a name over its length (TooLong) and the code's hint says so; the name stays.
+        [Fact]
+        public void ANameTheServerRefusesGivesTheCodesHint()
+        {
+            using (var game = new Game())
+            {
+                Hub.Enter(game);
+                Assert.True(Game.Click(Hub.Main + "Title/HeadIcon/Plane"));
+                const string panel = "GameMain/bottomUI/UserInfoPanel(Clone)/";
+                Assert.True(game.RunUntil(() => Game.Shown<UserInfoPanel>()));
+                Assert.True(UIInput.SetToggle(panel + "Summary/Toggle_SelectAvatar", true));
+                Assert.True(UIInput.Type(panel + "Detail/SelectAvatar/CurrentName/Value", "AceOfTheSkies1"));
+                Assert.True(Game.Click(panel + "Detail/SelectAvatar/RenameButton"));
+                Assert.True(game.RunUntil(() => UIInput.Describe().Contains(StringManager.GetString(540)), 60));
+                Assert.Equal("Pilot", Singleton<PlayerManager>.Instance.PlayerInfo.name);
+            }
+        }
     }
 }
