@@ -50,7 +50,7 @@ public class CoinPanel : UIControllerBase
 
         //Transform
         m_itemTransform = transform.Find("ViewPort/Content");
-        m_contentBack = transform.Find("ViewPort");
+        m_contentBack = transform.Find("ContentBack");
         m_itemBack = transform.Find("ViewPort/Content/BackItem");
 
         //GameObject
@@ -615,7 +615,7 @@ public class CoinPanel : UIControllerBase
             go.transform.Find("ImageGet").gameObject.SetActive(true);
             go.transform.Find("ImageGet").GetComponent<Image>().overrideSprite = getNumSprite;
             diamondTransform.gameObject.SetActive(false);
-            titleTransform.parent.gameObject.SetActive(false);
+            titleTransform.gameObject.SetActive(false);
         }
         else
         {
@@ -625,7 +625,7 @@ public class CoinPanel : UIControllerBase
             diamondTransform.gameObject.SetActive(false);
 
             //1つ目のアイテムはお得率を出さない
-            titleTransform.parent.gameObject.SetActive(index != 0);
+            titleTransform.gameObject.SetActive(index != 0);
         }
 
         // Listeners are cleared first because SetListInfo runs on every refresh. Without this, one
