@@ -91,6 +91,12 @@ namespace UnityEngine.Purchasing
             // The store's answers to initialisation: success, or failure with its reason.
             public readonly UnityEvent<PurchaseEvent, string> onPurchaseEvent = new UnityEvent<PurchaseEvent, string>();
 
+            // The store manager lives as long as the player.
+            static IAPButtonStoreManager()
+            {
+                EngineLoop.Ended += () => s_instance = null;
+            }
+
             private IAPButtonStoreManager()
             {
                 InitAgain();

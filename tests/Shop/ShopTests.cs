@@ -1,4 +1,5 @@
 using Protocols;
+using UnityEngine.Purchasing;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -12,6 +13,10 @@ namespace Tests
         private const string Title = "GameMain/bottomUI/TitlePanel(Clone)/TipGrid/CurrentInfo/";
         private const string Coin = "GameMain/bottomUI/CoinPanel(Clone)/";
         // ChoosePopup binds its yes action to BtnCancel.
+        private const string No = "GameMain/ScreenCenter/ChoosePopup(Clone)/Content/BtnConfirm";
+        private const string Error = "GameMain/ScreenCenter/ErrorPopup(Clone)/Content/Text";
+        private const string Item = Coin + "ViewPort/Content/BuyItem(Clone)";
+        private const string Choose = "GameMain/ScreenCenter/ChoosePopup(Clone)/Content/Text";
         private const string Yes = "GameMain/ScreenCenter/ChoosePopup(Clone)/Content/BtnCancel";
 
         private static string Text(string path)
@@ -36,6 +41,73 @@ namespace Tests
                 Assert.Equal("90", Text(Coin + "TextDiamondData"));
                 Assert.Equal(1000, player.Data.gold);
                 Assert.Equal(90, player.Data.diamond);
+            }
+        }
+    
+        [Fact]
+        public void TooFewDiamondsForGoldSteerAGuestToBindingBeforeTheStore()
+        {
+            using (var game = new Game())
+            {
+                Hub.Enter(game, 0, 5);
+                Assert.True(Game.Click(Title + "DiamondGrid/AlreadyHave/AddDiamondBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<CoinPanel>()));
+                Assert.True(Game.Click(Item));
+                Assert.Equal(StringManager.GetString("Popup_DiamondLack"), Text(Choose));
+                Assert.True(Game.Click(Yes));
+                Assert.Equal(StringManager.GetString("Popup_OpenFB"), Text(Choose));
+                Assert.Equal(MoneyType.Diamond, UIManager.Instance.moneyType);
+            }
+        }
+
+        // A guest is asked to bind the account first; going on opens the diamond packs once the store answers.
+        private static void OpenDiamondShop(Game game)
+        {
+            Assert.True(Game.Click(Title + "GoldGrid/AlreadyHave/AddGoldBtn"));
+            Assert.Equal(StringManager.GetString("IdMsgExceptionHandling"), Text(Choose));
+            Assert.True(Game.Click(No));
+            Assert.True(game.RunUntil(() => Game.Shown<CoinPanel>() && GameObject.Find(Item) != null));
+        }
+
+        [Fact]
+        public void DiamondsBoughtInTheStoreAreAddedOnceTheServerValidatesTheReceipt()
+        {
+            using (var game = new Game())
+            {
+                StandInServer.Player player = Hub.Enter(game, 0, 0);
+                OpenDiamondShop(game);
+                Assert.Equal("60", Text(Item + "/TextNum"));
+                Assert.Equal("$0.99", Text(Item + "/TextZombieDiamond"));
+
+                IAPButton.IAPButtonStoreManager.PaidReceipt = "receipt-1";
+                Assert.True(Game.Click(Item));
+                // The receipt is kept until the server's answer, which comes after the new balance.
+                Assert.True(game.RunUntil(() => Text(Coin + "TextDiamondData") == "60" && PlayerPrefData.LastReceipt == string.Empty));
+                Assert.Equal(60, player.Data.diamond);
+                Assert.Contains("receipt-1", game.Server.State.Receipts);
+            }
+        }
+
+        [Fact]
+        public void AnUnpaidStoreOrAnUnvalidatedReceiptBuysNoDiamonds()
+        {
+            using (var game = new Game())
+            {
+                StandInServer.Player player = Hub.Enter(game, 0, 0);
+                // The store declines: the order stays open on the server, no diamonds.
+                OpenDiamondShop(game);
+                Assert.True(Game.Click(Item));
+                Assert.True(game.RunUntil(() => Game.Shown<ErrorPopup>()));
+                Assert.Equal(StringManager.GetString("Popup_Error_PaymentDeclined"), Text(Error));
+                Assert.Single(game.Server.State.Orders);
+                Assert.Equal(0, player.Data.diamond);
+                Assert.True(Game.Click("GameMain/ScreenCenter/ErrorPopup(Clone)/Content/BtnConfirm"));
+
+                // A receipt saved but not yet validated blocks the next purchase before any order.
+                PlayerPrefData.LastReceipt = "receipt-2";
+                Assert.True(Game.Click(Item));
+                Assert.Equal(StringManager.GetString("Popup_LastReceipt"), Text(Error));
+                Assert.Single(game.Server.State.Orders);
             }
         }
     }

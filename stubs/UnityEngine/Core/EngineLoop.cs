@@ -109,9 +109,13 @@ namespace UnityEngine
             }
         }
 
+        // Raised when the player ends, for the plug-in stand-ins that live as long as the player (the store).
+        public static event Action Ended;
+
         // Ends the player: every object destroyed, time back to zero; a test starts the game anew after it.
         public static void Reset()
         {
+            Ended?.Invoke();
             foreach (GameObject go in GameObject.s_all.ToArray())
             {
                 if (go && go.transform.parent == null)
