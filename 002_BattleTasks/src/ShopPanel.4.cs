@@ -81,7 +81,7 @@ public partial class ShopPanel : UIControllerBase {
         }
         else if (t_config.Price[0] == 'D')
         {
-            if (Singleton<PlayerManager>.Instance.PlayerData.gold >= int.Parse(t_price[1]))
+            if (Singleton<PlayerManager>.Instance.PlayerData.diamond >= int.Parse(t_price[1]))
             {
                 t_str = string.Format(StringManager.GetString("str_95572"), int.Parse(t_price[1]), Utility.ColorText(Palette.Yellow_Common, t_config.Name));
                 t_action = () => BuyEmojiPackWithDiamond(t_config, t_price);
@@ -245,7 +245,8 @@ public partial class ShopPanel : UIControllerBase {
         ShowItem(t_isOn, !t_isOn, !t_isOn);
         SetText(t_text, 60);
         t_text.color = Color.white;
-        RefreshAirCraftInfo(PanelIndex.Aircraft);
+        // RefreshAirCraftInfo fills the aircraft cards for None and the packs for DIY.
+        RefreshAirCraftInfo(PanelIndex.None);
     }
 
     private void OnWingmanToggleChanged(bool t_isOn)
@@ -261,7 +262,7 @@ public partial class ShopPanel : UIControllerBase {
         ShowItem(!t_isOn, t_isOn, !t_isOn);
         SetText(t_text, 60);
         t_text.color = Color.white;
-        RefreshAirCraftInfo(PanelIndex.Wingman);
+        RefreshAirCraftInfo(PanelIndex.DIY);
     }
 
     private void OnDIYToggleChanged(bool t_isOn)

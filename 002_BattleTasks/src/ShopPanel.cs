@@ -434,6 +434,28 @@ public partial class ShopPanel : UIControllerBase
         m_SpriteGold = AtlasManager.LoadSprite(ResourcePath.CommonIco(CommonIcoID.Gold));
         m_SpriteDiamond = AtlasManager.LoadSprite(ResourcePath.CommonIco(CommonIcoID.Diamond));
 
+        // The lists, the pack's buy pop-up and the buttons the other parts use, which Create never looked up; the
+        // new-box mark is the fourth tab's tip, the faded list the scroll view.
+        m_ShopCardItem = AssetManager.Load<GameObject>(ResourcePath.UIItemPath + "ShopCardItem");
+        m_ShopItem = AssetManager.Load<GameObject>(ResourcePath.UIItemPath + "ShopItem");
+        m_EmojiCardView = AssetManager.Load<GameObject>(ResourcePath.UIItemPath + "EmojiCardView");
+        m_AircraftItemDetail = base.transform.Find("AircraftItemDetail");
+        m_PayItemListPanel = base.transform.Find("PayItemListPanel");
+        m_AircraftShopPanel = base.transform.Find("AircraftShopPanel");
+        m_BuyPopupBtn = m_AircraftShopPanel.Find("BuyButton").GetComponent<Button>();
+        m_BuyPopupDesText = m_AircraftShopPanel.Find("DesText").GetComponent<Text>();
+        m_BuyPopupCountText = m_AircraftShopPanel.Find("CountText").GetComponent<Text>();
+        FIJm0xjlFbA = m_TranTab3Tip;
+        hxSmUcO6eDU = m_CanvasGroup;
+        lccmUHJeyXc = base.transform.Find("GoldButton");
+        lDimUvZ5one = base.transform.Find("DiamondButton").GetComponent<Button>();
+        wQxmUmtSUty = base.transform.Find("LotteryButton").GetComponent<Button>();
+        TKWmULk4PrE = base.transform.Find("ExchangeButton").GetComponent<Button>();
+        YpgmUFDjKJv = base.transform.Find("VipButton").GetComponent<Button>();
+        mG0mUPkBYGF = base.transform.Find("DiamondsButton").GetComponent<Button>();
+        jhTmU3R5f2U = base.transform.Find("CloseVipButton").GetComponent<Button>();
+        RegisterListeners();
+
         // Items are set up only after the gold and diamond icons are loaded.
         InitAircraftItemPanel();
 

@@ -24,6 +24,52 @@ namespace Tests
             return GameObject.Find(path).GetComponent<Text>().text;
         }
 
+        private const string Shop = "GameMain/bottomUI/ShopPanel(Clone)/";
+        private const string Pack = Shop + "str_95662/ShopItem(Clone)/";
+
+        // The hub's shop button opens the aircraft tab; the second tab lists the emoji packs; each with its
+        // ShopConfig price.
+        private static void OpenPacks(Game game)
+        {
+            Assert.True(Game.Click("GameMain/bottomUI/MainPanel(Clone)/BottomBtns/ShopBtn"));
+            Assert.True(game.RunUntil(() => Game.Shown<ShopPanel>()));
+            Assert.Equal("Bastion", Text(Shop + "str_95610/ShopCardItem(Clone)/Describe/title/Text"));
+            Assert.Equal("5000", Text(Shop + "str_95610/ShopCardItem(Clone)/Price/diamond/price"));
+            Assert.True(UIInput.SetToggle(Shop + "Tab_1", true));
+            Assert.Equal("Emoji pack", Text(Pack + "Describe/title/Text"));
+            Assert.Equal("20", Text(Pack + "Price/diamond/price"));
+            Assert.True(Game.Click(Pack + "Button"));
+        }
+
+        [Fact]
+        public void AnEmojiPackBoughtInTheShopIsOwned()
+        {
+            using (var game = new Game())
+            {
+                StandInServer.Player player = Hub.Enter(game, 0, 25);
+                OpenPacks(game);
+                Assert.Equal("Three emojis for the chat.", Text(Shop + "AircraftShopPanel/DesText"));
+                Assert.True(Game.Click(Shop + "AircraftShopPanel/BuyButton"));
+                Assert.True(Game.Click(Yes));
+                Assert.True(game.RunUntil(() => Singleton<PlayerManager>.Instance.EmojiDataList.Count == 3));
+                Assert.Equal(5, player.Data.diamond);
+            }
+        }
+
+        [Fact]
+        public void TooFewDiamondsForAPackOpenTheDiamondPacks()
+        {
+            using (var game = new Game())
+            {
+                Hub.Enter(game, 0, 5);
+                OpenPacks(game);
+                Assert.True(Game.Click(Shop + "AircraftShopPanel/BuyButton"));
+                Assert.True(Game.Click(Yes));
+                Assert.True(game.RunUntil(() => Game.Shown<CoinPanel>()));
+                Assert.Equal(MoneyType.Diamond, UIManager.Instance.moneyType);
+            }
+        }
+
         [Fact]
         public void GoldBoughtWithDiamondsInTheCoinPanelUpdatesTheBalances()
         {
