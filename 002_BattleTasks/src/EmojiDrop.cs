@@ -38,11 +38,11 @@ public class EmojiDrop : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPoi
 
         int index = -1;
 
-        // The slot index comes from the object name: "panel_3" gives 3. A name that matches no
-        // sibling index leaves -1.
+        // The slot index comes from the object name: "Emojitab3" (EmojiPanel's slot names) gives 3. A name
+        // that matches no sibling index leaves -1.
         for (int i = 0; i < transform.parent.childCount; i++)
         {
-            if (PosName == "panel_" + i)
+            if (PosName == "Emojitab" + i)
             {
                 index = i;
                 break;

@@ -144,6 +144,12 @@ namespace StandInServer
             return vehicle;
         }
 
+        // An emoji belongs to the pack named before the last '_' of its id (as EmojiPanel reads it).
+        public static string EmojiPack(string emojiId)
+        {
+            return emojiId.Substring(0, Math.Max(0, emojiId.LastIndexOf('_')));
+        }
+
         // A paint belongs to the aircraft named before the last '_' of its id (as PlaneDetailPanel reads it).
         public static string PaintAircraft(string paintId)
         {

@@ -228,12 +228,12 @@ namespace StandInServer
             c.Send(new AckSetWingman(), serial);
         }
 
-        // emoji_ids: the slots joined by '|'; a slot may be empty.
+        // emoji_ids: the slots joined by '|'; a slot may be empty. An emoji "<pack>_<n>" is the player's with its pack.
         private void OnSetEmojis(Connection c, ReqSetEmojis req, uint serial)
         {
             Player p = c.Player;
             string ids = req.emoji_ids ?? string.Empty;
-            if (p == null || ids.Split('|').Any(id => id.Length > 0 && !p.Items.emoji_list.Any(e => e.id == id)))
+            if (p == null || ids.Split('|').Any(id => id.Length > 0 && !p.Items.emoji_list.Any(e => e.id == Tables.EmojiPack(id))))
             {
                 c.Send(new AckSetEmojis { error_code = ItemError.NotOwn }, serial);
                 return;
@@ -323,13 +323,12 @@ namespace StandInServer
                     SendVehicles(p);
                     return ItemError.Success;
                 case ItemType.Emoji:
-                    // An emoji, or a pack: the emojis "<pack>_<n>".
-                    string[] emojis = ConfigManager.GetEmojiIds().Where(id => id == itemId || id.StartsWith(itemId + "_")).ToArray();
-                    if (emojis.Length == 0)
+                    // A pack, owned by its id (EmojiData.id), as the shop and the emoji panel read it.
+                    if (ConfigManager.GetEmojiPackConfig(itemId) == null)
                         return ItemError.InvalidID;
-                    if (emojis.All(id => p.Items.emoji_list.Any(e => e.id == id)))
+                    if (p.Items.emoji_list.Any(e => e.id == itemId))
                         return ItemError.PackageIsFull;
-                    p.Items.emoji_list.Add(emojis.Where(id => !p.Items.emoji_list.Any(e => e.id == id)).Select(id => new EmojiData { id = id }));
+                    p.Items.emoji_list.Add(new EmojiData { id = itemId });
                     SendEmojis(p);
                     return ItemError.Success;
                 case ItemType.Wingman:

@@ -56,6 +56,9 @@ public static class Player
             case "type":
                 done = words.Length > 1 && UIInput.Type(words[1], words.Length > 2 ? words[2] : string.Empty);
                 break;
+            case "drag":
+                done = words.Length > 2 && UIInput.Drag(words[1], words[2]);
+                break;
             case "toggle":
                 done = words.Length > 2 && UIInput.SetToggle(words[1], words[2] == "on");
                 break;
@@ -69,7 +72,7 @@ public static class Player
             case "quit":
                 return false;
             default:
-                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | wait SECONDS | show [PATH] | quit");
+                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | drag PATH TOPATH | wait SECONDS | show [PATH] | quit");
                 break;
         }
         if (!done)

@@ -11,7 +11,7 @@ namespace Tests
     {
         public const string Login = "GameMain/bottomUI/LoginPanel(Clone)/#73204/";
 
-        public static StandInServer.Player Enter(Game game, int gold, int diamond)
+        public static StandInServer.Player Enter(Game game, int gold, int diamond, params string[] emojiPacks)
         {
             StandInServer.Player player;
             lock (game.Server.Lock)
@@ -22,6 +22,10 @@ namespace Tests
                 player.Data.flags = (long)PlayerFlags.GuidanceFinshed;
                 player.Data.gold = gold;
                 player.Data.diamond = diamond;
+                foreach (string pack in emojiPacks)
+                {
+                    player.Items.emoji_list.Add(new EmojiData { id = pack });
+                }
                 string salt = BCrypt.Net.BCrypt.GenerateSalt();
                 game.Server.State.Accounts.Add("guest" + player.Id, new Account { Name = "guest" + player.Id, Type = AccountType.Guest, Salt = salt, Hash = BCrypt.Net.BCrypt.HashPassword(string.Empty, salt), PlayerId = player.Id });
             }

@@ -51,8 +51,11 @@ namespace Tests
                 Assert.Equal("Three emojis for the chat.", Text(Shop + "AircraftShopPanel/DesText"));
                 Assert.True(Game.Click(Shop + "AircraftShopPanel/BuyButton"));
                 Assert.True(Game.Click(Yes));
-                Assert.True(game.RunUntil(() => Singleton<PlayerManager>.Instance.EmojiDataList.Count == 3));
+                Assert.True(game.RunUntil(() => Singleton<PlayerManager>.Instance.EmojiDataList.Count == 1));
                 Assert.Equal(5, player.Data.diamond);
+                // An owned pack has no buy button.
+                Assert.True(Game.Click(Pack + "Button"));
+                Assert.Null(GameObject.Find(Shop + "AircraftShopPanel/BuyButton"));
             }
         }
 
@@ -67,6 +70,30 @@ namespace Tests
                 Assert.True(Game.Click(Yes));
                 Assert.True(game.RunUntil(() => Game.Shown<CoinPanel>()));
                 Assert.Equal(MoneyType.Diamond, UIManager.Instance.moneyType);
+            }
+        }
+
+        [Fact]
+        public void AnEmojiDroppedOnASlotIsUsedThereAndItsButtonTakesItOff()
+        {
+            using (var game = new Game())
+            {
+                StandInServer.Player player = Hub.Enter(game, 0, 0, "pack1");
+                Assert.True(Game.Click("GameMain/bottomUI/MainPanel(Clone)/BottomBtns/ShopBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<EmojiPanel>()));
+                const string Emojis = Shop + "EmojiPanel/";
+                Assert.Equal(3, GameObject.Find(Emojis + "ScrollViewMask/EmojiPoints").transform.childCount);
+
+                Assert.True(UIInput.Drag(Emojis + "ScrollViewMask/EmojiPoints/EmojiItem(Clone)", Emojis + "Emojitab2"));
+                // On the answer the panel shows the emoji in its slot.
+                Assert.True(game.RunUntil(() => GameObject.Find(Emojis + "Emojitab2/Image") != null));
+                Assert.Equal("||pack1_1|||", player.Data.emojis_using);
+                Assert.False(GameObject.Find(Emojis + "ScrollViewMask/EmojiPoints/EmojiItem(Clone)").GetComponent<Toggle>().interactable);
+
+                Assert.True(UIInput.SetToggle(Emojis + "Emojitab2", true));
+                Assert.Equal("Smile", Text(Emojis + "EmojiDesc"));
+                Assert.True(Game.Click(Emojis + "Emojitab2/Emoji_used"));
+                Assert.True(game.RunUntil(() => player.Data.emojis_using == "|||||"));
             }
         }
 

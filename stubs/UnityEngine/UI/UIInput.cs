@@ -23,6 +23,19 @@ namespace UnityEngine.UI
             return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null | data.pointerPress != null;
         }
 
+        // A drag of one object released over another: the drop goes to the nearest object up from the target that
+        // handles it, with the dragged object as pointerDrag.
+        public static bool Drag(string path, string targetPath)
+        {
+            GameObject dragged = Reachable(path), target = Reachable(targetPath);
+            if (dragged == null || target == null)
+            {
+                return false;
+            }
+            var data = new PointerEventData(EventSystem.current) { pointerId = 0, pointerEnter = target, pointerDrag = dragged };
+            return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler) != null;
+        }
+
         // Typing into an input field: the text changes (onValueChanged), then editing ends (onEndEdit).
         public static bool Type(string path, string text)
         {
