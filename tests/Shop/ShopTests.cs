@@ -56,6 +56,9 @@ namespace Tests
                 // An owned pack has no buy button.
                 Assert.True(Game.Click(Pack + "Button"));
                 Assert.Null(GameObject.Find(Shop + "AircraftShopPanel/BuyButton"));
+                // The recharge tab lists the packs paid with money.
+                Assert.True(UIInput.SetToggle(Shop + "Tab_3", true));
+                Assert.NotNull(GameObject.Find(Shop + "PayItemListPanel/shop_diamond_300"));
             }
         }
 
