@@ -10,35 +10,6 @@ namespace Tests
 {
     // The hub reached as a returning player: a first guest login makes the pilot (the role and the finished tutorial,
     // through the game's own requests to the stand-in server), then a new start logs in again and lands in Main.
-    public static class Hub
-    {
-        public const string Login = "GameMain/bottomUI/LoginPanel(Clone)/#73204/";
-        public const string Main = "GameMain/bottomUI/MainPanel(Clone)/";
-        public const string Title = "GameMain/bottomUI/TitlePanel(Clone)/";
-
-        public static void Enter(Game game, string name = "Pilot")
-        {
-            game.Start();
-            GuestLogin(game);
-            PlayerManager players = Singleton<PlayerManager>.Instance;
-            Assert.True(game.RunUntil(players.IsConnected, 120));
-            string avatar = players.AvatarDataList[0].id;
-            bool done = false;
-            players.RequestAndReceiveMessage<ReqCreateRole, AckCreateRole>(new ReqCreateRole { name = name, avatar = avatar, vehicle_id = players.PlayerInfo.vehicle_id }, ack =>
-                players.RequestAndReceiveMessage<ReqAckGuidance, ReqAckGuidance>(new ReqAckGuidance { guidance_finshed = true }, g => done = true));
-            Assert.True(game.RunUntil(() => done));
-            // The new start logs in again by itself (LoginPanel.AutoLogin, the guest account kept in prefs).
-            game.Start();
-            Assert.True(game.RunUntil(() => Game.Shown<MainPanel>() && Game.Shown<TitlePanel>(), 120), "the hub is not shown");
-        }
-
-        private static void GuestLogin(Game game)
-        {
-            UIInput.SetToggle(Login + "#73378/#73416/#73454", true);
-            Assert.True(Game.Click(Login + "#73354"));
-        }
-    }
-
     [Collection("Engine")]
     public class HubTests
     {
@@ -53,9 +24,9 @@ namespace Tests
         {
             using (var game = new Game())
             {
-                Hub.Enter(game);
+                StandInServer.Player pilot = Hub.Enter(game);
                 PlayerManager players = Singleton<PlayerManager>.Instance;
-                Assert.Equal("Pilot", Text(Hub.Main + "Title/PlayerNameText"));
+                Assert.Equal(pilot.Info.name, Text(Hub.Main + "Title/PlayerNameText"));
                 Assert.Equal("1", Text(Hub.Main + "Title/Text1"));
                 Assert.Equal("0", Text(Hub.Title + "TipGrid/CurrentInfo/GoldGrid/AlreadyHave/GoldText"));
                 Assert.Equal(ConfigManager.GetAircraftConfig(players.PlayerInfo.vehicle_id).ShowName, Text(Hub.Main + "LevelText"));
@@ -120,12 +91,12 @@ namespace Tests
         {
             using (var game = new Game())
             {
-                Hub.Enter(game);
+                StandInServer.Player pilot = Hub.Enter(game);
                 PlayerManager players = Singleton<PlayerManager>.Instance;
                 Assert.True(Game.Click(Hub.Main + "Title/HeadIcon/Plane"));
                 Assert.True(game.RunUntil(() => Game.Shown<UserInfoPanel>()));
                 const string panel = "GameMain/bottomUI/UserInfoPanel(Clone)/";
-                Assert.Equal("Pilot", Text(panel + "UserDetailsProfile/UserName"));
+                Assert.Equal(pilot.Info.name, Text(panel + "UserDetailsProfile/UserName"));
                 Assert.True(Game.Click(panel + "UserDetailsProfile/CopyButton"));
                 Assert.Equal(players.PlayerID.ToString(), UniClipboard.GetText());
 
@@ -142,7 +113,7 @@ namespace Tests
         {
             using (var game = new Game())
             {
-                Hub.Enter(game);
+                StandInServer.Player pilot = Hub.Enter(game);
                 Assert.True(Game.Click(Hub.Main + "Title/HeadIcon/Plane"));
                 const string panel = "GameMain/bottomUI/UserInfoPanel(Clone)/";
                 Assert.True(game.RunUntil(() => Game.Shown<UserInfoPanel>()));
@@ -150,7 +121,7 @@ namespace Tests
                 Assert.True(UIInput.Type(panel + "Detail/SelectAvatar/CurrentName/Value", "AceOfTheSkies1"));
                 Assert.True(Game.Click(panel + "Detail/SelectAvatar/RenameButton"));
                 Assert.True(game.RunUntil(() => UIInput.Describe().Contains(StringManager.GetString(540)), 60));
-                Assert.Equal("Pilot", Singleton<PlayerManager>.Instance.PlayerInfo.name);
+                Assert.Equal(pilot.Info.name, Singleton<PlayerManager>.Instance.PlayerInfo.name);
             }
         }
     }
