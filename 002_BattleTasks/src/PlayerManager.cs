@@ -25,15 +25,16 @@ public class PlayerManager : Singleton<PlayerManager> {
     long playerId;
     PlayerInfo info;//玩家信息
     PlayerData data;
-    RepeatedField<AvatarData> listAvatarData;//玩家头像列表
+    // These start empty: ClearMemory (a language switch on the login screen) can run before a notification fills them.
+    RepeatedField<AvatarData> listAvatarData = new RepeatedField<AvatarData>();//玩家头像列表
     RepeatedField<VehicleData> listVehicleData;//飞机信息列表
     RepeatedField<EmojiData> listEmojiData;//玩家拥有的表情数据
     string emojiUsing;//装备的表情
-    RepeatedField<ScoreData> listScoreData;//玩家今日积分
+    RepeatedField<ScoreData> listScoreData = new RepeatedField<ScoreData>();//玩家今日积分
     RepeatedField<ScoreData> listTotalScoreData = new RepeatedField<ScoreData>();//总积分
     RepeatedField<ScoreData> listWeekScoreData = new RepeatedField<ScoreData>();//周积分
-    RepeatedField<MedalData> listMedalData;//玩家勋章列表
-    RepeatedField<CampaignData> listCampaignData;//战役拥有列表
+    RepeatedField<MedalData> listMedalData = new RepeatedField<MedalData>();//玩家勋章列表
+    RepeatedField<CampaignData> listCampaignData = new RepeatedField<CampaignData>();//战役拥有列表
     RepeatedField<WingmanData> listWingmanData;//僚机列表
     Dictionary<string,int> dictionaryVehicle = new Dictionary<string, int>();//飞机字典，<飞机id,list索引>
     HashSet<string> setVehicle = new HashSet<string>();//飞机集合，<飞机id>
@@ -44,7 +45,7 @@ public class PlayerManager : Singleton<PlayerManager> {
     Dictionary<GameSubMode, RepeatedField<TopRankInfo>> topRank = new Dictionary<GameSubMode, RepeatedField<TopRankInfo>>();//排行榜数据
     Dictionary<GameSubMode, float> mapLastUpdateTime = new Dictionary<GameSubMode, float>();//上次更新排行榜数据的时间
     NtfTeamInfoChange teamInfo;//队伍信息
-    RepeatedField<string> boxList;//宝箱信息列表
+    RepeatedField<string> boxList = new RepeatedField<string>();//宝箱信息列表
     AckJoinTeam joinTeamInfo;//加入队伍消息
     bool isPVEToPVP = false;//是否PVE切换到PVP
     bool invitedInPVE;//是否在PVE模式邀请了别人

@@ -14,12 +14,13 @@ public class SystemSettingPrefab : MonoBehaviour
     Transform _controlObj, _systemObj;
     Button _Button_start;
     Transform _seniorObj;
-    Button[] _Button_backAdvancedBtns;
-    Toggle[] _Toggle_resolutionSelectionBtn;
-    Toggle[] _Toggle_qualitySelectionBtn;
+    // The arrays Awake fills by index come sized from the view (inspector), so they are serialized.
+    [SerializeField] Button[] _Button_backAdvancedBtns;
+    [SerializeField] Toggle[] _Toggle_resolutionSelectionBtn;
+    [SerializeField] Toggle[] _Toggle_qualitySelectionBtn;
     List<Transform> _Transform_equipmentObjs = new List<Transform>();
     Toggle[] _Toggle_controlTogs;
-    Button[] _Button_guideBtns;
+    [SerializeField] Button[] _Button_guideBtns;
     Slider _Slider_touchSensitivity;
     Text _Text_touchSensitivityTxt;
     Slider _Slider_dynamicLens;
@@ -30,14 +31,14 @@ public class SystemSettingPrefab : MonoBehaviour
     Text _Text_sundryVolumeTxt;
     Slider _Slider_FOV;
     Text _Text_FOV;
-    Button[] _Button_advancedBtns;
-    Button[] _Button_exitBtns;
-    Toggle[] _Toggle_SpeedBtn;
+    [SerializeField] Button[] _Button_advancedBtns;
+    [SerializeField] Button[] _Button_exitBtns;
+    [SerializeField] Toggle[] _Toggle_SpeedBtn;
     Transform _Transform_SpeedObj;
     Button _Btn_Close;
-    Toggle[] _Toggle_AvoidBtn;
-    Button[] _Button_autoDriveBtns;
-    Button[] _Button_invertBtns;
+    [SerializeField] Toggle[] _Toggle_AvoidBtn;
+    [SerializeField] Button[] _Button_autoDriveBtns;
+    [SerializeField] Button[] _Button_invertBtns;
     UIControllerBase mUIControllerBase;
     LanguagePanel _LanguagePanel;
 

@@ -39,6 +39,14 @@ public static class Player
         return condition();
     }
 
+    // A key pressed for one frame and released, as a keyboard press.
+    public static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        EngineLoop.RunFrame(Step);
+        Input.SetKey(key, false);
+    }
+
     // One typed command; false for quit.
     public static bool Execute(string line)
     {
@@ -59,6 +67,21 @@ public static class Player
             case "toggle":
                 done = words.Length > 2 && UIInput.SetToggle(words[1], words[2] == "on");
                 break;
+            case "set":
+                done = words.Length > 2 && UIInput.SetValue(words[1], float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture));
+                break;
+            case "drag":
+                float[] point = words.Length > 2 ? words[2].Split(' ').Select(w => float.Parse(w, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
+                done = point != null && point.Length == 2 && UIInput.Drag(words[1], new Vector2(point[0], point[1]));
+                break;
+            case "key":
+                KeyCode key = default(KeyCode);
+                done = words.Length > 1 && Enum.TryParse(words[1], true, out key);
+                if (done)
+                {
+                    Press(key);
+                }
+                break;
             case "wait":
                 RunUntil(() => false, words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, true);
                 break;
@@ -69,7 +92,7 @@ public static class Player
             case "quit":
                 return false;
             default:
-                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | wait SECONDS | show [PATH] | quit");
+                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | set PATH VALUE | drag PATH X Y | key KEY | wait SECONDS | show [PATH] | quit");
                 break;
         }
         if (!done)

@@ -127,6 +127,7 @@ namespace UnityEngine
             {
             }
             s_fixedTime = 0f;
+            Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
             Time.ResetClock();
             SceneManager.Reset();
         }

@@ -1,6 +1,9 @@
 // Stand-in for the Unity engine's UnityEngine.SceneManagement: engine scenes are not written, so loading one
-// destroys the scene's objects, keeps the DontDestroyOnLoad ones and raises sceneLoaded, for running the game's code outside Unity.
+// destroys the scene's objects, keeps the DontDestroyOnLoad ones, builds the scene's own objects from the views under
+// Assets/Scenes/<name>/ when it has any, and raises sceneLoaded, for running the game's code outside Unity.
 using System;
+using System.IO;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -53,6 +56,12 @@ namespace UnityEngine.SceneManagement
                 {
                     go.DestroyNow();
                 }
+            }
+            string dir = Path.Combine(Application.dataPath, "Scenes", name);
+            foreach (string file in Directory.Exists(dir) ? Directory.GetFiles(dir, "*.prefab").OrderBy(f => f, StringComparer.Ordinal) : Enumerable.Empty<string>())
+            {
+                var view = (GameObject)ViewLoader.Load("Scenes/" + name + "/" + Path.GetFileNameWithoutExtension(file), typeof(GameObject));
+                Object.Instantiate(view).name = view.name;
             }
             s_active = new Scene(name);
             sceneLoaded?.Invoke(s_active, LoadSceneMode.Single);

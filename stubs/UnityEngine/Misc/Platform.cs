@@ -19,9 +19,10 @@ namespace UnityEngine
 
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
+        // The display's own resolution; SetResolution changes the window (width, height) only.
         public static Resolution currentResolution
         {
-            get { return new Resolution { width = width, height = height }; }
+            get { return new Resolution { width = 1280, height = 720 }; }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)

@@ -1,6 +1,7 @@
 // Stand-in for the screen and the touch (the stand-in's own, Unity has no such class): clicks, typing and toggling
 // delivered to the UI by object path as Unity's event system delivers them, and a listing of the UI on screen.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using UnityEngine.EventSystems;
 
@@ -47,6 +48,41 @@ namespace UnityEngine.UI
             return true;
         }
 
+        // A slider moved to the value, or a dropdown's option of that index picked (onValueChanged).
+        public static bool SetValue(string path, float value)
+        {
+            GameObject target = Reachable(path);
+            Selectable control = target == null ? null : (Selectable)target.GetComponent<Slider>() ?? target.GetComponent<Dropdown>();
+            if (control == null || !control.IsActive() || !control.IsInteractable())
+            {
+                return false;
+            }
+            if (control is Slider slider)
+            {
+                slider.value = value;
+            }
+            else
+            {
+                ((Dropdown)control).value = (int)value;
+            }
+            return true;
+        }
+
+        // A touch dragging the object to the screen point: begin drag, drag and end drag, as the event system sends them.
+        public static bool Drag(string path, Vector2 screenPoint)
+        {
+            GameObject target = Reachable(path);
+            if (target == null)
+            {
+                return false;
+            }
+            var data = new PointerEventData(EventSystem.current) { pointerId = 0, pointerEnter = target, position = screenPoint };
+            data.pointerDrag = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dragHandler);
+            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.endDragHandler);
+            return data.pointerDrag != null;
+        }
+
         // One line per active object that shows a text or takes input: its path, then what it holds.
         public static string Describe()
         {
@@ -82,6 +118,10 @@ namespace UnityEngine.UI
                 {
                     parts.Add("Toggle " + (toggle.isOn ? "on" : "off"));
                 }
+                else if (c is Dropdown dropdown)
+                {
+                    parts.Add("Dropdown " + dropdown.value + " of " + string.Join(";", dropdown.options.ConvertAll(o => o.text)));
+                }
                 else if (c is Selectable)
                 {
                     parts.Add(c.GetType().Name);
@@ -104,9 +144,28 @@ namespace UnityEngine.UI
             }
         }
 
+        // As GameObject.Find; a step "Name[n]" below the root picks the n-th child of that name (from 0), for lists of items.
+        private static GameObject Find(string path)
+        {
+            if (!path.Contains("["))
+            {
+                return GameObject.Find(path);
+            }
+            string[] steps = path.Split('/');
+            Transform at = GameObject.Find(steps[0])?.transform;
+            for (int i = 1; i < steps.Length && at != null; i++)
+            {
+                int open = steps[i].EndsWith("]") ? steps[i].LastIndexOf('[') : -1;
+                string name = open < 0 ? steps[i] : steps[i].Substring(0, open);
+                int n = open < 0 ? 0 : int.Parse(steps[i].Substring(open + 1, steps[i].Length - open - 2));
+                at = at.m_children.FindAll(c => c.name == name).ElementAtOrDefault(n);
+            }
+            return at?.gameObject;
+        }
+
         private static GameObject Reachable(string path)
         {
-            GameObject target = GameObject.Find(path);
+            GameObject target = Find(path);
             for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
             {
                 CanvasGroup group = t.GetComponent<CanvasGroup>();
