@@ -31,6 +31,8 @@ namespace Tests
         public void Start()
         {
             EngineLoop.Reset();
+            // The scene manager of a launch starts with no scene behind it (a battle left by an earlier start is gone).
+            typeof(SingletonTemplate<MySceneManager>).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Application.persistentDataPath = Prefs;
             global::Player.Start();
             Assert.True(RunUntil(() => Shown<LoginPanel>()), "the login panel is not shown");

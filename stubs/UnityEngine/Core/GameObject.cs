@@ -82,7 +82,25 @@ namespace UnityEngine
         }
 
         // Brings activeInHierarchy in line with the parents, sending Awake/OnEnable/OnDisable as Unity does.
+        // As in Unity, the whole hierarchy is active (or not) before the first Awake or OnEnable of it runs; an object
+        // that one of them switches again gets the callbacks of its new state.
         internal void UpdateActiveInHierarchy()
+        {
+            var changed = new List<GameObject>();
+            SetActiveInHierarchy(changed);
+            foreach (GameObject go in changed)
+            {
+                foreach (Component component in go.m_components.ToArray())
+                {
+                    if (component is Behaviour behaviour)
+                    {
+                        behaviour.OnActiveChanged(go.m_activeInHierarchy);
+                    }
+                }
+            }
+        }
+
+        private void SetActiveInHierarchy(List<GameObject> changed)
         {
             Transform parent = transform.parent;
             bool active = m_activeSelf && (parent == null || parent.gameObject.m_activeInHierarchy);
@@ -91,16 +109,10 @@ namespace UnityEngine
                 return;
             }
             m_activeInHierarchy = active;
-            foreach (Component component in m_components.ToArray())
+            changed.Add(this);
+            foreach (Transform child in transform.m_children)
             {
-                if (component is Behaviour behaviour)
-                {
-                    behaviour.OnActiveChanged(active);
-                }
-            }
-            foreach (Transform child in transform.m_children.ToArray())
-            {
-                child.gameObject.UpdateActiveInHierarchy();
+                child.gameObject.SetActiveInHierarchy(changed);
             }
         }
 

@@ -223,6 +223,10 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    if (field.GetValue(source) is Events.UnityEventBase persistent && field.GetValue(target) is Events.UnityEventBase copy)
+                    {
+                        copy.m_persistent.AddRange(persistent.m_persistent.ConvertAll(c => new KeyValuePair<Object, string>((Object)Remap(c.Key, map), c.Value)));
+                    }
                     if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false))
                     {
                         continue;

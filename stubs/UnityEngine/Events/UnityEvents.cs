@@ -17,6 +17,9 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         private readonly List<Delegate> m_listeners = new List<Delegate>();
+        // The calls set in the inspector (a view's "field=path:Component.Method"): a method of a component, called with
+        // the event's arguments (or none) before the listeners added in code; Instantiate points them at the copies.
+        internal readonly List<KeyValuePair<Object, string>> m_persistent = new List<KeyValuePair<Object, string>>();
 
         protected void Add(Delegate listener)
         {
@@ -35,6 +38,18 @@ namespace UnityEngine.Events
 
         protected void InvokeAll(params object[] args)
         {
+            foreach (KeyValuePair<Object, string> call in m_persistent.ToArray())
+            {
+                MethodInfo method = call.Key.GetType().GetMethod(call.Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                try
+                {
+                    method.Invoke(call.Key, method.GetParameters().Length == 0 ? null : args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
             foreach (Delegate listener in m_listeners.ToArray())
             {
                 try

@@ -8,7 +8,8 @@
 // assemblies; "RectTransform" or "Transform" picks the object's transform (else it is that of its parent, a root's
 // being a RectTransform). field=value sets a field or property of the component before it, or of the GameObject for
 // active. Values: numbers, true/false, enum names, strings ("..." with \" and \n), colors as r,g,b[,a] or #RRGGBB[AA],
-// vectors as x,y[,z]; a GameObject, Transform or component as the path of an object of the view ("." is the root);
+// vectors as x,y[,z]; a GameObject, Transform or component as the path of an object of the view ("." is the root); a
+// call set in the inspector on an event (onClick, onValueChanged) as <path>:<Component>.<Method>;
 // another view or asset as @<asset path>; arrays and lists with ';' between the items. Lines starting with "//" are
 // comments.
 using System;
@@ -244,6 +245,14 @@ namespace UnityEngine
                     return;
                 }
                 PropertyInfo property = t.GetProperty(member, flags);
+                if (property != null && property.GetValue(target) is Events.UnityEventBase unityEvent)
+                {
+                    // "path:Component.Method": a call set in the inspector.
+                    int colon = text.LastIndexOf(':'), dot = text.LastIndexOf('.');
+                    Type type = FindType(text.Substring(colon + 1, dot - colon - 1), file);
+                    unityEvent.m_persistent.Add(new KeyValuePair<Object, string>((Object)Convert(text.Substring(0, colon), type, root, file), text.Substring(dot + 1)));
+                    return;
+                }
                 if (property != null && property.CanWrite)
                 {
                     property.SetValue(target, Convert(text, property.PropertyType, root, file));
