@@ -60,6 +60,31 @@ namespace Tests
             }
         }
 
+        // An on/off setting is a pair of buttons: the one shown flips the value and hands over to the other. The avoid
+        // modes' labels follow the control mode (touch buttons 0-1, sticks 2-3).
+        [Fact]
+        public void OnOffPairsFlipAndTheAvoidLabelsFollowTheControlMode()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                OpenSettings(game);
+                Assert.True(Game.Click(Panel + "AllContent/ControlLabel"));
+                Assert.True(Game.Click(Content + "ControlObj/Button_gravity_0"));
+                Assert.Equal(1, PlayerPrefData.Gravity);
+                Assert.Null(GameObject.Find(Content + "ControlObj/Button_gravity_0"));
+                Assert.True(Game.Click(Content + "ControlObj/Button_gravity_1"));
+                Assert.Equal(0, PlayerPrefData.Gravity);
+                Assert.True(Game.Click(Content + "ControlObj/Toggle_control0"));
+                Assert.True(Game.Click(Panel + "AllContent/SystemLabel"));
+                Text avoid = GameObject.Find(Content + "SeniorObj/Toggle_avoid1/Text_name").GetComponent<Text>();
+                Assert.Equal("Auto dodge", avoid.text);
+                Assert.True(Game.Click(Panel + "AllContent/ControlLabel"));
+                Assert.True(Game.Click(Content + "ControlObj/Toggle_control3"));
+                Assert.Equal("Chase view", avoid.text);
+            }
+        }
+
         // The button layout editor of the chosen control mode: a moved button is kept by save, across a restart, and
         // reset puts the mode's standard layout back.
         [Fact]
