@@ -85,6 +85,25 @@ namespace Tests
             }
         }
 
+        // The hub's settings (TitlePanel's button opens them as here, the hub not being reached yet): the system page
+        // first, the tabs switch the pages.
+        [Fact]
+        public void TheHubSettingsOpenOnTheSystemPageAndTheTabsSwitchPages()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                UIManager.ShowUI(UIInfo.ExternalSettingPanel);
+                string hub = "GameMain/bottomUI/ExternalSettingPanel(Clone)/";
+                Assert.True(game.RunUntil(() => GameObject.Find(hub + "Panel/PanelContent/SystemSettingPrefab(Clone)/SystemObj") != null));
+                Assert.True(Game.Click(hub + "TogGroup/Tog2"));
+                Assert.NotNull(GameObject.Find(hub + "Panel/PanelContent/SystemSettingPrefab(Clone)/SeniorObj"));
+                Assert.Null(GameObject.Find(hub + "Panel/PanelContent/SystemSettingPrefab(Clone)/SystemObj"));
+                // The chosen tab takes no more touches, so one tab stays chosen.
+                Assert.False(GameObject.Find(hub + "TogGroup/Tog2").GetComponent<Toggle>().interactable);
+            }
+        }
+
         // The button layout editor of the chosen control mode: a moved button is kept by save, across a restart, and
         // reset puts the mode's standard layout back.
         [Fact]
