@@ -25,7 +25,7 @@ public class PlayerManager : Singleton<PlayerManager> {
     long playerId;
     PlayerInfo info;//玩家信息
     PlayerData data;
-    // These start empty: ClearMemory (a language switch on the login screen) can run before a notification fills them.
+    // These start empty: ClearMemory (a language switch at login) can run before a notification fills them.
     RepeatedField<AvatarData> listAvatarData = new RepeatedField<AvatarData>();//玩家头像列表
     RepeatedField<VehicleData> listVehicleData;//飞机信息列表
     RepeatedField<EmojiData> listEmojiData;//玩家拥有的表情数据
