@@ -39,6 +39,14 @@ public static class Player
         return condition();
     }
 
+    // A key pressed for one frame and released, as a keyboard press.
+    public static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        EngineLoop.RunFrame(Step);
+        Input.SetKey(key, false);
+    }
+
     // One typed command; false for quit.
     public static bool Execute(string line)
     {
@@ -56,20 +64,26 @@ public static class Player
             case "type":
                 done = words.Length > 1 && UIInput.Type(words[1], words.Length > 2 ? words[2] : string.Empty);
                 break;
-            case "drag":
-                done = words.Length > 2 && UIInput.Drag(words[1], words[2]);
-                break;
             case "toggle":
                 done = words.Length > 2 && UIInput.SetToggle(words[1], words[2] == "on");
                 break;
+            case "set":
+                done = words.Length > 2 && UIInput.SetValue(words[1], float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture));
+                break;
+            case "drag":
+                // Onto another object by its path, or to a screen point "X Y".
+                string[] point = words.Length > 2 ? words[2].Split(' ') : new string[0];
+                float x = 0f, y = 0f;
+                bool toPoint = point.Length == 2 && float.TryParse(point[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+                    && float.TryParse(point[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y);
+                done = words.Length > 2 && (toPoint ? UIInput.Drag(words[1], new Vector2(x, y)) : UIInput.Drag(words[1], words[2]));
+                break;
             case "key":
                 KeyCode key = default(KeyCode);
-                done = words.Length > 1 && Enum.TryParse(words[1], out key);
+                done = words.Length > 1 && Enum.TryParse(words[1], true, out key);
                 if (done)
                 {
-                    Input.SetKey(key, true);
-                    RunUntil(() => false, Step * 2, true);
-                    Input.SetKey(key, false);
+                    Press(key);
                 }
                 break;
             case "wait":
@@ -82,7 +96,7 @@ public static class Player
             case "quit":
                 return false;
             default:
-                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | drag PATH TOPATH | key KEYCODE | wait SECONDS | show [PATH] | quit");
+                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | set PATH VALUE | drag PATH TOPATH|X Y | key KEY | wait SECONDS | show [PATH] | quit");
                 break;
         }
         if (!done)

@@ -131,6 +131,7 @@ namespace UnityEngine
             {
             }
             s_fixedTime = 0f;
+            Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
             Time.ResetClock();
             SceneManager.Reset();
         }
