@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's UnityEngine.SceneManagement: engine scenes are not written, so loading one
-// destroys the scene's objects, keeps the DontDestroyOnLoad ones and raises sceneLoaded, for running the game's code outside Unity.
+// destroys the scene's objects, keeps the DontDestroyOnLoad ones, builds the views under Scenes/<name>/ and raises sceneLoaded, for running the game's code outside Unity.
 using System;
 using UnityEngine.Events;
 
@@ -53,6 +53,13 @@ namespace UnityEngine.SceneManagement
                 {
                     go.DestroyNow();
                 }
+            }
+            // The scene's own objects: the views under Scenes/<name>/, as the start views are the first scene's.
+            string dir = System.IO.Path.Combine(Application.dataPath, "Scenes", name);
+            foreach (string file in System.IO.Directory.Exists(dir) ? System.IO.Directory.GetFiles(dir, "*.prefab") : new string[0])
+            {
+                var view = (GameObject)ViewLoader.Load("Scenes/" + name + "/" + System.IO.Path.GetFileName(file), typeof(GameObject));
+                Object.Instantiate(view).name = view.name;
             }
             s_active = new Scene(name);
             sceneLoaded?.Invoke(s_active, LoadSceneMode.Single);

@@ -1,0 +1,2 @@
+// Stand-in server: the tests set up players directly in its state.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
