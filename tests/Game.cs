@@ -31,6 +31,8 @@ namespace Tests
         public void Start()
         {
             EngineLoop.Reset();
+            // A launch has no scene behind it: the scene manager is a plain singleton the engine's reset keeps.
+            typeof(SingletonTemplate<MySceneManager>).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Application.persistentDataPath = Prefs;
             global::Player.Start();
             Assert.True(RunUntil(() => Shown<LoginPanel>()), "the login panel is not shown");

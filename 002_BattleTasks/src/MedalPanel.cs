@@ -12,18 +12,18 @@ public class MedalPanel : UIControllerBase
     private Transform contentView;
     private Transform title;
     private string currentMedalId;
-    private Dictionary<string, GameObject> medalItems;
-    private List<MedalConfig> receivedMedals;
-    private List<MedalConfig> claimableMedals;
-    private List<MedalConfig> lockedMedals;
+    private Dictionary<string, GameObject> medalItems = new Dictionary<string, GameObject>();
+    private List<MedalConfig> receivedMedals = new List<MedalConfig>();
+    private List<MedalConfig> claimableMedals = new List<MedalConfig>();
+    private List<MedalConfig> lockedMedals = new List<MedalConfig>();
     ///key : medal_id
-    private Dictionary<string, MedalData> medalDataById;
+    private Dictionary<string, MedalData> medalDataById = new Dictionary<string, MedalData>();
     private MedalConfig selectedMedal;
     private int totalCount;
     private int unlockedCount;
     private Text collectionNumText;
     private GameObject medalItemPrefab;
-    private List<SortEntry> sortEntries;
+    private List<SortEntry> sortEntries = new List<SortEntry>();
     private float titlePositionY;
 
     public override void Create()
