@@ -591,7 +591,7 @@ namespace StandInServer
             if (p != null)
             {
                 IEnumerable<FriendData> list =
-                    req.list_type == FriendListType.Friend ? p.Friends.Select(f => Friend(State.FindPlayer(f.Key), f.Value))
+                    req.list_type == FriendListType.Friend || req.list_type == FriendListType.Season ? p.Friends.Select(f => Friend(State.FindPlayer(f.Key), f.Value))
                     : req.list_type == FriendListType.Apply ? p.FriendRequests.Select(id => Friend(State.FindPlayer(id), 0))
                     : p.Recent.Select(id => Friend(State.FindPlayer(id), 0));
                 ack.friend_list.Add(list);
