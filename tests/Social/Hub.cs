@@ -1,5 +1,7 @@
+using System.Linq;
 using Protocols;
 using StandInServer;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -30,6 +32,26 @@ namespace Tests
             UnityEngine.UI.UIInput.SetToggle(Login + "#73378/#73416/#73454", true);
             Assert.True(Game.Click(Login + "#73354"));
             Assert.True(game.RunUntil(() => Game.Shown<MainPanel>()), "the hub is not shown");
+        }
+
+        // The full path of an active object found by its name, for a click.
+        public static string PathOf(string name)
+        {
+            Transform t = GameObject.Find(name).transform;
+            string path = t.name;
+            for (t = t.parent; t != null; t = t.parent)
+            {
+                path = t.name + "/" + path;
+            }
+            return path;
+        }
+
+        // A hint of HintPopup showing the text.
+        public static bool Hinted(string text)
+        {
+            GameObject popup = GameObject.Find("HintPopup(Clone)");
+            return popup != null && Enumerable.Range(0, popup.transform.childCount)
+                .Any(i => popup.transform.GetChild(i).Find("BG/Text")?.GetComponent<UnityEngine.UI.Text>().text == text);
         }
 
         private const string Login = "GameMain/bottomUI/LoginPanel(Clone)/#73204/";
