@@ -661,7 +661,7 @@ namespace StandInServer
             c.Send(ack, serial);
         }
 
-        // Both ends get the line: the friend under the sender's id, the sender under the friend's id.
+        // The friend gets the line under the sender's id; the sender keeps its own copy (SocialChat caches it before sending).
         private void OnChat(Connection c, ReqChat req, uint serial)
         {
             Player p = c.Player;
@@ -670,7 +670,6 @@ namespace StandInServer
             if (ok)
             {
                 News(other, p, FriendNews.Chat, FriendOperation.Request, req.message);
-                c.Send(new NtfFriendNews { player_id = other.Id, name = p.Info.name, news = FriendNews.Chat, message = req.message });
             }
             c.Send(new AckChat { success = ok }, serial);
         }

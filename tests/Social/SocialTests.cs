@@ -86,5 +86,53 @@ namespace Tests
                 Assert.Empty(bee.FriendRequests);
             }
         }
+
+        private static string[] Bubbles(string item, string text)
+        {
+            Transform content = GameObject.Find(Hub.PathOf("SocialChatPanel(Clone)") + "/ChatArea/List/Scroll View/Viewport/Content").transform;
+            return Enumerable.Range(0, content.childCount).Select(content.GetChild).Where(t => t.gameObject.activeSelf && t.name == item + "(Clone)")
+                .Select(t => t.Find(text).GetComponent<Text>().text).ToArray();
+        }
+
+        // J30: a chat opened from an online friend's row: the line sent is taken by the server, the friend's answer shows;
+        // a line to a player who is no longer a friend is refused.
+        [Fact]
+        public void AChatWithAnOnlineFriendSendsAndShowsTheLines()
+        {
+            using (var game = new Game())
+            {
+                StandInServer.Player bee = Hub.Pilot(game, "Bee"), ace = Hub.Pilot(game, "Ace");
+                ace.Friends[bee.Id] = bee.Friends[ace.Id] = 1;
+                bee.Info.state = Protocols.PlayerState.Online;
+                Hub.Enter(game, "Ace");
+                Assert.True(Game.Click(Hub.Bottom + "FriendBtn"));
+                Assert.True(game.RunUntil(() => GameObject.Find("SocialFriendItem(Clone)") != null));
+                Assert.True(Game.Click(Hub.PathOf("SocialFriendItem(Clone)")));
+                Assert.True(game.RunUntil(() => Game.Shown<UserEventPopup>()));
+                Assert.True(Game.Click(Hub.PathOf("UserEventPopup(Clone)") + "/#85340/#612121"));
+                Assert.True(game.RunUntil(() => Game.Shown<SocialChat>()));
+                string chat = Hub.PathOf("SocialChatPanel(Clone)");
+                Assert.Equal("Bee", GameObject.Find(chat + "/ChatArea/Title/Name_Text").GetComponent<Text>().text);
+
+                Assert.True(UIInput.Type(chat + "/ChatArea/List/Scroll View/InputField", "hello"));
+                Assert.True(Game.Click(chat + "/RightSide/DownSide/SendButton"));
+                Assert.Equal(new[] { "hello" }, Bubbles("ChatSelfItem", "RightSide/Content/HideArea/Output_Text"));
+                game.RunUntil(() => false, 1f);
+                Assert.False(Hub.Hinted(StringManager.GetString("Send Fail!!")));
+                // The friend's answer, as the server passes a ReqChat of the friend on: under the sender's id.
+                ace.World.Send(new Protocols.NtfFriendNews { player_id = bee.Id, name = "Bee", news = Protocols.FriendNews.Chat, message = "hi" });
+                Assert.True(game.RunUntil(() => Bubbles("ChatOtherItem", "LeftSide/Content/HideArea/Output_Text").SequenceEqual(new[] { "hi" })));
+
+                // A line to a player who is no longer a friend is refused by the server.
+                lock (game.Server.Lock)
+                {
+                    ace.Friends.Clear();
+                    bee.Friends.Clear();
+                }
+                Assert.True(UIInput.Type(chat + "/ChatArea/List/Scroll View/InputField", "still there?"));
+                Assert.True(Game.Click(chat + "/RightSide/DownSide/SendButton"));
+                Assert.True(game.RunUntil(() => Hub.Hinted(StringManager.GetString("Send Fail!!"))));
+            }
+        }
     }
 }
