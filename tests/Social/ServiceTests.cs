@@ -1,0 +1,52 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("Engine")]
+    public class ServiceTests
+    {
+        private const string Panel = "GameMain/bottomUI/ServicePanel(Clone)/";
+
+        private static string[] Texts(string path)
+        {
+            Transform content = GameObject.Find(Panel + path).transform;
+            return Enumerable.Range(0, content.childCount).Select(content.GetChild).Where(t => t.gameObject.activeSelf)
+                .Select(t => t.GetComponent<Text>().text).ToArray();
+        }
+
+        // J36: the service centre opens on NewsConfig's news and the homepage icons of the system language; an entry opens
+        // its article, and the title bar's back returns to the list.
+        [Fact]
+        public void TheServiceCentreShowsTheNewsTheirArticlesAndTheHomepageLinks()
+        {
+            using (var game = new Game())
+            {
+                Hub.Pilot(game, "Ace");
+                Hub.Enter(game, "Ace");
+                Assert.True(Game.Click(Hub.Bottom + "ServiceButton"));
+                Assert.True(game.RunUntil(() => Game.Shown<ServicePanel>()));
+                Transform news = GameObject.Find(Panel + "Content/NewsPage/NewsItemPage/Scroll View/Viewport/Content").transform;
+                NewsConfig first = ConfigManager.GetNewsConfig(ConfigManager.GetNewsIds()[0]);
+                Assert.Equal(ConfigManager.GetNewsIds().Length, news.childCount);
+                Assert.Equal(first.Title, news.GetChild(0).Find("Title").GetComponent<Text>().text);
+
+                // Only the entries not marked Chinese are offered to an English system.
+                Transform icons = GameObject.Find(Panel + "HomepageContextRoot").transform;
+                Assert.Equal(1, Enumerable.Range(0, icons.childCount).Count(i => icons.GetChild(i).name == "PlayerTog(Clone)" && icons.GetChild(i).gameObject.activeSelf));
+                Assert.True(Game.Click(Panel + "HomepageContextRoot/PlayerTog(Clone)"));
+                Assert.Equal(ConfigManager.GetHomePageConfig("home1").URL, Application.LastOpenedUrl);
+
+                Assert.True(Game.Click(Panel + "Content/NewsPage/NewsItemPage/Scroll View/Viewport/Content/newsitempage(Clone)"));
+                Assert.Equal(new[] { first.Title }.Concat(first.Content.Split('\n')), Texts("Content/NewsPage/NewsPage/Container"));
+                Assert.Null(GameObject.Find(Panel + "Content/NewsPage/NewsItemPage"));
+
+                Assert.True(Game.Click("GameMain/bottomUI/TitlePanel(Clone)/Image/BtnGroup/BacaBtn/MaskBtn"));
+                Assert.True(game.RunUntil(() => GameObject.Find(Panel + "Content/NewsPage/NewsItemPage") != null));
+                Assert.Null(GameObject.Find(Panel + "Content/NewsPage/NewsPage"));
+            }
+        }
+    }
+}
