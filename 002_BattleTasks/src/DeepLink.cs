@@ -43,7 +43,7 @@ public class DeepLink : MonoBehaviour
         Debug.LogError(args.DeepLink);
         string deepLink = args.DeepLink.ToString();
 
-        string[] tokens = new System.Uri(deepLink).Query.Substring(1).Split('?');
+        string[] tokens = new System.Uri(deepLink).Query.Substring(1).Split('&');
         long playerID = 0;
         long teamID = 0;
         long teamCode = 0;

@@ -1,5 +1,5 @@
 // Stand-in for Firebase Dynamic Links and Invites for Unity (Firebase.DynamicLinks, Firebase.Invites): the long link is built
-// from its parts; no service stands behind it, so no invite ever arrives.
+// from its parts; no service stands behind it, so no invite arrives unless a test's own call delivers one.
 using System;
 
 namespace Firebase.DynamicLinks
@@ -73,5 +73,18 @@ namespace Firebase.Invites
     public static class FirebaseInvites
     {
         public static event EventHandler<InviteReceivedEventArgs> InviteReceived;
+
+        // The app opened from a shared link (only a test's own call does this here); listeners of objects destroyed by an
+        // earlier run in the same process are left out.
+        public static void Receive(Uri deepLink)
+        {
+            foreach (EventHandler<InviteReceivedEventArgs> handler in InviteReceived?.GetInvocationList() ?? new Delegate[0])
+            {
+                if (!(handler.Target is UnityEngine.Object owner) || owner)
+                {
+                    handler(null, new InviteReceivedEventArgs { DeepLink = deepLink });
+                }
+            }
+        }
     }
 }
