@@ -686,7 +686,8 @@ namespace StandInServer
             c.Send(ack, serial);
         }
 
-        // Posts of the customer service section: the player's own topics, or the posts of one topic.
+        // Posts of the customer service section: the player's own topics, or the posts of one topic. The client names
+        // no topic and no post replied to by -1.
         private void OnListPosts(Connection c, ReqListPosts req, uint serial)
         {
             var ack = new AckListPosts();
@@ -697,7 +698,7 @@ namespace StandInServer
             else
             {
                 IEnumerable<PostData> posts = State.Posts.Where(post => post.section == req.section
-                    && (req.topicID != 0 ? post.topicID == req.topicID : post.posterID == req.playerID && post.replyToID == 0));
+                    && (req.topicID > 0 ? post.topicID == req.topicID : post.posterID == req.playerID && post.replyToID <= 0));
                 ack.list.Add(posts.Skip(req.pageStart).Take(req.pageCount > 0 ? req.pageCount : int.MaxValue));
             }
             c.Send(ack, serial);
@@ -725,7 +726,7 @@ namespace StandInServer
                 post.posterType = PosterType.PTypeUser;
                 post.createTime = post.updateTime = now;
                 post.postState = PostState.PsPending;
-                post.topicID = post.replyToID != 0 ? post.replyToID : id;
+                post.topicID = post.replyToID > 0 ? post.replyToID : id;
                 post.replayIndex = State.Posts.Count(o => o.topicID == post.topicID);
                 State.Posts.Add(post);
                 p.LastPostTime = now;
