@@ -48,5 +48,39 @@ namespace Tests
                 Assert.Null(GameObject.Find(Panel + "Content/NewsPage/NewsPage"));
             }
         }
+
+        // J36: the help tab lists the FAQ topics (ids with one dot), a topic its questions, a question its answer;
+        // the title bar's back steps back one page.
+        [Fact]
+        public void TheHelpTabWalksFromTopicsToAnAnswerAndBack()
+        {
+            using (var game = new Game())
+            {
+                Hub.Pilot(game, "Ace");
+                Hub.Enter(game, "Ace");
+                Assert.True(Game.Click(Hub.Bottom + "ServiceButton"));
+                Assert.True(game.RunUntil(() => Game.Shown<ServicePanel>()));
+                Assert.True(UIInput.SetToggle(Panel + "BG/TopLeftPanel/HelpTog", true));
+                const string rows = "Content/HelpPanel/HelpScrollView/Viewport/HelpContent/_Item/_Viewport/_Content";
+                Assert.Equal(new[] { "Rewards" }, Rows(rows));
+
+                Assert.True(Game.Click(Panel + rows + "/SetHelpParts(Clone)"));
+                Assert.Equal(new[] { "How do I get gold?" }, Rows(rows));
+                Assert.True(Game.Click(Panel + rows + "/SetHelpParts(Clone)"));
+                FAQConfig faq = ConfigManager.GetFAQConfig("1.1.1");
+                Assert.Equal(new[] { faq.Title, faq.Content }, Texts("Content/HelpPanel/HelpScrollView/Viewport/ContentPage/Container"));
+
+                Assert.True(Game.Click("GameMain/bottomUI/TitlePanel(Clone)/Image/BtnGroup/BacaBtn/MaskBtn"));
+                Assert.True(game.RunUntil(() => GameObject.Find(Panel + rows) != null));
+                Assert.Equal(new[] { "How do I get gold?" }, Rows(rows));
+            }
+        }
+
+        private static string[] Rows(string path)
+        {
+            Transform content = GameObject.Find(Panel + path).transform;
+            return Enumerable.Range(0, content.childCount).Select(content.GetChild).Where(t => t.gameObject.activeSelf)
+                .Select(t => t.Find("_Text").GetComponent<Text>().text).ToArray();
+        }
     }
 }
