@@ -76,6 +76,29 @@ namespace Tests
             }
         }
 
+        // J36: the strategy tab lists GuideConfig's guides; a guide opens its text, and back returns to the list.
+        [Fact]
+        public void TheStrategyTabOpensAGuide()
+        {
+            using (var game = new Game())
+            {
+                Hub.Pilot(game, "Ace");
+                Hub.Enter(game, "Ace");
+                Assert.True(Game.Click(Hub.Bottom + "ServiceButton"));
+                Assert.True(game.RunUntil(() => Game.Shown<ServicePanel>()));
+                Assert.True(UIInput.SetToggle(Panel + "BG/TopLeftPanel/StrategyTog", true));
+                const string guides = "Content/StrategyPage/StrategyItemPage/BgDown/BgNoticelb/SVNotice/Viewport/Content/";
+                GuideConfig guide = ConfigManager.GetGuideConfig(ConfigManager.GetGuideIds()[0]);
+                Assert.Equal(guide.Title, GameObject.Find(Panel + guides + "StrategyItemShow(Clone)/TitleText").GetComponent<Text>().text);
+
+                Assert.True(Game.Click(Panel + guides + "StrategyItemShow(Clone)"));
+                Assert.Equal(new[] { guide.Title }.Concat(guide.Content.Split('\n')), Texts("Content/StrategyPage/CanvasPageMycl/Container"));
+                Assert.True(Game.Click("GameMain/bottomUI/TitlePanel(Clone)/Image/BtnGroup/BacaBtn/MaskBtn"));
+                Assert.True(game.RunUntil(() => GameObject.Find(Panel + guides.TrimEnd('/')) != null));
+                Assert.Null(GameObject.Find(Panel + "Content/StrategyPage/CanvasPageMycl"));
+            }
+        }
+
         private static string[] Rows(string path)
         {
             Transform content = GameObject.Find(Panel + path).transform;
