@@ -57,6 +57,26 @@ namespace Tests
             }
         }
 
+        // J29: a friend request arriving in the hub (the server's news of it) lights the friend button and the request tab.
+        [Fact]
+        public void ARequestArrivingInTheHubLightsTheFriendMarks()
+        {
+            using (var game = new Game())
+            {
+                StandInServer.Player bee = Hub.Pilot(game, "Bee"), ace = Hub.Pilot(game, "Ace");
+                Hub.Enter(game, "Ace");
+                Assert.Null(GameObject.Find(Hub.Bottom + "FriendBtn/NewsPoint"));
+                lock (game.Server.Lock)
+                {
+                    ace.FriendRequests.Add(bee.Id);
+                    ace.World.Send(new Protocols.NtfFriendNews { player_id = bee.Id, name = "Bee", news = Protocols.FriendNews.FriendListChanged, friend_operation = Protocols.FriendOperation.Request });
+                }
+                Assert.True(game.RunUntil(() => GameObject.Find(Hub.Bottom + "FriendBtn/NewsPoint") != null));
+                Assert.True(Game.Click(Hub.Bottom + "FriendBtn"));
+                Assert.True(game.RunUntil(() => GameObject.Find(Panel + "FriendApplyListToggle/Toggle0/Text_g/Image_DianHong") != null));
+            }
+        }
+
         private static void AddById(Game game, string id)
         {
             Assert.True(Game.Click(Panel + "Group/FriendTitle/Button_Add"));
