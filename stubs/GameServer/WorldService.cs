@@ -590,7 +590,7 @@ namespace StandInServer
             if (p != null)
             {
                 IEnumerable<FriendData> list =
-                    req.list_type == FriendListType.Friend ? p.Friends.Select(f => Friend(State.FindPlayer(f.Key), f.Value))
+                    req.list_type == FriendListType.Friend || req.list_type == FriendListType.Season ? p.Friends.Select(f => Friend(State.FindPlayer(f.Key), f.Value))
                     : req.list_type == FriendListType.Apply ? p.FriendRequests.Select(id => Friend(State.FindPlayer(id), 0))
                     : p.Recent.Select(id => Friend(State.FindPlayer(id), 0));
                 ack.friend_list.Add(list);
@@ -660,7 +660,7 @@ namespace StandInServer
             c.Send(ack, serial);
         }
 
-        // Both ends get the line: the friend under the sender's id, the sender under the friend's id.
+        // The friend gets the line under the sender's id; the sender keeps its own copy (SocialChat caches it before sending).
         private void OnChat(Connection c, ReqChat req, uint serial)
         {
             Player p = c.Player;
@@ -669,7 +669,6 @@ namespace StandInServer
             if (ok)
             {
                 News(other, p, FriendNews.Chat, FriendOperation.Request, req.message);
-                c.Send(new NtfFriendNews { player_id = other.Id, name = p.Info.name, news = FriendNews.Chat, message = req.message });
             }
             c.Send(new AckChat { success = ok }, serial);
         }
@@ -686,7 +685,8 @@ namespace StandInServer
             c.Send(ack, serial);
         }
 
-        // Posts of the customer service section: the player's own topics, or the posts of one topic.
+        // Posts of the customer service section: the player's own topics, or the posts of one topic. The client names
+        // no topic and no post replied to by -1.
         private void OnListPosts(Connection c, ReqListPosts req, uint serial)
         {
             var ack = new AckListPosts();
@@ -697,7 +697,7 @@ namespace StandInServer
             else
             {
                 IEnumerable<PostData> posts = State.Posts.Where(post => post.section == req.section
-                    && (req.topicID != 0 ? post.topicID == req.topicID : post.posterID == req.playerID && post.replyToID == 0));
+                    && (req.topicID > 0 ? post.topicID == req.topicID : post.posterID == req.playerID && post.replyToID <= 0));
                 ack.list.Add(posts.Skip(req.pageStart).Take(req.pageCount > 0 ? req.pageCount : int.MaxValue));
             }
             c.Send(ack, serial);
@@ -725,7 +725,7 @@ namespace StandInServer
                 post.posterType = PosterType.PTypeUser;
                 post.createTime = post.updateTime = now;
                 post.postState = PostState.PsPending;
-                post.topicID = post.replyToID != 0 ? post.replyToID : id;
+                post.topicID = post.replyToID > 0 ? post.replyToID : id;
                 post.replayIndex = State.Posts.Count(o => o.topicID == post.topicID);
                 State.Posts.Add(post);
                 p.LastPostTime = now;

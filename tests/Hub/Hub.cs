@@ -7,7 +7,7 @@ namespace Tests
 {
     // A player who made a pilot and finished the tutorial, set up in the stand-in server's state, logged in as
     // a guest from the start: the game opens the hub.
-    internal static class Hub
+    internal static partial class Hub
     {
         public const string Login = "GameMain/bottomUI/LoginPanel(Clone)/#73204/";
         public const string Main = "GameMain/bottomUI/MainPanel(Clone)/";
