@@ -31,6 +31,8 @@ namespace Tests
         public void Start()
         {
             EngineLoop.Reset();
+            // The scene manager is a plain static singleton, which a program start has fresh (no last scene).
+            typeof(SingletonTemplate<MySceneManager>).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Application.persistentDataPath = Prefs;
             global::Player.Start();
             Assert.True(RunUntil(() => Shown<LoginPanel>()), "the login panel is not shown");

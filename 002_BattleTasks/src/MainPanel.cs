@@ -237,7 +237,8 @@ public class MainPanel : UIControllerBase
         AircraftConfig aircraftConfig =
             ConfigManager.GetAircraftConfig(Singleton<PlayerManager>.Instance.PlayerInfo.vehicle_id);
         m_levelText.text = aircraftConfig.ShowName;
-        m_aircraftNameText.transform.parent.gameObject.SetActive(false);
+        // The name text is a direct child of the panel: hiding its parent hid the whole hub.
+        m_aircraftNameText.gameObject.SetActive(false);
 
         // The listeners are added on Show and removed in Hide in matching pairs. Adding them
         // elsewhere would register duplicates on every Show.
@@ -486,7 +487,8 @@ public class MainPanel : UIControllerBase
         AircraftConfig aircraftConfig =
             ConfigManager.GetAircraftConfig(Singleton<PlayerManager>.Instance.PlayerInfo.vehicle_id);
         m_levelText.text = aircraftConfig.ShowName;
-        m_aircraftNameText.transform.parent.gameObject.SetActive(false);
+        // The name text is a direct child of the panel: hiding its parent hid the whole hub.
+        m_aircraftNameText.gameObject.SetActive(false);
     }
 
     //刷新可用飞机列表

@@ -37,6 +37,8 @@ namespace StandInServer
         public string MinClientVersion { get; set; }
         public long MaintainingTime { get; set; }
         public int MaintenanceMinutes { get; set; }
+        // How long a team waits in matching before the battle fills with AI players.
+        public int MatchSeconds { get; set; } = 3;
 
         // loginPort 0 takes a free port. assetsRoot holds Config/ (the tables the game ships); null: found upward from here.
         public void Start(int loginPort = 20010, string assetsRoot = null)

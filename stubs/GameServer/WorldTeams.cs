@@ -10,7 +10,6 @@ namespace StandInServer
     {
         private const int MaxTeamMembers = 3;
         private const int BattlePlayers = 4;
-        private const int MatchSeconds = 3;
 
         // The race length handed out with NtfBattleLoad; a move past it finishes the race.
         public int RaceDistance = 20000;
@@ -231,7 +230,7 @@ namespace StandInServer
                 team.Matching = true;
                 team.SubMode = req.gameSubMode;
                 team.MapId = req.map_id ?? string.Empty;
-                ack.wait_seconds = MatchSeconds;
+                ack.wait_seconds = Server.MatchSeconds;
                 foreach (Player member in team.Members)
                 {
                     member.Info.state = PlayerState.Matching;
@@ -245,7 +244,7 @@ namespace StandInServer
                             StartBattle(team);
                         }
                     }
-                }, null, MatchSeconds * 1000, Timeout.Infinite);
+                }, null, Server.MatchSeconds * 1000, Timeout.Infinite);
             }
             if (ack.error_code == TeamError.Success)
             {

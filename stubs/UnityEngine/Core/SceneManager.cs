@@ -55,6 +55,13 @@ namespace UnityEngine.SceneManagement
                 }
             }
             s_active = new Scene(name);
+            // The scene's own objects (its camera...): the views under Assets/Scenes/<name>/, as the engine scene holds them.
+            string dir = System.IO.Path.Combine(Application.dataPath, "Scenes", name);
+            foreach (string file in System.IO.Directory.Exists(dir) ? System.IO.Directory.GetFiles(dir, "*.prefab") : new string[0])
+            {
+                var view = (GameObject)ViewLoader.Load("Scenes/" + name + "/" + System.IO.Path.GetFileName(file), typeof(GameObject));
+                Object.Instantiate(view).name = view.name;
+            }
             sceneLoaded?.Invoke(s_active, LoadSceneMode.Single);
         }
 

@@ -1,0 +1,28 @@
+// Stand-in for the game's servers: a returning guest, as a first session leaves one (pilot made, tutorial done).
+using Protocols;
+
+namespace StandInServer
+{
+    public static class Returning
+    {
+        // Its scores count scoredRoundsUsed rounds played today. The guest account's name, which the client keeps in PlayerPrefData.GuestAccount.
+        public static string AddGuest(this GameServer server, string name, int scoredRoundsUsed = 0)
+        {
+            lock (server.Lock)
+            {
+                Player player = server.State.NewPlayer();
+                player.Info.name = name;
+                player.Info.avatar = player.Items.avatar_list.Count > 0 ? player.Items.avatar_list[0].id : string.Empty;
+                player.Data.flags |= (long)PlayerState.Guided;
+                foreach (ScoreData score in player.Items.score_list)
+                {
+                    score.scoreRoundPerDayUsed = scoredRoundsUsed;
+                }
+                string salt = BCrypt.Net.BCrypt.GenerateSalt();
+                var account = new Account { Name = "guest" + player.Id, Type = AccountType.Guest, Salt = salt, Hash = BCrypt.Net.BCrypt.HashPassword(string.Empty, salt), PlayerId = player.Id };
+                server.State.Accounts.Add(account.Name, account);
+                return account.Name;
+            }
+        }
+    }
+}
