@@ -24,5 +24,17 @@ namespace StandInServer
                 return account.Name;
             }
         }
+
+        // Another returning player already past the login service: its id and the world token AckLogin hands out.
+        public static long SignIn(this GameServer server, string name, out string token)
+        {
+            string account = server.AddGuest(name);
+            lock (server.Lock)
+            {
+                Player player = server.State.FindPlayer(server.State.Accounts[account].PlayerId);
+                token = player.Token = System.Guid.NewGuid().ToString("N");
+                return player.Id;
+            }
+        }
     }
 }

@@ -23,6 +23,7 @@ namespace SharpServer
         private int m_retryCount;
         private float m_retryInterval;
         private int m_generation;
+        private int m_engineRun;
         private Peer m_peer;
         private volatile bool m_retrying;
         private volatile bool m_disposed;
@@ -54,6 +55,7 @@ namespace SharpServer
         {
             m_host = host;
             m_port = port;
+            m_engineRun = EngineLoop.Generation;
             m_retryCount = retryCount;
             m_retryInterval = retryInterval;
             Peer old = m_peer;
@@ -149,7 +151,8 @@ namespace SharpServer
 
         private void Raise(PeerEventType type, IPeer peer, bool retrying)
         {
-            if (m_disposed)
+            // A connection begun before the player ended (EngineLoop.Reset) reports to no later game.
+            if (m_disposed || m_engineRun != EngineLoop.Generation)
             {
                 return;
             }
@@ -162,7 +165,7 @@ namespace SharpServer
 
         private void Dispatch(Peer peer, IMessage message, uint serial)
         {
-            if (m_disposed)
+            if (m_disposed || m_engineRun != EngineLoop.Generation)
             {
                 return;
             }

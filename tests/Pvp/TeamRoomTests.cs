@@ -1,3 +1,5 @@
+using Protocols;
+using SharpServer;
 using StandInServer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,10 +24,16 @@ namespace Tests
             game.Start();
             UIInput.SetToggle(Login + "#73378/#73416/#73454", true);
             Assert.True(Game.Click(Login + "#73354"));
-            Assert.True(game.RunUntil(() => Game.Shown<MainPanel>()), "the hub is not shown");
+            Assert.True(Wait(game, () => Game.Shown<MainPanel>()), "the hub is not shown");
             Assert.True(Game.Click("GameMain/bottomUI/MainPanel(Clone)/AircraftBg/Bg2/Plane"));
-            Assert.True(game.RunUntil(() => Game.Shown<MultiplayerReadyPanel>()), "the team room is not shown");
+            Assert.True(Wait(game, () => Game.Shown<MultiplayerReadyPanel>()), "the team room is not shown");
             return Object.FindObjectOfType<MultiplayerReadyPanel>();
+        }
+
+        // Frames, not the clock, count a wait: on a loaded machine the server's answers (the login's BCrypt) take long.
+        private static bool Wait(Game game, System.Func<bool> condition)
+        {
+            return game.RunUntil(condition, 600f);
         }
 
         private static string Text(string path)
@@ -47,17 +55,17 @@ namespace Tests
 
                 // Start: the server answers the team; the matching panel counts the wait, cancel shows after 10 s.
                 Assert.True(Game.Click(Start));
-                Assert.True(game.RunUntil(() => GameObject.Find("GameMain/ScreenCenter/BattlePanel") != null));
+                Assert.True(Wait(game, () => GameObject.Find("GameMain/ScreenCenter/BattlePanel") != null));
                 Assert.Null(GameObject.Find(Start));
-                Assert.True(game.RunUntil(() => GameObject.Find(Cancel) != null, 15f));
+                Assert.True(Wait(game, () => GameObject.Find(Cancel) != null));
                 Assert.Equal("00:10", Text("GameMain/ScreenCenter/BattlePanel/TimeText").Substring(0, 5));
                 Assert.True(Game.Click(Cancel));
-                Assert.True(game.RunUntil(() => GameObject.Find("GameMain/ScreenCenter/BattlePanel") == null));
+                Assert.True(Wait(game, () => GameObject.Find("GameMain/ScreenCenter/BattlePanel") == null));
                 Assert.NotNull(GameObject.Find(Start));
 
                 // Leave through the title bar's back button: alone in the team, the room closes at once.
                 Assert.True(Game.Click("GameMain/bottomUI/TitlePanel(Clone)/Image/BtnGroup/BacaBtn/MaskBtn"));
-                Assert.True(game.RunUntil(() => !Game.Shown<MultiplayerReadyPanel>() && Game.Shown<MainPanel>()));
+                Assert.True(Wait(game, () => !Game.Shown<MultiplayerReadyPanel>() && Game.Shown<MainPanel>()));
             }
         }
 
@@ -73,11 +81,101 @@ namespace Tests
                 ToRoom(game, limit);
                 Assert.Equal(StringManager.GetString("score_round_full"), Text(Start + "/ScoreRoundText"));
                 Assert.True(Game.Click(Start));
-                Assert.True(game.RunUntil(() => Game.Shown<ErrorPopup>()));
+                Assert.True(Wait(game, () => Game.Shown<ErrorPopup>()));
                 game.RunUntil(() => false, 1f);
                 Assert.Null(GameObject.Find("GameMain/ScreenCenter/BattlePanel"));
                 Assert.True(Game.Click(Start));
-                Assert.True(game.RunUntil(() => GameObject.Find("GameMain/ScreenCenter/BattlePanel") != null));
+                Assert.True(Wait(game, () => GameObject.Find("GameMain/ScreenCenter/BattlePanel") != null));
+            }
+        }
+
+        // A second player on its own world connection (the stand-in server's wire), joining the owner's team.
+        private sealed class Member
+        {
+            public readonly long Id;
+            public IPeer Peer;
+            public NtfTeamChat Chat;
+            public AckTeamMatch Match;
+            public NtfTeamInfoChange Team;
+            private readonly Client m_client;
+
+            public Member(Game game, string name)
+            {
+                string token;
+                Id = game.Server.SignIn(name, out token);
+                m_client = new Client(name, 65536, 65536, 32000, (type, peer) =>
+                {
+                    if (type == PeerEventType.ConnectSucceed)
+                    {
+                        peer.RequestAndReceive<ReqVerifyWorld, AckVerifyWorld>(new ReqVerifyWorld { id = Id, token = token }, ack => Peer = peer, 5f);
+                    }
+                });
+                m_client.AddHandler<NtfTeamChat>(ntf => Chat = ntf);
+                m_client.AddHandler<AckTeamMatch>(ack => Match = ack);
+                m_client.AddHandler<NtfTeamInfoChange>(ntf => Team = ntf);
+                m_client.Connect(GameServer.Host, game.Server.WorldPort, 0, 1f);
+                Assert.True(Wait(game, () => Peer != null));
+            }
+
+            public void Dispose()
+            {
+                m_client.Dispose();
+            }
+        }
+
+        // A member joins (the owner's room fills its slot), readies, chats; the owner starts once all are ready.
+        [Fact]
+        public void AMemberJoinsReadiesAndChatsThenTheOwnerStartsForBoth()
+        {
+            using (var game = new Game())
+            {
+                game.Server.MatchSeconds = 60;
+                ToRoom(game);
+                var member = new Member(game, "Wing");
+                string slot = Room + "PlayerList/TeamList/Team_ItemBG_1/";
+                member.Peer.RequestAndReceive<ReqJoinTeam, AckJoinTeam>(new ReqJoinTeam { teamID = GlobalData.TeamID }, ack => { }, 5f);
+                Assert.True(Wait(game, () => GameObject.Find(slot + "PlayerItem/Ship/Name") != null));
+                Assert.Equal("Wing", Text(slot + "PlayerItem/Ship/Name"));
+                // Not every member is ready: the owner's start button is locked.
+                Assert.False(GameObject.Find(Start).GetComponent<Button>().interactable);
+                member.Peer.Notify(new NtfTeamReady { team_id = GlobalData.TeamID, confirmed = true });
+                Assert.True(Wait(game, () => GameObject.Find(Start).GetComponent<Button>().interactable));
+
+                // Quick chat: the member's line shows over its slot; the owner's pick reaches the member.
+                member.Peer.Notify(new NtfTeamChat { team_id = GlobalData.TeamID, msg = "go" });
+                Assert.True(Wait(game, () => Text(slot + "TransformItem/Text") == "go"));
+                Assert.True(Game.Click(Room + "ReadyPanel/JoinFriendButton"));
+                Assert.True(Wait(game, () => GameObject.Find("GameMain/ScreenCenter/ListItem") != null));
+                Transform first = GameObject.Find(Room + "ChatView/Content").transform.GetChild(0);
+                Assert.True(Game.Click(Room + "ChatView/Content/" + first.name + "/Text"));
+                string line = first.Find("Text").GetComponent<Text>().text;
+                Assert.True(Wait(game, () => member.Chat != null && member.Chat.msg == line));
+
+                Assert.True(Game.Click(Start));
+                Assert.True(Wait(game, () => member.Match != null && GameObject.Find("GameMain/ScreenCenter/BattlePanel") != null));
+                member.Dispose();
+            }
+        }
+
+        // Leaving a team with others in it asks first (the owner's text); the team passes to the member, who is
+        // left alone in it.
+        [Fact]
+        public void TheOwnerLeavingATeamWithAMemberConfirmsAndHandsItOver()
+        {
+            using (var game = new Game())
+            {
+                ToRoom(game);
+                var member = new Member(game, "Wing");
+                member.Peer.RequestAndReceive<ReqJoinTeam, AckJoinTeam>(new ReqJoinTeam { teamID = GlobalData.TeamID }, ack => { }, 5f);
+                Assert.True(Wait(game, () => GameObject.Find(Room + "PlayerList/TeamList/Team_ItemBG_1/PlayerItem/Ship/Name") != null));
+                Assert.True(Game.Click("GameMain/bottomUI/TitlePanel(Clone)/Image/BtnGroup/BacaBtn/MaskBtn"));
+                Assert.True(Wait(game, () => Game.Shown<ChoosePopup>()));
+                Assert.Equal(StringManager.GetString("2185"), Text("GameMain/ScreenCenter/ChoosePopup(Clone)/Content/Text"));
+                // ChoosePopup runs the callback from the button named BtnCancel.
+                Assert.True(Game.Click("GameMain/ScreenCenter/ChoosePopup(Clone)/Content/BtnCancel"));
+                Assert.True(Wait(game, () => !Game.Shown<MultiplayerReadyPanel>() && member.Team != null && member.Team.battle_info.Count == 1));
+                Assert.Equal(member.Id, member.Team.owner);
+                member.Dispose();
             }
         }
     }

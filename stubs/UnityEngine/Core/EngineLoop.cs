@@ -109,9 +109,13 @@ namespace UnityEngine
             }
         }
 
+        // Counts the player's ends (Reset): work begun before one (a network retry) belongs to an ended player.
+        public static int Generation { get; private set; }
+
         // Ends the player: every object destroyed, time back to zero; a test starts the game anew after it.
         public static void Reset()
         {
+            Generation++;
             foreach (GameObject go in GameObject.s_all.ToArray())
             {
                 if (go && go.transform.parent == null)
