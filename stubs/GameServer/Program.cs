@@ -6,11 +6,13 @@ namespace StandInServer
 {
     public static class Program
     {
-        // Options: --port <login port> (default 20010), --assets <folder with Config/>.
+        // Options: --port <login port> (default 20010), --assets <folder with Config/>, --guest <pilot name> (a returning
+        // guest, pilot made and tutorial done, whose account is printed for the Player's PlayerPrefData.GuestAccount).
         public static void Main(string[] args)
         {
             int port = 20010;
             string assets = null;
+            string guest = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--port")
@@ -21,9 +23,17 @@ namespace StandInServer
                 {
                     assets = args[i + 1];
                 }
+                else if (args[i] == "--guest")
+                {
+                    guest = args[i + 1];
+                }
             }
             var server = new GameServer();
             server.Start(port, assets);
+            if (guest != null)
+            {
+                Console.WriteLine("returning guest account: " + server.AddGuest(guest));
+            }
             Console.WriteLine("login " + GameServer.Host + ":" + server.LoginPort + ", world :" + server.WorldPort + ", battle :" + server.BattlePort);
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) =>
