@@ -13,11 +13,11 @@ namespace Tests
     {
         private const string Login = "GameMain/bottomUI/LoginPanel(Clone)/#73204/";
         private const string Room = "GameMain/bottomUI/MultiplayerReadyPanel(Clone)/";
-        private const string Start = Room + "ReadyPanel/QuitButton";
+        internal const string Start = Room + "ReadyPanel/QuitButton";
         private const string Cancel = "GameMain/ScreenCenter/BattlePanel/MatchButton";
 
         // A returning guest logs in (agreement ticked, guest button), reaches the hub and opens a team room.
-        private static MultiplayerReadyPanel ToRoom(Game game, int scoredRoundsUsed = 0)
+        internal static MultiplayerReadyPanel ToRoom(Game game, int scoredRoundsUsed = 0)
         {
             PlayerPrefs.SetString("GuestAccount", game.Server.AddGuest("Ace", scoredRoundsUsed));
             PlayerPrefs.Save();
@@ -31,7 +31,7 @@ namespace Tests
         }
 
         // Frames, not the clock, count a wait: on a loaded machine the server's answers (the login's BCrypt) take long.
-        private static bool Wait(Game game, System.Func<bool> condition)
+        internal static bool Wait(Game game, System.Func<bool> condition)
         {
             return game.RunUntil(condition, 600f);
         }
