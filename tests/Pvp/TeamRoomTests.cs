@@ -17,7 +17,7 @@ namespace Tests
         private const string Cancel = "GameMain/ScreenCenter/BattlePanel/MatchButton";
 
         // A returning guest logs in (agreement ticked, guest button), reaches the hub and opens a team room.
-        internal static MultiplayerReadyPanel ToRoom(Game game, int scoredRoundsUsed = 0)
+        internal static void ToRoom(Game game, int scoredRoundsUsed = 0)
         {
             PlayerPrefs.SetString("GuestAccount", game.Server.AddGuest("Ace", scoredRoundsUsed));
             PlayerPrefs.Save();
@@ -27,7 +27,6 @@ namespace Tests
             Assert.True(Wait(game, () => Game.Shown<MainPanel>()), "the hub is not shown");
             Assert.True(Game.Click("GameMain/bottomUI/MainPanel(Clone)/AircraftBg/Bg2/Plane"));
             Assert.True(Wait(game, () => Game.Shown<MultiplayerReadyPanel>()), "the team room is not shown");
-            return Object.FindObjectOfType<MultiplayerReadyPanel>();
         }
 
         // Frames, not the clock, count a wait: on a loaded machine the server's answers (the login's BCrypt) take long.
