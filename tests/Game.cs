@@ -32,8 +32,15 @@ namespace Tests
         public void Start()
         {
             EngineLoop.Reset();
-            // The scene manager is a plain-class singleton that a new process would make anew (it keeps the last scene).
-            typeof(SingletonTemplate<MySceneManager>).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // A new process makes the game's plain-class singletons (SingletonTemplate<T>) anew, as the reset does its objects.
+            foreach (Type type in typeof(MySceneManager).Assembly.GetTypes())
+            {
+                Type template = type.BaseType;
+                if (template != null && template.IsGenericType && template.GetGenericTypeDefinition() == typeof(SingletonTemplate<>))
+                {
+                    template.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                }
+            }
             Application.persistentDataPath = Prefs;
             global::Player.Start();
             Assert.True(RunUntil(() => Shown<LoginPanel>()), "the login panel is not shown");
