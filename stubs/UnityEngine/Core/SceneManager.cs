@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's UnityEngine.SceneManagement: engine scenes are not written, so loading one
-// destroys the scene's objects, keeps the DontDestroyOnLoad ones and raises sceneLoaded, for running the game's code outside Unity.
+// destroys the scene's objects, keeps the DontDestroyOnLoad ones, builds the scene's own objects from the views under
+// Assets/Scenes/<name>/ (if any) and raises sceneLoaded, for running the game's code outside Unity.
 using System;
 using UnityEngine.Events;
 
@@ -55,6 +56,12 @@ namespace UnityEngine.SceneManagement
                 }
             }
             s_active = new Scene(name);
+            string dir = System.IO.Path.Combine(Application.dataPath, "Scenes", name);
+            foreach (string file in System.IO.Directory.Exists(dir) ? System.IO.Directory.GetFiles(dir, "*.prefab") : new string[0])
+            {
+                var view = (GameObject)ViewLoader.Load("Scenes/" + name + "/" + System.IO.Path.GetFileNameWithoutExtension(file), typeof(GameObject));
+                Object.Instantiate(view).name = view.name;
+            }
             sceneLoaded?.Invoke(s_active, LoadSceneMode.Single);
         }
 

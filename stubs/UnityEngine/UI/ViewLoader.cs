@@ -11,6 +11,8 @@
 // vectors as x,y[,z]; a GameObject, Transform or component as the path of an object of the view ("." is the root);
 // another view or asset as @<asset path>; arrays and lists with ';' between the items. Lines starting with "//" are
 // comments.
+// A material is a text file "<name>.mat" (art is not shipped): lines "keyword NAME" (enabled) and "texture NAME WIDTH HEIGHT"
+// (a blank texture of that size).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,6 +41,18 @@ namespace UnityEngine
             {
                 GameObject view = LoadView(file);
                 return typeof(Component).IsAssignableFrom(type) ? view.GetComponent(type) : view;
+            }
+            if (extension == ".mat" && (type == typeof(Object) || type == typeof(Material)))
+            {
+                var material = new Material(Shader.Find("Standard")) { name = name };
+                foreach (string[] words in File.ReadAllLines(file).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
+                {
+                    if (words.Length == 2 && words[0] == "keyword")
+                        material.EnableKeyword(words[1]);
+                    else if (words.Length == 4 && words[0] == "texture")
+                        material.SetTexture(words[1], new Texture2D(int.Parse(words[2]), int.Parse(words[3])));
+                }
+                return material;
             }
             if (TextExtensions.Contains(extension) && (type == typeof(Object) || type == typeof(TextAsset)))
             {
