@@ -31,9 +31,22 @@ namespace Tests
         public void Start()
         {
             EngineLoop.Reset();
+            ResetPlainSingletons();
             Application.persistentDataPath = Prefs;
             global::Player.Start();
             Assert.True(RunUntil(() => Shown<LoginPanel>()), "the login panel is not shown");
+        }
+
+        // A launch makes the game's plain singletons (SingletonTemplate<T>) afresh, as the engine reset does its objects.
+        private static void ResetPlainSingletons()
+        {
+            foreach (Type type in typeof(MySceneManager).Assembly.GetTypes())
+            {
+                if (type.IsClass && !type.IsAbstract && !type.ContainsGenericParameters && type.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    typeof(SingletonTemplate<>).MakeGenericType(type).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+                }
+            }
         }
 
         public bool RunUntil(Func<bool> condition, float seconds = 20f)

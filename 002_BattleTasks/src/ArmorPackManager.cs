@@ -262,7 +262,7 @@ public partial class ArmorPackManager
 		}
 	}
 
-	private List<ArmorPack> mArmorPacks;
+	private List<ArmorPack> mArmorPacks = new List<ArmorPack>();
 
 	private static float PackSpeed = 5f;
 

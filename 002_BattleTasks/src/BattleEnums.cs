@@ -173,11 +173,12 @@ public enum GameType
 {
     Single,
     Normal,
-    SinglePVE,
-    PVE,
-    PVP,
-    CAMPAIGN,
-    MAX2MIN,
+    // The files name the local game four ways (Single, SinglePVE, PVE, CAMPAIGN); they are the one local game 0.
+    SinglePVE = Single,
+    PVE = Single,
+    PVP = 4,
+    CAMPAIGN = Single,
+    MAX2MIN = 6,
     Arena,
     Battle,
     BONUS,

@@ -8,7 +8,7 @@ namespace Tests
     public class ArenaTests
     {
         // J44: a new guest's tutorial battle (what role creation starts) builds the arena from the test map: the race
-        // path, the camera, and the aircraft of every player, the player's own flown by PlayerAircraft.
+        // path, the camera, the aircraft of every player (the player's own flown by PlayerAircraft), then the battle HUD.
         [Fact]
         public void TheTutorialBuildsTheArenaWithAnAircraftForEachPlayer()
         {
@@ -26,6 +26,8 @@ namespace Tests
                 Assert.IsType<PlayerAircraft>(Aircraft.Self);
                 Assert.Equal(Singleton<PlayerManager>.Instance.PlayerInfo.vehicle_id, SingletonTemplate<MySceneManager>.Instance.playerList[0].aircraft_info.aircraft_id);
                 Assert.NotNull(CameraControl.Instance);
+                Assert.True(game.RunUntil(() => Game.Shown<BattleUI>(), 30));
+                Assert.Equal("Remaining: 8", GameObject.Find("GameMain/bottomUI/BattlePanel(Clone)/BottomText").GetComponent<Text>().text);
             }
         }
     }

@@ -324,7 +324,8 @@ namespace UnityEngine
         public Transform Find(string path)
         {
             Transform current = this;
-            foreach (string part in path.Split('/'))
+            // As in Unity, an empty path names the transform itself.
+            foreach (string part in path.Length == 0 ? new string[0] : path.Split('/'))
             {
                 current = current.m_children.Find(c => c.name == part);
                 if (current == null)

@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("Engine")]
+    public class TutorialTests
+    {
+        private const string Agree = "GameMain/bottomUI/LoginPanel(Clone)/#73204/#73378/#73416/#73454";
+        private const string Guest = "GameMain/bottomUI/LoginPanel(Clone)/#73204/#73354";
+
+        private static void GuestLogin()
+        {
+            UIInput.SetToggle(Agree, true);
+            Game.Click(Guest);
+            Assert.True(global::Player.RunUntil(() => Singleton<PlayerManager>.Instance.IsConnected(), 20, true));
+        }
+
+        // J39/J41: the pause button pauses the tutorial; leaving it from the pause menu reports it done
+        // (ReqAckGuidance) and loads the hub.
+        [Fact]
+        public void LeavingTheTutorialFromThePauseMenuMarksItDone()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                GuestLogin();
+                SingletonTemplate<MySceneManager>.Instance.StartGuidance();
+                Assert.True(game.RunUntil(() => Game.Shown<BattleUI>(), 60));
+
+                Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<GamePause>()));
+                Assert.Equal(0f, Time.timeScale);
+                Assert.True(Game.Click("GameMain/ScreenCenter/GamePause(Clone)/#59182/#59270"));
+                Assert.True(game.RunUntil(() => SingletonTemplate<MySceneManager>.Instance.m_currentSceneType == SceneType.Main));
+            }
+        }
+    }
+}
