@@ -22,7 +22,7 @@ namespace Tests
                 SingletonTemplate<MySceneManager>.Instance.StartGuidance();
                 Assert.True(game.RunUntil(() => Singleton<BattleRoom>.Instance.m_aircrafts.Count == 8, 60));
                 Assert.Equal(Protocols.GameSubMode.SgGuidance, GameInfo.subMode);
-                Assert.Equal(12, MySceneManager.RacePath.PathNodes.Count);
+                Assert.Equal(2200f, MySceneManager.RacePath.MaxDistance);
                 Assert.IsType<PlayerAircraft>(Aircraft.Self);
                 Assert.Equal(Singleton<PlayerManager>.Instance.PlayerInfo.vehicle_id, SingletonTemplate<MySceneManager>.Instance.playerList[0].aircraft_info.aircraft_id);
                 Assert.NotNull(CameraControl.Instance);

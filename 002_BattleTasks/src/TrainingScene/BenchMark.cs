@@ -30,7 +30,7 @@ namespace TrainingScene
         private float lastWaypointTime;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void Start()
+        void Awake()
         {
             waypoints = new List<Waypoint>();
             waypointIndex = 0;

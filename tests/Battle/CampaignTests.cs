@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("Engine")]
+    public class CampaignTests
+    {
+        // J40/J45: a campaign stage started as the ready panel starts it (ReqSingleGameStart) is flown along the
+        // race path to the finish line; the finish sends the result (ReqSingleGameEnd), kept in prefs meanwhile.
+        [Fact]
+        public void ACampaignRaceIsFlownToTheFinishAndItsResultSent()
+        {
+            using (var game = new Game())
+            {
+                game.Start();
+                UIInput.SetToggle("GameMain/bottomUI/LoginPanel(Clone)/#73204/#73378/#73416/#73454", true);
+                Game.Click("GameMain/bottomUI/LoginPanel(Clone)/#73204/#73354");
+                Assert.True(global::Player.RunUntil(() => Singleton<PlayerManager>.Instance.IsConnected(), 20, true));
+
+                Singleton<BattleRoom>.Instance.StartCampaign(ConfigManager.GetCampaignConfig("2001"));
+                Assert.True(global::Player.RunUntil(() => Game.Shown<BattleUI>(), 20, true));
+                Assert.True(game.RunUntil(() => Aircraft.Self.State == BattleState.EndFormation, 400));
+                Assert.Equal(MySceneManager.RacePath.MaxDistance, Aircraft.Self.Distance);
+                Assert.NotEqual(string.Empty, PlayerPrefData.ReqSingleGameEnd);
+            }
+        }
+    }
+}
