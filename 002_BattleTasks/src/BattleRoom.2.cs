@@ -401,9 +401,12 @@ public partial class BattleRoom : Singleton<BattleRoom>
         PlayerPrefData.ReqSingleGameEnd = Encoding.Default.GetString(mem.ToArray());
         mem.Close();
 
+        // The answer clears the saved copy and opens the results with it, as the re-sent copy's answer does.
         Singleton<PlayerManager>.Instance.RequestAndReceiveMessage<ReqSingleGameEnd, AckSingleGameEnd>(req, (msg) =>
         {
             Singleton<NpcManager>.Instance.Clear();
+            PlayerPrefData.ReqSingleGameEnd = string.Empty;
+            StartCoroutine(ShowBattleOverPanel(() => onSingleGameEnd.Invoke(msg)));
         }, 10);
     }
 
