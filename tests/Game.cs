@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Threading;
 using System.IO;
 using System.Reflection;
 using StandInServer;
@@ -46,9 +48,21 @@ namespace Tests
             Assert.True(RunUntil(() => Shown<LoginPanel>()), "the login panel is not shown");
         }
 
+        // Frames until the condition holds, for at least the seconds of game time and as long on the clock, so that a
+        // slow machine's network and password hashing get their time too.
         public bool RunUntil(Func<bool> condition, float seconds = 20f)
         {
-            return global::Player.RunUntil(condition, seconds);
+            Stopwatch clock = Stopwatch.StartNew();
+            for (float t = 0f; t < seconds || clock.Elapsed.TotalSeconds < seconds; t += global::Player.Step)
+            {
+                if (condition())
+                {
+                    return true;
+                }
+                EngineLoop.RunFrame(global::Player.Step);
+                Thread.Sleep(1);
+            }
+            return condition();
         }
 
         public static bool Shown<T>() where T : Component
