@@ -86,8 +86,8 @@ public class GlobalData : MonoBehaviour {
                 // invite button shown again.
                 if (timer - ltTimer[i] >= 5) {
                     if (dicFriendItemInvitePanel.Count > 0) {
-                        (dicFriendItemInvitePanel[ltFriendId[i].id].transform.Find("infor.").GetComponent<Text>()).text = string.Empty;
-                        (dicFriendItemInvitePanel[ltFriendId[i].id].transform.Find("inviteBtn..").gameObject).SetActive(true);
+                        (dicFriendItemInvitePanel[ltFriendId[i].id].transform.Find("BackGround/GetText/Text").GetComponent<Text>()).text = string.Empty;
+                        (dicFriendItemInvitePanel[ltFriendId[i].id].transform.Find("BackGround/BtnArea").gameObject).SetActive(true);
                     }
                     // Both lists lose the same index together, so the pairing holds; the loop
                     // still advances i, so the entry that slides into slot i is checked next

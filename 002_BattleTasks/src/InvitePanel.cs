@@ -23,7 +23,7 @@ public class InvitePanel : UIControllerBase
     bool m_isCompleteReceiveData;
     RepeatedField<PlayerBattleInfo> m_playerBattleInfoList;
 
-    private List<GameObject> m_FriendItemLTHolder;
+    private List<GameObject> m_FriendItemLTHolder = new List<GameObject>();
 
     long m_teamId;
 

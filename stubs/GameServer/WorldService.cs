@@ -608,7 +608,11 @@ namespace StandInServer
             Player p = c.Player;
             Player other = State.FindPlayer(req.id);
             var ack = new AckProcessFriend();
-            if (p == null || other == null || other == p)
+            if (p != null && req.operation == FriendOperation.FriendOperationJoin)
+            {
+                ack.error_code = JoinById(p, req.id);
+            }
+            else if (p == null || other == null || other == p)
             {
                 ack.error_code = FriendError.NoSuchPlayer;
             }

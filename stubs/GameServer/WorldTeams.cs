@@ -20,7 +20,7 @@ namespace StandInServer
             On<ReqJoinTeam>(OnJoinTeam);
             On<ReqAckExitTeam>(OnExitTeam);
             On<ReqInviteFriend>(OnInviteFriend);
-            On<NtfRefuseTeam>((c, ntf, s) => ToTeam(TeamOf(c, ntf.teamID), ntf, c.Player));
+            On<NtfRefuseTeam>((c, ntf, s) => ToTeam(State.Teams.TryGetValue(ntf.teamID, out Team team) ? team : null, ntf, c.Player));
             On<NtfTeamChat>((c, ntf, s) => ToTeam(TeamOf(c, ntf.team_id), new NtfTeamChat { team_id = ntf.team_id, player_id = c.Player.Id, msg = ntf.msg }, null));
             On<NtfTeamReady>(OnTeamReady);
             On<NtfChangeBattleInfo>((c, ntf, s) => TeamChanged(TeamOf(c, ntf.teamID)));
@@ -126,6 +126,30 @@ namespace StandInServer
                 ToTeam(team, TeamInfo(team), p);
             }
             c.Send(ack, serial);
+        }
+
+        // InvitePanel's join by a typed team id (ReqProcessFriend, Join): the team's news brings the room.
+        private FriendError JoinById(Player p, long teamId)
+        {
+            Team team;
+            if (!State.Teams.TryGetValue(teamId, out team) || team.Matching)
+            {
+                return FriendError.NotExist;
+            }
+            if (team.Members.Contains(p))
+            {
+                return FriendError.FriendErrorAlreadyProcess;
+            }
+            if (team.Members.Count >= MaxTeamMembers)
+            {
+                return FriendError.ExceedMaxCount;
+            }
+            LeaveTeam(p);
+            team.Members.Add(p);
+            p.Team = team;
+            p.Info.state = PlayerState.InTeam;
+            TeamChanged(team);
+            return FriendError.Success;
         }
 
         private void OnExitTeam(Connection c, ReqAckExitTeam req, uint serial)

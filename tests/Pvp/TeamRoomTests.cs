@@ -89,13 +89,14 @@ namespace Tests
         }
 
         // A second player on its own world connection (the stand-in server's wire), joining the owner's team.
-        private sealed class Member
+        internal sealed class Member
         {
             public readonly long Id;
             public IPeer Peer;
             public NtfTeamChat Chat;
             public AckTeamMatch Match;
             public NtfTeamInfoChange Team;
+            public NtfFriendNews News;
             private readonly Client m_client;
 
             public Member(Game game, string name)
@@ -112,6 +113,7 @@ namespace Tests
                 m_client.AddHandler<NtfTeamChat>(ntf => Chat = ntf);
                 m_client.AddHandler<AckTeamMatch>(ack => Match = ack);
                 m_client.AddHandler<NtfTeamInfoChange>(ntf => Team = ntf);
+                m_client.AddHandler<NtfFriendNews>(ntf => News = ntf);
                 m_client.Connect(GameServer.Host, game.Server.WorldPort, 0, 1f);
                 Assert.True(Wait(game, () => Peer != null));
             }
