@@ -9,6 +9,7 @@ namespace Tests
     {
         private const string Agree = "GameMain/bottomUI/LoginPanel(Clone)/#73204/#73378/#73416/#73454";
         private const string Guest = "GameMain/bottomUI/LoginPanel(Clone)/#73204/#73354";
+        private const string Role = "GameMain/ScreenCenter/CreatRolePanel(Clone)/";
 
         private static void GuestLogin()
         {
@@ -17,8 +18,8 @@ namespace Tests
             Assert.True(global::Player.RunUntil(() => Singleton<PlayerManager>.Instance.IsConnected(), 20, true));
         }
 
-        // J39/J41: the pause button pauses the tutorial; leaving it from the pause menu reports it done
-        // (ReqAckGuidance) and loads the hub.
+        // J39/J41: a new guest's pilot creation starts the tutorial; the pause button pauses it; leaving it from the
+        // pause menu reports it done (ReqAckGuidance) and loads the hub.
         [Fact]
         public void LeavingTheTutorialFromThePauseMenuMarksItDone()
         {
@@ -26,8 +27,12 @@ namespace Tests
             {
                 game.Start();
                 GuestLogin();
-                SingletonTemplate<MySceneManager>.Instance.StartGuidance();
-                Assert.True(game.RunUntil(() => Game.Shown<BattleUI>(), 60));
+                Assert.True(game.RunUntil(() => Game.Shown<CreatRolePanel>(), 300));
+                Assert.True(Game.Click(Role + "NormalInfoTrans/StartGameBtn"));
+                Assert.True(UIInput.Type(Role + "CreatRoleTrans/InputFieldBG/NameInputField", "Ace"));
+                Assert.True(Game.Click(Role + "CreatRoleTrans/SubmitBtn"));
+                Assert.True(Game.Click(Role + "NormalInfoTrans/RoleInfoBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<BattleUI>(), 300));
 
                 Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));
                 Assert.True(game.RunUntil(() => Game.Shown<GamePause>()));
