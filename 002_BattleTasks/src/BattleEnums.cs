@@ -228,10 +228,10 @@ public enum CollisionDamageType
     vehicle,
 }
 
-// ShopConfig.Type holds one of these.
+// ShopConfig.Type holds one of these: an aircraft is the protocol's ItemType.Vehicle (2), as PlanePaintPanel reads it.
 public enum ShopItemType
 {
-    AIRCRAFT = 1,
+    AIRCRAFT = 2,
 }
 
 public enum WeaponPoint

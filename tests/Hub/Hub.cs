@@ -12,6 +12,8 @@ namespace Tests
         public const string Login = "GameMain/bottomUI/LoginPanel(Clone)/#73204/";
         public const string Main = "GameMain/bottomUI/MainPanel(Clone)/";
         public const string Title = "GameMain/bottomUI/TitlePanel(Clone)/";
+        // More of the returning player's state, set once by the next Enter.
+        public static System.Action<StandInServer.Player> SetUp;
 
         public static StandInServer.Player Enter(Game game, int gold = 0, int diamond = 0, params string[] emojiPacks)
         {
@@ -28,6 +30,8 @@ namespace Tests
                 {
                     player.Items.emoji_list.Add(new EmojiData { id = pack });
                 }
+                SetUp?.Invoke(player);
+                SetUp = null;
                 string salt = BCrypt.Net.BCrypt.GenerateSalt();
                 game.Server.State.Accounts.Add("guest" + player.Id, new Account { Name = "guest" + player.Id, Type = AccountType.Guest, Salt = salt, Hash = BCrypt.Net.BCrypt.HashPassword(string.Empty, salt), PlayerId = player.Id });
             }

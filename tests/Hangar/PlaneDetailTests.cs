@@ -1,0 +1,54 @@
+using System.Linq;
+using Protocols;
+using StandInServer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    // J22: an aircraft bought from the hangar: the paint panel of a time-limited aircraft unlocks it in its shop page
+    // (PlaneDetailPanel), whose buttons buy it (ReqBuyItem with the item package).
+    [Collection("Engine")]
+    public class PlaneDetailTests
+    {
+        private const string Paint = "GameMain/bottomUI/PlanePaintPanel(Clone)/ChangeColor/";
+        private const string Detail = "GameMain/bottomUI/PlaneDetailPanel(Clone)/BgContent/Bottom/";
+
+        // A pilot flying TNT0002 on a trial opens its paints from the hangar; a locked paint offers the unlock.
+        private static StandInServer.Player OpenDetail(Game game, int gold, int diamond)
+        {
+            Hub.SetUp = p =>
+            {
+                p.Vehicle("TNT0002").expire_time = GameServer.Now() + 3600 * 1000;
+                p.Info.vehicle_id = "TNT0002";
+            };
+            StandInServer.Player pilot = Hub.Enter(game, gold, diamond);
+            Assert.True(Game.Click(Hub.Main + "BottomBtns/HangarBtn"));
+            Assert.True(game.RunUntil(() => Game.Shown<HangarPanel>()));
+            Assert.True(Game.Click("GameMain/bottomUI/HangarPanel(Clone)/IndexWindow/BtnComplete"));
+            Assert.True(game.RunUntil(() => Game.Shown<PlanePaintPanel>()));
+            Assert.True(UIInput.SetToggle(Paint + "PaintList/PaintItem(Clone)[1]", true));
+            Assert.True(GameObject.Find(Paint + "Gain_Button").activeInHierarchy);
+            Assert.True(Game.Click(Paint + "Gain_Button"));
+            Assert.True(game.RunUntil(() => Game.Shown<PlaneDetailPanel>()));
+            return pilot;
+        }
+
+        [Fact]
+        public void ATrialAircraftIsBoughtForGoldAndStaysSelected()
+        {
+            using (var game = new Game())
+            {
+                StandInServer.Player pilot = OpenDetail(game, 5000, 0);
+                PlayerManager players = Singleton<PlayerManager>.Instance;
+                Assert.Equal("5000", GameObject.Find(Detail + "ButtonPayGold/money").GetComponent<Text>().text);
+                Assert.True(GameObject.Find(Detail + "Information").activeSelf);
+                Assert.True(Game.Click(Detail + "ButtonPayGold"));
+                Assert.True(game.RunUntil(() => players.VehicleDataList.First(v => v.id == "TNT0002").expire_time == 0 && pilot.Data.gold == 0, 60));
+                Assert.True(GameObject.Find(Detail + "OwnedText").activeSelf);
+                Assert.Equal("TNT0002", players.PlayerInfo.vehicle_id);
+            }
+        }
+    }
+}
