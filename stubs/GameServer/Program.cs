@@ -7,12 +7,14 @@ namespace StandInServer
     public static class Program
     {
         // Options: --port <login port> (default 20010), --assets <folder with Config/>, --guest <pilot name> (a returning
-        // guest, pilot made and tutorial done, whose account is printed for the Player's PlayerPrefData.GuestAccount).
+        // guest, pilot made and tutorial done, whose account is printed for the Player's PlayerPrefData.GuestAccount),
+        // --trial <aircraft id> (that guest flies the aircraft on a one-hour trial).
         public static void Main(string[] args)
         {
             int port = 20010;
             string assets = null;
             string guest = null;
+            string trial = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--port")
@@ -27,12 +29,21 @@ namespace StandInServer
                 {
                     guest = args[i + 1];
                 }
+                else if (args[i] == "--trial")
+                {
+                    trial = args[i + 1];
+                }
             }
             var server = new GameServer();
             server.Start(port, assets);
             if (guest != null)
             {
-                Console.WriteLine("returning guest account: " + server.AddGuest(guest));
+                string account = server.AddGuest(guest);
+                if (trial != null)
+                {
+                    server.Lend(account, trial, 3600);
+                }
+                Console.WriteLine("returning guest account: " + account);
             }
             Console.WriteLine("login " + GameServer.Host + ":" + server.LoginPort + ", world :" + server.WorldPort + ", battle :" + server.BattlePort);
             var stop = new ManualResetEventSlim();

@@ -25,6 +25,22 @@ namespace StandInServer
             }
         }
 
+        // The account's pilot flies the aircraft on a trial of that many seconds, as a bought trial leaves it.
+        public static void Lend(this GameServer server, string account, string aircraftId, long seconds)
+        {
+            lock (server.Lock)
+            {
+                Player player = server.State.FindPlayer(server.State.Accounts[account].PlayerId);
+                VehicleData vehicle = player.Vehicle(aircraftId);
+                if (vehicle == null)
+                {
+                    player.Items.vehicle_list.Add(vehicle = Tables.NewVehicle(aircraftId));
+                }
+                vehicle.expire_time = GameServer.Now() + seconds * 1000;
+                player.Info.vehicle_id = aircraftId;
+            }
+        }
+
         // Another returning player already past the login service: its id and the world token AckLogin hands out.
         public static long SignIn(this GameServer server, string name, out string token)
         {

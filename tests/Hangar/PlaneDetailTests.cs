@@ -50,5 +50,24 @@ namespace Tests
                 Assert.Equal("TNT0002", players.PlayerInfo.vehicle_id);
             }
         }
+
+        // The rule the buy rests on: the server refuses a price the pilot cannot pay; the code asks to top up and its yes
+        // opens the coin panel on that money. The trial stays as it was.
+        [Fact]
+        public void ASuitWithoutTheDiamondsOpensTheCoinPanel()
+        {
+            using (var game = new Game())
+            {
+                StandInServer.Player pilot = OpenDetail(game, 0, 0);
+                Assert.Equal("80", GameObject.Find(Detail + "ButtonBuyDiamond/money").GetComponent<Text>().text);
+                Assert.True(Game.Click(Detail + "ButtonBuyDiamond"));
+                Assert.True(game.RunUntil(() => GameObject.Find("GameMain/ScreenCenter/ChoosePopup(Clone)") != null, 60));
+                Assert.Equal(StringManager.GetString(StringId.COMMON_DIAMOND_NUMBER_INSUFFICIENT), GameObject.Find("GameMain/ScreenCenter/ChoosePopup(Clone)/Content/Text").GetComponent<Text>().text);
+                Assert.True(Game.Click("GameMain/ScreenCenter/ChoosePopup(Clone)/Content/BtnCancel"));
+                Assert.True(game.RunUntil(() => Game.Shown<CoinPanel>()));
+                Assert.Equal(MoneyType.Diamond, UIManager.Instance.moneyType);
+                Assert.NotEqual(0, pilot.Vehicle("TNT0002").expire_time);
+            }
+        }
     }
 }
