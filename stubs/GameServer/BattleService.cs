@@ -106,6 +106,7 @@ namespace StandInServer
                 return;
             }
             battle.Progress[c.Player.Id] = ntf.progress;
+            battle.Distance[c.Player.Id] = ntf.distance;
             Relay(c, ntf);
             if (battle.LaunchTime == 0 && battle.Clients.Keys.All(id => battle.Progress.TryGetValue(id, out int p) && p >= 100))
             {
@@ -114,7 +115,8 @@ namespace StandInServer
             }
         }
 
-        // The others get the move; a move past the race distance finishes its aircraft (a player's or an AI's).
+        // The others get the move; a move past the race distance (the track length the mover's client reported with its
+        // load, else the one handed out) finishes its aircraft (a player's or an AI's).
         private void OnMove(Connection c, NtfPlayerMove move, uint serial)
         {
             Battle battle = c.Battle;
@@ -129,7 +131,8 @@ namespace StandInServer
                 return;
             }
             result.distance = move.distance;
-            if (move.distance < battle.Load.distance)
+            int line;
+            if (move.distance < (battle.Distance.TryGetValue(c.Player.Id, out line) && line > 0 ? line : battle.Load.distance))
             {
                 return;
             }

@@ -65,6 +65,7 @@ namespace StandInServer
         public readonly Dictionary<long, string> Tokens = new Dictionary<long, string>();
         public readonly Dictionary<long, Connection> Clients = new Dictionary<long, Connection>();
         public readonly Dictionary<long, int> Progress = new Dictionary<long, int>();
+        // The track length each client reported with its load.
         public readonly Dictionary<long, int> Distance = new Dictionary<long, int>();
         public readonly List<NtfFinishLine> Finished = new List<NtfFinishLine>();
         public readonly HashSet<long> Left = new HashSet<long>();

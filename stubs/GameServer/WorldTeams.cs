@@ -64,6 +64,17 @@ namespace StandInServer
             };
         }
 
+        // The aircraft's figures at its level, from AircraftAttrConfig ("<id>_<level>").
+        private static AircraftParam Param(AircraftInfo aircraft)
+        {
+            AircraftAttrConfig c = ConfigManager.GetAircraftAttrConfig(aircraft.aircraft_id + "_" + aircraft.level);
+            return c == null ? null : new AircraftParam
+            {
+                attack = (int)c.Attack, max_hp = (int)c.MaxHP, attack_speed = (int)c.AttackSpeed, boost_use = (int)c.BoostUse, boost_power = (int)c.BoostPower, stability = (int)c.Stability,
+                max_speed = (int)c.MaxSpeed, max_acceleration = (int)c.MaxAcceleration, maneuverability = (int)c.Maneuverability, aim_lockTime = (int)c.AimLockTime, aim_range = (int)c.AimRange,
+            };
+        }
+
         private static NtfTeamInfoChange TeamInfo(Team team)
         {
             var ntf = new NtfTeamInfoChange { teamID = team.Id, owner = team.Owner, gameSubMode = team.SubMode };
@@ -306,11 +317,16 @@ namespace StandInServer
                 member.Recent.InsertRange(0, team.Members.Where(m => m != member).Select(m => m.Id));
             }
             string[] aircraft = ConfigManager.GetAircraftIds().Where(id => ConfigManager.GetAircraftConfig(id).IsDefault == 1).ToArray();
+            string[] avatars = ConfigManager.GetAvatarIds().Where(id => ConfigManager.GetAvatarConfig(id).Default == 1).ToArray();
             for (int camp = 2; load.player_list.Count < BattlePlayers && aircraft.Length > 0; camp++)
             {
                 long id = State.NextId();
-                load.player_list.Add(new PlayerBattleInfo { id = id, isAI = true, isReady = true, camp = camp, level = 1, aircraft_info = new AircraftInfo { aircraft_id = aircraft[Server.Random.Next(aircraft.Length)], level = 1 } });
+                load.player_list.Add(new PlayerBattleInfo { id = id, isAI = true, isReady = true, camp = camp, level = 1, avatar = avatars[Server.Random.Next(avatars.Length)], aircraft_info = new AircraftInfo { aircraft_id = aircraft[Server.Random.Next(aircraft.Length)], level = 1 } });
                 owner.OwnerAIPlanes.Add(id);
+            }
+            foreach (PlayerBattleInfo info in load.player_list)
+            {
+                info.aircraft_param = Param(info.aircraft_info);
             }
             battle.Load = load;
             State.Battles.Add(battle.Id, battle);
