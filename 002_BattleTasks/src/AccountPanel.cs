@@ -139,7 +139,7 @@ public class AccountPanel : MonoBehaviour {
 		{
 			UIManager.ShowUI(UIInfo.ChangePasswordPopup, true);
 			var changePasswordPopup = UIManager.Instance.m_currentController.GetComponent<ChangePasswordPopup>();
-			changePasswordPopup.GetInfo(Singleton<PlayerManager>.Instance.IP);
+			changePasswordPopup.GetInfo(PlayerPrefData.Ip);
 			GameMain.PlaySound(GlobalVar.AudioId.Appear);
 		});
 
@@ -288,7 +288,7 @@ public class AccountPanel : MonoBehaviour {
 		}
 		UIManager.CloseUI(UIInfo.UILockPanelManual);
 		SingletonTemplate<ServerConnectManager>.Instance.GuestAccount(AccessToken.CurrentAccessToken.UserId, string.Empty, AccountType.AccountFacebook,
-			PlayerPrefData.GuestAccount, Singleton<PlayerManager>.Instance.IP, ServerConnectManager.GameQuickLogin.TouristUpgrade);
+			PlayerPrefData.GuestAccount, PlayerPrefData.Ip, ServerConnectManager.GameQuickLogin.TouristUpgrade);
 	}
 
 	public void GetData(bool b)
@@ -445,7 +445,7 @@ public class AccountPanel : MonoBehaviour {
 				UIManager.CloseUI(UIInfo.UILockPanelManual);
 				Debug.Log("成功伐！" + Social.localUser.id);
 				SingletonTemplate<ServerConnectManager>.Instance.GuestAccount(Social.localUser.id, string.Empty, AccountType.AccountGoogle,
-					PlayerPrefData.GuestAccount, Singleton<PlayerManager>.Instance.IP, ServerConnectManager.GameQuickLogin.TouristUpgrade);
+					PlayerPrefData.GuestAccount, PlayerPrefData.Ip, ServerConnectManager.GameQuickLogin.TouristUpgrade);
 			});
 		}
 		GameMain.PlaySound(GlobalVar.AudioId.Inside);

@@ -268,54 +268,188 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void J15_AGuestBoundToAnIdAndPasswordLogsInWithItNextTime()
+        private const string Members = "GameMain/bottomUI/UserInfoPanel(Clone)/Detail/MembersCenter/";
+
+        // The hub's head opens the profile; its account tab shows the account part for the kept account type.
+        private static void OpenAccountTab(Game game)
         {
+            Assert.True(Game.Click(Hub.Main + "Title/HeadIcon/Plane"));
+            Assert.True(game.RunUntil(() => Game.Shown<UserInfoPanel>()));
+            Assert.True(UIInput.SetToggle("GameMain/bottomUI/UserInfoPanel(Clone)/Summary/Toggle_Account", true));
+        }
+
+        [Fact]
+        public void J15_AGuestBindsGooglePlayInTheAccountTabAndLogsInWithItNextTime()
+        {
+            var user = (LocalUser)Social.localUser;
             using (var game = new Game())
             {
-                var answers = new List<AccountUpgradeError>();
-                ServerConnectManager logins = SingletonTemplate<ServerConnectManager>.Instance;
-                UnityEngine.Events.UnityAction<AckPreAccountUpgrade> onPre = ack => answers.Add(ack.error_code);
-                logins.OnUpgradeEvent.AddListener(onPre);
                 try
                 {
-                    game.Start();
-                    GuestToPilotCreation(game);
-                    long id = Players.PlayerID;
-                    string guest = PlayerPrefData.GuestAccount;
-                    logins.GuestAccount("boundpilot01", "aB1_flight", AccountType.AccountNormal, guest, PlayerPrefData.Ip, ServerConnectManager.GameQuickLogin.TouristUpgrade);
-                    Assert.True(game.RunUntil(() => PlayerPrefData.SelreZoAccount == "boundpilot01", Net), "not bound");
-                    Assert.Equal(string.Empty, PlayerPrefData.GuestAccount);
+                    StandInServer.Player pilot = Hub.Enter(game);
+                    OpenAccountTab(game);
+                    user.AuthenticateAnswer = true;
+                    user.SetUserID("g-0815");
+                    user.SetUserName("Gina");
+                    Assert.True(Game.Click(Members + "Middle/GoogleButton"));
+                    Assert.True(game.RunUntil(() => PlayerPrefData.AccountType == (int)AccountType.GooglePlay, Net), "not bound");
                     Assert.Equal("UpgradeSuccess", Hint());
-
-                    // The id is taken now.
-                    logins.GuestAccount("boundpilot01", "aB1_flight", AccountType.AccountNormal, guest, PlayerPrefData.Ip, ServerConnectManager.GameQuickLogin.TouristUpgrade);
-                    Assert.True(game.RunUntil(() => answers.Count == 2, Net));
-                    Assert.Equal(new[] { AccountUpgradeError.UpGradeSuccess, AccountUpgradeError.NicknameExist }, answers);
+                    Assert.Equal(string.Empty, PlayerPrefData.GuestAccount);
+                    Assert.Equal("Gina", GameObject.Find(Members + "UpgradeRoot/UserNameText").GetComponent<Text>().text);
+                    Assert.Null(GameObject.Find(Members + "Middle/GoogleButton"));
 
                     game.Start();
-                    Assert.True(game.RunUntil(() => Players.IsConnected() && Players.PlayerID == id, Net), "no login with the bound account");
+                    Assert.True(game.RunUntil(() => Players.IsConnected() && Players.PlayerID == pilot.Id, Net), "no login with the bound account");
                 }
                 finally
                 {
-                    logins.OnUpgradeEvent.RemoveListener(onPre);
+                    user.AuthenticateAnswer = false;
+                    user.SetAuthenticated(false);
                 }
             }
         }
 
-        // What the account tab's log-out button does (AccountPanel m_Logout): the kept name goes, then ExitLogin.
+        // Binding's rules: not signed in to Google Play or Facebook gives the code's failure hint; an id bound
+        // before is refused by the server (the guest stays a guest).
         [Fact]
-        public void J16_LoggingOutReturnsToTheLoginSceneWithTheLoginTypes()
+        public void J15_BindingNeedsASignInAndAnIdNotTaken()
+        {
+            var user = (LocalUser)Social.localUser;
+            var answers = new List<AccountUpgradeError>();
+            ServerConnectManager logins = null;
+            UnityEngine.Events.UnityAction<AckPreAccountUpgrade> onPre = ack => answers.Add(ack.error_code);
+            using (var game = new Game())
+            {
+                try
+                {
+                    Hub.Enter(game);
+                    logins = SingletonTemplate<ServerConnectManager>.Instance;
+                    logins.OnUpgradeEvent.AddListener(onPre);
+                    OpenAccountTab(game);
+                    Assert.True(Game.Click(Members + "Middle/GoogleButton"));
+                    Assert.Equal(new[] { "ErrorFormat" }, Hints());
+                    Assert.True(Game.Click(Members + "Middle/AvatarFrame"));
+                    Assert.True(game.RunUntil(() => Hints().Count == 2), "no Facebook failure");
+                    Assert.Equal("ErrorFormat", Hint());
+
+                    lock (game.Server.Lock)
+                    {
+                        game.Server.State.Accounts.Add("g-0815", new Account { Name = "g-0815", Type = AccountType.GooglePlay, PlayerId = game.Server.State.NewPlayer().Id });
+                    }
+                    user.AuthenticateAnswer = true;
+                    user.SetUserID("g-0815");
+                    Assert.True(Game.Click(Members + "Middle/GoogleButton"));
+                    Assert.True(game.RunUntil(() => answers.Count == 1, Net));
+                    Assert.Equal(AccountUpgradeError.NicknameExist, answers[0]);
+                    Assert.Equal((int)AccountType.Guest, PlayerPrefData.AccountType);
+                }
+                finally
+                {
+                    logins?.OnUpgradeEvent.RemoveListener(onPre);
+                    user.AuthenticateAnswer = false;
+                    user.SetAuthenticated(false);
+                }
+            }
+        }
+
+        private const string Password = "GameMain/ScreenCenter/ChangePasswordPopup(Clone)/Frame/";
+
+        // A returning pilot with an id and password account (e-mail "pilot@mail.com"), kept on this device: the start logs it in.
+        private static void EnterWithAccount(Game game)
+        {
+            lock (game.Server.Lock)
+            {
+                StandInServer.Player player = game.Server.State.NewPlayer();
+                player.Info.name = "Pilot" + player.Id;
+                player.Info.avatar = player.Items.avatar_list[0].id;
+                player.Data.flags = (long)PlayerFlags.GuidanceFinshed;
+                string salt = BCrypt.Net.BCrypt.GenerateSalt();
+                game.Server.State.Accounts.Add("pilot@mail.com", new Account { Name = "pilot@mail.com", Type = AccountType.SelreZo, Salt = salt, Hash = BCrypt.Net.BCrypt.HashPassword("aB1_flight", salt), PlayerId = player.Id });
+            }
+            game.Start();
+            PlayerPrefData.AccountType = (int)AccountType.SelreZo;
+            PlayerPrefData.SelreZoAccount = PlayerPrefData.AccountUserName = "pilot@mail.com";
+            PlayerPrefData.SelreZoPassword = "aB1_flight";
+            game.Start();
+            Assert.True(game.RunUntil(() => Game.Shown<MainPanel>(), Net), "the hub is not shown");
+            OpenAccountTab(game);
+            Assert.Equal("pil****.", GameObject.Find(Members + "LoginRoot/UserNameText").GetComponent<Text>().text);
+            Assert.True(Game.Click(Members + "LoginRoot/ChangePasswordButton"));
+            Assert.True(game.RunUntil(() => Game.Shown<ChangePasswordPopup>()));
+        }
+
+        // The code the stand-in server sent for the account (it has no mail).
+        private static string SentCode(Game game)
+        {
+            string code = null;
+            Assert.True(game.RunUntil(() => { lock (game.Server.Lock) { return game.Server.State.Codes.TryGetValue("pilot@mail.com", out code); } }, Net), "no code sent");
+            return code;
+        }
+
+        private static string Error(string field)
+        {
+            return GameObject.Find(Password + field + "/ErrorText").GetComponent<Text>().text;
+        }
+
+        [Fact]
+        public void J14_TheAccountTabChangesThePasswordWithTheMailedCode()
         {
             using (var game = new Game())
             {
+                EnterWithAccount(game);
+                Assert.True(UIInput.Type(Password + "EmailInput/Input", "pilot@mail.com"));
+                Assert.True(Game.Click(Password + "VerifyCodeInput/Button"));
+                Assert.True(UIInput.Type(Password + "VerifyCodeInput/Input", SentCode(game)));
+                Assert.True(UIInput.Type(Password + "PasswordInput/Input", "cD2.sky"));
+                Assert.True(UIInput.Type(Password + "PasswordAgainInput/Input", "cD2.sky"));
+                Assert.True(Game.Click(Password + "SureButton"));
+                Assert.True(game.RunUntil(() => !Game.Shown<ChangePasswordPopup>(), Net), "the popup stays");
+                Assert.Equal("cD2.sky", PlayerPrefData.SelreZoPassword);
+                Assert.Equal("ChangePasswordSuccess", Hint());
+
                 game.Start();
-                GuestToPilotCreation(game);
-                PlayerPrefData.AccountUserName = string.Empty;
-                PlayerPrefData.SelreZoPassword = string.Empty;
-                Players.ExitLogin();
-                Assert.True(game.RunUntil(() => !Game.Shown<CreatRolePanel>() && GameObject.Find(Guest) != null, Net), "not back at the login");
+                Assert.True(game.RunUntil(() => Game.Shown<MainPanel>(), Net), "no login with the new password");
+            }
+        }
+
+        // The form's checks on the sure button, then a wrong code that the server refuses.
+        [Fact]
+        public void J14_TheFormChecksItsFieldsAndTheServerRefusesAWrongCode()
+        {
+            using (var game = new Game())
+            {
+                EnterWithAccount(game);
+                Assert.True(UIInput.Type(Password + "EmailInput/Input", "pilot"));
+                Assert.True(UIInput.Type(Password + "PasswordInput/Input", "weak"));
+                Assert.True(UIInput.Type(Password + "PasswordAgainInput/Input", "other"));
+                Assert.True(Game.Click(Password + "SureButton"));
+                Assert.Equal("Login.StillError", Error("EmailInput"));
+                Assert.Equal("ChangePasswordPopup.StillPasswordError", Error("PasswordInput"));
+                Assert.Equal("ChangePasswordPopup.StillPasswordAgainError", Error("PasswordAgainInput"));
+
+                Assert.True(UIInput.Type(Password + "EmailInput/Input", "pilot@mail.com"));
+                Assert.True(Game.Click(Password + "VerifyCodeInput/Button"));
+                string code = SentCode(game);
+                Assert.True(UIInput.Type(Password + "VerifyCodeInput/Input", code == "123456" ? "654321" : "123456"));
+                Assert.True(UIInput.Type(Password + "PasswordInput/Input", "cD2.sky"));
+                Assert.True(UIInput.Type(Password + "PasswordAgainInput/Input", "cD2.sky"));
+                Assert.True(Game.Click(Password + "SureButton"));
+                Assert.True(game.RunUntil(() => Error("VerifyCodeInput") == "ChangePasswordPopup.ReInput", Net), "no code error");
+                Assert.Equal("aB1_flight", PlayerPrefData.SelreZoPassword);
+            }
+        }
+
+        [Fact]
+        public void J16_TheAccountTabLogsOutBackToTheLoginSceneWithTheLoginTypes()
+        {
+            using (var game = new Game())
+            {
+                Hub.Enter(game);
+                OpenAccountTab(game);
+                Assert.True(Game.Click(Members + "Middle/LogoutButton"));
+                Assert.True(game.RunUntil(() => GameObject.Find(Guest) != null && !Game.Shown<MainPanel>(), Net), "not back at the login");
                 Assert.False(Players.IsConnected());
+                Assert.Equal(string.Empty, PlayerPrefData.AccountUserName);
                 Assert.Equal(SceneType.Login, SingletonTemplate<MySceneManager>.Instance.m_currentSceneType);
             }
         }
