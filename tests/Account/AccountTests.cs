@@ -446,6 +446,7 @@ namespace Tests
             {
                 Hub.Enter(game);
                 OpenAccountTab(game);
+                Assert.Null(GameObject.Find(Members + "LoginRoot"));
                 Assert.True(Game.Click(Members + "Middle/LogoutButton"));
                 Assert.True(game.RunUntil(() => GameObject.Find(Guest) != null && !Game.Shown<MainPanel>(), Net), "not back at the login");
                 Assert.False(Players.IsConnected());
