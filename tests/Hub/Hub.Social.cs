@@ -27,11 +27,17 @@ namespace Tests
         // (After Pilot) the start, the agreement ticked and the guest login with the pilot's account, up to the hub.
         public static void Enter(Game game, string name)
         {
+            LogIn(game, name);
+            Assert.True(game.RunUntil(() => Game.Shown<MainPanel>()), "the hub is not shown");
+        }
+
+        // The start, the agreement ticked and the guest login with the account.
+        private static void LogIn(Game game, string account)
+        {
             game.Start();
-            PlayerPrefData.GuestAccount = name;
+            PlayerPrefData.GuestAccount = account;
             UnityEngine.UI.UIInput.SetToggle(Login + "#73378/#73416/#73454", true);
             Assert.True(Game.Click(Login + "#73354"));
-            Assert.True(game.RunUntil(() => Game.Shown<MainPanel>()), "the hub is not shown");
         }
 
         // The full path of an active object found by its name, for a click.
