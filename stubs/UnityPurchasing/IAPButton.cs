@@ -76,13 +76,23 @@ namespace UnityEngine.Purchasing
             }
 
             private static IAPButtonStoreManager s_instance;
+            private static int s_engineRun;
 
             // Stand-in only: the receipt the next purchase is paid with; while null, purchases fail unpaid.
             public static string PaidReceipt { get; set; }
 
             public static IAPButtonStoreManager Instance
             {
-                get { return s_instance ?? (s_instance = new IAPButtonStoreManager()); }
+                get
+                {
+                    // The store manager lives as long as the player.
+                    if (s_instance == null || s_engineRun != EngineLoop.Generation)
+                    {
+                        s_engineRun = EngineLoop.Generation;
+                        s_instance = new IAPButtonStoreManager();
+                    }
+                    return s_instance;
+                }
             }
 
             // Null until the store has initialised.
@@ -90,12 +100,6 @@ namespace UnityEngine.Purchasing
 
             // The store's answers to initialisation: success, or failure with its reason.
             public readonly UnityEvent<PurchaseEvent, string> onPurchaseEvent = new UnityEvent<PurchaseEvent, string>();
-
-            // The store manager lives as long as the player.
-            static IAPButtonStoreManager()
-            {
-                EngineLoop.Ended += () => s_instance = null;
-            }
 
             private IAPButtonStoreManager()
             {

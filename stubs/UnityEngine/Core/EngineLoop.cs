@@ -109,16 +109,12 @@ namespace UnityEngine
             }
         }
 
-        // Raised when the player ends, for the plug-in stand-ins that live as long as the player (the store).
-        public static event Action Ended;
-
         // Counts the player's ends (Reset): work begun before one (a network retry) belongs to an ended player.
         public static int Generation { get; private set; }
 
         // Ends the player: every object destroyed, time back to zero; a test starts the game anew after it.
         public static void Reset()
         {
-            Ended?.Invoke();
             Generation++;
             foreach (GameObject go in GameObject.s_all.ToArray())
             {
