@@ -31,7 +31,8 @@ public class RegisterPopup : UIControllerBase
     private Toggle btn_Agreement;
     private Button popup_Agreement;
 
-    private string nickname;
+    // Sent as the register request's personName, which takes no null; GetInfo may not reach it.
+    private string nickname = string.Empty;
     private string affiliate;
     private string platform_uid;
 

@@ -439,6 +439,59 @@ namespace Tests
             }
         }
 
+        private const string Register = "GameMain/ScreenCenter/RegisterPopup(Clone)/";
+
+        private static string Label(string name)
+        {
+            return GameObject.Find(Register + name).GetComponent<Text>().text;
+        }
+
+        // J13: a build for the dev channel (its manifest's CHANNEL) registers from the account tab: the form's checks,
+        // an id the server holds, then a new id that logs in and names its pilot.
+        [Fact]
+        public void J13_TheDevChannelRegistersAnAccountFromTheAccountTab()
+        {
+            string channel = AndroidJavaObject.MetaData["CHANNEL"];
+            AndroidJavaObject.MetaData["CHANNEL"] = "DevChannel";
+            using (var game = new Game())
+            {
+                try
+                {
+                    StandInServer.Player guest = Hub.Enter(game);
+                    OpenAccountTab(game);
+                    Assert.True(Game.Click(Members + "Middle/GoogleButton"));
+                    Assert.True(game.RunUntil(() => Game.Shown<RegisterPopup>()));
+                    Assert.True(UIInput.Type(Register + "#83394", "flyer"));
+                    Assert.True(UIInput.Type(Register + "#83566", "aB1_flight"));
+                    Assert.True(UIInput.Type(Register + "#83648", "aB1_other"));
+                    Assert.True(UIInput.SetToggle(Register + "#85158", true));
+                    Assert.True(Game.Click(Register + "#85196"));
+                    Assert.Equal("#83878", Label("#83430"));
+                    Assert.Equal("#83900", Label("#83704"));
+
+                    Assert.True(UIInput.Type(Register + "#83394", "taken_1"));
+                    lock (game.Server.Lock)
+                    {
+                        game.Server.State.Accounts.Add("taken_1", new Account { Name = "taken_1" });
+                    }
+                    Assert.True(UIInput.Type(Register + "#83648", "aB1_flight"));
+                    Assert.True(Game.Click(Register + "#85196"));
+                    Assert.True(game.RunUntil(() => Label("#83430") == "#85228", Net), "no taken-id error");
+
+                    Assert.True(UIInput.Type(Register + "#83394", "flyer_7"));
+                    Assert.True(Game.Click(Register + "#85196"));
+                    Assert.True(game.RunUntil(() => Game.Shown<CreatRolePanel>(), Net), "no pilot creation");
+                    Assert.False(Game.Shown<RegisterPopup>());
+                    Assert.NotEqual(guest.Id, Players.PlayerID);
+                    Assert.Equal(AccountType.SelreZo, game.Server.State.Accounts["flyer_7"].Type);
+                }
+                finally
+                {
+                    AndroidJavaObject.MetaData["CHANNEL"] = channel;
+                }
+            }
+        }
+
         [Fact]
         public void J16_TheAccountTabLogsOutBackToTheLoginSceneWithTheLoginTypes()
         {

@@ -43,6 +43,9 @@ namespace UnityEngine
             get { return RuntimePlatform.Android; }
         }
 
+        // The application id the build is made with.
+        public static string identifier { get; set; } = string.Empty;
+
         public static NetworkReachability internetReachability
         {
             get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
