@@ -263,6 +263,7 @@ namespace StandInServer
                 player.Info.firstNr++;
             }
             WorldService.Pay(player, award.gold, award.exp);
+            WorldService.EarnMedals(player, award.medals);
             player.World?.Send(new NtfScoreList { list = { player.Items.score_list } });
             return award;
         }

@@ -502,6 +502,7 @@ namespace StandInServer
                 }
                 p.Info.campaignNr = p.Items.campaign_list.Count(d => d.basic_stars > 0);
                 Pay(p, award.gold, award.exp);
+                EarnMedals(p, award.medals);
                 c.Send(new NtfCampaignList { list = { p.Items.campaign_list } });
             }
             if (r.total_time >= 0)
@@ -542,6 +543,27 @@ namespace StandInServer
                 p.World?.Send(new NtfBoxList { list = { p.Items.boxID_List } });
             }
             SendInfo(p);
+        }
+
+        // Medals count the races a pilot flew (battles and campaign runs): one is earned when the count reaches its
+        // MedalConfig.Value; it is announced and listed, and named in the race's award.
+        internal static void EarnMedals(Player p, Google.Protobuf.Collections.RepeatedField<string> earned)
+        {
+            int races = p.Items.score_list.Where(s => s.score_cycle == ScoreCycle.Total).Sum(s => s.battle_nr) + p.Items.campaign_list.Sum(d => d.play_time);
+            foreach (string id in ConfigManager.GetMedalIds())
+            {
+                MedalConfig config = ConfigManager.GetMedalConfig(id);
+                if (config.Enable != 0 && races >= config.Value && p.Items.medal_list.All(m => m.id != id))
+                {
+                    p.Items.medal_list.Add(new MedalData { id = id, award_time = GameServer.Now() });
+                    earned.Add(id);
+                    p.World?.Send(new NtfNewMedal { playerID = p.Id, medal_id = id });
+                }
+            }
+            if (earned.Count > 0)
+            {
+                p.World?.Send(new NtfMedalList { list = { p.Items.medal_list } });
+            }
         }
 
         private void OnGuidance(Connection c, ReqAckGuidance req, uint serial)

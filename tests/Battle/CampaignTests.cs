@@ -9,7 +9,7 @@ namespace Tests
     {
         // J40/J45: a campaign stage started as the ready panel starts it (ReqSingleGameStart) is flown along the
         // race path to the finish line; the finish sends the result (ReqSingleGameEnd, kept in prefs until answered) and
-        // the answer, with its stars, goes to the results.
+        // the answer, with its stars and the medal earned, goes to the results.
         [Fact]
         public void ACampaignRaceIsFlownToTheFinishAndItsResultSent()
         {
@@ -31,6 +31,9 @@ namespace Tests
                 // Stage 2001 won in the stand-in's open sky: all three basic stars, and both extra ones.
                 Assert.Equal(3, result.award.basic_stars);
                 Assert.Equal(2, result.award.extra_stars1 + result.award.extra_stars2);
+                // The first race flown earns the medal for it (MedalConfig Value 1), named in the award and listed.
+                Assert.Equal(new[] { "medal_first_race" }, result.award.medals);
+                Assert.True(global::Player.RunUntil(() => Singleton<PlayerManager>.Instance.MedalDataList.Count == 1, 20, true));
             }
         }
     }

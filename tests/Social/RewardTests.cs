@@ -37,7 +37,7 @@ namespace Tests
             using (var game = new Game())
             {
                 StandInServer.Player p = Hub.Pilot(game, "Ace");
-                p.Items.medal_list.Add(new MedalData { id = "medal_first_win", award_time = 1500000000000 });
+                p.Items.medal_list.Add(new MedalData { id = "medal_first_race", award_time = 1500000000000 });
                 Hub.Enter(game, "Ace");
                 Assert.True(Game.Click(Hub.Bottom + "AchievementBtn"));
                 Assert.True(game.RunUntil(() => Game.Shown<MedalPanel>()));
@@ -45,7 +45,7 @@ namespace Tests
                 Assert.Equal(ConfigManager.GetMedalIds().Count(id => ConfigManager.GetMedalConfig(id).Enable != 0), content.childCount);
                 Transform first = content.GetChild(0);
                 string claim = "GameMain/bottomUI/MedalPanel(Clone)/Outer/Scroll View/Viewport/ContentView/medalItem(Clone)/Panel/BtnOk";
-                Assert.Equal(ConfigManager.GetMedalConfig("medal_first_win").ShowName, first.Find("BtnMedal/Name").GetComponent<Text>().text);
+                Assert.Equal(ConfigManager.GetMedalConfig("medal_first_race").ShowName, first.Find("BtnMedal/Name").GetComponent<Text>().text);
 
                 Assert.True(Game.Click(claim));
                 Assert.True(game.RunUntil(() => first.Find("Panel/BtnCancel").gameObject.activeSelf));
