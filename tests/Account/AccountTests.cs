@@ -357,15 +357,7 @@ namespace Tests
         // A returning pilot with an id and password account (e-mail "pilot@mail.com"), kept on this device: the start logs it in.
         private static void EnterWithAccount(Game game)
         {
-            lock (game.Server.Lock)
-            {
-                StandInServer.Player player = game.Server.State.NewPlayer();
-                player.Info.name = "Pilot" + player.Id;
-                player.Info.avatar = player.Items.avatar_list[0].id;
-                player.Data.flags = (long)PlayerFlags.GuidanceFinshed;
-                string salt = BCrypt.Net.BCrypt.GenerateSalt();
-                game.Server.State.Accounts.Add("pilot@mail.com", new Account { Name = "pilot@mail.com", Type = AccountType.SelreZo, Salt = salt, Hash = BCrypt.Net.BCrypt.HashPassword("aB1_flight", salt), PlayerId = player.Id });
-            }
+            AddAccount(game, "pilot@mail.com");
             game.Start();
             PlayerPrefData.AccountType = (int)AccountType.SelreZo;
             PlayerPrefData.SelreZoAccount = PlayerPrefData.AccountUserName = "pilot@mail.com";
@@ -376,6 +368,64 @@ namespace Tests
             Assert.Equal("pil****.", GameObject.Find(Members + "LoginRoot/UserNameText").GetComponent<Text>().text);
             Assert.True(Game.Click(Members + "LoginRoot/ChangePasswordButton"));
             Assert.True(game.RunUntil(() => Game.Shown<ChangePasswordPopup>()));
+        }
+
+        // A returning pilot (tutorial done) with an id and password account on the server, password "aB1_flight".
+        private static void AddAccount(Game game, string name)
+        {
+            lock (game.Server.Lock)
+            {
+                StandInServer.Player player = game.Server.State.NewPlayer();
+                player.Info.name = "Pilot" + player.Id;
+                player.Info.avatar = player.Items.avatar_list[0].id;
+                player.Data.flags = (long)PlayerFlags.GuidanceFinshed;
+                string salt = BCrypt.Net.BCrypt.GenerateSalt();
+                game.Server.State.Accounts.Add(name, new Account { Name = name, Type = AccountType.SelreZo, Salt = salt, Hash = BCrypt.Net.BCrypt.HashPassword("aB1_flight", salt), PlayerId = player.Id });
+            }
+        }
+
+        // J10: a build for the official channel (the channel the code names by a hidden string; its key in the manifest and
+        // ChannelConfig) logs in by id and password: the form's checks, a wrong password, then the hub. Its other button
+        // opens the register form (J13).
+        [Fact]
+        public void J10_TheOfficialChannelLogsInByIdAndPassword()
+        {
+            const string form = Login + "#73668/";
+            string channel = AndroidJavaObject.MetaData["CHANNEL"];
+            AndroidJavaObject.MetaData["CHANNEL"] = "#63190";
+            using (var game = new Game())
+            {
+                try
+                {
+                    AddAccount(game, "pilot_1");
+                    game.Start();
+                    Assert.True(UIInput.SetToggle(Agree, true));
+                    Assert.True(Game.Click(Types + "#73248"));
+                    Assert.True(game.RunUntil(() => Game.Shown<RegisterPopup>()));
+                    Assert.True(Game.Click("GameMain/ScreenCenter/RegisterPopup(Clone)/#84882"));
+
+                    Assert.True(Game.Click(Types + "#73328"));
+                    Text error = GameObject.Find(form + "#73898").GetComponent<Text>();
+                    Assert.True(UIInput.Type(form + "#73804", "pil"));
+                    Assert.Equal("#74734", error.text);
+                    Assert.True(UIInput.Type(form + "#73804", "pilot_1"));
+                    Assert.True(UIInput.Type(form + "#73850", "weak"));
+                    Assert.True(Game.Click(form + "#73774"));
+                    Assert.Equal("#74754", error.text);
+                    Assert.True(UIInput.Type(form + "#73850", "aB1_other"));
+                    Assert.True(Game.Click(form + "#73774"));
+                    Assert.True(game.RunUntil(() => error.text == "#74018", Net), "no password error");
+
+                    Assert.True(UIInput.Type(form + "#73850", "aB1_flight"));
+                    Assert.True(Game.Click(form + "#73774"));
+                    Assert.True(game.RunUntil(() => Game.Shown<MainPanel>(), Net), "the hub is not shown");
+                    Assert.Equal("pilot_1", PlayerPrefData.SelreZoAccount);
+                }
+                finally
+                {
+                    AndroidJavaObject.MetaData["CHANNEL"] = channel;
+                }
+            }
         }
 
         // The code the stand-in server sent for the account (it has no mail).
