@@ -1,6 +1,10 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): initialises locally, and a log-in is not signed in unless a test sets a profile.
+// It also plays the Graph API host for the signed-in account: its picture (a blank image) and its name.
+using System;
 using System.Collections.Generic;
+using System.Web;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace Facebook.Unity
 {
@@ -42,7 +46,36 @@ namespace Facebook.Unity
         // Stand-in only: the account the next log-in signs in as; while null, a log-in is cancelled.
         public static AccessToken Profile { get; set; }
 
+        // Stand-in only: the name of the account the next log-in signs in as.
+        public static string UserName { get; set; }
+
         public static bool IsInitialized { get; private set; }
+
+        static FB()
+        {
+            UnityWebRequest.Hosts["graph.facebook.com"] = Graph;
+        }
+
+        // "<version>/<user id>/picture?width=W&height=H" answers a blank PNG of that size (50 square by default);
+        // "<version>/<user id>" the account's name; both only with the signed-in account's token.
+        private static byte[] Graph(Uri uri)
+        {
+            AccessToken token = AccessToken.CurrentAccessToken;
+            var query = HttpUtility.ParseQueryString(uri.Query);
+            string[] path = uri.AbsolutePath.Trim('/').Split('/');
+            if (token == null || query["access_token"] != token.TokenString || path.Length < 2 || path[1] != token.UserId)
+            {
+                return null;
+            }
+            if (path.Length == 2)
+            {
+                return System.Text.Encoding.UTF8.GetBytes("{\"id\":\"" + token.UserId + "\",\"name\":\"" + UserName + "\"}");
+            }
+            var png = new byte[24] { 0x89, (byte)'P', (byte)'N', (byte)'G', 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 0, 0, 0, 0, 0 };
+            BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder(int.Parse(query["width"] ?? "50"))).CopyTo(png, 16);
+            BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder(int.Parse(query["height"] ?? "50"))).CopyTo(png, 20);
+            return png;
+        }
 
         public static bool IsLoggedIn
         {

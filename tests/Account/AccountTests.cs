@@ -309,6 +309,32 @@ namespace Tests
             }
         }
 
+        // J15 with Facebook: the signed-in account's picture and name come from the Graph API, then the guest is bound.
+        [Fact]
+        public void J15_AGuestBindsFacebookWithItsGraphProfile()
+        {
+            using (var game = new Game())
+            {
+                try
+                {
+                    Hub.Enter(game);
+                    OpenAccountTab(game);
+                    Facebook.Unity.FB.Profile = new Facebook.Unity.AccessToken("token-1", "fb-42");
+                    Facebook.Unity.FB.UserName = "Finn";
+                    Assert.True(Game.Click(Members + "Middle/AvatarFrame"));
+                    Assert.True(game.RunUntil(() => PlayerPrefData.AccountType == (int)AccountType.Facebook, Net), "not bound");
+                    // With its picture, the name stands on the account button.
+                    Assert.Equal(256, GlobalData.FacebookAvatar.width);
+                    Assert.Equal("Finn", GameObject.Find(Members + "UpgradeRoot/UpgradeButton/Account").GetComponent<Text>().text);
+                }
+                finally
+                {
+                    Facebook.Unity.FB.Profile = null;
+                    Facebook.Unity.FB.LogOut();
+                }
+            }
+        }
+
         // Binding's rules: not signed in to Google Play or Facebook gives the code's failure hint; an id bound
         // before is refused by the server (the guest stays a guest).
         [Fact]

@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine's UnityWebRequest (UnityEngine.Networking): a real HTTP GET through HttpClient to loopback hosts only, for running the game's code outside Unity.
+// An outside host that another stand-in plays (a sign-in service's web API) is answered by that stand-in.
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -12,6 +14,9 @@ namespace UnityEngine.Networking
         private static readonly HttpClient s_client = new HttpClient();
 
         private readonly string m_url;
+
+        // Stand-in only: the outside hosts other stand-ins play, by name; an answer of null is an HTTP error.
+        public static readonly Dictionary<string, Func<Uri, byte[]>> Hosts = new Dictionary<string, Func<Uri, byte[]>>();
 
         internal UnityWebRequest(string url, DownloadHandler downloadHandler)
         {
@@ -37,8 +42,17 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var operation = new UnityWebRequestAsyncOperation();
+            bool valid = Uri.TryCreate(m_url, UriKind.Absolute, out Uri uri);
+            if (valid && Hosts.TryGetValue(uri.Host, out Func<Uri, byte[]> host))
+            {
+                byte[] body = host(uri);
+                isHttpError = body == null;
+                downloadHandler.Receive(body ?? new byte[0]);
+                EngineLoop.Post(operation.Complete);
+                return operation;
+            }
             // Only loopback (the stand-in servers) is reached; any other host fails as an unreachable one does.
-            if (!Uri.TryCreate(m_url, UriKind.Absolute, out Uri uri) || !uri.IsLoopback)
+            if (!valid || !uri.IsLoopback)
             {
                 isNetworkError = true;
                 EngineLoop.Post(operation.Complete);
