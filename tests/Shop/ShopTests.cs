@@ -62,6 +62,24 @@ namespace Tests
             }
         }
 
+        // The shop's aircraft card fills the detail with the item's pack name and description (EmojiPackConfig by ItemID).
+        [Fact]
+        public void AnAircraftCardShowsItsDescription()
+        {
+            using (var game = new Game())
+            {
+                Hub.Enter(game);
+                Assert.True(Game.Click("GameMain/bottomUI/MainPanel(Clone)/BottomBtns/ShopBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<ShopPanel>()));
+                Assert.True(Game.Click(Shop + "str_95610/ShopCardItem(Clone)/Button"));
+                // The detail stays hidden for an aircraft (only a pack shows it and its buy button).
+                Transform detail = Object.FindObjectOfType<ShopPanel>().transform.Find("AircraftShopPanel");
+                Assert.Equal("Heavy armour.", detail.Find("DesText").GetComponent<Text>().text);
+                Assert.StartsWith("Bastion", detail.Find("CountText").GetComponent<Text>().text);
+                Assert.False(detail.gameObject.activeSelf);
+            }
+        }
+
         [Fact]
         public void TooFewDiamondsForAPackOpenTheDiamondPacks()
         {
