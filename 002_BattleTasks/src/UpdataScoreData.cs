@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Chart point whose object name carries its entry index after a four-character prefix; hovering or
+/// Chart point whose object name carries its entry index after "point" (BrokenLinePopup names them so); hovering or
 /// pressing it shows that entry's score and rank.
 /// </summary>
 public class UpdataScoreData : MonoBehaviour, IPointerEnterHandler, IPointerDownHandler, IEventSystemHandler
@@ -11,8 +11,8 @@ public class UpdataScoreData : MonoBehaviour, IPointerEnterHandler, IPointerDown
 	private BrokenLinePopup brokenLinePopup;
 	public void OnPointerEnter(PointerEventData eventData)
 	{
-		// Throws if the name is shorter than four characters or its tail is not an integer.
-		int rankIndex = int.Parse(base.transform.name.Substring(4));
+		// Throws if the name is shorter than five characters or its tail is not an integer.
+		int rankIndex = int.Parse(base.transform.name.Substring(5));
 		if (brokenLinePopup == null)
 		{
 			brokenLinePopup = Utility.FindInParents<BrokenLinePopup>(base.gameObject);
@@ -23,7 +23,7 @@ public class UpdataScoreData : MonoBehaviour, IPointerEnterHandler, IPointerDown
 	{
 		int rankIndex;
 		GameMain.PlaySound(GlobalVar.AudioId.Inside);
-		rankIndex = int.Parse(base.transform.name.Substring(4));
+		rankIndex = int.Parse(base.transform.name.Substring(5));
 		if (brokenLinePopup == null)
 		{
 			brokenLinePopup = Utility.FindInParents<BrokenLinePopup>(base.gameObject);

@@ -1,0 +1,56 @@
+using System.Linq;
+using Protocols;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    // J19 from the hub: the profile's score trend (BrokenLinePopup) and another player's profile (ReqPlayerInfo).
+    [Collection("Engine")]
+    public class ProfileTests
+    {
+        private const string Profile = "GameMain/bottomUI/UserInfoPanel(Clone)/";
+
+        private static string Text(string path)
+        {
+            return GameObject.Find(path).GetComponent<Text>().text;
+        }
+
+        // The survival record's season button charts the history and the current score against the rank tiers
+        // (RankAwardConfig); a point pressed shows its own score and rank.
+        [Fact]
+        public void TheSurvivalSeasonTrendChartsTheHistoryAndAPointShowsItsScore()
+        {
+            using (var game = new Game())
+            {
+                Hub.SetUp = p => p.Items.score_list.Add(new ScoreData
+                {
+                    score_cycle = ScoreCycle.Season, sub_mode = GameSubMode.Survival, score = 1200, rating = 500,
+                    history = { new ScoreHistory { time = "40", score = 800, rating = 3000 }, new ScoreHistory { time = "41", score = 1000, rating = 1500 } },
+                });
+                Hub.Enter(game);
+                Assert.True(Game.Click(Hub.Main + "Title/HeadIcon/Plane"));
+                Assert.True(game.RunUntil(() => Game.Shown<UserInfoPanel>()));
+                Assert.True(UIInput.SetToggle(Profile + "Summary/Toggle_GameRecord", true));
+                Assert.True(UIInput.SetToggle(Profile + "Detail/Record/ToggleGroup/toggle_EndlessCampaign", true));
+                Assert.True(Game.Click(Profile + "Detail/Record/TimesRank_Bg1/Upbutton"));
+                Assert.True(game.RunUntil(() => Game.Shown<BrokenLinePopup>()));
+
+                string chart = Hub.PathOf("BrokenLinePopup(Clone)") + "/";
+                Assert.Equal("1200", Text(chart + "chart/title/LeftTitle/score/Image/Text"));
+                Assert.Equal("TOP5%", Text(chart + "chart/title/LeftTitle/Text"));
+                Assert.Equal("2000", Text(chart + "legend/line7/goldText"));
+                // The weeks count on from the first entry's; the player's tier (5%) is the current one.
+                Assert.Equal(new[] { "40", "41", "42" }, new[] { 0, 1, 2 }.Select(i => Text(chart + "tips/point" + i + "/Text")));
+                Assert.True(GameObject.Find(chart + "legend/line6/current") != null);
+
+                Assert.True(Game.Click(chart + "tips/point0"));
+                Assert.Equal("800", Text(chart + "chart/title/LeftTitle/score/Image/Text"));
+                Assert.Equal("TOP30%", Text(chart + "chart/title/LeftTitle/Text"));
+                Assert.True(Game.Click(chart + "CloseBtn"));
+                Assert.False(Game.Shown<BrokenLinePopup>());
+            }
+        }
+    }
+}
