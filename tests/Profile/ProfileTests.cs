@@ -52,5 +52,43 @@ namespace Tests
                 Assert.False(Game.Shown<BrokenLinePopup>());
             }
         }
+    
+
+        // A friend's row offers the player info: the server's answer (ReqPlayerInfo) opens the profile on that player,
+        // with the other player's tabs and without the trend buttons; a player the server no longer knows is hinted.
+        [Fact]
+        public void AFriendsInfoOpensTheirProfileAndAnUnknownPlayerIsHinted()
+        {
+            using (var game = new Game())
+            {
+                StandInServer.Player bee = Hub.Pilot(game, "Bee"), ace = Hub.Pilot(game, "Ace");
+                ace.Friends[bee.Id] = bee.Friends[ace.Id] = 1;
+                bee.Items.campaign_list.Add(new CampaignData { basic_stars = 3, extra_stars1 = 1, play_time = 600 });
+                Hub.Enter(game, "Ace");
+                Assert.True(Game.Click(Hub.Bottom + "FriendBtn"));
+                Assert.True(game.RunUntil(() => GameObject.Find("SocialFriendItem(Clone)") != null));
+                Assert.True(Game.Click(Hub.PathOf("SocialFriendItem(Clone)")));
+                Assert.True(game.RunUntil(() => Game.Shown<UserEventPopup>()));
+                Assert.True(Game.Click(Hub.PathOf("UserEventPopup(Clone)") + "/#85340/#612123"));
+                Assert.True(game.RunUntil(() => Game.Shown<UserInfoPanel>()));
+                Assert.Equal("Bee", Text(Profile + "UserDetailsProfile/UserName"));
+                Assert.Null(GameObject.Find(Profile + "Summary"));
+                Assert.True(UIInput.SetToggle(Profile + "OtherTabs/Toggle_Mainland", true));
+                Assert.Equal("4", Text(Profile + "Detail/Record/ListBg/Stars/Text"));
+                Assert.True(UIInput.SetToggle(Profile + "Detail/Record/ToggleGroup/toggle_EndlessCampaign", true));
+                Assert.Null(GameObject.Find(Profile + "Detail/Record/TimesRank_Bg1/Upbutton"));
+
+                Assert.True(Game.Click(Hub.Title + "Image/BtnGroup/BacaBtn/MaskBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<SocialPanel>()));
+                lock (game.Server.Lock)
+                {
+                    game.Server.State.Players.Remove(bee.Id);
+                }
+                Assert.True(Game.Click(Hub.PathOf("SocialFriendItem(Clone)")));
+                Assert.True(game.RunUntil(() => Game.Shown<UserEventPopup>()));
+                Assert.True(Game.Click(Hub.PathOf("UserEventPopup(Clone)") + "/#85340/#612123"));
+                Assert.True(game.RunUntil(() => Hub.Hinted(StringManager.GetString(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(85396)))));
+            }
+        }
     }
 }
