@@ -18,7 +18,7 @@ namespace Tests
         // A pilot flying TNT0002 on a trial opens its paints from the hangar; a locked paint offers the unlock.
         private static StandInServer.Player OpenDetail(Game game, int gold, int diamond)
         {
-            Hub.SetUp = p =>
+            Hub.SetUp += p =>
             {
                 p.Vehicle("TNT0002").expire_time = GameServer.Now() + 3600 * 1000;
                 p.Info.vehicle_id = "TNT0002";
@@ -67,6 +67,47 @@ namespace Tests
                 Assert.True(game.RunUntil(() => Game.Shown<CoinPanel>()));
                 Assert.Equal(MoneyType.Diamond, UIManager.Instance.moneyType);
                 Assert.NotEqual(0, pilot.Vehicle("TNT0002").expire_time);
+            }
+        }
+    
+
+        // J22 trial: the page's arrow steps to an aircraft the pilot has not got; its trial (ReqBuyItem, Trial package)
+        // lends it for the shop's TrialTime, selects it and shows the time left.
+        [Fact]
+        public void AnAircraftTakenOnTrialIsLentSelectedAndCountsDown()
+        {
+            using (var game = new Game())
+            {
+                Hub.SetUp = p => p.Items.vehicle_list.Remove(p.Vehicle("TNT0003"));
+                StandInServer.Player pilot = OpenDetail(game, 600, 0);
+                Assert.True(Game.Click(Detail + "ButtonRight"));
+                Assert.True(game.RunUntil(() => GameObject.Find(Detail + "ButtonTrial") != null));
+                Assert.Equal("600", GameObject.Find(Detail + "ButtonTrial/money").GetComponent<Text>().text);
+                Assert.True(Game.Click(Detail + "ButtonTrial"));
+                Assert.True(game.RunUntil(() => Singleton<PlayerManager>.Instance.PlayerInfo.vehicle_id == "TNT0003", 60));
+                Assert.Equal(0, pilot.Data.gold);
+                Assert.InRange(pilot.Vehicle("TNT0003").expire_time - GameServer.Now(), 86000 * 1000L, 86400 * 1000L);
+                Assert.True(game.RunUntil(() => GameObject.Find(Detail + "Information/Text1").GetComponent<Text>().text.Contains("23:59:")));
+            }
+        }
+
+        // J20: the hangar counts the flown aircraft's trial down; at its end it says so.
+        [Fact]
+        public void TheHangarCountsATrialDownToItsEnd()
+        {
+            using (var game = new Game())
+            {
+                Hub.SetUp = p =>
+                {
+                    p.Vehicle("TNT0002").expire_time = GameServer.Now() + 4000;
+                    p.Info.vehicle_id = "TNT0002";
+                };
+                Hub.Enter(game);
+                Assert.True(Game.Click(Hub.Main + "BottomBtns/HangarBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<HangarPanel>()));
+                const string countDown = "GameMain/bottomUI/HangarPanel(Clone)/CountDownBg/CountDown";
+                Assert.True(game.RunUntil(() => GameObject.Find(countDown)?.GetComponent<Text>().text.StartsWith("Trial: 00:0") == true));
+                Assert.True(game.RunUntil(() => GameObject.Find(countDown).GetComponent<Text>().text == StringManager.GetString("ID_0028")));
             }
         }
     }
