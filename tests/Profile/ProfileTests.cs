@@ -54,6 +54,23 @@ namespace Tests
         }
     
 
+        // The team room's week rank opens the same chart on the week: seven weekday points and the week tiers.
+        [Fact]
+        public void TheTeamRoomsWeekTrendChartsTheWeekdays()
+        {
+            using (var game = new Game())
+            {
+                TeamRoomTests.ToRoom(game);
+                Assert.True(Game.Click("GameMain/bottomUI/MultiplayerReadyPanel(Clone)/WeekRankButton"));
+                Assert.True(game.RunUntil(() => Game.Shown<BrokenLinePopup>()));
+                string chart = Hub.PathOf("BrokenLinePopup(Clone)") + "/";
+                Assert.Equal(Enumerable.Range(1, 7).Select(d => StringManager.GetString("Weekly" + d)), Enumerable.Range(0, 7).Select(i => Text(chart + "tips/point" + i + "/Text")));
+                Assert.Null(GameObject.Find(chart + "tips/point7"));
+                Assert.Equal("500", Text(chart + "legend/line7/goldText"));
+                Assert.Equal("0", Text(chart + "chart/title/LeftTitle/score/Image/Text"));
+            }
+        }
+
         // A friend's row offers the player info: the server's answer (ReqPlayerInfo) opens the profile on that player,
         // with the other player's tabs and without the trend buttons; a player the server no longer knows is hinted.
         [Fact]
