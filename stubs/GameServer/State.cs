@@ -126,9 +126,13 @@ namespace StandInServer
             {
                 player.Info.vehicle_id = player.Items.vehicle_list[0].id;
             }
-            foreach (ScoreCycle cycle in new[] { ScoreCycle.Total, ScoreCycle.Weekly })
+            // The records of the matches (Pvp) and of survival, which the profile's records and score trends read.
+            foreach (GameSubMode mode in new[] { GameSubMode.Pvp, GameSubMode.Survival })
             {
-                player.Items.score_list.Add(new ScoreData { score_cycle = cycle, sub_mode = GameSubMode.Pvp, scoreRoundPerDay = (int)ConfigManager.GetConstConfig().FightsOfTodayAward });
+                foreach (ScoreCycle cycle in new[] { ScoreCycle.Total, ScoreCycle.Weekly })
+                {
+                    player.Items.score_list.Add(new ScoreData { score_cycle = cycle, sub_mode = mode, scoreRoundPerDay = (int)ConfigManager.GetConstConfig().FightsOfTodayAward });
+                }
             }
             Players.Add(player.Id, player);
             return player;

@@ -24,11 +24,14 @@ namespace Tests
         {
             using (var game = new Game())
             {
-                Hub.SetUp = p => p.Items.score_list.Add(new ScoreData
+                Hub.SetUp = p =>
                 {
-                    score_cycle = ScoreCycle.Season, sub_mode = GameSubMode.Survival, score = 1200, rating = 500,
-                    history = { new ScoreHistory { time = "40", score = 800, rating = 3000 }, new ScoreHistory { time = "41", score = 1000, rating = 1500 } },
-                });
+                    ScoreData season = p.Items.score_list.First(s => s.sub_mode == GameSubMode.Survival && s.score_cycle == ScoreCycle.Season);
+                    season.score = 1200;
+                    season.rating = 500;
+                    season.history.Add(new ScoreHistory { time = "40", score = 800, rating = 3000 });
+                    season.history.Add(new ScoreHistory { time = "41", score = 1000, rating = 1500 });
+                };
                 Hub.Enter(game);
                 Assert.True(Game.Click(Hub.Main + "Title/HeadIcon/Plane"));
                 Assert.True(game.RunUntil(() => Game.Shown<UserInfoPanel>()));
