@@ -99,10 +99,13 @@ namespace Tests
                 Assert.Null(GameObject.Find(Profile + "Detail/Record/TimesRank_Bg1/Upbutton"));
 
                 Assert.True(Game.Click(Hub.Title + "Image/BtnGroup/BacaBtn/MaskBtn"));
-                Assert.True(game.RunUntil(() => Game.Shown<SocialPanel>()));
+                Assert.True(game.RunUntil(() => GameObject.Find("SocialFriendItem(Clone)") != null));
+                // The row stays on screen; the server forgets the player (and the friendship with it).
+                game.RunUntil(() => false, 1f);
                 lock (game.Server.Lock)
                 {
                     game.Server.State.Players.Remove(bee.Id);
+                    ace.Friends.Remove(bee.Id);
                 }
                 Assert.True(Game.Click(Hub.PathOf("SocialFriendItem(Clone)")));
                 Assert.True(game.RunUntil(() => Game.Shown<UserEventPopup>()));
