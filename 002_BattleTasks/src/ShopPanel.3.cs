@@ -170,6 +170,13 @@ public partial class ShopPanel : UIControllerBase {
                 dialog.InitView(BuyConfirm, (ItemType)config.ItemType, config.ItemID);
 #endif
                 GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
+                // A wingman's card opens its buy pop-up; a pack's, its emojis.
+                if (config.Type == (long)ItemType.Wingman)
+                {
+                    m_TranWingmanBuyPanel.gameObject.SetActive(true);
+                    m_TranWingmanBuyPanel.GetComponent<WingmanBuyPanel>().GetData(config);
+                    return;
+                }
                 InitLocalConfigItem(config);
             });
         }

@@ -131,7 +131,8 @@ public partial class ShopPanel : UIControllerBase {
                     m_AircraftShops.Add(t_config);
                 }
             }
-            else if (t_config.Type == 4)
+            // The second tab's cards: the emoji packs and the wingmen (ItemType.Wingman).
+            else if (t_config.Type == 4 || t_config.Type == (long)ItemType.Wingman)
             {
                 m_WingmanShops.Add(t_config);
             }
