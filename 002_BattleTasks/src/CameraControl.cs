@@ -24,10 +24,10 @@ public class CameraControl : MonoBehaviour
     private float _animateStartTime;
     private float _animateEndTime;
     private float _animateScreenRatio;
-    private float _targetSize;
-    private float _screenRatio;
-    private float _defaultDistance;
-    private float _defaultHeight;
+    [SerializeField] private float _targetSize;
+    [SerializeField] private float _screenRatio;
+    [SerializeField] private float _defaultDistance;
+    [SerializeField] private float _defaultHeight;
     private float _distance;
     private float _height;
     private Vector3 _obstacleOffset;
@@ -37,7 +37,7 @@ public class CameraControl : MonoBehaviour
     private Vector2 _frontSightLerp;
     private Vector2 _dashBoardLerp;
     private float _zAxisDegrees;
-    private int _debugViewIndex;
+    [SerializeField] private int _debugViewIndex;
     private float _fixedRotationSpeed;
     private float _chaseRotationSpeed;
     private float _resetValue;

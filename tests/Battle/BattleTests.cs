@@ -1,0 +1,79 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    // A campaign stage as the ready panel starts it (CampaignTests), flown with the stand-in's keys and axes.
+    [Collection("Engine")]
+    public class BattleTests
+    {
+        private static Aircraft Enter(Game game)
+        {
+            game.Start();
+            UIInput.SetToggle("GameMain/bottomUI/LoginPanel(Clone)/#73204/#73378/#73416/#73454", true);
+            Game.Click("GameMain/bottomUI/LoginPanel(Clone)/#73204/#73354");
+            Assert.True(global::Player.RunUntil(() => Singleton<PlayerManager>.Instance.IsConnected(), 20, true));
+            Singleton<BattleRoom>.Instance.StartCampaign(ConfigManager.GetCampaignConfig("2001"));
+            Assert.True(game.RunUntil(() => Aircraft.Self != null && Aircraft.Self.State == BattleState.Fly, 60));
+            return Aircraft.Self;
+        }
+
+        private static void Press(Game game, KeyCode key)
+        {
+            Input.SetKey(key, true);
+            game.RunUntil(() => false, 0.1f);
+            Input.SetKey(key, false);
+            game.RunUntil(() => false, 0.1f);
+        }
+
+        // J45: on a desktop (no touch screen) the keyboard's axis steers the aircraft off the race path while the camera
+        // stays behind it; let go, the auto-drive takes it back along the path.
+        [Fact]
+        public void TheStickSteersTheAircraftAndTheAutoDriveTakesItBack()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                Input.touchSupported = false;
+                Input.SetAxis("wricgvrt", 1f);
+                Assert.True(game.RunUntil(() => self.transform.position.x > 20f, 10f));
+                Assert.False(self.GetComponent<FollowPath>());
+                float steered = self.transform.position.x;
+                Transform camera = Camera.main.transform;
+                Assert.InRange(Vector3.Distance(camera.position, self.transform.position), 5f, 60f);
+                Assert.True(Vector3.Dot(camera.forward, self.transform.forward) > 0.5f);
+
+                Input.SetAxis("wricgvrt", 0f);
+                Assert.True(game.RunUntil(() => Mathf.Abs(self.transform.position.x) < steered / 2f, 15f));
+                Assert.True(self.GetComponent<FollowPath>());
+                Assert.InRange(Vector3.Distance(camera.position, self.transform.position), 5f, 60f);
+                Input.touchSupported = true;
+            }
+        }
+
+        // J46/J47: a power-up on the path gives the pilot a skill in the left slot; its key fires it (the skill's FX)
+        // and uses it up.
+        [Fact]
+        public void APowerUpsSkillIsFiredByItsKeyAndUsedUp()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                MySceneManager.PowerUpManager.Eat(self, "PowerUp3");
+                Assert.False(GameObject.Find("PowerUp3"));
+                SkillSlot left = self.LeftSkillSlot;
+                Assert.True(left.On);
+                Assert.Equal(1, left.Count);
+                string skill = left.Id;
+                Assert.Contains(skill, new[] { "skill1", "skill2", "skill3", "skill4", "skill5", "skill6", "Cole_5" });
+
+                Press(game, KeyCode.Q);
+                Assert.False(self.LeftSkillSlot.On);
+                FXBase fired = self.sfxManager.GetLastSkill();
+                Assert.Equal(skill, fired.skillId);
+                Assert.Same(self, fired.owner);
+            }
+        }
+    }
+}
