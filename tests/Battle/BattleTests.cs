@@ -75,5 +75,60 @@ namespace Tests
                 Assert.Same(self, fired.owner);
             }
         }
+    
+        // J48/J49: each AI pilot fires the missile its pick-up gave it on its own, and a missile hits; the Falcon
+        // (TNT0003) flies with its two escorts of its wingman config.
+        [Fact]
+        public void TheAIPilotsFireTheirMissilesAndTheFalconFliesWithItsEscorts()
+        {
+            using (var game = new Game())
+            {
+                Enter(game);
+                var aircrafts = Singleton<BattleRoom>.Instance.m_aircrafts;
+                var opponents = aircrafts.FindAll(a => a != Aircraft.Self);
+                int hits = 0;
+                foreach (Aircraft aircraft in aircrafts)
+                {
+                    aircraft.onAttackedEvent.AddListener(id => hits += id == "skill3" ? 1 : 0);
+                }
+                foreach (Aircraft ai in opponents)
+                {
+                    Assert.NotNull(ai.GetComponent<AircraftAI>());
+                    ai.PowerUp("skill3");
+                }
+                Assert.True(game.RunUntil(() => opponents.TrueForAll(ai => !ai.LeftSkillSlot.On) && hits > 0, 15f));
+
+                WingPlane escort = Object.FindObjectOfType<WingPlaneRepairer>();
+                Assert.Equal("TNT0003", escort.Owner.AircraftId);
+                Assert.InRange(escort.Owner.GetWingPlaneIndex(escort), 0, 1);
+                Assert.InRange(Vector3.Distance(escort.transform.position, escort.Owner.transform.position), 1f, 150f);
+            }
+        }
+    
+        // J46: a missile fired at a damaged AI kills it (a kill for the pilot, a death for the AI, its wreck thrown
+        // from the fracture pool); the next missile is refused until the cool-down is over.
+        [Fact]
+        public void AMissileKillsAndTheNextWaitsOutTheCoolDown()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                Aircraft victim = Singleton<BattleRoom>.Instance.m_aircrafts.Find(a => a != self);
+                victim.HP = 50f;
+                self.PowerUp("skill3");
+                self.Shoot(ShootType.Left, victim, true, 1);
+                Assert.True(game.RunUntil(() => victim.State == BattleState.Die, 10f));
+                Assert.Equal(1, self.Kills);
+                Assert.Equal(1, victim.Deaths);
+
+                self.PowerUp("skill3");
+                self.Shoot(ShootType.Left, null, true, 1);
+                game.RunUntil(() => false, 0.5f);
+                Assert.True(self.LeftSkillSlot.On);
+                game.RunUntil(() => false, ConfigManager.GetSkillConfig("skill3").CD / 1000f);
+                self.Shoot(ShootType.Left, null, true, 1);
+                Assert.True(game.RunUntil(() => !self.LeftSkillSlot.On, 1f));
+            }
+        }
     }
 }
