@@ -130,5 +130,31 @@ namespace Tests
                 Assert.True(game.RunUntil(() => !self.LeftSkillSlot.On, 1f));
             }
         }
+    
+        // J46: the pilot's Swift (TNT0001) scouts on its own each cool-down, the Scout effect lasting its duration; a
+        // stealthed opponent within the scouting range is seen, one beyond it is not.
+        [Fact]
+        public void TheSwiftScoutsOnItsOwnAndSeesStealthedOpponentsInRange()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                SkillConfig scout = ConfigManager.GetSkillConfig("Scout");
+                Assert.Equal("Scout", self.SelfSkillID);
+                Assert.True(game.RunUntil(() => Object.FindObjectOfType<FXScout>() != null, scout.CD / 1000f));
+                FXScout fx = Object.FindObjectOfType<FXScout>();
+                Assert.Same(self, fx.owner);
+                // Its start tinted it and its ring, and hid the ring.
+                game.RunUntil(() => false, 0.1f);
+                Assert.False(fx.transform.Find("ring").gameObject.activeSelf);
+                Assert.True(game.RunUntil(() => !fx, scout.Duration / 1000f + 1f));
+
+                Aircraft near = Singleton<BattleRoom>.Instance.m_aircrafts.Find(a => a != self);
+                near.bufferManager.CreateStateBuffer(BufferState.Stealth, 10f);
+                Assert.True(near.BeScouted(self));
+                near.transform.position = self.transform.position + Vector3.right * scout.AttackRange;
+                Assert.False(near.BeScouted(self));
+            }
+        }
     }
 }
