@@ -1,0 +1,160 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    // A campaign stage as the ready panel starts it (CampaignTests), flown with the stand-in's keys and axes.
+    [Collection("Engine")]
+    public class BattleTests
+    {
+        private static Aircraft Enter(Game game)
+        {
+            game.Start();
+            UIInput.SetToggle("GameMain/bottomUI/LoginPanel(Clone)/#73204/#73378/#73416/#73454", true);
+            Game.Click("GameMain/bottomUI/LoginPanel(Clone)/#73204/#73354");
+            Assert.True(global::Player.RunUntil(() => Singleton<PlayerManager>.Instance.IsConnected(), 20, true));
+            Singleton<BattleRoom>.Instance.StartCampaign(ConfigManager.GetCampaignConfig("2001"));
+            Assert.True(game.RunUntil(() => Aircraft.Self != null && Aircraft.Self.State == BattleState.Fly, 60));
+            return Aircraft.Self;
+        }
+
+        private static void Press(Game game, KeyCode key)
+        {
+            Input.SetKey(key, true);
+            game.RunUntil(() => false, 0.1f);
+            Input.SetKey(key, false);
+            game.RunUntil(() => false, 0.1f);
+        }
+
+        // J45: on a desktop (no touch screen) the keyboard's axis steers the aircraft off the race path while the camera
+        // stays behind it; let go, the auto-drive takes it back along the path.
+        [Fact]
+        public void TheStickSteersTheAircraftAndTheAutoDriveTakesItBack()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                Input.touchSupported = false;
+                Input.SetAxis("wricgvrt", 1f);
+                Assert.True(game.RunUntil(() => self.transform.position.x > 20f, 10f));
+                Assert.False(self.GetComponent<FollowPath>());
+                float steered = self.transform.position.x;
+                Transform camera = Camera.main.transform;
+                Assert.InRange(Vector3.Distance(camera.position, self.transform.position), 5f, 60f);
+                Assert.True(Vector3.Dot(camera.forward, self.transform.forward) > 0.5f);
+
+                Input.SetAxis("wricgvrt", 0f);
+                Assert.True(game.RunUntil(() => Mathf.Abs(self.transform.position.x) < steered / 2f, 15f));
+                Assert.True(self.GetComponent<FollowPath>());
+                Assert.InRange(Vector3.Distance(camera.position, self.transform.position), 5f, 60f);
+                Input.touchSupported = true;
+            }
+        }
+
+        // J46/J47: a power-up on the path gives the pilot a skill in the left slot; its key fires it (the skill's FX)
+        // and uses it up.
+        [Fact]
+        public void APowerUpsSkillIsFiredByItsKeyAndUsedUp()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                MySceneManager.PowerUpManager.Eat(self, "PowerUp3");
+                Assert.False(GameObject.Find("PowerUp3"));
+                SkillSlot left = self.LeftSkillSlot;
+                Assert.True(left.On);
+                Assert.Equal(1, left.Count);
+                string skill = left.Id;
+                Assert.Contains(skill, new[] { "skill1", "skill2", "skill3", "skill4", "skill5", "skill6", "Cole_5" });
+
+                Press(game, KeyCode.Q);
+                Assert.False(self.LeftSkillSlot.On);
+                FXBase fired = self.sfxManager.GetLastSkill();
+                Assert.Equal(skill, fired.skillId);
+                Assert.Same(self, fired.owner);
+            }
+        }
+    
+        // J48/J49: each AI pilot fires the missile its pick-up gave it on its own, and a missile hits; the Falcon
+        // (TNT0003) flies with its two escorts of its wingman config.
+        [Fact]
+        public void TheAIPilotsFireTheirMissilesAndTheFalconFliesWithItsEscorts()
+        {
+            using (var game = new Game())
+            {
+                Enter(game);
+                var aircrafts = Singleton<BattleRoom>.Instance.m_aircrafts;
+                var opponents = aircrafts.FindAll(a => a != Aircraft.Self);
+                int hits = 0;
+                foreach (Aircraft aircraft in aircrafts)
+                {
+                    aircraft.onAttackedEvent.AddListener(id => hits += id == "skill3" ? 1 : 0);
+                }
+                foreach (Aircraft ai in opponents)
+                {
+                    Assert.NotNull(ai.GetComponent<AircraftAI>());
+                    ai.PowerUp("skill3");
+                }
+                Assert.True(game.RunUntil(() => opponents.TrueForAll(ai => !ai.LeftSkillSlot.On) && hits > 0, 15f));
+
+                WingPlane escort = Object.FindObjectOfType<WingPlaneRepairer>();
+                Assert.Equal("TNT0003", escort.Owner.AircraftId);
+                Assert.InRange(escort.Owner.GetWingPlaneIndex(escort), 0, 1);
+                Assert.InRange(Vector3.Distance(escort.transform.position, escort.Owner.transform.position), 1f, 150f);
+            }
+        }
+    
+        // J46: a missile fired at a damaged AI kills it (a kill for the pilot, a death for the AI, its wreck thrown
+        // from the fracture pool); the next missile is refused until the cool-down is over.
+        [Fact]
+        public void AMissileKillsAndTheNextWaitsOutTheCoolDown()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                Aircraft victim = Singleton<BattleRoom>.Instance.m_aircrafts.Find(a => a != self);
+                victim.HP = 50f;
+                self.PowerUp("skill3");
+                self.Shoot(ShootType.Left, victim, true, 1);
+                Assert.True(game.RunUntil(() => victim.State == BattleState.Die, 10f));
+                Assert.Equal(1, self.Kills);
+                Assert.Equal(1, victim.Deaths);
+
+                self.PowerUp("skill3");
+                self.Shoot(ShootType.Left, null, true, 1);
+                game.RunUntil(() => false, 0.5f);
+                Assert.True(self.LeftSkillSlot.On);
+                game.RunUntil(() => false, ConfigManager.GetSkillConfig("skill3").CD / 1000f);
+                self.Shoot(ShootType.Left, null, true, 1);
+                Assert.True(game.RunUntil(() => !self.LeftSkillSlot.On, 1f));
+            }
+        }
+    
+        // J46: the pilot's Swift (TNT0001) scouts on its own each cool-down, the Scout effect lasting its duration; a
+        // stealthed opponent within the scouting range is seen, one beyond it is not.
+        [Fact]
+        public void TheSwiftScoutsOnItsOwnAndSeesStealthedOpponentsInRange()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                SkillConfig scout = ConfigManager.GetSkillConfig("Scout");
+                Assert.Equal("Scout", self.SelfSkillID);
+                Assert.True(game.RunUntil(() => Object.FindObjectOfType<FXScout>() != null, scout.CD / 1000f));
+                FXScout fx = Object.FindObjectOfType<FXScout>();
+                Assert.Same(self, fx.owner);
+                // Its start tinted it and its ring, and hid the ring.
+                game.RunUntil(() => false, 0.1f);
+                Assert.False(fx.transform.Find("ring").gameObject.activeSelf);
+                Assert.True(game.RunUntil(() => !fx, scout.Duration / 1000f + 1f));
+
+                Aircraft near = Singleton<BattleRoom>.Instance.m_aircrafts.Find(a => a != self);
+                near.bufferManager.CreateStateBuffer(BufferState.Stealth, 10f);
+                Assert.True(near.BeScouted(self));
+                near.transform.position = self.transform.position + Vector3.right * scout.AttackRange;
+                Assert.False(near.BeScouted(self));
+            }
+        }
+    }
+}
