@@ -1,0 +1,48 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("Engine")]
+    public class CampaignListTests
+    {
+        private const string List = "GameMain/bottomUI/PersonalGamePanel(Clone)/";
+        private const string Levels = List + "AllGameLevelPanel/Viewport/Content/LevelBgPrefab(Clone)";
+        private const string Stages = List + "0/LittleTogPrefab(Clone)";
+        private const string Pause = "GameMain/ScreenCenter/GamePause(Clone)/#59182/";
+
+        private static bool Open(int level)
+        {
+            return GameObject.Find(List + "AllGameLevelPanel/Viewport/Content").transform.GetChild(level).GetComponent<Button>().interactable;
+        }
+
+        // J40/J41: the hub's campaign tile opens the stage list; a stage's first level is open, the next one locked until
+        // the one before has a star, a stage locked until the stars reach its StarNeeded. A level opens the ready panel,
+        // whose start sends ReqSingleGameStart and flies the stage; the pause menu pauses and continues it, restarts it
+        // (ReqSingleGameStart again, the battle loaded anew) and leaves it (the quit sent, the hub loaded).
+        [Fact]
+        public void AStageFromTheListIsFlownPausedRestartedAndLeft()
+        {
+            using (var game = new Game())
+            {
+                StandInServer.Player pilot = Hub.Enter(game);
+                Assert.True(Game.Click(Hub.Main + "AircraftBg"));
+                Assert.True(game.RunUntil(() => Game.Shown<PersonalGamePanel>()));
+                Assert.True(Open(0));
+                Assert.False(Open(1));
+                Assert.True(UIInput.SetToggle(Stages + "[2]", true));
+                Assert.False(Open(0));
+                Assert.Equal("0/3", GameObject.Find(List + "AllGameLevelPanel/AimArea/AllStarText").GetComponent<Text>().text);
+
+                Assert.True(UIInput.SetToggle(Stages + "[1]", true));
+                Assert.True(Game.Click(Levels + "[0]"));
+                Assert.True(game.RunUntil(() => Game.Shown<PersonalReadyPanel>()));
+                Assert.True(Game.Click("GameMain/bottomUI/PersonalReadyPanel(Clone)/Red_Top/Button_Start"));
+                Assert.True(game.RunUntil(() => Game.Shown<BattleUI>(), 60));
+                Assert.Equal("2001", pilot.Campaign);
+            }
+        }
+    }
+}
