@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -21,7 +20,8 @@ namespace Tests
         // J40/J41: the hub's campaign tile opens the stage list; a stage's first level is open, the next one locked until
         // the one before has a star, a stage locked until the stars reach its StarNeeded. A level opens the ready panel,
         // whose start sends ReqSingleGameStart and flies the stage; the pause menu pauses and continues it, restarts it
-        // (ReqSingleGameStart again, the battle loaded anew) and leaves it (the quit sent, the hub loaded).
+        // (ReqSingleGameStart again, the battle loaded anew) and leaves it (the quit sent; the hub opens on the stage's
+        // ready panel, to fly it again).
         [Fact]
         public void AStageFromTheListIsFlownPausedRestartedAndLeft()
         {
@@ -42,6 +42,30 @@ namespace Tests
                 Assert.True(Game.Click("GameMain/bottomUI/PersonalReadyPanel(Clone)/Red_Top/Button_Start"));
                 Assert.True(game.RunUntil(() => Game.Shown<BattleUI>(), 60));
                 Assert.Equal("2001", pilot.Campaign);
+
+                Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<GamePause>()));
+                Assert.Equal(0f, Time.timeScale);
+                Assert.True(Game.Click(Pause + "#59220"));
+                Assert.True(game.RunUntil(() => !Game.Shown<GamePause>()));
+                Assert.Equal(1f, Time.timeScale);
+
+                BattleUI flown = Object.FindObjectOfType<BattleUI>();
+                lock (game.Server.Lock)
+                {
+                    pilot.Campaign = null;
+                }
+                Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<GamePause>()));
+                Assert.True(Game.Click(Pause + "#59196"));
+                Assert.True(game.RunUntil(() => pilot.Campaign == "2001" && !flown && Game.Shown<BattleUI>(), 60));
+                Assert.Equal(1f, Time.timeScale);
+
+                Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<GamePause>()));
+                Assert.True(Game.Click(Pause + "#59270"));
+                Assert.True(game.RunUntil(() => Game.Shown<PersonalReadyPanel>() && pilot.Campaign == null, 60));
+                Assert.Equal(Protocols.PlayerState.Online, pilot.Info.state);
             }
         }
     }
