@@ -466,7 +466,8 @@ namespace StandInServer
         }
 
         // Stars: the basic ones count CampaignConfig.Value1..3 of the Star1 objective, the extra ones Star4/Value4
-        // and Star5/Value5. A run that wins new stars pays the BattleAwardConfig of its rank.
+        // and Star5/Value5; the client reports total_time in whole seconds and its rank from 0. A run that wins new stars
+        // pays the BattleAwardConfig of its place.
         private void OnSingleGameEnd(Connection c, ReqSingleGameEnd req, uint serial)
         {
             Player p = c.Player;
@@ -494,7 +495,7 @@ namespace StandInServer
                 data.extra_stars1 = Math.Max(data.extra_stars1, award.extra_stars1);
                 data.extra_stars2 = Math.Max(data.extra_stars2, award.extra_stars2);
                 data.play_time++;
-                BattleAwardConfig pay = ConfigManager.GetBattleAwardConfig("rank_reward_" + Math.Max(1, r.rank));
+                BattleAwardConfig pay = ConfigManager.GetBattleAwardConfig("rank_reward_" + (r.rank + 1));
                 if (pay != null && data.basic_stars + data.extra_stars1 + data.extra_stars2 > before)
                 {
                     award.gold = (int)pay.Gold;
@@ -514,7 +515,7 @@ namespace StandInServer
         {
             switch (objective)
             {
-                case "Time": return r.total_time / 1000 <= value;
+                case "Time": return r.total_time <= value;
                 case "Damage": return r.impact <= value;
                 case "Fragile": return r.death <= value;
                 case "Capture": return r.kill >= value;

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -7,18 +8,18 @@ namespace Tests
     [Collection("Engine")]
     public class CampaignTests
     {
-        // J40/J45: a campaign stage started as the ready panel starts it (ReqSingleGameStart) is flown along the
-        // race path to the finish line; the finish sends the result (ReqSingleGameEnd, kept in prefs until answered) and
-        // the answer, with its stars, goes to the results.
+        // J40/J45/J50: a campaign stage started as the ready panel starts it (ReqSingleGameStart) is flown along the
+        // race path to the finish line; the finish sends the result (ReqSingleGameEnd, kept in prefs until answered).
+        // The server answers the stars the run met and pays the award of the run's rank for new stars; the game keeps
+        // what it sends: the stage's stars (NtfCampaignList), the gold and the experience (NtfPlayerInfo). (The results
+        // panel itself stays closed: BattleOverPanel.Create, see the README.)
         [Fact]
-        public void ACampaignRaceIsFlownToTheFinishAndItsResultSent()
+        public void ACampaignRaceIsFlownToTheFinishAndItsResultKept()
         {
             using (var game = new Game())
             {
-                game.Start();
-                UIInput.SetToggle("GameMain/bottomUI/LoginPanel(Clone)/#73204/#73378/#73416/#73454", true);
-                Game.Click("GameMain/bottomUI/LoginPanel(Clone)/#73204/#73354");
-                Assert.True(global::Player.RunUntil(() => Singleton<PlayerManager>.Instance.IsConnected(), 20, true));
+                Hub.Enter(game, gold: 500);
+                PlayerManager players = Singleton<PlayerManager>.Instance;
 
                 Protocols.AckSingleGameEnd result = null;
                 Singleton<BattleRoom>.Instance.onSingleGameEnd.AddListener(ack => result = ack);
@@ -28,9 +29,14 @@ namespace Tests
                 Assert.Equal(MySceneManager.RacePath.MaxDistance, Aircraft.Self.Distance);
                 Assert.True(global::Player.RunUntil(() => result != null, 20, true));
                 Assert.Equal(string.Empty, PlayerPrefData.ReqSingleGameEnd);
-                // Stage 2001 won in the stand-in's open sky: all three basic stars, and both extra ones.
+                // Stage 2001 won in the stand-in's open sky: all three basic stars, and both extra ones (in time, unhurt).
                 Assert.Equal(3, result.award.basic_stars);
                 Assert.Equal(2, result.award.extra_stars1 + result.award.extra_stars2);
+
+                Protocols.CampaignData stage = players.CampaignDataList.Single(d => d.id == "2001");
+                Assert.Equal(5, stage.basic_stars + stage.extra_stars1 + stage.extra_stars2);
+                Assert.Equal(500 + result.award.gold, players.PlayerData.gold);
+                Assert.Equal(result.award.exp, players.PlayerInfo.experience);
             }
         }
     }
