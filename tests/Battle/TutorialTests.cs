@@ -18,8 +18,10 @@ namespace Tests
             Assert.True(global::Player.RunUntil(() => Singleton<PlayerManager>.Instance.IsConnected(), 20, true));
         }
 
-        // J39/J41: a new guest's pilot creation starts the tutorial; the pause button pauses it; leaving it from the
-        // pause menu reports it done (ReqAckGuidance) and loads the hub.
+        // J39/J41: a new guest's pilot creation starts the tutorial; its first step ends as the aircraft takes off and
+        // the steering step shows its hint (the rings it waits for are met by a collision: the stand-in engine has no
+        // physics, so the tutorial stops there). The pause button pauses it; leaving it from the pause menu reports it
+        // done (ReqAckGuidance) and loads the hub.
         [Fact]
         public void LeavingTheTutorialFromThePauseMenuMarksItDone()
         {
@@ -33,12 +35,16 @@ namespace Tests
                 Assert.True(Game.Click(Role + "CreatRoleTrans/SubmitBtn"));
                 Assert.True(Game.Click(Role + "NormalInfoTrans/RoleInfoBtn"));
                 Assert.True(game.RunUntil(() => Game.Shown<BattleUI>(), 300));
+                BattleGuidance guidance = Aircraft.Self.GetComponent<BattleGuidance>();
+                Assert.True(game.RunUntil(() => guidance.currentTaskIdIndex == TaskID.GuideControl, 30));
+                Assert.True(GameObject.Find("GameMain/bottomUI/BattlePanel(Clone)/BtnSkip") != null);
 
                 Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));
                 Assert.True(game.RunUntil(() => Game.Shown<GamePause>()));
                 Assert.Equal(0f, Time.timeScale);
                 Assert.True(Game.Click("GameMain/ScreenCenter/GamePause(Clone)/#59182/#59270"));
                 Assert.True(game.RunUntil(() => SingletonTemplate<MySceneManager>.Instance.m_currentSceneType == SceneType.Main));
+                Assert.True(game.RunUntil(() => (Singleton<PlayerManager>.Instance.PlayerData.flags & (long)Protocols.PlayerState.Guided) != 0));
             }
         }
     }
