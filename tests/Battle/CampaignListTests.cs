@@ -68,5 +68,26 @@ namespace Tests
                 Assert.Equal(Protocols.PlayerState.Online, pilot.Info.state);
             }
         }
+
+        // J40: stars open the way: the list opens on the stage the stars have reached (all the stars at its StarNeeded),
+        // its level open; a stage's next level opens once the one before has a star (the stage's stars shown against
+        // five a level).
+        [Fact]
+        public void StarsOpenTheNextLevelAndTheNextStage()
+        {
+            using (var game = new Game())
+            {
+                Hub.SetUp = player => player.Items.campaign_list.Add(new Protocols.CampaignData { id = "2001", basic_stars = 3 });
+                Hub.Enter(game);
+                Assert.True(Game.Click(Hub.Main + "AircraftBg"));
+                Assert.True(game.RunUntil(() => Game.Shown<PersonalGamePanel>()));
+                Assert.Equal(1, GameObject.Find(List + "AllGameLevelPanel/Viewport/Content").transform.childCount);
+                Assert.True(Open(0));
+                Assert.True(UIInput.SetToggle(Stages + "[1]", true));
+                Assert.True(Open(0));
+                Assert.True(Open(1));
+                Assert.Equal("3/10", GameObject.Find(List + "AllGameLevelPanel/AimArea/AllStarText").GetComponent<Text>().text);
+            }
+        }
     }
 }
