@@ -12,6 +12,12 @@ namespace Tests
         private const string Stages = List + "0/LittleTogPrefab(Clone)";
         private const string Pause = "GameMain/ScreenCenter/GamePause(Clone)/#59182/";
 
+        // The battle's HUD up and its loading screen gone, as a player first reaches the pause button.
+        private static bool Flying()
+        {
+            return Game.Shown<BattleUI>() && !Game.Shown<LoadingPanelForPve>();
+        }
+
         private static bool Open(int level)
         {
             return GameObject.Find(List + "AllGameLevelPanel/Viewport/Content").transform.GetChild(level).GetComponent<Button>().interactable;
@@ -40,7 +46,7 @@ namespace Tests
                 Assert.True(Game.Click(Levels + "[0]"));
                 Assert.True(game.RunUntil(() => Game.Shown<PersonalReadyPanel>()));
                 Assert.True(Game.Click("GameMain/bottomUI/PersonalReadyPanel(Clone)/Red_Top/Button_Start"));
-                Assert.True(game.RunUntil(() => Game.Shown<BattleUI>(), 60));
+                Assert.True(game.RunUntil(Flying, 60));
                 Assert.Equal("2001", pilot.Campaign);
 
                 Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));
@@ -58,7 +64,7 @@ namespace Tests
                 Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));
                 Assert.True(game.RunUntil(() => Game.Shown<GamePause>()));
                 Assert.True(Game.Click(Pause + "#59196"));
-                Assert.True(game.RunUntil(() => pilot.Campaign == "2001" && !flown && Game.Shown<BattleUI>(), 60));
+                Assert.True(game.RunUntil(() => pilot.Campaign == "2001" && !flown && Flying(), 60));
                 Assert.Equal(1f, Time.timeScale);
 
                 Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));

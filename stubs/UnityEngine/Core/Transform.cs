@@ -259,7 +259,8 @@ namespace UnityEngine
         {
             if (m_parent != null)
             {
-                m_parent.m_children.Remove(this);
+                // By reference: a destroyed transform equals any other destroyed one, as Unity's == reads them.
+                m_parent.m_children.RemoveAll(child => ReferenceEquals(child, this));
                 m_parent = null;
             }
         }
