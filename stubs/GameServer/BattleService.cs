@@ -18,22 +18,33 @@ namespace StandInServer
             On<NtfPlayerMove>(OnMove);
             On<NtfDeath>((c, ntf, s) =>
             {
-                BattleResult dead = Result(c.Battle, ntf.idfrom);
-                if (dead != null)
-                {
-                    dead.death++;
-                }
+                Kill(c.Battle, ntf.idfrom, 0);
                 Relay(c, ntf);
             });
             On<NtfLeaveBattle>((c, ntf, s) => Leave(c));
             On<ReqAckBurnItem>((c, req, s) => Relay(c, req, true));
-            On<NtfItemResult>((c, ntf, s) => Relay(c, ntf));
-            On<NtfItemDisappear>((c, ntf, s) => Relay(c, ntf));
+            On<NtfItemResult>(OnItemResult);
+            On<NtfItemDisappear>((c, ntf, s) =>
+            {
+                c.Battle?.Items.Remove((ntf.target_ID, ntf.target_itemIndex));
+                Relay(c, ntf);
+            });
             On<NtfPickItem>((c, ntf, s) => Relay(c, ntf));
-            On<NtfRelive>((c, ntf, s) => Relay(c, ntf));
-            On<NtfEscape>((c, ntf, s) => Relay(c, ntf));
+            On<NtfRelive>((c, ntf, s) =>
+            {
+                if (c.Battle != null && c.Battle.Hp.ContainsKey(ntf.idfrom))
+                {
+                    c.Battle.Hp[ntf.idfrom] = c.Battle.Load.player_list.First(p => p.id == ntf.idfrom).aircraft_param.max_hp;
+                }
+                Relay(c, ntf);
+            });
+            On<NtfEscape>(OnEscape);
             On<NtfCollision>((c, ntf, s) => Relay(c, ntf));
-            On<NtfStartUseItem>((c, ntf, s) => Relay(c, ntf));
+            On<NtfStartUseItem>((c, ntf, s) =>
+            {
+                c.Battle?.Items.Add((ntf.idfrom, ntf.skillIndex));
+                Relay(c, ntf);
+            });
             On<NtfDoAction>((c, ntf, s) => Relay(c, ntf));
         }
 
@@ -68,6 +79,76 @@ namespace StandInServer
                 battle.Results[id] = result = new BattleResult { id = id, camp = battle.Load.player_list.First(p => p.id == id).camp };
             }
             return result;
+        }
+
+        // A death counts once: the aircraft's hp is 0 until it lives again; the killer (0: none) gets the kill.
+        private static void Kill(Battle battle, long victim, long killer)
+        {
+            BattleResult dead = Result(battle, victim);
+            if (dead == null || battle.Hp[victim] <= 0)
+            {
+                return;
+            }
+            battle.Hp[victim] = 0;
+            dead.death++;
+            BattleResult winner = Result(battle, killer);
+            if (winner != null)
+            {
+                winner.kill++;
+            }
+        }
+
+        // A hit as the victim's client reports it: the server takes the skill's damage (SkillConfig) off the victim's
+        // hp unless the hit was parried, and tells every client the hp left; a hit that empties it is a kill.
+        private void OnItemResult(Connection c, NtfItemResult ntf, uint serial)
+        {
+            Battle battle = c.Battle;
+            if (battle == null)
+            {
+                return;
+            }
+            SkillConfig skill = ConfigManager.GetSkillConfig(ntf.itemID);
+            foreach (PlayerResult hit in ntf.idto)
+            {
+                float hp;
+                if (!battle.Hp.TryGetValue(hit.object_guid, out hp))
+                {
+                    continue;
+                }
+                if (hp > 0 && skill != null && (ntf.result_mask & EResultMask.Parry) == 0)
+                {
+                    if (hp <= skill.Damage)
+                    {
+                        Kill(battle, hit.object_guid, ntf.idfrom);
+                    }
+                    else
+                    {
+                        battle.Hp[hit.object_guid] = hp - skill.Damage;
+                    }
+                }
+                hit.hp = battle.Hp[hit.object_guid];
+            }
+            Relay(c, ntf, true);
+        }
+
+        // A roll escapes the items in flight it names; those already gone are left out. Energy is not kept here.
+        private void OnEscape(Connection c, NtfEscape ntf, uint serial)
+        {
+            Battle battle = c.Battle;
+            if (battle == null)
+            {
+                return;
+            }
+            var escape = new NtfEscape { playerID = ntf.playerID, result = true };
+            for (int i = 0; i < ntf.idfrom_list.Count && i < ntf.index_list.Count; i++)
+            {
+                if (battle.Items.Remove((ntf.idfrom_list[i], ntf.index_list[i])))
+                {
+                    escape.idfrom_list.Add(ntf.idfrom_list[i]);
+                    escape.index_list.Add(ntf.index_list[i]);
+                }
+            }
+            Relay(c, escape, true);
         }
 
         // Answered by the AckVerifyBattle notice; a player coming back into a started battle also gets NtfReconnectBattle.

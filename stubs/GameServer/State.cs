@@ -70,6 +70,10 @@ namespace StandInServer
         public readonly List<NtfFinishLine> Finished = new List<NtfFinishLine>();
         public readonly HashSet<long> Left = new HashSet<long>();
         public readonly Dictionary<long, BattleResult> Results = new Dictionary<long, BattleResult>();
+        // Each aircraft's hp (from its max_hp, down by the hits, back to full when it lives again) and the items in
+        // flight: (user, skill index) from their start until they disappear or are escaped.
+        public readonly Dictionary<long, float> Hp = new Dictionary<long, float>();
+        public readonly HashSet<(long, int)> Items = new HashSet<(long, int)>();
         public long LaunchTime;
         public bool Ended;
         public System.Threading.Timer EndTimer;

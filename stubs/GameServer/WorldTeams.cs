@@ -351,6 +351,7 @@ namespace StandInServer
             foreach (PlayerBattleInfo info in load.player_list)
             {
                 info.aircraft_param = Param(info.aircraft_info);
+                battle.Hp[info.id] = info.aircraft_param.max_hp;
             }
             battle.Load = load;
             State.Battles.Add(battle.Id, battle);

@@ -1,5 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
+using Google.Protobuf;
 using Protocols;
+using SharpServer;
+using StandInServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -41,6 +45,173 @@ namespace Tests
                 BattleAward award = Assert.Single(end.award);
                 Assert.Equal((int)ConfigManager.GetBattleAwardConfig("rank_reward_" + mine.rank).Gold, award.gold);
                 Assert.Equal(1, award.fightsOfTaday);
+            }
+        }
+    
+        // The member's battle connection, as its client opens it from its NtfBattleLoad: verified, then loaded at once.
+        internal sealed class Flyer : System.IDisposable
+        {
+            public IPeer Peer;
+            public readonly List<IMessage> Got = new List<IMessage>();
+            private readonly Client m_client;
+
+            public Flyer(Game game, TeamRoomTests.Member member)
+            {
+                NtfBattleLoad load = member.Load;
+                m_client = new Client("Flyer", 65536, 65536, 32000, (type, peer) =>
+                {
+                    if (type == PeerEventType.Connected)
+                    {
+                        peer.RequestAndReceive<ReqVerifyBattle, AckVerifyBattle>(new ReqVerifyBattle { battle_id = load.battle_id, player_id = member.Id, token = load.token }, ack =>
+                        {
+                            Peer = peer;
+                            peer.Notify(new NtfLoadReady { id = member.Id, progress = 100, distance = load.distance });
+                        }, 5f);
+                    }
+                });
+                m_client.AddHandler<NtfBattleData>(Got.Add);
+                m_client.AddHandler<NtfItemResult>(Got.Add);
+                m_client.AddHandler<NtfEscape>(Got.Add);
+                m_client.AddHandler<NtfLeaveBattle>(Got.Add);
+                m_client.AddHandler<NtfChangeAIControl>(Got.Add);
+                m_client.AddHandler<NtfBattleEnd>(Got.Add);
+                m_client.Connect(GameServer.Host, game.Server.BattlePort, 0, 1f);
+                Assert.True(TeamRoomTests.Wait(game, () => Peer != null));
+            }
+
+            public T Last<T>() where T : class, IMessage
+            {
+                return Got.OfType<T>().LastOrDefault();
+            }
+
+            public void Dispose()
+            {
+                m_client.Dispose();
+            }
+        }
+
+        // The owner and a member who joined and readied match together; both fly once the member's client has loaded too.
+        private static Flyer ToBattleWithMember(Game game, out TeamRoomTests.Member member)
+        {
+            game.Server.MatchSeconds = 1;
+            TeamRoomTests.ToRoom(game);
+            var joined = member = new TeamRoomTests.Member(game, "Wing");
+            member.Peer.RequestAndReceive<ReqJoinTeam, AckJoinTeam>(new ReqJoinTeam { teamID = GlobalData.TeamID }, ack => { }, 5f);
+            Assert.True(TeamRoomTests.Wait(game, () => GameObject.Find("GameMain/bottomUI/MultiplayerReadyPanel(Clone)/PlayerList/TeamList/Team_ItemBG_1/PlayerItem/Ship/Name") != null));
+            member.Peer.Notify(new NtfTeamReady { team_id = GlobalData.TeamID, confirmed = true });
+            Assert.True(TeamRoomTests.Wait(game, () => GameObject.Find(TeamRoomTests.Start).GetComponent<Button>().interactable));
+            Assert.True(Game.Click(TeamRoomTests.Start));
+            Assert.True(TeamRoomTests.Wait(game, () => joined.Load != null));
+            var flyer = new Flyer(game, member);
+            Assert.True(TeamRoomTests.Wait(game, () => Aircraft.Self != null && Aircraft.Self.State == BattleState.Fly));
+            return flyer;
+        }
+
+        // Two players: the member's moves and item use reach its aircraft here; this client's moves (its own and those
+        // of the AI planes it flies) reach the member.
+        [Fact]
+        public void TwoPlayersSeeEachOthersMovesAndItems()
+        {
+            using (var game = new Game())
+            {
+                TeamRoomTests.Member member;
+                using (Flyer wing = ToBattleWithMember(game, out member))
+                {
+                    BattleRoom room = Singleton<BattleRoom>.Instance;
+                    var other = (Aircraft)room.GetUnitByID(member.Id);
+                    Assert.NotNull(other.GetComponent<DummyAircraft>());
+                    wing.Peer.Notify(new NtfStartUseItem { idfrom = member.Id, skillID = "Scout", skillIndex = 1, skillType = SkillType.Skilltype, wingmanIndex = -1, playerIdTo = { Singleton<PlayerManager>.Instance.PlayerID }, position = new Position(), rotation = new Position() });
+                    Assert.True(TeamRoomTests.Wait(game, () => other.sfxManager.GetSkill(1) != null));
+                    Vector3 to = other.transform.position + new Vector3(0f, 0f, 40f);
+                    float before = Vector3.Distance(other.transform.position, to);
+                    wing.Peer.Notify(new NtfPlayerMove { mover = member.Id, cstime = Singleton<PlayerManager>.Instance.ServerTime, x = to.x, y = to.y, z = to.z, qw = 100, vz = 20, distance = 40 });
+                    Assert.True(TeamRoomTests.Wait(game, () => Vector3.Distance(other.transform.position, to) < before / 2f));
+
+                    long[] mine = SingletonTemplate<MySceneManager>.Instance.playerList.Where(p => p.id != member.Id).Select(p => p.id).ToArray();
+                    Assert.True(TeamRoomTests.Wait(game, () => mine.All(id => wing.Got.OfType<NtfBattleData>().Any(d => d.moveList.Any(m => m.mover == id)))));
+
+                }
+                member.Dispose();
+            }
+        }
+
+        // The server keeps each aircraft's hp: a hit its client reports costs the skill's damage (a parried one none),
+        // every client hears the hp left, and the hit that empties it is a kill, counted for both at the end. A roll
+        // escapes the items in flight at the roller, each once.
+        [Fact]
+        public void HitsCostTheSkillsDamageUntilAKillAndARollEscapesAnItemOnce()
+        {
+            using (var game = new Game())
+            {
+                TeamRoomTests.Member member;
+                using (Flyer wing = ToBattleWithMember(game, out member))
+                {
+                    long me = Singleton<PlayerManager>.Instance.PlayerID;
+                    var other = (Aircraft)Singleton<BattleRoom>.Instance.GetUnitByID(member.Id);
+                    wing.Peer.Notify(new NtfStartUseItem { idfrom = member.Id, skillID = "Scout", skillIndex = 2, skillType = SkillType.Skilltype, wingmanIndex = -1, playerIdTo = { me }, position = new Position(), rotation = new Position() });
+                    Assert.True(TeamRoomTests.Wait(game, () => other.sfxManager.GetSkill(2) != null));
+                    for (int roll = 1; roll <= 2; roll++)
+                    {
+                        Input.SetKey(KeyCode.R, true);
+                        game.RunUntil(() => false, 0.05f);
+                        Input.SetKey(KeyCode.R, false);
+                        Assert.True(TeamRoomTests.Wait(game, () => wing.Got.OfType<NtfEscape>().Count() == roll));
+                        game.RunUntil(() => false, 2f);
+                    }
+                    NtfEscape[] escapes = wing.Got.OfType<NtfEscape>().ToArray();
+                    Assert.True(escapes.All(e => e.playerID == me && e.result));
+                    Assert.Equal(new[] { member.Id }, escapes[0].idfrom_list);
+                    Assert.Equal(new[] { 2 }, escapes[0].index_list);
+                    Assert.Empty(escapes[1].idfrom_list);
+
+                    int damage = (int)ConfigManager.GetSkillConfig("skill3").Damage;
+                    var hit = new NtfItemResult { idfrom = me, itemID = "skill3", index = 1, result_mask = EResultMask.FLY, idto = { new PlayerResult { object_guid = member.Id, wingmanIndex = -1 } } };
+                    wing.Peer.Notify(hit);
+                    Assert.True(TeamRoomTests.Wait(game, () => other.HP == other.MaxHP - damage));
+                    hit.result_mask = EResultMask.Parry;
+                    wing.Peer.Notify(hit);
+                    System.Func<NtfItemResult[]> hits = () => wing.Got.OfType<NtfItemResult>().Where(r => r.idto[0].object_guid == member.Id).ToArray();
+                    Assert.True(TeamRoomTests.Wait(game, () => hits().Length == 2));
+                    Assert.Equal(other.MaxHP - damage, hits()[1].idto[0].hp);
+                    hit.result_mask = EResultMask.FLY;
+                    for (int hp = other.MaxHP - damage; hp > 0; hp -= damage)
+                    {
+                        wing.Peer.Notify(hit);
+                    }
+                    Assert.True(TeamRoomTests.Wait(game, () => other.State == BattleState.Die));
+                    Assert.Equal(0, other.HP);
+                    // A hit on the dead counts no second kill.
+                    wing.Peer.Notify(hit);
+                    Assert.True(TeamRoomTests.Wait(game, () => wing.Last<NtfBattleEnd>() != null));
+                    NtfBattleEnd end = wing.Last<NtfBattleEnd>();
+                    Assert.Equal(1, end.result.Single(r => r.id == member.Id).death);
+                    Assert.Equal(1, end.result.Single(r => r.id == me).kill);
+                }
+                member.Dispose();
+            }
+        }
+
+        // Leaving a running battle from the pause menu: the others hear it and the AI planes this client flew go over
+        // to the member's client; this player is back in the hub.
+        [Fact]
+        public void APlayerLeavingARunningBattleHandsItsAIPlanesOverAndIsBackInTheHub()
+        {
+            using (var game = new Game())
+            {
+                TeamRoomTests.Member member;
+                using (Flyer wing = ToBattleWithMember(game, out member))
+                {
+                    long me = Singleton<PlayerManager>.Instance.PlayerID;
+                    long[] ai = SingletonTemplate<MySceneManager>.Instance.playerList.Where(p => p.isAI).Select(p => p.id).ToArray();
+                    Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));
+                    Assert.True(TeamRoomTests.Wait(game, () => Game.Shown<GamePause>()));
+                    Assert.True(Game.Click("GameMain/ScreenCenter/GamePause(Clone)/#59168/#59270"));
+                    Assert.True(TeamRoomTests.Wait(game, () => wing.Last<NtfChangeAIControl>() != null && Game.Shown<MainPanel>()));
+                    Assert.Equal(me, wing.Last<NtfLeaveBattle>().player_id);
+                    Assert.Equal(ai, wing.Last<NtfChangeAIControl>().AIAirplaneID);
+                    Assert.Equal(SceneType.Main, SingletonTemplate<MySceneManager>.Instance.m_currentSceneType);
+                }
+                member.Dispose();
             }
         }
     }

@@ -97,6 +97,7 @@ namespace Tests
             public AckTeamMatch Match;
             public NtfTeamInfoChange Team;
             public NtfFriendNews News;
+            public NtfBattleLoad Load;
             private readonly Client m_client;
 
             public Member(Game game, string name)
@@ -114,6 +115,7 @@ namespace Tests
                 m_client.AddHandler<AckTeamMatch>(ack => Match = ack);
                 m_client.AddHandler<NtfTeamInfoChange>(ntf => Team = ntf);
                 m_client.AddHandler<NtfFriendNews>(ntf => News = ntf);
+                m_client.AddHandler<NtfBattleLoad>(ntf => Load = ntf);
                 m_client.Connect(GameServer.Host, game.Server.WorldPort, 0, 1f);
                 Assert.True(Wait(game, () => Peer != null));
             }
