@@ -107,28 +107,35 @@ namespace Tests
             return flyer;
         }
 
-        // Two players: the member's moves and item use reach its aircraft here; this client's moves (its own and those
-        // of the AI planes it flies) reach the member.
+        // Two players: the member's moves, item use and finish reach its aircraft here; this client's moves (its own and
+        // those of the AI planes it flies) reach the member.
         [Fact]
-        public void TwoPlayersSeeEachOthersMovesAndItems()
+        public void TwoPlayersSeeEachOthersMovesItemsAndFinish()
         {
             using (var game = new Game())
             {
                 TeamRoomTests.Member member;
                 using (Flyer wing = ToBattleWithMember(game, out member))
                 {
-                    BattleRoom room = Singleton<BattleRoom>.Instance;
-                    var other = (Aircraft)room.GetUnitByID(member.Id);
+                    var other = (Aircraft)Singleton<BattleRoom>.Instance.GetUnitByID(member.Id);
                     Assert.NotNull(other.GetComponent<DummyAircraft>());
                     wing.Peer.Notify(new NtfStartUseItem { idfrom = member.Id, skillID = "Scout", skillIndex = 1, skillType = SkillType.Skilltype, wingmanIndex = -1, playerIdTo = { Singleton<PlayerManager>.Instance.PlayerID }, position = new Position(), rotation = new Position() });
                     Assert.True(TeamRoomTests.Wait(game, () => other.sfxManager.GetSkill(1) != null));
+                    // DummyAircraft's latency bounds (finishLatency, finishLatencyMax) are never set, so only moves stamped
+                    // no later than this clock are applied: they put the aircraft where they say.
                     Vector3 to = other.transform.position + new Vector3(0f, 0f, 40f);
-                    float before = Vector3.Distance(other.transform.position, to);
-                    wing.Peer.Notify(new NtfPlayerMove { mover = member.Id, cstime = Singleton<PlayerManager>.Instance.ServerTime, x = to.x, y = to.y, z = to.z, qw = 100, vz = 20, distance = 40 });
-                    Assert.True(TeamRoomTests.Wait(game, () => Vector3.Distance(other.transform.position, to) < before / 2f));
+                    var move = new NtfPlayerMove { mover = member.Id, cstime = Singleton<PlayerManager>.Instance.ServerTime + 1000, x = to.x, y = to.y, z = to.z, qw = 100, distance = 40 };
+                    Assert.True(TeamRoomTests.Wait(game, () => wing.Peer.Notify(move) && Vector3.Distance(other.transform.position, to) < 1f));
 
                     long[] mine = SingletonTemplate<MySceneManager>.Instance.playerList.Where(p => p.id != member.Id).Select(p => p.id).ToArray();
                     Assert.True(TeamRoomTests.Wait(game, () => mine.All(id => wing.Got.OfType<NtfBattleData>().Any(d => d.moveList.Any(m => m.mover == id)))));
+
+                    // The member's moves past its finish line (as its client sends them, each frame): the server's finish
+                    // reaches its aircraft here; once it leaves, the aircraft is hidden as disconnected.
+                    var finish = new NtfPlayerMove { mover = member.Id, x = to.x, y = to.y, z = to.z, qw = 100, distance = member.Load.distance };
+                    Assert.True(TeamRoomTests.Wait(game, () => wing.Peer.Notify(finish) && other.State == BattleState.Finish));
+                    wing.Peer.Notify(new NtfLeaveBattle { battle_id = member.Load.battle_id, player_id = member.Id });
+                    Assert.True(TeamRoomTests.Wait(game, () => other.State == BattleState.Disconnected && !other.gameObject.activeSelf));
 
                 }
                 member.Dispose();
