@@ -47,7 +47,7 @@ namespace Tests
                 Assert.Equal(1, award.fightsOfTaday);
             }
         }
-    
+
         // The member's battle connection, as its client opens it from its NtfBattleLoad: verified, then loaded at once.
         internal sealed class Flyer : System.IDisposable
         {
@@ -121,8 +121,8 @@ namespace Tests
                     Assert.NotNull(other.GetComponent<DummyAircraft>());
                     wing.Peer.Notify(new NtfStartUseItem { idfrom = member.Id, skillID = "Scout", skillIndex = 1, skillType = SkillType.Skilltype, wingmanIndex = -1, playerIdTo = { Singleton<PlayerManager>.Instance.PlayerID }, position = new Position(), rotation = new Position() });
                     Assert.True(TeamRoomTests.Wait(game, () => other.sfxManager.GetSkill(1) != null));
-                    // DummyAircraft's latency bounds (finishLatency, finishLatencyMax) are never set, so only moves stamped
-                    // no later than this clock are applied: they put the aircraft where they say.
+                    // DummyAircraft's latency bounds (finishLatency, finishLatencyMax) are never set, so a move is applied only
+                    // when it arrives within 16 ms of its stamp by this clock (here stamped ahead): it puts the aircraft there.
                     Vector3 to = other.transform.position + new Vector3(0f, 0f, 40f);
                     var move = new NtfPlayerMove { mover = member.Id, cstime = Singleton<PlayerManager>.Instance.ServerTime + 1000, x = to.x, y = to.y, z = to.z, qw = 100, distance = 40 };
                     Assert.True(TeamRoomTests.Wait(game, () => wing.Peer.Notify(move) && Vector3.Distance(other.transform.position, to) < 1f));
@@ -136,7 +136,6 @@ namespace Tests
                     Assert.True(TeamRoomTests.Wait(game, () => wing.Peer.Notify(finish) && other.State == BattleState.Finish));
                     wing.Peer.Notify(new NtfLeaveBattle { battle_id = member.Load.battle_id, player_id = member.Id });
                     Assert.True(TeamRoomTests.Wait(game, () => other.State == BattleState.Disconnected && !other.gameObject.activeSelf));
-
                 }
                 member.Dispose();
             }
