@@ -220,5 +220,38 @@ namespace Tests
                 member.Dispose();
             }
         }
+
+        // In a team owned by another player that player's client flies the AI planes, mirrored here; when it leaves the
+        // running battle, the server hands them to this client (NtfChangeAIControl), which flies them from then on.
+        [Fact]
+        public void TheAIPlanesOfALeavingOwnerAreFlownHereFromThen()
+        {
+            using (var game = new Game())
+            {
+                game.Server.MatchSeconds = 1;
+                StandInServer.Player ace = Hub.Enter(game);
+                var owner = new TeamRoomTests.Member(game, "Wing");
+                owner.Peer.RequestAndReceive<ReqCreateTeam, AckCreateTeam>(new ReqCreateTeam(), ack => { }, 5f);
+                Assert.True(TeamRoomTests.Wait(game, () => game.Server.State.FindPlayer(owner.Id).Team != null));
+                lock (game.Server.Lock)
+                {
+                    StandInServer.Team team = game.Server.State.FindPlayer(owner.Id).Team;
+                    team.Members.Add(ace);
+                    team.Ready.Add(ace.Id);
+                    ace.Team = team;
+                    owner.Peer.Notify(new ReqTeamMatch { team_id = team.Id, player_id = owner.Id });
+                }
+                Assert.True(TeamRoomTests.Wait(game, () => owner.Load != null));
+                using (var flyer = new Flyer(game, owner))
+                {
+                    Assert.True(TeamRoomTests.Wait(game, () => Aircraft.Self != null && Aircraft.Self.State == BattleState.Fly));
+                    Aircraft[] ai = owner.Load.player_list.Where(p => p.isAI).Select(p => (Aircraft)Singleton<BattleRoom>.Instance.GetUnitByID(p.id)).ToArray();
+                    Assert.All(ai, a => Assert.NotNull(a.GetComponent<DummyAircraft>()));
+                    flyer.Peer.Notify(new NtfLeaveBattle { battle_id = owner.Load.battle_id, player_id = owner.Id });
+                    Assert.True(TeamRoomTests.Wait(game, () => ai.All(a => a.GetComponent<DummyAircraft>() == null && a.GetComponent<AircraftAI>() != null)));
+                }
+                owner.Dispose();
+            }
+        }
     }
 }
