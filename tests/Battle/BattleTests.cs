@@ -77,7 +77,7 @@ namespace Tests
         }
     
         // J48/J49: each AI pilot fires the missile its pick-up gave it on its own, and a missile hits; the Falcon
-        // (TNT0003) flies with its two escorts of its wingman config.
+        // (TNT0003) flies with its two escorts of its wingman config, which repair it.
         [Fact]
         public void TheAIPilotsFireTheirMissilesAndTheFalconFliesWithItsEscorts()
         {
@@ -102,6 +102,17 @@ namespace Tests
                 Assert.Equal("TNT0003", escort.Owner.AircraftId);
                 Assert.InRange(escort.Owner.GetWingPlaneIndex(escort), 0, 1);
                 Assert.InRange(Vector3.Distance(escort.transform.position, escort.Owner.transform.position), 1f, 150f);
+
+                // Damaged, the Falcon is mended by its two Medics at the end of their repair (SkillConfig #44706,
+                // Damage -50 each) within a cool-down; at full HP they stop.
+                Aircraft falcon = escort.Owner;
+                SkillConfig repair = ConfigManager.GetSkillConfig("#44706");
+                float round = (repair.CD + repair.Duration) / 1000f + 1f;
+                falcon.HP = falcon.MaxHP - 100f;
+                Assert.True(game.RunUntil(() => falcon.HP > falcon.MaxHP - 100f, round));
+                Assert.Equal(falcon.MaxHP, falcon.HP);
+                Assert.True(game.RunUntil(() => !Object.FindObjectOfType<FXRepair>(), 1f));
+                Assert.False(game.RunUntil(() => Object.FindObjectOfType<FXRepair>(), round));
             }
         }
     
