@@ -5,7 +5,7 @@
 public static class Const
 {
     // Skill ids.
-    public const string s_trackSkillID = "Track";
+    public const string s_trackSkillID = Consts.g_strWingPlane;
     // The self skill whose cooldown does not restart on respawn.
     public const string X9zaYeZvKE4 = "X9zaYeZvKE4";
 

@@ -6,5 +6,7 @@ public static class Consts
     public const string g_strScout = "Scout";
     public const string g_strHarvest = "Harvest";
     public const string g_strUFOShield = "UFOShield";
-    public const string g_strWingPlane = "WingPlane";
+    // The decoys' skill (WingPlaneDecoy): an aircraft flying with them has it as its own and hands them the missiles
+    // that track it (Aircraft.OnWingmanTracked, registered under Const.s_trackSkillID).
+    public const string g_strWingPlane = "10000027";
 }

@@ -313,7 +313,7 @@ public class FXBase : Entity
         Aircraft tracked = target as Aircraft;
         if (tracked != null && m_state == State.playing)
         {
-            tracked.onTracked.Invoke(owner as Aircraft, TrackState.Intercepted, -2f, this);
+            tracked.onTracked.Invoke(tracked, TrackState.Intercepted, -2f, this);
         }
         target = plane;
     }
@@ -354,7 +354,7 @@ public class FXBase : Entity
         Vector3 from = m_trackBody != null ? m_trackBody.position : transform.position;
         float seconds = Vector3.Distance(from, tracked.transform.position) / m_speed;
         TrackState state = seconds < GlobalVar.NearAttackTime ? TrackState.CouldBeEluded : TrackState.Track;
-        tracked.onTracked.Invoke(owner as Aircraft, state, seconds, this);
+        tracked.onTracked.Invoke(tracked, state, seconds, this);
     }
 
     void EndTrack(TrackState state)
@@ -362,7 +362,7 @@ public class FXBase : Entity
         Aircraft tracked = target as Aircraft;
         if (m_speed > 0f && tracked != null && m_state == State.playing)
         {
-            tracked.onTracked.Invoke(owner as Aircraft, state, -1f, this);
+            tracked.onTracked.Invoke(tracked, state, -1f, this);
         }
     }
 

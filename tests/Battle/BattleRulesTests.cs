@@ -39,7 +39,7 @@ namespace Tests
             PlayerPrefData.onChanged.RemoveAllListeners();
         }
 
-        private static Aircraft Flying(string planeId, long id, int team, Vector3 position)
+        private static Aircraft Flying(string planeId, long id, int team, Vector3 position, bool ai = false)
         {
             GameObject go = new GameObject(planeId);
             go.transform.position = position;
@@ -47,7 +47,7 @@ namespace Tests
             go.AddComponent<MeshRenderer>();
             new GameObject("aircraft01_custom").transform.SetParent(go.transform, false);
             Aircraft aircraft = go.AddComponent<Aircraft>();
-            PlayerBattleInfo info = new PlayerBattleInfo { id = id, camp = team, name = planeId };
+            PlayerBattleInfo info = new PlayerBattleInfo { id = id, camp = team, name = planeId, isAI = ai };
             info.aircraft_info = new AircraftInfo { aircraft_id = planeId };
             info.aircraft_param = PlayerManager.Instance.GetAircraftParam(planeId, 0);
             aircraft.Init(new Player_InitData { config = ConfigManager.GetAircraftConfig(planeId), playerInfo = info, state = BattleState.NotStart });
@@ -131,6 +131,48 @@ namespace Tests
             // Applied once: the same effect does not strike the same aircraft twice.
             gun.Apply(victim);
             Assert.Equal(1190f, victim.HP);
+        }
+
+        // J49: a missile tracking an AI's aircraft that flies with decoys (TNT0004) is handed to them: the decoy whose
+        // window of the roll (30 points each) it falls in takes it, its Intercept turning the missile on itself, and the
+        // aircraft hears it intercepted and is spared; past the windows the aircraft hears that none took it, and is hit.
+        [Fact]
+        public void ADecoyTakesTheMissileThatTracksItsLeaderOrTheLeaderHearsNoneDid()
+        {
+            Aircraft attacker = Flying("TNT0001", 7, 0, Vector3.zero);
+            int taken = 0, missed = 0;
+            for (int seed = 0; seed < 6; seed++)
+            {
+                UnityEngine.Random.InitState(seed);
+                Aircraft leader = Flying("TNT0004", 8 + seed, 1, new Vector3(0f, 0f, 300f), true);
+                leader.transform.rotation = Quaternion.LookRotation(Vector3.back);
+                leader.Speed = leader.BasicMaxSpeed;
+                List<float> heard = new List<float>();
+                leader.onTracked.AddListener((by, state, seconds, fx) => heard.Add(seconds));
+                FXMissle missile = Missile(attacker, leader);
+                WingPlaneDecoy decoy = null;
+                for (int frame = 0; frame < 300 && missile; frame++)
+                {
+                    leader.transform.position += leader.transform.forward * leader.Speed * 0.02f;
+                    EngineLoop.RunFrame(0.02f);
+                    decoy = decoy ?? (missile ? missile.target as WingPlaneDecoy : null);
+                }
+                Assert.False(missile);
+                if (decoy)
+                {
+                    Assert.Same(leader, decoy.Owner);
+                    Assert.Contains(-2f, heard);
+                    Assert.Equal(leader.MaxHP, leader.HP);
+                    taken++;
+                }
+                else
+                {
+                    Assert.Contains(-3f, heard);
+                    Assert.Equal(leader.MaxHP - 120f, leader.HP);
+                    missed++;
+                }
+            }
+            Assert.True(taken > 0 && missed > 0);
         }
     }
 }
