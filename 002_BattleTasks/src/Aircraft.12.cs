@@ -316,9 +316,9 @@ public partial class Aircraft : Unit
     {
         // Full HP and the listed timers reset only from Idle or Die, so a reset while flying keeps
         // current HP.
-        if (xbdKgEoNdx == BattleState.Idle || xbdKgEoNdx == BattleState.Die)
+        if (State == BattleState.Idle || State == BattleState.Die)
         {
-            if (xbdKgEoNdx == BattleState.Die)
+            if (State == BattleState.Die)
             {
                 // Death moves the state back to Fly; Idle keeps its state.
                 State = BattleState.Fly;

@@ -72,6 +72,11 @@ public partial class Aircraft : Unit {
       StartCoroutine(CheckRespawn());
     }
 
+    // The aircraft that announce their relive (RequireRelive) relive here after the relive time.
+    if (IsSelfPlayer() || IsAIPlayer()) {
+      StartCoroutine(Relive());
+    }
+
     if (grnLkJCGPc != null) {
       StopCoroutine(grnLkJCGPc);
       grnLkJCGPc = null;

@@ -196,7 +196,7 @@ public partial class Aircraft : Unit
         // look is forced back to Normal.
         ApplyShaderFeature( CharacterShaderFeature.Normal);
         ElFKohHQYy = 0.0f;
-        RestoreBaseValue();
+        ResetFlightState();
     }
 
     public bool ReplaceShaderTo(CharacterShaderFeature feature)

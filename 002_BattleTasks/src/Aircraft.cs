@@ -17,10 +17,10 @@ public partial class Aircraft : Unit
     public ActionEvent onActionEvent = new ActionEvent();
     public TrackAlarmEvent onTrackAlarm = new TrackAlarmEvent();
     /// <summary>
-    /// The plane starts as Waiting without raising onStateChanged, because this field is set
-    /// directly rather than through State.
+    /// The plane starts as Idle without raising onStateChanged, because this field is set
+    /// directly rather than through State; its first reset (InitProperty) fills its HP.
     /// </summary>
-    BattleState m_state = BattleState.Waiting;
+    BattleState m_state = BattleState.Idle;
     public BattleState State
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -230,10 +230,8 @@ public partial class Aircraft : Unit
     Vector2 lX2FR8G8xB;
     string vjjFavSrMe;
     Dictionary<string, int> lZ5FF85V6X = new Dictionary<string, int>();
-    // HP, shield, energy and the energy last shown; a new aircraft is Idle, so its first reset
-    // fills its HP.
+    // HP, shield, energy and the energy last shown.
     float h2HFhnBgDb, rAcFiuwOvP, ap7F6xk84y, hjMLHfgmG9;
-    BattleState xbdKgEoNdx = BattleState.Idle;
     SpeedUpType uH3F87kPge;
     int yZmLeVSw6J;
     // Last hit time, total time (ms), rank, kills, deaths, impacts, escapes, finishes, laps, killer.

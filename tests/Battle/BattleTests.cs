@@ -131,6 +131,32 @@ namespace Tests
             }
         }
     
+        // J48: a pilot shot down by an AI's missile respawns after the relive time, invincible for a while, with
+        // full HP and flying again; the death stays counted.
+        [Fact]
+        public void AKilledPilotRespawnsAfterTheReliveTime()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                Assert.Equal(self.MaxHP, self.HP);
+                Aircraft ai = Singleton<BattleRoom>.Instance.m_aircrafts.Find(a => a != self);
+                self.HP = 50f;
+                ai.PowerUp("skill3");
+                ai.Shoot(ShootType.Left, self, true, 1);
+                Assert.True(game.RunUntil(() => self.State == BattleState.Die, 10f));
+                float died = Time.time;
+                Assert.False(self.GetComponent<BoxCollider>().enabled);
+
+                Assert.True(game.RunUntil(() => self.State == BattleState.Fly, self.ReliveTime + 1f));
+                Assert.InRange(Time.time - died, self.ReliveTime, self.ReliveTime + 0.5f);
+                Assert.True(self.GetComponent<BoxCollider>().enabled);
+                Assert.Equal(self.MaxHP, self.HP);
+                Assert.True(self.HasState(BufferState.Invincible));
+                Assert.Equal(1, self.Deaths);
+            }
+        }
+
         // J46: the pilot's Swift (TNT0001) scouts on its own each cool-down, the Scout effect lasting its duration; a
         // stealthed opponent within the scouting range is seen, one beyond it is not.
         [Fact]
