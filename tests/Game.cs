@@ -43,6 +43,8 @@ namespace Tests
                     template.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 }
             }
+            // and its prefs' change event has none of the last run's listeners.
+            PlayerPrefData.onChanged.RemoveAllListeners();
             Application.persistentDataPath = Prefs;
             global::Player.Start();
             Assert.True(RunUntil(() => Shown<LoginPanel>()), "the login panel is not shown");

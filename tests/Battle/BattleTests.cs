@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -49,6 +50,25 @@ namespace Tests
                 Assert.True(self.GetComponent<FollowPath>());
                 Assert.InRange(Vector3.Distance(camera.position, self.transform.position), 5f, 60f);
                 Input.touchSupported = true;
+            }
+        }
+
+        // J45: in the rocker layout (the default control mode) a finger pressed on the battle screen's touch area and
+        // slid right turns the aircraft to the right, off the race path.
+        [Fact]
+        public void AFingerSlidOnTheTouchAreaSteersTheAircraft()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                GameObject area = GameObject.Find("GameMain/bottomUI/BattlePanel(Clone)/TouchControl");
+                var finger = new PointerEventData(EventSystem.current) { pointerId = 1, position = new Vector2(300f, 300f) };
+                ExecuteEvents.Execute(area, finger, ExecuteEvents.pointerDownHandler);
+                game.RunUntil(() => false, 0.1f);
+                finger.position = new Vector2(600f, 300f);
+                ExecuteEvents.Execute(area, finger, ExecuteEvents.dragHandler);
+                Assert.True(game.RunUntil(() => self.transform.forward.x > 0.5f, 1f));
+                Assert.False(self.GetComponent<FollowPath>());
             }
         }
 
@@ -131,6 +151,22 @@ namespace Tests
             }
         }
     
+        // J46: a skill picked up shows on the shown layout's left button (its count), and a touch on the button fires it.
+        [Fact]
+        public void ASkillButtonsTouchFiresTheSkill()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                self.PowerUp("skill3");
+                string button = "GameMain/bottomUI/BattlePanel(Clone)/TouchControl/Control_Recommend/A_Left";
+                Assert.Equal("1", GameObject.Find(button + "/Count").GetComponent<Text>().text);
+                Assert.True(Game.Click(button));
+                Assert.False(self.LeftSkillSlot.On);
+                Assert.Equal("skill3", self.sfxManager.GetLastSkill().skillId);
+            }
+        }
+
         // J48: a pilot shot down by an AI's missile respawns after the relive time, invincible for a while, with
         // full HP and flying again; the death stays counted.
         [Fact]
