@@ -167,6 +167,28 @@ namespace Tests
             }
         }
 
+        // J47: an armour pack among the power-ups (added as the drops add theirs) is refused to an invincible pilot;
+        // taken, it restores the pack's HP.
+        [Fact]
+        public void AnArmourPackRestoresHP()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                self.HP = 100f;
+                GameObject pack = new GameObject("ArmorPack1");
+                MySceneManager.PowerUpManager.AddArmorPack(pack);
+                self.bufferManager.CreateStateBuffer(BufferState.Invincible, 0.5f);
+                MySceneManager.PowerUpManager.Eat(self, pack.name);
+                Assert.True(pack.activeSelf);
+
+                Assert.True(game.RunUntil(() => !self.HasState(BufferState.Invincible), 2f));
+                MySceneManager.PowerUpManager.Eat(self, pack.name);
+                Assert.False(pack.activeSelf);
+                Assert.Equal(100f + GlobalVar.Const.ArmorPackValue, self.HP);
+            }
+        }
+
         // J48: a pilot shot down by an AI's missile respawns after the relive time, invincible for a while, with
         // full HP and flying again; the death stays counted.
         [Fact]
