@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -49,6 +50,25 @@ namespace Tests
                 Assert.True(self.GetComponent<FollowPath>());
                 Assert.InRange(Vector3.Distance(camera.position, self.transform.position), 5f, 60f);
                 Input.touchSupported = true;
+            }
+        }
+
+        // J45: in the rocker layout (the default control mode) a finger pressed on the battle screen's touch area and
+        // slid right turns the aircraft to the right, off the race path.
+        [Fact]
+        public void AFingerSlidOnTheTouchAreaSteersTheAircraft()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                GameObject area = GameObject.Find("GameMain/bottomUI/BattlePanel(Clone)/TouchControl");
+                var finger = new PointerEventData(EventSystem.current) { pointerId = 1, position = new Vector2(300f, 300f) };
+                ExecuteEvents.Execute(area, finger, ExecuteEvents.pointerDownHandler);
+                game.RunUntil(() => false, 0.1f);
+                finger.position = new Vector2(600f, 300f);
+                ExecuteEvents.Execute(area, finger, ExecuteEvents.dragHandler);
+                Assert.True(game.RunUntil(() => self.transform.forward.x > 0.5f, 1f));
+                Assert.False(self.GetComponent<FollowPath>());
             }
         }
 
@@ -142,6 +162,70 @@ namespace Tests
             }
         }
     
+        // J46: a skill picked up shows on the shown layout's left button (its count), and a touch on the button fires it.
+        [Fact]
+        public void ASkillButtonsTouchFiresTheSkill()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                self.PowerUp("skill3");
+                string button = "GameMain/bottomUI/BattlePanel(Clone)/TouchControl/Control_Recommend/A_Left";
+                Assert.Equal("1", GameObject.Find(button + "/Count").GetComponent<Text>().text);
+                Assert.True(Game.Click(button));
+                Assert.False(self.LeftSkillSlot.On);
+                Assert.Equal("skill3", self.sfxManager.GetLastSkill().skillId);
+            }
+        }
+
+        // J47: an armour pack among the power-ups (added as the drops add theirs) is refused to an invincible pilot;
+        // taken, it restores the pack's HP.
+        [Fact]
+        public void AnArmourPackRestoresHP()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                self.HP = 100f;
+                GameObject pack = new GameObject("ArmorPack1");
+                MySceneManager.PowerUpManager.AddArmorPack(pack);
+                self.bufferManager.CreateStateBuffer(BufferState.Invincible, 0.5f);
+                MySceneManager.PowerUpManager.Eat(self, pack.name);
+                Assert.True(pack.activeSelf);
+
+                Assert.True(game.RunUntil(() => !self.HasState(BufferState.Invincible), 2f));
+                MySceneManager.PowerUpManager.Eat(self, pack.name);
+                Assert.False(pack.activeSelf);
+                Assert.Equal(100f + GlobalVar.Const.ArmorPackValue, self.HP);
+            }
+        }
+
+        // J48: a pilot shot down by an AI's missile respawns after the relive time, invincible for a while, with
+        // full HP and flying again; the death stays counted.
+        [Fact]
+        public void AKilledPilotRespawnsAfterTheReliveTime()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                Assert.Equal(self.MaxHP, self.HP);
+                Aircraft ai = Singleton<BattleRoom>.Instance.m_aircrafts.Find(a => a != self);
+                self.HP = 50f;
+                ai.PowerUp("skill3");
+                ai.Shoot(ShootType.Left, self, true, 1);
+                Assert.True(game.RunUntil(() => self.State == BattleState.Die, 10f));
+                float died = Time.time;
+                Assert.False(self.GetComponent<BoxCollider>().enabled);
+
+                Assert.True(game.RunUntil(() => self.State == BattleState.Fly, self.ReliveTime + 1f));
+                Assert.InRange(Time.time - died, self.ReliveTime, self.ReliveTime + 0.5f);
+                Assert.True(self.GetComponent<BoxCollider>().enabled);
+                Assert.Equal(self.MaxHP, self.HP);
+                Assert.True(self.HasState(BufferState.Invincible));
+                Assert.Equal(1, self.Deaths);
+            }
+        }
+
         // J46: the pilot's Swift (TNT0001) scouts on its own each cool-down, the Scout effect lasting its duration; a
         // stealthed opponent within the scouting range is seen, one beyond it is not.
         [Fact]
