@@ -86,7 +86,7 @@ namespace Tests
                 Assert.True(left.On);
                 Assert.Equal(1, left.Count);
                 string skill = left.Id;
-                Assert.Contains(skill, new[] { "skill1", "skill2", "skill3", "skill4", "skill5", "skill6", "Cole_5" });
+                Assert.Contains(skill, new[] { "skill1", "skill2", "skill3", "skill4", "skill6", "Cole_5" });
 
                 Press(game, KeyCode.Q);
                 Assert.False(self.LeftSkillSlot.On);
