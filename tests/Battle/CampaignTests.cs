@@ -34,7 +34,7 @@ namespace Tests
                 Assert.Equal(2, result.award.extra_stars1 + result.award.extra_stars2);
                 // The first race flown earns the medal for it (MedalConfig Value 1), named in the award and listed.
                 Assert.Equal(new[] { "medal_first_race" }, result.award.medals);
-                Assert.True(global::Player.RunUntil(() => Singleton<PlayerManager>.Instance.MedalDataList.Count == 1, 20, true));
+                Assert.True(global::Player.RunUntil(() => players.MedalDataList.Count == 1, 20, true));
 
                 Protocols.CampaignData stage = players.CampaignDataList.Single(d => d.id == "2001");
                 Assert.Equal(5, stage.basic_stars + stage.extra_stars1 + stage.extra_stars2);

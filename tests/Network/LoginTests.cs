@@ -20,9 +20,7 @@ namespace Tests
                 Assert.True(UIInput.SetToggle("GameMain/bottomUI/LoginPanel(Clone)/#73204/#73378/#73416/#73454", true));
                 Assert.True(Game.Click("GameMain/bottomUI/LoginPanel(Clone)/#73204/#73354"));
                 Assert.True(UIManager.GetController(UIInfo.UILockPanel).gameObject.activeSelf);
-                Text hint = null;
-                Assert.True(game.RunUntil(() => (hint = GameObject.Find("GameMain/popUI").GetComponentInChildren<HintPopup>()?.GetComponentInChildren<Text>()) != null, 60f), "no error");
-                Assert.Equal(StringManager.GetString("ConnectError"), hint.text);
+                Assert.True(game.RunUntil(() => Hub.Hinted(StringManager.GetString("ConnectError")), 60f), "no error");
                 Assert.False(UIManager.GetController(UIInfo.UILockPanel).gameObject.activeSelf);
                 Assert.False(Singleton<PlayerManager>.Instance.IsConnected());
             }
