@@ -273,7 +273,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
 		if (MySceneManager.Instance.m_currentSceneType == SceneType.Battle && Aircraft.Self)
 		{
-			if (Aircraft.Self.State >= BattleState.Finish)
+			if (Aircraft.Self.State < BattleState.Finish)
 			{
 				if (GameInfo.subMode == Protocols.GameSubMode.Arena)
 				{

@@ -88,6 +88,11 @@ public class FXBase : Entity
         {
             target = targets.Find(e => e != null);
         }
+        // A tracking skill fired without a target flies at the one its owner's sight holds.
+        if (target == null && skillConfig.SightBead == (long)SightBead.Track && owner is Aircraft aircraft)
+        {
+            target = aircraft.Target;
+        }
         for (int i = 0; i < 4; i++)
         {
             BuffConfig buff = ConfigManager.GetBuffConfig(skillId + "_" + i);

@@ -41,14 +41,15 @@ public class PlayerAircraft : AircraftControl
     private bool moveShow = false;
     private float lastSyncTime;
     private float preEnergy;
-    private bool canOverLoad;
+    private bool canOverLoad = true;
     private Queue<Vector3> forwards = new Queue<Vector3>();
     private float preRollTime = 0f;
     private float preXaxis;
     private float preZaxis;
     private Coroutine necessaryWatcher = null;
     private float idleTimer;    //无输入计时
-    private float idleDelay;
+    // Seconds without input before the auto-drive takes over again; at 0 a stick could never take over from it.
+    private float idleDelay = 3f;
     private FollowPath followPath;
     private bool isBackward;
     private bool canAimBackward;

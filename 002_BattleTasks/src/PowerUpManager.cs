@@ -125,12 +125,14 @@ public class PowerUpManager
     }
 
     /// <summary>
-    /// Local pickup by object name. Diamonds are refused while invincible or not flying. Outside
+    /// Local pickup by object name; an object on the power-up layer that is not a pickup point (the
+    /// tutorial's own pickup) is not eaten. Diamonds are refused while invincible or not flying. Outside
     /// SinglePVE the pickup is only requested from the network and the effects run later in EatNet.
     /// </summary>
     public void Eat(Aircraft eater, string name)
     {
-        PowerUpInfo info = powerUpInfoNameDic[name];
+        if (!powerUpInfoNameDic.TryGetValue(name, out PowerUpInfo info))
+            return;
 
         if (info.ID == GlobalVar.Const.DiamondIcon)
         {

@@ -92,7 +92,7 @@ namespace Protocols {
     [pbr::OriginalName("ImpactMode")] ImpactMode = 6,
     [pbr::OriginalName("AssaultMode")] AssaultMode = 7,
     /// <summary>
-    /// C# aliases: SgGuidance Guide GSM_Guidance Tutorial TutorialG ModeTutorial TeachingModel GuidanceAI
+    /// C# aliases: SgGuidance Guide GSM_Guidance Tutorial TutorialG TeachingModel GuidanceAI
     /// </summary>
     [pbr::OriginalName("GuidanceMode")] GuidanceMode = 8,
     /// <summary>
@@ -123,7 +123,6 @@ namespace Protocols {
     [pbr::OriginalName("GuidanceMode", PreferredAlias = false)] GSM_Guidance = 8,
     [pbr::OriginalName("GuidanceMode", PreferredAlias = false)] Tutorial = 8,
     [pbr::OriginalName("GuidanceMode", PreferredAlias = false)] TutorialG = 8,
-    [pbr::OriginalName("GuidanceMode", PreferredAlias = false)] ModeTutorial = 8,
     [pbr::OriginalName("GuidanceMode", PreferredAlias = false)] TeachingModel = 8,
     [pbr::OriginalName("GuidanceMode", PreferredAlias = false)] GuidanceAI = 8,
     [pbr::OriginalName("EndlessMode", PreferredAlias = false)] Endless = 10,
@@ -180,6 +179,7 @@ namespace Protocols {
     [pbr::OriginalName("Roguelike")] Roguelike = 57,
     [pbr::OriginalName("GameSubPerson")] GameSubPerson = 58,
     [pbr::OriginalName("GameSubMilitary")] GameSubMilitary = 59,
+    [pbr::OriginalName("ModeTutorial")] ModeTutorial = 60,
   }
 
   /// <summary>

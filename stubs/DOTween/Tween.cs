@@ -302,7 +302,8 @@ namespace DG.Tweening
             return count;
         }
 
-        // Each frame: a tween on a destroyed object dies with it; one that throws is logged and killed.
+        // Each frame: a tween on a destroyed object dies with it; one that throws is killed and, as in DOTween's safe
+        // mode (its default), the error is given as a warning.
         internal static void Update()
         {
             foreach (Tween t in s_tweens.ToArray())
@@ -322,7 +323,7 @@ namespace DG.Tweening
                 }
                 catch (System.Exception e)
                 {
-                    Debug.LogException(e);
+                    Debug.LogWarning("DOTween safe mode: " + e);
                     t.DoKill(false);
                 }
             }

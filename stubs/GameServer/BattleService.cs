@@ -29,7 +29,7 @@ namespace StandInServer
                 c.Battle?.Items.Remove((ntf.target_ID, ntf.target_itemIndex));
                 Relay(c, ntf);
             });
-            On<NtfPickItem>((c, ntf, s) => Relay(c, ntf));
+            On<NtfPickItem>(OnPickItem);
             On<NtfRelive>((c, ntf, s) =>
             {
                 if (c.Battle != null && c.Battle.Hp.ContainsKey(ntf.idfrom))
@@ -128,6 +128,32 @@ namespace StandInServer
                 }
                 hit.hp = battle.Hp[hit.object_guid];
             }
+            Relay(c, ntf, true);
+        }
+
+        // A pick-up on the track: the first to reach an item takes it until it is back (ItemRefreshGap later; a diamond
+        // never); a random one (no item id) gets a skill of PowerUpRandConfig, weighted by the column of the picker's
+        // place in the race. Every client is told, the picker too.
+        private void OnPickItem(Connection c, NtfPickItem ntf, uint serial)
+        {
+            Battle battle = c.Battle;
+            long now = GameServer.Now();
+            if (battle == null || battle.ItemsBack.TryGetValue(ntf.index, out long back) && now < back)
+            {
+                return;
+            }
+            ConstConfig constants = ConfigManager.GetConstConfig();
+            if (string.IsNullOrEmpty(ntf.item_id))
+            {
+                float distance = Result(battle, ntf.idfrom)?.distance ?? 0;
+                int place = Math.Min(battle.Results.Values.Count(r => r.distance > distance), 7);
+                var weights = ConfigManager.GetPowerUpRandIds().Select(ConfigManager.GetPowerUpRandConfig)
+                    .Select(r => (r.SkillID, weight: new[] { r.R1, r.R2, r.R3, r.R4, r.R5, r.R6, r.R7, r.R8 }[place])).ToList();
+                long roll = (long)(Server.Random.NextDouble() * weights.Sum(w => w.weight));
+                ntf.item_id = weights.First(w => (roll -= w.weight) < 0).SkillID;
+            }
+            ntf.refreshtime = ntf.item_id == constants.DiamondIcon ? long.MaxValue : now + constants.ItemRefreshGap;
+            battle.ItemsBack[ntf.index] = ntf.refreshtime;
             Relay(c, ntf, true);
         }
 

@@ -74,6 +74,8 @@ namespace StandInServer
         // flight: (user, skill index) from their start until they disappear or are escaped.
         public readonly Dictionary<long, float> Hp = new Dictionary<long, float>();
         public readonly HashSet<(long, int)> Items = new HashSet<(long, int)>();
+        // The track's pick-ups taken: index -> the server time it is back.
+        public readonly Dictionary<int, long> ItemsBack = new Dictionary<int, long>();
         public long LaunchTime;
         public bool Ended;
         public System.Threading.Timer EndTimer;

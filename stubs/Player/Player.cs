@@ -39,11 +39,11 @@ public static class Player
         return condition();
     }
 
-    // A key pressed for one frame and released, as a keyboard press.
-    public static void Press(KeyCode key)
+    // A key pressed, held for the seconds of frames (one frame at least), and released.
+    public static void Press(KeyCode key, float seconds)
     {
         Input.SetKey(key, true);
-        EngineLoop.RunFrame(Step);
+        RunUntil(() => false, Mathf.Max(seconds, Step), true);
         Input.SetKey(key, false);
     }
 
@@ -71,23 +71,25 @@ public static class Player
                 done = words.Length > 2 && UIInput.SetValue(words[1], float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture));
                 break;
             case "drag":
-                // Onto another object by its path, or to a screen point "X Y".
+                // Onto another object by its path, or to a screen point "X Y", the finger held still SECONDS (a frame at
+                // least) after the press and after the slide.
                 string[] point = words.Length > 2 ? words[2].Split(' ') : new string[0];
                 float x = 0f, y = 0f;
-                bool toPoint = point.Length == 2 && float.TryParse(point[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+                bool toPoint = point.Length >= 2 && float.TryParse(point[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
                     && float.TryParse(point[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y);
-                done = words.Length > 2 && (toPoint ? UIInput.Drag(words[1], new Vector2(x, y)) : UIInput.Drag(words[1], words[2]));
+                float held = Mathf.Max(point.Length > 2 ? Seconds(point[2]) : 0f, Step);
+                done = words.Length > 2 && (toPoint ? UIInput.Drag(words[1], new Vector2(x, y), () => RunUntil(() => false, held, true)) : UIInput.Drag(words[1], words[2]));
                 break;
             case "key":
                 KeyCode key = default(KeyCode);
                 done = words.Length > 1 && Enum.TryParse(words[1], true, out key);
                 if (done)
                 {
-                    Press(key);
+                    Press(key, words.Length > 2 ? Seconds(words[2]) : 0f);
                 }
                 break;
             case "wait":
-                RunUntil(() => false, words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, true);
+                RunUntil(() => false, words.Length > 1 ? Seconds(words[1]) : 1f, true);
                 break;
             case "show":
                 string prefix = words.Length > 1 ? words[1] : string.Empty;
@@ -96,7 +98,7 @@ public static class Player
             case "quit":
                 return false;
             default:
-                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | set PATH VALUE | drag PATH TOPATH|X Y | key KEY | wait SECONDS | show [PATH] | quit");
+                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | set PATH VALUE | drag PATH TOPATH|X Y [SECONDS] | key KEY [SECONDS] | wait SECONDS | show [PATH] | quit");
                 break;
         }
         if (!done)
@@ -106,8 +108,15 @@ public static class Player
         return true;
     }
 
-    public static void Main()
+    private static float Seconds(string text)
     {
+        return float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    // Option --keyboard: a desktop without a touch screen, where the keys steer.
+    public static void Main(string[] args)
+    {
+        Input.touchSupported = !args.Contains("--keyboard");
         var commands = new BlockingCollection<string>();
         new Thread(() =>
         {

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngineExt.RacePathNew (the maker's race path): the track read from a map's PathRoot.
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,6 +7,7 @@ namespace UnityEngineExt
 {
     // PathRoot holds the path nodes in order (a child named SpawnPoint is the start, not a node); each
     // node's children are the items beside it: PowerUp* are power-ups, GunTurret*/ImplosionTurret* turrets.
+    // A node's child named PowerUp (the map's PowerUp part, which EndlessTerrain shows by mode) holds its power-ups.
     public class RacePathNew
     {
         public class ProgressResult
@@ -45,7 +47,8 @@ namespace UnityEngineExt
             foreach (Transform node in nodes)
             {
                 var items = new List<Transform>();
-                foreach (Transform item in node)
+                foreach (Transform child in node)
+                foreach (Transform item in child.name == "PowerUp" ? child : (IEnumerable)new[] { child })
                 {
                     items.Add(item);
                     if (item.name.StartsWith("PowerUp"))

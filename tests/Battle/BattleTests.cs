@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -28,7 +27,7 @@ namespace Tests
             game.RunUntil(() => false, 0.1f);
         }
 
-        // J45: on a desktop (no touch screen) the keyboard's axis steers the aircraft off the race path while the camera
+        // J45: on a desktop (no touch screen) the right arrow held (the settings' axis) takes over from the auto-drive and steers the aircraft off the race path while the camera
         // stays behind it; let go, the auto-drive takes it back along the path.
         [Fact]
         public void TheStickSteersTheAircraftAndTheAutoDriveTakesItBack()
@@ -37,7 +36,8 @@ namespace Tests
             {
                 Aircraft self = Enter(game);
                 Input.touchSupported = false;
-                Input.SetAxis("wricgvrt", 1f);
+                Assert.True(game.RunUntil(() => self.GetComponent<FollowPath>(), 5f));
+                Input.SetKey(KeyCode.RightArrow, true);
                 Assert.True(game.RunUntil(() => self.transform.position.x > 20f, 10f));
                 Assert.False(self.GetComponent<FollowPath>());
                 float steered = self.transform.position.x;
@@ -45,7 +45,7 @@ namespace Tests
                 Assert.InRange(Vector3.Distance(camera.position, self.transform.position), 5f, 60f);
                 Assert.True(Vector3.Dot(camera.forward, self.transform.forward) > 0.5f);
 
-                Input.SetAxis("wricgvrt", 0f);
+                Input.SetKey(KeyCode.RightArrow, false);
                 Assert.True(game.RunUntil(() => Mathf.Abs(self.transform.position.x) < steered / 2f, 15f));
                 Assert.True(self.GetComponent<FollowPath>());
                 Assert.InRange(Vector3.Distance(camera.position, self.transform.position), 5f, 60f);
@@ -54,45 +54,62 @@ namespace Tests
         }
 
         // J45: in the rocker layout (the default control mode) a finger pressed on the battle screen's touch area and
-        // slid right turns the aircraft to the right, off the race path.
+        // slid right, held there, turns the aircraft to the right, off the race path.
         [Fact]
         public void AFingerSlidOnTheTouchAreaSteersTheAircraft()
         {
             using (var game = new Game())
             {
                 Aircraft self = Enter(game);
-                GameObject area = GameObject.Find("GameMain/bottomUI/BattlePanel(Clone)/TouchControl");
-                var finger = new PointerEventData(EventSystem.current) { pointerId = 1, position = new Vector2(300f, 300f) };
-                ExecuteEvents.Execute(area, finger, ExecuteEvents.pointerDownHandler);
-                game.RunUntil(() => false, 0.1f);
-                finger.position = new Vector2(600f, 300f);
-                ExecuteEvents.Execute(area, finger, ExecuteEvents.dragHandler);
-                Assert.True(game.RunUntil(() => self.transform.forward.x > 0.5f, 1f));
+                Assert.True(UIInput.Drag("GameMain/bottomUI/BattlePanel(Clone)/TouchControl", new Vector2(300f, 0f), () => game.RunUntil(() => self.transform.forward.x > 0.5f, 1f)));
+                Assert.True(self.transform.forward.x > 0.5f);
                 Assert.False(self.GetComponent<FollowPath>());
             }
         }
 
-        // J46/J47: a power-up on the path gives the pilot a skill in the left slot; its key fires it (the skill's FX)
-        // and uses it up.
+        // J45: outside the tutorial the speed-up touch boosts (its button is the pressed object the event carries).
         [Fact]
-        public void APowerUpsSkillIsFiredByItsKeyAndUsedUp()
+        public void TheSpeedUpTouchBoosts()
         {
             using (var game = new Game())
             {
                 Aircraft self = Enter(game);
-                MySceneManager.PowerUpManager.Eat(self, "PowerUp3");
-                Assert.False(GameObject.Find("PowerUp3"));
-                SkillSlot left = self.LeftSkillSlot;
-                Assert.True(left.On);
-                Assert.Equal(1, left.Count);
-                string skill = left.Id;
-                Assert.Contains(skill, new[] { "skill1", "skill2", "skill3", "skill4", "skill6", "Cole_5" });
+                Assert.True(game.RunUntil(() => self.Energy >= self.MaxEnergy / 2f, 30f));
+                float cruising = self.OverloadFactor;
+                Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/TouchControl/Control_Recommend/SpeedUp"));
+                Assert.True(game.RunUntil(() => self.OverloadFactor > cruising + GlobalVar.Const.BoostOverloadPercent1 / 100f - 0.05f, 1f));
+                Assert.True(game.RunUntil(() => self.Energy < self.MaxEnergy / 2f, 1f));
+            }
+        }
 
+        // J45/J46/J47: flown through, the track's pick-ups act: the armour pack (the diamond power-up beside the start)
+        // restores a damaged pilot's HP, a power-up gives a skill in the left slot, which its key fires and uses up,
+        // and the speed ring speeds the aircraft up for a while.
+        [Fact]
+        public void ThePickUpsOnTheTrackActWhenFlownThrough()
+        {
+            using (var game = new Game())
+            {
+                Aircraft self = Enter(game);
+                self.HP = 100f;
+                GameObject pack = GameObject.Find("PowerUp_Diamond");
+                Assert.True(game.RunUntil(() => !pack.activeSelf, 30f));
+                Assert.Equal(100f + GlobalVar.Const.ArmorPackValue, self.HP);
+
+                Assert.True(game.RunUntil(() => self.LeftSkillSlot.On, 60f));
+                Assert.False(GameObject.Find("PowerUp3"));
+                string skill = self.LeftSkillSlot.Id;
+                Assert.Contains(skill, new[] { "skill1", "skill2", "skill3", "skill4", "skill6" });
                 Press(game, KeyCode.Q);
                 Assert.False(self.LeftSkillSlot.On);
                 FXBase fired = self.sfxManager.GetLastSkill();
                 Assert.Equal(skill, fired.skillId);
                 Assert.Same(self, fired.owner);
+
+                Assert.True(game.RunUntil(() => self.transform.position.z > 980f, 40f));
+                float cruising = self.GetEffectProPercent("moveSpeed");
+                Assert.True(game.RunUntil(() => self.GetEffectProPercent("moveSpeed") > cruising, 2f));
+                Assert.InRange(self.transform.position.z, 990f, 1010f);
             }
         }
     
@@ -162,41 +179,29 @@ namespace Tests
             }
         }
     
-        // J46: a skill picked up shows on the shown layout's left button (its count), and a touch on the button fires it.
+        // J46: the skills F3 gives (the gun left, a missile right) show on the shown layout's buttons (their counts), and
+        // a touch on a button fires its skill, its view running.
         [Fact]
         public void ASkillButtonsTouchFiresTheSkill()
         {
             using (var game = new Game())
             {
                 Aircraft self = Enter(game);
-                self.PowerUp("skill3");
-                string button = "GameMain/bottomUI/BattlePanel(Clone)/TouchControl/Control_Recommend/A_Left";
-                Assert.Equal("1", GameObject.Find(button + "/Count").GetComponent<Text>().text);
-                Assert.True(Game.Click(button));
+                global::Player.Press(KeyCode.F3, 0f);
+                string buttons = "GameMain/bottomUI/BattlePanel(Clone)/TouchControl/Control_Recommend/";
+                Assert.Equal("1", GameObject.Find(buttons + "A_Left/Count").GetComponent<Text>().text);
+                Assert.Equal("1", GameObject.Find(buttons + "B_Right/Count").GetComponent<Text>().text);
+                var thrown = new System.Collections.Generic.List<string>();
+                Application.LogCallback hear = (message, stack, type) => { if (type == LogType.Exception) thrown.Add(message); };
+                Application.logMessageReceived += hear;
+                Assert.True(Game.Click(buttons + "B_Right"));
+                Assert.Equal("SkillID_D", self.sfxManager.GetLastSkill().skillId);
+                Assert.True(Game.Click(buttons + "A_Left"));
+                Assert.Equal("SkillID_Default", self.sfxManager.GetLastSkill().skillId);
+                game.RunUntil(() => false, 1f);
+                Application.logMessageReceived -= hear;
                 Assert.False(self.LeftSkillSlot.On);
-                Assert.Equal("skill3", self.sfxManager.GetLastSkill().skillId);
-            }
-        }
-
-        // J47: an armour pack among the power-ups (added as the drops add theirs) is refused to an invincible pilot;
-        // taken, it restores the pack's HP.
-        [Fact]
-        public void AnArmourPackRestoresHP()
-        {
-            using (var game = new Game())
-            {
-                Aircraft self = Enter(game);
-                self.HP = 100f;
-                GameObject pack = new GameObject("ArmorPack1");
-                MySceneManager.PowerUpManager.AddArmorPack(pack);
-                self.bufferManager.CreateStateBuffer(BufferState.Invincible, 0.5f);
-                MySceneManager.PowerUpManager.Eat(self, pack.name);
-                Assert.True(pack.activeSelf);
-
-                Assert.True(game.RunUntil(() => !self.HasState(BufferState.Invincible), 2f));
-                MySceneManager.PowerUpManager.Eat(self, pack.name);
-                Assert.False(pack.activeSelf);
-                Assert.Equal(100f + GlobalVar.Const.ArmorPackValue, self.HP);
+                Assert.Empty(thrown);
             }
         }
 

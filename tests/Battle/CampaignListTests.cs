@@ -63,8 +63,14 @@ namespace Tests
                 }
                 Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));
                 Assert.True(game.RunUntil(() => Game.Shown<GamePause>()));
+                // The restart (the answer's scene load) runs the old battle's scripts no more once it has begun.
+                var thrown = new System.Collections.Generic.List<string>();
+                Application.LogCallback hear = (message, stack, type) => { if (type == LogType.Exception) thrown.Add(message); };
+                Application.logMessageReceived += hear;
                 Assert.True(Game.Click(Pause + "#59196"));
                 Assert.True(game.RunUntil(() => pilot.Campaign == "2001" && !flown && Flying(), 60));
+                Application.logMessageReceived -= hear;
+                Assert.Empty(thrown);
                 Assert.Equal(1f, Time.timeScale);
 
                 Assert.True(Game.Click("GameMain/bottomUI/BattlePanel(Clone)/PauseBtn"));

@@ -9,7 +9,7 @@ namespace Tests
     public class CampaignTests
     {
         // J40/J45/J50: a campaign stage started as the ready panel starts it (ReqSingleGameStart) is flown along the
-        // race path to the finish line; the finish sends the result (ReqSingleGameEnd, kept in prefs until answered).
+        // race path to the finish line, ranked in flight; the finish sends the result (ReqSingleGameEnd, kept in prefs until answered).
         // The server answers the stars the run met and pays the award of the run's rank for new stars; the game keeps
         // what it sends: the stage's stars (NtfCampaignList), the gold and the experience (NtfPlayerInfo). (The results
         // panel itself stays closed: BattleOverPanel.Create, see the README.) The first race earns its medal.
@@ -25,6 +25,9 @@ namespace Tests
                 Singleton<BattleRoom>.Instance.onSingleGameEnd.AddListener(ack => result = ack);
                 Singleton<BattleRoom>.Instance.StartCampaign(ConfigManager.GetCampaignConfig("2001"));
                 Assert.True(global::Player.RunUntil(() => Game.Shown<BattleUI>(), 20, true));
+                // In flight the race is ranked: each pilot has a place of its own.
+                var aircrafts = Singleton<BattleRoom>.Instance.m_aircrafts;
+                Assert.True(game.RunUntil(() => aircrafts.Select(a => a.Rank).Distinct().Count() == aircrafts.Count, 60));
                 Assert.True(game.RunUntil(() => Aircraft.Self.State == BattleState.EndFormation, 400));
                 Assert.Equal(MySceneManager.RacePath.MaxDistance, Aircraft.Self.Distance);
                 Assert.True(global::Player.RunUntil(() => result != null, 20, true));

@@ -71,6 +71,7 @@ namespace Tests
                 });
                 m_client.AddHandler<NtfBattleData>(Got.Add);
                 m_client.AddHandler<NtfItemResult>(Got.Add);
+                m_client.AddHandler<NtfPickItem>(Got.Add);
                 m_client.AddHandler<NtfEscape>(Got.Add);
                 m_client.AddHandler<NtfLeaveBattle>(Got.Add);
                 m_client.AddHandler<NtfChangeAIControl>(Got.Add);
@@ -136,6 +137,36 @@ namespace Tests
                     Assert.True(TeamRoomTests.Wait(game, () => wing.Peer.Notify(finish) && other.State == BattleState.Finish));
                     wing.Peer.Notify(new NtfLeaveBattle { battle_id = member.Load.battle_id, player_id = member.Id });
                     Assert.True(TeamRoomTests.Wait(game, () => other.State == BattleState.Disconnected && !other.gameObject.activeSelf));
+                }
+                member.Dispose();
+            }
+        }
+
+        // J43/J47: the server gives the track's pick-ups: the first to reach one gets the skill it rolls from the pick-up
+        // table, told to every client (the member's aircraft holds it here, the pick-up hidden); reached again before it
+        // is back, it is refused; this client's own flights through the pick-ups are answered the same way.
+        [Fact]
+        public void APickUpIsTakenOnceAndItsSkillToldToEveryClient()
+        {
+            using (var game = new Game())
+            {
+                TeamRoomTests.Member member;
+                using (Flyer wing = ToBattleWithMember(game, out member))
+                {
+                    var other = (Aircraft)Singleton<BattleRoom>.Instance.GetUnitByID(member.Id);
+                    GameObject powerUp = GameObject.Find("PowerUp7");
+                    int index = MySceneManager.PowerUpManager.m_powerUpInfos.Find(i => i.gameObject == powerUp).guid;
+                    wing.Peer.Notify(new NtfPickItem { idfrom = member.Id, index = index, item_id = "" });
+                    Assert.True(TeamRoomTests.Wait(game, () => other.LeftSkillSlot.On));
+                    Assert.False(powerUp.activeSelf);
+                    NtfPickItem told = wing.Got.OfType<NtfPickItem>().Single(p => p.idfrom == member.Id);
+                    Assert.Equal(other.LeftSkillSlot.Id, told.item_id);
+                    Assert.Contains(told.item_id, ConfigManager.GetPowerUpRandIds());
+
+                    wing.Peer.Notify(new NtfPickItem { idfrom = member.Id, index = index, item_id = "" });
+                    long[] mine = SingletonTemplate<MySceneManager>.Instance.playerList.Where(p => p.id != member.Id).Select(p => p.id).ToArray();
+                    Assert.True(TeamRoomTests.Wait(game, () => wing.Got.OfType<NtfPickItem>().Any(p => mine.Contains(p.idfrom) && p.index != index)));
+                    Assert.Single(wing.Got.OfType<NtfPickItem>(), p => p.index == index);
                 }
                 member.Dispose();
             }

@@ -119,7 +119,7 @@ namespace Tests
                 Assert.True(game.RunUntil(() => GameObject.Find(Layout + "leftcontrol/CurCenter") != null));
                 Assert.Null(GameObject.Find(Layout + "SpeedUp1"));
                 Vector3 standard = GameObject.Find(Layout + "leftcontrol/CurCenter").transform.position;
-                Assert.True(UIInput.Drag(Layout + "leftcontrol/CurCenter", new Vector2(400, 300)));
+                Assert.True(UIInput.Drag(Layout + "leftcontrol/CurCenter", new Vector2(400, 300), () => { }));
                 Assert.True(Game.Click(Layout + "panel/enter1"));
                 Assert.Equal(Utility.Vector3ToString(new Vector3(400, 300, standard.z)), PlayerPrefData.LeftControlRockerPos);
 

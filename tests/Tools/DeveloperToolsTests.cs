@@ -29,9 +29,9 @@ namespace Tests
                 Assert.True(UIInput.SetValue(Debug + "mapDropdown", 1));
                 Assert.Equal("Map1002", PlayerPrefData.MapID);
 
-                global::Player.Press(KeyCode.F1);
+                global::Player.Press(KeyCode.F1, 0f);
                 Assert.True(GameObject.Find("EventSystem").GetComponent<TouchInputModule>().forceModuleActive);
-                global::Player.Press(KeyCode.F6);
+                global::Player.Press(KeyCode.F6, 0f);
                 MySceneManager scenes = SingletonTemplate<MySceneManager>.Instance;
                 Assert.True(scenes.Test);
                 Assert.Equal("10011", scenes.m_campaignConfig.ID);

@@ -29,7 +29,7 @@ namespace UnityEngine
         // The thread that runs the frames; work from other threads (the network) is posted to it.
         public static int MainThreadId { get; private set; } = Thread.CurrentThread.ManagedThreadId;
 
-        // Runs an action on the frame loop, from any thread, before the scripts' Update.
+        // Runs an action on the frame loop, from any thread, after the scripts' Update.
         public static void Post(Action action)
         {
             s_posted.Enqueue(action);
@@ -63,21 +63,21 @@ namespace UnityEngine
             });
         }
 
-        // One frame of the Unity player: scene load, posted work, FixedUpdate, Start, Update, timers and
-        // coroutines, LateUpdate, end-of-frame coroutines, then the destroys that fell due.
+        // One frame of the Unity player: scene load, FixedUpdate and the physics step's trigger contacts, Start, Update, timers and
+        // coroutines (the destroys that fell due among them), posted work, LateUpdate, end-of-frame coroutines.
         public static void RunFrame(float deltaTime)
         {
             MainThreadId = Thread.CurrentThread.ManagedThreadId;
+            // A command typed between frames acts as in the frame before: what fell due then (its destroys) goes
+            // before this frame loads a scene, as Unity destroys at the end of the frame.
+            RunDueTimers();
             Time.Advance(deltaTime);
             SceneManager.LoadPendingScene();
-            while (s_posted.TryDequeue(out Action action))
-            {
-                Run(action);
-            }
             while (s_fixedTime + FixedDeltaTime <= Time.time)
             {
                 s_fixedTime += FixedDeltaTime;
                 CallAll("FixedUpdate");
+                Physics.Step();
             }
             foreach (Behaviour behaviour in s_behaviours.ToArray())
             {
@@ -88,6 +88,19 @@ namespace UnityEngine
                 }
             }
             CallAll("Update");
+            RunDueTimers();
+            StepCoroutines(false);
+            // Posted work runs where Unity runs its synchronization context's: after the Updates, before LateUpdate.
+            while (s_posted.TryDequeue(out Action action))
+            {
+                Run(action);
+            }
+            CallAll("LateUpdate");
+            StepCoroutines(true);
+        }
+
+        private static void RunDueTimers()
+        {
             foreach (Timer timer in s_timers.ToArray())
             {
                 if (timer.Due <= Time.time && s_timers.Remove(timer) && (timer.Owner == null || timer.Owner))
@@ -95,9 +108,6 @@ namespace UnityEngine
                     Run(timer.Action);
                 }
             }
-            StepCoroutines(false);
-            CallAll("LateUpdate");
-            StepCoroutines(true);
         }
 
         // Runs frames of the given step until the given time has passed.
@@ -116,11 +126,15 @@ namespace UnityEngine
         public static void Reset()
         {
             Generation++;
-            foreach (GameObject go in GameObject.s_all.ToArray())
+            // What an OnDestroy makes anew (a singleton's object asked for) is ended in the next pass.
+            for (int pass = 0; pass < 3 && GameObject.s_all.Exists(go => go && go.transform.parent == null); pass++)
             {
-                if (go && go.transform.parent == null)
+                foreach (GameObject go in GameObject.s_all.ToArray())
                 {
-                    go.DestroyNow();
+                    if (go && go.transform.parent == null)
+                    {
+                        go.DestroyNow();
+                    }
                 }
             }
             GameObject.s_all.Clear();
@@ -131,6 +145,7 @@ namespace UnityEngine
             {
             }
             s_fixedTime = 0f;
+            Physics.Reset();
             Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
             Time.ResetClock();
             SceneManager.Reset();

@@ -32,13 +32,13 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get { return m_localPosition; }
-            set { m_localPosition = value; }
+            set { if (Valid("localPosition", value.x, value.y, value.z)) m_localPosition = value; }
         }
 
         public Quaternion localRotation
         {
             get { return m_localRotation; }
-            set { m_localRotation = value; }
+            set { if (Valid("localRotation", value.x, value.y, value.z, value.w)) m_localRotation = value; }
         }
 
         public Vector3 localScale
@@ -50,25 +50,34 @@ namespace UnityEngine
         public Vector3 localEulerAngles
         {
             get { return m_localRotation.eulerAngles; }
-            set { m_localRotation = Quaternion.Euler(value); }
+            set { localRotation = Quaternion.Euler(value); }
         }
 
         public Vector3 position
         {
             get { return m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
-            set { m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+            set { if (Valid("position", value.x, value.y, value.z)) m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
         {
             get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
-            set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+            set { if (Valid("rotation", value.x, value.y, value.z, value.w)) m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
 
         public Vector3 eulerAngles
         {
             get { return rotation.eulerAngles; }
             set { rotation = Quaternion.Euler(value); }
+        }
+
+        // As in Unity, a position or rotation that is not a finite number is refused with an error and the old one kept.
+        private bool Valid(string property, float x, float y, float z, float w = 0f)
+        {
+            if (float.IsFinite(x) && float.IsFinite(y) && float.IsFinite(z) && float.IsFinite(w))
+                return true;
+            Debug.LogError($"transform.{property} assign attempt for '{name}' is not valid. Input is {{ {x}, {y}, {z}, {w} }}.");
+            return false;
         }
 
         public Vector3 lossyScale
@@ -153,7 +162,7 @@ namespace UnityEngine
             Quaternion delta = Quaternion.Euler(eulers);
             if (relativeTo == Space.Self)
             {
-                m_localRotation = m_localRotation * delta;
+                localRotation = m_localRotation * delta;
             }
             else
             {
@@ -180,7 +189,7 @@ namespace UnityEngine
         {
             if (relativeTo == Space.Self)
             {
-                m_localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
+                localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
             }
             else
             {

@@ -79,11 +79,19 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
+        private readonly EventSystem m_eventSystem;
+
         public BaseEventData(EventSystem eventSystem)
         {
+            m_eventSystem = eventSystem;
         }
 
-        public GameObject selectedObject { get; set; }
+        // The event system's selection, as in Unity: a Selectable pressed selects itself.
+        public GameObject selectedObject
+        {
+            get { return m_eventSystem?.currentSelectedGameObject; }
+            set { m_eventSystem?.SetSelectedGameObject(value); }
+        }
     }
 
     public class PointerEventData : BaseEventData
@@ -103,6 +111,18 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
+
+        public GameObject currentSelectedGameObject { get; private set; }
+
+        public void SetSelectedGameObject(GameObject selected)
+        {
+            currentSelectedGameObject = selected;
+        }
+
+        protected override void OnEnable()
+        {
+            current = this;
+        }
     }
 
     public class TouchInputModule : UIBehaviour
@@ -149,6 +169,19 @@ namespace UnityEngine.EventSystems
                 }
             }
             return handlers.Count > 0;
+        }
+
+        // The nearest object up from the target that handles the event, or null.
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
+            {
+                if (t.gameObject.activeInHierarchy && Array.Exists(t.GetComponents<T>(), h => !(h is Behaviour behaviour) || behaviour.enabled))
+                {
+                    return t.gameObject;
+                }
+            }
+            return null;
         }
 
         // Sends the event to the nearest object up from the target that handles it; that object, or null.

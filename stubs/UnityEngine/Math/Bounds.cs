@@ -32,6 +32,18 @@ namespace UnityEngine
                 && point.z >= lo.z && point.z <= hi.z;
         }
 
+        public bool Intersects(Bounds bounds)
+        {
+            return min.x <= bounds.max.x && max.x >= bounds.min.x
+                && min.y <= bounds.max.y && max.y >= bounds.min.y
+                && min.z <= bounds.max.z && max.z >= bounds.min.z;
+        }
+
+        public void Encapsulate(Vector3 point)
+        {
+            Encapsulate(new Bounds(point, Vector3.zero));
+        }
+
         public void Encapsulate(Bounds bounds)
         {
             Vector3 lo = Vector3.Min(min, bounds.min);

@@ -1,5 +1,9 @@
-// Stand-in for the Unity engine's Input: keys, axes, mouse and gyroscope as plain data that the player program sets, for running the game's code outside Unity.
+// Stand-in for the Unity engine's Input: keys, mouse and gyroscope as plain data that the player program sets, and the
+// axes of the project's Input Manager settings (ProjectSettings/InputManager.txt beside the Assets folder) read from the
+// held keys, for running the game's code outside Unity.
+using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -12,7 +16,7 @@ namespace UnityEngine
         }
 
         private static readonly Dictionary<KeyCode, KeyState> s_keys = new Dictionary<KeyCode, KeyState>();
-        private static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
+        private static Dictionary<string, KeyCode[]> s_axes;
 
         public static Vector3 mousePosition { get; set; }
 
@@ -37,12 +41,6 @@ namespace UnityEngine
             }
         }
 
-        // Stand-in only: the value GetAxis answers for an axis name until set again.
-        public static void SetAxis(string axisName, float value)
-        {
-            s_axes[axisName] = value;
-        }
-
         public static bool GetKey(KeyCode key)
         {
             return s_keys.TryGetValue(key, out KeyState state) && state.Held;
@@ -58,9 +56,27 @@ namespace UnityEngine
             return s_keys.TryGetValue(key, out KeyState state) && !state.Held && state.ChangedFrame == Time.frameCount;
         }
 
+        // An axis of the settings: -1 while its negative key is held, 1 while its positive one is, 0 for neither or both.
         public static float GetAxis(string axisName)
         {
-            return s_axes.TryGetValue(axisName, out float value) ? value : 0f;
+            if (s_axes == null)
+            {
+                var axes = new Dictionary<string, KeyCode[]>();
+                foreach (string line in File.ReadAllLines(Path.Combine(Application.dataPath, "..", "ProjectSettings", "InputManager.txt")))
+                {
+                    string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (words.Length == 3 && !line.StartsWith("//"))
+                    {
+                        axes[words[0]] = new[] { Enum.Parse<KeyCode>(words[1]), Enum.Parse<KeyCode>(words[2]) };
+                    }
+                }
+                s_axes = axes;
+            }
+            if (!s_axes.TryGetValue(axisName, out KeyCode[] keys))
+            {
+                throw new ArgumentException("Input Axis " + axisName + " is not setup.");
+            }
+            return (GetKey(keys[1]) ? 1f : 0f) - (GetKey(keys[0]) ? 1f : 0f);
         }
 
         public static bool GetMouseButton(int button)

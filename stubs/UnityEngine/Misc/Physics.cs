@@ -1,9 +1,68 @@
-// Stand-in for the Unity engine's physics: bodies and colliders as data, queries that find no obstacle (there is no simulation), for running the game's code outside Unity.
+// Stand-in for the Unity engine's physics: bodies and colliders as data, queries that find no obstacle (there is no
+// simulation, no forces, no solid contact), and trigger contacts: each physics step sends OnTriggerEnter, OnTriggerStay
+// and OnTriggerExit where a Rigidbody's collider and a trigger collider overlap, for running the game's code outside Unity.
+using System;
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public static class Physics
     {
+        private static HashSet<Tuple<Collider, Collider>> s_contacts = new HashSet<Tuple<Collider, Collider>>();
+
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+        // One physics step's trigger contacts, as Unity sends them: for each pair of live colliders, at least one a trigger
+        // and at least one on a Rigidbody (not the same), whose world bounds overlap, OnTriggerEnter when the overlap
+        // begins, OnTriggerStay while it goes on, OnTriggerExit when it stops, to the scripts on both objects (disabled
+        // ones too). A collider disabled or destroyed leaves its contacts without an exit.
+        internal static void Step()
+        {
+            Collider.s_all.RemoveAll(c => c.m_destroyed);
+            List<Collider> live = Collider.s_all.FindAll(c => c.enabled && c.gameObject.activeInHierarchy);
+            var contacts = new HashSet<Tuple<Collider, Collider>>();
+            for (int i = 0; i < live.Count; i++)
+            {
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    Collider a = live[i], b = live[j];
+                    Rigidbody bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
+                    if ((a.isTrigger || b.isTrigger) && (bodyA != null || bodyB != null) && bodyA != bodyB && a.bounds.Intersects(b.bounds))
+                    {
+                        contacts.Add(Tuple.Create(a, b));
+                    }
+                }
+            }
+            foreach (Tuple<Collider, Collider> pair in contacts)
+            {
+                Send(pair, s_contacts.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+            }
+            foreach (Tuple<Collider, Collider> pair in s_contacts)
+            {
+                if (!contacts.Contains(pair) && live.Contains(pair.Item1) && live.Contains(pair.Item2))
+                {
+                    Send(pair, "OnTriggerExit");
+                }
+            }
+            s_contacts = contacts;
+        }
+
+        internal static void Reset()
+        {
+            s_contacts.Clear();
+        }
+
+        private static void Send(Tuple<Collider, Collider> pair, string message)
+        {
+            foreach (Behaviour script in pair.Item1.GetComponents<MonoBehaviour>())
+            {
+                script.Call(message, pair.Item2);
+            }
+            foreach (Behaviour script in pair.Item2.GetComponents<MonoBehaviour>())
+            {
+                script.Call(message, pair.Item1);
+            }
+        }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
@@ -73,8 +132,41 @@ namespace UnityEngine
 
     public class Collider : Component
     {
+        internal static readonly List<Collider> s_all = new List<Collider>();
+
+        public Collider()
+        {
+            s_all.Add(this);
+        }
+
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
+
+        public Rigidbody attachedRigidbody
+        {
+            get { return GetComponentInParent<Rigidbody>(); }
+        }
+
+        // The world bounds: the collider's local box through the transform (position, rotation and scale).
+        public Bounds bounds
+        {
+            get
+            {
+                Bounds local = LocalBounds();
+                var world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+                for (int corner = 0; corner < 8; corner++)
+                {
+                    Vector3 e = local.extents;
+                    world.Encapsulate(transform.TransformPoint(local.center + new Vector3((corner & 1) == 0 ? -e.x : e.x, (corner & 2) == 0 ? -e.y : e.y, (corner & 4) == 0 ? -e.z : e.z)));
+                }
+                return world;
+            }
+        }
+
+        internal virtual Bounds LocalBounds()
+        {
+            return new Bounds(Vector3.zero, Vector3.zero);
+        }
 
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
@@ -87,11 +179,21 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
+
+        internal override Bounds LocalBounds()
+        {
+            return new Bounds(center, size);
+        }
     }
 
     public class SphereCollider : Collider
     {
         public float radius { get; set; } = 0.5f;
+
+        internal override Bounds LocalBounds()
+        {
+            return new Bounds(Vector3.zero, Vector3.one * radius * 2f);
+        }
     }
 
     public class MeshCollider : Collider

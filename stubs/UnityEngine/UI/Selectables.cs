@@ -7,9 +7,18 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour
+    public class Selectable : UIBehaviour, IPointerDownHandler
     {
         public bool interactable { get; set; } = true;
+
+        // A press selects the control, as in Unity.
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (IsInteractable())
+            {
+                eventData.selectedObject = gameObject;
+            }
+        }
 
         public virtual bool IsInteractable()
         {

@@ -18,8 +18,7 @@ namespace UnityEngine.UI
             {
                 return false;
             }
-            var data = new PointerEventData(EventSystem.current) { pointerId = 0, pointerEnter = target };
-            data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            PointerEventData data = Press(target);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
             return ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) != null | data.pointerPress != null;
         }
@@ -81,19 +80,41 @@ namespace UnityEngine.UI
             return true;
         }
 
-        // A touch dragging the object to the screen point: begin drag, drag and end drag, as the event system sends them.
-        public static bool Drag(string path, Vector2 screenPoint)
+        // A finger pressed on the object, slid to the screen point and lifted, held still while hold runs frames after the
+        // press and after the slide: the press, begin drag and drag, then the release and end drag, as the event system
+        // sends them.
+        public static bool Drag(string path, Vector2 screenPoint, System.Action hold)
         {
             GameObject target = Reachable(path);
             if (target == null)
             {
                 return false;
             }
-            var data = new PointerEventData(EventSystem.current) { pointerId = 0, pointerEnter = target, position = screenPoint };
-            data.pointerDrag = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.beginDragHandler);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dragHandler);
-            ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.endDragHandler);
-            return data.pointerDrag != null;
+            PointerEventData data = Press(target);
+            hold();
+            data.position = screenPoint;
+            data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+            hold();
+            ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+            return data.pointerPress != null || data.pointerDrag != null;
+        }
+
+        // A touch on the object (a UI object's screen point is its position, on a screen-space canvas): a press elsewhere
+        // than on the selected control drops the selection, then pointer down goes to the nearest object up that
+        // handles it, as Unity's input module does.
+        private static PointerEventData Press(GameObject target)
+        {
+            Vector3 at = target.transform.position;
+            var data = new PointerEventData(EventSystem.current) { pointerId = 0, pointerEnter = target, position = new Vector2(at.x, at.y) };
+            if (data.selectedObject != target.GetComponentInParent<Selectable>()?.gameObject)
+            {
+                data.selectedObject = null;
+            }
+            data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+            return data;
         }
 
         // One line per active object that shows a text or takes input: its path, then what it holds.
