@@ -8,13 +8,16 @@ namespace StandInServer
     {
         // Options: --port <login port> (default 20010), --assets <folder with Config/>, --guest <pilot name> (a returning
         // guest, pilot made and tutorial done, whose account is printed for the Player's PlayerPrefData.GuestAccount),
-        // --trial <aircraft id> (that guest flies the aircraft on a one-hour trial).
+        // --trial <aircraft id> (that guest flies the aircraft on a one-hour trial), --maintenance <minutes from the start>
+        // and --maintenance-minutes <how long> (the maintenance plan the login hands out).
         public static void Main(string[] args)
         {
             int port = 20010;
             string assets = null;
             string guest = null;
             string trial = null;
+            int maintenanceIn = 0;
+            int maintenanceMinutes = 0;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--port")
@@ -33,8 +36,21 @@ namespace StandInServer
                 {
                     trial = args[i + 1];
                 }
+                else if (args[i] == "--maintenance")
+                {
+                    maintenanceIn = int.Parse(args[i + 1]);
+                }
+                else if (args[i] == "--maintenance-minutes")
+                {
+                    maintenanceMinutes = int.Parse(args[i + 1]);
+                }
             }
             var server = new GameServer();
+            if (maintenanceIn > 0)
+            {
+                server.MaintainingTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + maintenanceIn * 60000L;
+                server.MaintenanceMinutes = maintenanceMinutes;
+            }
             server.Start(port, assets);
             if (guest != null)
             {

@@ -185,6 +185,32 @@ namespace Tests
             }
         }
 
+        // J11: a Facebook user signed in reaches the server; the login reads the account's picture and name from the
+        // Graph addresses it builds (hidden strings).
+        [Fact]
+        public void J11_AFacebookUserReachesTheServerWithItsGraphProfile()
+        {
+            using (var game = new Game())
+            {
+                try
+                {
+                    game.Start();
+                    Assert.True(UIInput.SetToggle(Agree, true));
+                    Facebook.Unity.FB.Profile = new Facebook.Unity.AccessToken("token-2", "fb-77");
+                    Facebook.Unity.FB.UserName = "Fay";
+                    Assert.True(Game.Click(Types + "#73328"));
+                    Assert.True(game.RunUntil(() => Game.Shown<CreatRolePanel>(), Net), "no pilot creation");
+                    Assert.Equal((int)AccountType.Facebook, PlayerPrefData.AccountType);
+                    Assert.Equal("Fay", GlobalData.FacebookUsername);
+                }
+                finally
+                {
+                    Facebook.Unity.FB.Profile = null;
+                    Facebook.Unity.FB.LogOut();
+                }
+            }
+        }
+
         [Fact]
         public void J05_TheLobbyKeepsTheClockAndLogsInAgainAfterADrop()
         {
@@ -293,7 +319,7 @@ namespace Tests
                     user.SetUserName("Gina");
                     Assert.True(Game.Click(Members + "Middle/GoogleButton"));
                     Assert.True(game.RunUntil(() => PlayerPrefData.AccountType == (int)AccountType.GooglePlay, Net), "not bound");
-                    Assert.Equal("UpgradeSuccess", Hint());
+                    Assert.Equal("Account linked.", Hint());
                     Assert.Equal(string.Empty, PlayerPrefData.GuestAccount);
                     Assert.Equal("Gina", GameObject.Find(Members + "UpgradeRoot/UserNameText").GetComponent<Text>().text);
                     Assert.Null(GameObject.Find(Members + "Middle/GoogleButton"));
@@ -353,10 +379,10 @@ namespace Tests
                     logins.OnUpgradeEvent.AddListener(onPre);
                     OpenAccountTab(game);
                     Assert.True(Game.Click(Members + "Middle/GoogleButton"));
-                    Assert.Equal(new[] { "ErrorFormat" }, Hints());
+                    Assert.Equal(new[] { "Google sign-in failed." }, Hints());
                     Assert.True(Game.Click(Members + "Middle/AvatarFrame"));
                     Assert.True(game.RunUntil(() => Hints().Count == 2), "no Facebook failure");
-                    Assert.Equal("ErrorFormat", Hint());
+                    Assert.Equal("Facebook sign-in failed.", Hint());
 
                     lock (game.Server.Lock)
                     {
@@ -522,8 +548,8 @@ namespace Tests
             return GameObject.Find(Register + name).GetComponent<Text>().text;
         }
 
-        // J13: a build for the dev channel (its manifest's CHANNEL) registers from the account tab: the form's checks,
-        // an id the server holds, then a new id that logs in and names its pilot.
+        // J13: a build for the dev channel (its manifest's CHANNEL) registers from the account tab: the submit waits for
+        // the agreement, the form's checks, an id the server holds, then a new id that logs in and names its pilot.
         [Fact]
         public void J13_TheDevChannelRegistersAnAccountFromTheAccountTab()
         {
@@ -540,6 +566,7 @@ namespace Tests
                     Assert.True(UIInput.Type(Register + "#83394", "flyer"));
                     Assert.True(UIInput.Type(Register + "#83566", "aB1_flight"));
                     Assert.True(UIInput.Type(Register + "#83648", "aB1_other"));
+                    Assert.False(GameObject.Find(Register + "#85196").GetComponent<Button>().interactable);
                     Assert.True(UIInput.SetToggle(Register + "#85158", true));
                     Assert.True(Game.Click(Register + "#85196"));
                     Assert.Equal("#83878", Label("#83430"));

@@ -121,7 +121,7 @@ namespace Tests
 
             Assert.Equal("OK", StringManager.GetString("ok"));
             Assert.Equal("Owned", StringManager.GetString(StringId.COMMON_OWNED));
-            Assert.Equal("Your account logged in elsewhere.", StringManager.GetString(996));
+            Assert.Equal("Could not reconnect. Please try again.", StringManager.GetString(996));
             Assert.Equal("NoSuchKey", StringManager.GetString("NoSuchKey"));
         }
     }

@@ -15,8 +15,9 @@ namespace UnityEngine.Networking
 
         private readonly string m_url;
 
-        // Stand-in only: the outside hosts other stand-ins play, by name; an answer of null is an HTTP error.
-        public static readonly Dictionary<string, Func<Uri, byte[]>> Hosts = new Dictionary<string, Func<Uri, byte[]>>();
+        // Stand-in only: the outside addresses other stand-ins play, by how they begin (a host's, or a hidden address's
+        // key as it stands); an answer of null is an HTTP error.
+        public static readonly Dictionary<string, Func<string, byte[]>> Hosts = new Dictionary<string, Func<string, byte[]>>();
 
         internal UnityWebRequest(string url, DownloadHandler downloadHandler)
         {
@@ -43,9 +44,13 @@ namespace UnityEngine.Networking
         {
             var operation = new UnityWebRequestAsyncOperation();
             bool valid = Uri.TryCreate(m_url, UriKind.Absolute, out Uri uri);
-            if (valid && Hosts.TryGetValue(uri.Host, out Func<Uri, byte[]> host))
+            foreach (KeyValuePair<string, Func<string, byte[]>> host in Hosts)
             {
-                byte[] body = host(uri);
+                if (!m_url.StartsWith(host.Key, StringComparison.Ordinal))
+                {
+                    continue;
+                }
+                byte[] body = host.Value(m_url);
                 isHttpError = body == null;
                 downloadHandler.Receive(body ?? new byte[0]);
                 EngineLoop.Post(operation.Complete);
