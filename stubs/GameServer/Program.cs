@@ -8,7 +8,8 @@ namespace StandInServer
     {
         // Options: --port <login port> (default 20010), --assets <folder with Config/>, --guest <pilot name> (a returning
         // guest, pilot made and tutorial done, whose account is printed for the Player's PlayerPrefData.GuestAccount),
-        // --trial <aircraft id> (that guest flies the aircraft on a one-hour trial), --maintenance <minutes from the start>
+        // --trial <aircraft id> (that guest flies the aircraft on a one-hour trial), --gold <n> and --diamonds <n> (that
+        // guest's money), --maintenance <minutes from the start>
         // and --maintenance-minutes <how long> (the maintenance plan the login hands out).
         public static void Main(string[] args)
         {
@@ -16,6 +17,8 @@ namespace StandInServer
             string assets = null;
             string guest = null;
             string trial = null;
+            int gold = 0;
+            int diamonds = 0;
             int maintenanceIn = 0;
             int maintenanceMinutes = 0;
             for (int i = 0; i + 1 < args.Length; i += 2)
@@ -35,6 +38,14 @@ namespace StandInServer
                 else if (args[i] == "--trial")
                 {
                     trial = args[i + 1];
+                }
+                else if (args[i] == "--gold")
+                {
+                    gold = int.Parse(args[i + 1]);
+                }
+                else if (args[i] == "--diamonds")
+                {
+                    diamonds = int.Parse(args[i + 1]);
                 }
                 else if (args[i] == "--maintenance")
                 {
@@ -59,6 +70,7 @@ namespace StandInServer
                 {
                     server.Lend(account, trial, 3600);
                 }
+                server.Fund(account, gold, diamonds);
                 Console.WriteLine("returning guest account: " + account);
             }
             Console.WriteLine("login " + GameServer.Host + ":" + server.LoginPort + ", world :" + server.WorldPort + ", battle :" + server.BattlePort);

@@ -41,6 +41,17 @@ namespace StandInServer
             }
         }
 
+        // The account's pilot has that gold and those diamonds.
+        public static void Fund(this GameServer server, string account, int gold, int diamonds)
+        {
+            lock (server.Lock)
+            {
+                Player player = server.State.FindPlayer(server.State.Accounts[account].PlayerId);
+                player.Data.gold = gold;
+                player.Data.diamond = diamonds;
+            }
+        }
+
         // Another returning player already past the login service: its id and the world token AckLogin hands out.
         public static long SignIn(this GameServer server, string name, out string token)
         {
