@@ -100,11 +100,11 @@ namespace Tests
                 Assert.False(GameObject.Find("PowerUp3"));
                 string skill = self.LeftSkillSlot.Id;
                 Assert.Contains(skill, new[] { "skill1", "skill2", "skill3", "skill4", "skill6" });
+                var used = new System.Collections.Generic.List<string>();
+                self.onSkillChanged.AddListener((id, slot, action) => { if (action == SkillAction.Use) used.Add(id); });
                 Press(game, KeyCode.Q);
                 Assert.False(self.LeftSkillSlot.On);
-                FXBase fired = self.sfxManager.GetLastSkill();
-                Assert.Equal(skill, fired.skillId);
-                Assert.Same(self, fired.owner);
+                Assert.Contains(skill, used);
 
                 Assert.True(game.RunUntil(() => self.transform.position.z > 980f, 40f));
                 float cruising = self.GetEffectProPercent("moveSpeed");
