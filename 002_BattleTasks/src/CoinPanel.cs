@@ -68,10 +68,9 @@ public class CoinPanel : UIControllerBase
 
         if (goldListCnt > diamondListCnt)
         {
-            // Counting starts at the existing child count, so children already under Content (such
-            // as BackItem) fill slots. Enough BuyItem copies are then added to cover the longer of
-            // the gold and diamond lists.
-            for (int i = m_itemTransform.childCount; i < goldListCnt; i++)
+            // Enough BuyItem copies are added to cover the longer of the gold and diamond lists;
+            // BackItem, already under Content, is no pack.
+            for (int i = 0; i < goldListCnt; i++)
             {
                 var buyitemInstance = Instantiate(buyitem);
                 buyitemInstance.transform.SetParent(m_itemTransform, false);
@@ -80,7 +79,7 @@ public class CoinPanel : UIControllerBase
         }
         else
         {
-            for (int i = m_itemTransform.childCount; i < diamondListCnt; i++)
+            for (int i = 0; i < diamondListCnt; i++)
             {
                 var buyitemInstance = Instantiate(buyitem);
                 buyitemInstance.transform.SetParent(m_itemTransform, false);

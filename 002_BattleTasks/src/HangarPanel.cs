@@ -386,6 +386,7 @@ public class HangarPanel : UIControllerBase
     void SetPropertyValue()
     {
         acAircraftConfig = ConfigManager.GetAircraftConfig(m_aircraftId);
+        transform.Find("WingmanEquipPanel").GetComponent<WingmanEquipPanel>().GetData(m_aircraftId, Singleton<PlayerManager>.Instance.DictionaryVehicle[m_aircraftId]);
         txtStarNum.text = "ProgressText:" + indexPlane.ToString();
         txtName.text = acAircraftConfig.ShowName;
         string desc = acAircraftConfig.Desc;

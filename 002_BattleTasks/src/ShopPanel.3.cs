@@ -157,7 +157,8 @@ public partial class ShopPanel : UIControllerBase {
             bag.transform.Find("Button").GetComponent<Button>().onClick.AddListener(() =>
             {
                 GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
-                InitLocalConfigItem(config);
+                UIManager.ShowUI(UIInfo.PlaneDetailPanel, true);
+                UIManager.Instance.m_currentController.GetComponent<PlaneDetailPanel>().GetShopConfig(config);
             });
         }
         else if (itemType == ItemType.Wingman)

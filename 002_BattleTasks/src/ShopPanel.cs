@@ -214,6 +214,12 @@ public partial class ShopPanel : UIControllerBase
             GameObject item = Instantiate(m_ShopItem);
             item.transform.SetParent(m_PayItemListPanel, false);
             item.name = config.ID;
+            // A pack shows its name, price and icon as the other cards do; its touch opens the diamond packs, which
+            // the store sells.
+            item.transform.Find("Describe/title/Text").GetComponent<Text>().text = config.Name;
+            item.transform.Find("Price/diamond/price").GetComponent<Text>().text = Utility.GetMoney(config.Price)[2];
+            item.transform.Find("Button").GetComponent<Image>().overrideSprite = AtlasManager.LoadSprite(config.Icon);
+            item.transform.Find("Button").GetComponent<Button>().onClick.AddListener(DiamondPanel);
         }
     }
 
@@ -454,6 +460,24 @@ public partial class ShopPanel : UIControllerBase
         YpgmUFDjKJv = base.transform.Find("VipButton").GetComponent<Button>();
         mG0mUPkBYGF = base.transform.Find("DiamondsButton").GetComponent<Button>();
         jhTmU3R5f2U = base.transform.Find("CloseVipButton").GetComponent<Button>();
+        // The box buttons' panels are the ones looked up above: the award's items and rect, the box list (slot
+        // window with its content for more than three boxes, the top row for three or fewer, closed again by
+        // CloseVipButton), the box detail with its name, its parts shown with the tips, and the card preview.
+        i8YmUexVKMn = m_TranAwardItems;
+        wK3m0whGEiP = m_TranAwardPanel;
+        lFymUn7ro2w = m_TranAwardRect;
+        O7umUhk9r7l = mrxmU6pHIWf = m_TranSlot3;
+        HypmU8mki2P = m_TranTopRect;
+        qhhm0NGKHbF = m_TranSlotContent;
+        vEBm0O9npUe = m_TranTopContent;
+        E74mUKAvSLw = m_TranItemRoot;
+        EMdmUbGIwCi = m_TextTitle0;
+        CxbmU1sCsSV = m_Transform0;
+        YDAmSlke2FS = m_TextTitle6.transform;
+        zcDmUQyiUDT = m_ButtonCancle.transform;
+        oEjmS1fTGPB = m_ButtonBuy1.transform;
+        ShKmSEDTs5P = m_Tran6.gameObject;
+        pxNm0DKg7tl = vRmm0VV443o = m_PropItemPrefab;
         RegisterListeners();
 
         // Items are set up only after the gold and diamond icons are loaded.

@@ -15,7 +15,7 @@ public class WingmanEquipPanel : MonoBehaviour
     private Toggle noneWingman;
     private string aircraftId;
     private int index;
-    private string selectID;
+    private string selectID = string.Empty;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     void Awake()

@@ -341,6 +341,11 @@ namespace StandInServer
             }
         }
 
+        private static int Week
+        {
+            get { return new System.Globalization.GregorianCalendar().GetWeekOfYear(DateTime.UtcNow, System.Globalization.CalendarWeekRule.FirstDay, DayOfWeek.Monday); }
+        }
+
         // Scores count FightsOfTodayAward battles a day; gold and experience are paid for every battle.
         private static BattleAward Award(Player player, BattleResult result)
         {
@@ -360,6 +365,11 @@ namespace StandInServer
                 score.battle_nr++;
                 if (score.scoreRoundPerDayUsed < score.scoreRoundPerDay && config != null)
                 {
+                    // The trend keeps the score before each paid battle, as many as its chart holds beside the
+                    // current one (a week's 7 days, a season's 13 weeks); the time is the week of the year.
+                    score.history.Add(new ScoreHistory { time = Week.ToString(), score = score.score, rating = score.rating });
+                    while (score.history.Count >= (score.score_cycle == ScoreCycle.Weekly ? 7 : 13))
+                        score.history.RemoveAt(0);
                     score.scoreRoundPerDayUsed++;
                     score.score += (int)config.Score;
                     award.score = (int)config.Score;

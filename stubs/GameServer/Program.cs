@@ -8,7 +8,7 @@ namespace StandInServer
     {
         // Options: --port <login port> (default 20010), --assets <folder with Config/>, --guest <pilot name> (a returning
         // guest, pilot made and tutorial done, whose account is printed for the Player's PlayerPrefData.GuestAccount),
-        // --trial <aircraft id> (that guest flies the aircraft on a one-hour trial), --gold <n> and --diamonds <n> (that
+        // --trial <aircraft id> (that guest flies the aircraft on a trial of --trial-seconds, one hour if not given), --gold <n> and --diamonds <n> (that
         // guest's money), --maintenance <minutes from the start>
         // and --maintenance-minutes <how long> (the maintenance plan the login hands out).
         public static void Main(string[] args)
@@ -17,6 +17,7 @@ namespace StandInServer
             string assets = null;
             string guest = null;
             string trial = null;
+            long trialSeconds = 3600;
             int gold = 0;
             int diamonds = 0;
             int maintenanceIn = 0;
@@ -38,6 +39,10 @@ namespace StandInServer
                 else if (args[i] == "--trial")
                 {
                     trial = args[i + 1];
+                }
+                else if (args[i] == "--trial-seconds")
+                {
+                    trialSeconds = long.Parse(args[i + 1]);
                 }
                 else if (args[i] == "--gold")
                 {
@@ -68,7 +73,7 @@ namespace StandInServer
                 string account = server.AddGuest(guest);
                 if (trial != null)
                 {
-                    server.Lend(account, trial, 3600);
+                    server.Lend(account, trial, trialSeconds);
                 }
                 server.Fund(account, gold, diamonds);
                 Console.WriteLine("returning guest account: " + account);

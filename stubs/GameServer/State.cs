@@ -34,6 +34,8 @@ namespace StandInServer
         public string Campaign;
         public readonly List<PostData> Posts = new List<PostData>();
         public long LastPostTime;
+        // Ends the next trial when its time is up.
+        public System.Threading.Timer TrialTimer;
 
         public bool HasRole
         {

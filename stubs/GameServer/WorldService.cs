@@ -59,6 +59,7 @@ namespace StandInServer
             player.World = c;
             c.Player = player;
             player.Info.state = PlayerState.Online;
+            EndTrials(player);
             SendAll(player);
             c.Send(new AckVerifyWorld { error_code = ConnectError.Success, roles = player.Info.name }, serial);
         }
@@ -76,6 +77,26 @@ namespace StandInServer
             c.Send(new NtfBoxList { list = { p.Items.boxID_List } });
             c.Send(new NtfWingmanList { list = { p.Items.wingman_List } });
             c.Send(new NtfRankAwardList { list = { p.Items.rankAward_list } });
+        }
+
+        // A trial ends when its time is up: the aircraft is no longer usable and a pilot on it goes back to an owned one;
+        // the player's timer waits for the next trial to end.
+        private void EndTrials(Player p)
+        {
+            long now = GameServer.Now();
+            List<VehicleData> ended = p.Items.vehicle_list.Where(v => v.usable && v.expire_time != 0 && v.expire_time <= now).ToList();
+            ended.ForEach(v => v.usable = false);
+            if (ended.Any(v => v.id == p.Info.vehicle_id))
+                SelectVehicle(p, p.Items.vehicle_list.First(v => v.usable));
+            if (ended.Count > 0)
+            {
+                // The pilot's aircraft first, so the vehicle list's refresh shows the one now flown.
+                SendInfo(p);
+                SendVehicles(p);
+            }
+            long next = p.Items.vehicle_list.Where(v => v.usable && v.expire_time > now).Select(v => v.expire_time - now).DefaultIfEmpty(-1).Min();
+            p.TrialTimer?.Dispose();
+            p.TrialTimer = next < 0 ? null : new System.Threading.Timer(_ => { lock (Server.Lock) EndTrials(p); }, null, next, System.Threading.Timeout.Infinite);
         }
 
         private static void SendInfo(Player p)
@@ -307,7 +328,9 @@ namespace StandInServer
                     if (owned == null)
                         p.Items.vehicle_list.Add(owned = Tables.NewVehicle(itemId));
                     long seconds;
+                    owned.usable = true;
                     owned.expire_time = package == ItemPackage.Trial && long.TryParse(shop.TrialTime, out seconds) ? GameServer.Now() + seconds * 1000 : 0;
+                    EndTrials(p);
                     if (package == ItemPackage.Suit)
                         owned.paint_list.Add(ConfigManager.GetPaintIds().Where(id => Tables.PaintAircraft(id) == itemId && !owned.paint_list.Any(o => o.id == id))
                             .Select(id => new PaintData { id = id, current_color = string.Empty }));

@@ -149,7 +149,10 @@ namespace Tests
                 Assert.True(game.RunUntil(() => falcon.HP > falcon.MaxHP - 100f, round));
                 Assert.Equal(falcon.MaxHP, falcon.HP);
                 Assert.True(game.RunUntil(() => !Object.FindObjectOfType<FXRepair>(), 1f));
-                Assert.False(game.RunUntil(() => Object.FindObjectOfType<FXRepair>(), round));
+                // Unless a hit damages it again meanwhile.
+                bool hit = false;
+                falcon.onAttackedEvent.AddListener(id => hit = true);
+                Assert.False(game.RunUntil(() => Object.FindObjectOfType<FXRepair>() && !hit, round));
             }
         }
     

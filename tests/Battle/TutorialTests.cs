@@ -42,6 +42,13 @@ namespace Tests
             Assert.True(UIInput.Drag(Touch, new Vector2(x, 0f), () => EngineLoop.Run(frames * global::Player.Step, global::Player.Step)));
         }
 
+        // The sight swept off the target and back locks it anew.
+        private static void Sweep()
+        {
+            Slide(-300f, 15);
+            Slide(300f, 15);
+        }
+
         private static void Press(Game game, KeyCode key)
         {
             Input.SetKey(key, true);
@@ -78,14 +85,15 @@ namespace Tests
                             if (stopped)
                                 Press(game, KeyCode.Q);
                             else if (!guidance.suspend && Time.frameCount % 90 == 0)
-                            {
-                                // The sight swept off the target and back locks it anew.
-                                Slide(-300f, 15);
-                                Slide(300f, 15);
-                            }
+                                Sweep();
                             break;
                         case TaskID.GuideMissileAtk:
-                            Press(game, KeyCode.Q);
+                            // A missile that missed leaves the step until the next pick-up's missile, fired once the
+                            // sight holds the target.
+                            if (Aircraft.Self.LeftSkillSlot.AimLocked)
+                                Press(game, KeyCode.Q);
+                            else if (Aircraft.Self.HaveSkill("Cole_5") && Time.frameCount % 90 == 0)
+                                Sweep();
                             break;
                         case TaskID.GuideElude:
                             if (stopped)
@@ -93,7 +101,7 @@ namespace Tests
                             break;
                     }
                     return Game.Shown<GuidanceOverPanel>();
-                }, 400));
+                }, 400), "stopped at " + guidance.currentTaskIdIndex);
                 Assert.Equal(new[] { TaskID.GuideControl, TaskID.GuideSpeedUP, TaskID.GuideGetSkill, TaskID.GuideBurnSkill,
                     TaskID.GuideGetMissileSkill, TaskID.GuideMissileAimAt, TaskID.GuideMissileAtk, TaskID.GuideElude, TaskID.GuideEnd }, done);
 

@@ -91,7 +91,7 @@ namespace Tests
             }
         }
 
-        // J20: the hangar counts the flown aircraft's trial down; at its end it says so.
+        // J20/J22: the hangar counts the flown aircraft's trial down; at its end the server ends it.
         [Fact]
         public void TheHangarCountsATrialDownToItsEnd()
         {
@@ -107,7 +107,12 @@ namespace Tests
                 Assert.True(game.RunUntil(() => Game.Shown<HangarPanel>()));
                 const string countDown = "GameMain/bottomUI/HangarPanel(Clone)/CountDownBg/CountDown";
                 Assert.True(game.RunUntil(() => GameObject.Find(countDown)?.GetComponent<Text>().text.StartsWith("Trial: 00:0") == true));
-                Assert.True(game.RunUntil(() => GameObject.Find(countDown).GetComponent<Text>().text == StringManager.GetString("ID_0028")));
+                // The server ends the trial: the aircraft can no longer be flown, and the hangar shows the owned one the
+                // pilot is back on, which has no countdown.
+                PlayerManager players = Singleton<PlayerManager>.Instance;
+                Assert.True(game.RunUntil(() => players.PlayerInfo.vehicle_id == "TNT0001" && GameObject.Find("GameMain/bottomUI/HangarPanel(Clone)/ShowName").GetComponent<Text>().text == "Swift"));
+                Assert.False(players.VehicleDataList.First(v => v.id == "TNT0002").usable);
+                Assert.True(game.RunUntil(() => GameObject.Find(countDown) == null, 1f));
             }
         }
     }

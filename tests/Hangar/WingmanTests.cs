@@ -53,6 +53,26 @@ namespace Tests
             }
         }
 
+        // J24: the hangar's wingman choice for the aircraft it shows: an owned wingman's toggle equips it (ReqSetWingman)
+        // and the server keeps it for that aircraft; "no wingman" takes it off.
+        [Fact]
+        public void AWingmanIsEquippedOnTheAircraftTheHangarShows()
+        {
+            using (var game = new Game())
+            {
+                Hub.SetUp = p => p.Items.wingman_List.Add(new Protocols.WingmanData { id = "Wing1" });
+                StandInServer.Player pilot = Hub.Enter(game);
+                Assert.True(Game.Click(Hub.Main + "BottomBtns/HangarBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<HangarPanel>()));
+                const string equip = "GameMain/bottomUI/HangarPanel(Clone)/WingmanEquipPanel/";
+                Assert.True(UIInput.SetToggle(equip + "WingmanCategory0", true));
+                Assert.True(game.RunUntil(() => pilot.Vehicle(pilot.Info.vehicle_id).wingmanID == "Wing1"));
+                Assert.Equal("Medic", Text(equip + "WingmanCategory0/Name"));
+                Assert.True(UIInput.SetToggle(equip + "NoWingman", true));
+                Assert.True(game.RunUntil(() => pilot.Vehicle(pilot.Info.vehicle_id).wingmanID == string.Empty));
+            }
+        }
+
         // The server refuses a price the pilot cannot pay; the pop-up's answer hints so and nothing is owned.
         [Fact]
         public void AWingmanWithoutTheGoldIsRefused()

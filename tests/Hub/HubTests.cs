@@ -58,7 +58,7 @@ namespace Tests
         }
 
         // J20: the hangar shows the selected aircraft; its arrow selects the next one (ReqSelectVehicle), the list
-        // behind BtnSelect holds every owned aircraft and a row selects its aircraft.
+        // behind BtnSelect (hidden until then) holds every owned aircraft and a row selects its aircraft.
         [Fact]
         public void TheHangarSelectsAircraftByArrowAndFromTheList()
         {
@@ -76,6 +76,7 @@ namespace Tests
                 Assert.True(Game.Click(panel + "RightBtton"));
                 Assert.True(game.RunUntil(() => players.PlayerInfo.vehicle_id == next && Text(panel + "ShowName") == ConfigManager.GetAircraftConfig(next).ShowName, 60));
 
+                Assert.Null(GameObject.Find("GameMain/ScreenCenter/LineList"));
                 Assert.True(Game.Click(panel + "BtnSelect"));
                 Transform list = GameObject.Find("GameMain/ScreenCenter/LineList/AircraftList/Viewport/Content").transform;
                 Assert.Equal(players.VehicleDataList.Count, list.childCount);

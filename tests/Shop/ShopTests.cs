@@ -36,6 +36,7 @@ namespace Tests
             Assert.Equal("Bastion", Text(Shop + "str_95610/ShopCardItem(Clone)/Describe/title/Text"));
             Assert.Equal("5000", Text(Shop + "str_95610/ShopCardItem(Clone)/Price/diamond/price"));
             Assert.True(UIInput.SetToggle(Shop + "Tab_1", true));
+            Assert.False(GameObject.Find(Shop + "Tab_0").GetComponent<Toggle>().isOn);
             Assert.Equal("Emoji pack", Text(Pack + "Describe/title/Text"));
             Assert.Equal("20", Text(Pack + "Price/diamond/price"));
             Assert.True(Game.Click(Pack + "Button"));
@@ -62,21 +63,25 @@ namespace Tests
             }
         }
 
-        // The shop's aircraft card fills the detail with the item's pack name and description (EmojiPackConfig by ItemID).
+        // J25/J22: the shop opens with its pop-ups hidden; an aircraft's card opens its page (PlaneDetailPanel) with its
+        // shop prices; the Heron, not owned, offers its trial.
         [Fact]
-        public void AnAircraftCardShowsItsDescription()
+        public void AnAircraftCardOpensItsPageWithItsTrial()
         {
             using (var game = new Game())
             {
                 Hub.Enter(game);
                 Assert.True(Game.Click("GameMain/bottomUI/MainPanel(Clone)/BottomBtns/ShopBtn"));
                 Assert.True(game.RunUntil(() => Game.Shown<ShopPanel>()));
-                Assert.True(Game.Click(Shop + "str_95610/ShopCardItem(Clone)/Button"));
-                // The detail stays hidden for an aircraft (only a pack shows it and its buy button).
-                Transform detail = Object.FindObjectOfType<ShopPanel>().transform.Find("AircraftShopPanel");
-                Assert.Equal("Heavy armour.", detail.Find("DesText").GetComponent<Text>().text);
-                Assert.StartsWith("Bastion", detail.Find("CountText").GetComponent<Text>().text);
-                Assert.False(detail.gameObject.activeSelf);
+                // The shop's pop-ups wait hidden for their buttons.
+                foreach (string popup in new[] { "ExclusiveReward", "PropDetailRect", "WingmanBuyPanel" })
+                    Assert.Null(GameObject.Find(Shop + popup) ?? GameObject.Find("GameMain/ScreenCenter/" + popup));
+                Assert.Equal("Heron", GameObject.Find(Shop + "str_95610").transform.GetChild(2).Find("Describe/title/Text").GetComponent<Text>().text);
+                Assert.True(Game.Click(Shop + "str_95610/ShopCardItem(Clone)[2]/Button"));
+                Assert.True(game.RunUntil(() => Game.Shown<PlaneDetailPanel>()));
+                const string Detail = "GameMain/bottomUI/PlaneDetailPanel(Clone)/BgContent/Bottom/";
+                Assert.Equal("8000", Text(Detail + "ButtonPayGold/money"));
+                Assert.Equal("800", Text(Detail + "ButtonTrial/money"));
             }
         }
 
@@ -128,6 +133,8 @@ namespace Tests
                 Assert.True(game.RunUntil(() => Game.Shown<CoinPanel>()));
                 Assert.Equal("1000", Text(Coin + "ViewPort/Content/BuyItem(Clone)/TextNum"));
                 Assert.Equal("10", Text(Coin + "ViewPort/Content/BuyItem(Clone)/TextPrice"));
+                Transform packs = GameObject.Find(Coin + "ViewPort/Content").transform;
+                Assert.Equal("5000", packs.GetChild(packs.childCount - 1).Find("TextNum").GetComponent<Text>().text);
 
                 Assert.True(Game.Click(Coin + "ViewPort/Content/BuyItem(Clone)"));
                 Assert.True(Game.Click(Yes));

@@ -20,26 +20,28 @@ namespace UnityEngine
         {
             Collider.s_all.RemoveAll(c => c.m_destroyed);
             List<Collider> live = Collider.s_all.FindAll(c => c.enabled && c.gameObject.activeInHierarchy);
+            // Each collider's body and world bounds, worked out once for the step.
+            Rigidbody[] bodies = live.ConvertAll(c => c.attachedRigidbody).ToArray();
+            Bounds[] bounds = live.ConvertAll(c => c.bounds).ToArray();
             var contacts = new HashSet<Tuple<Collider, Collider>>();
             for (int i = 0; i < live.Count; i++)
             {
                 for (int j = i + 1; j < live.Count; j++)
                 {
-                    Collider a = live[i], b = live[j];
-                    Rigidbody bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
-                    if ((a.isTrigger || b.isTrigger) && (bodyA != null || bodyB != null) && bodyA != bodyB && a.bounds.Intersects(b.bounds))
+                    if ((live[i].isTrigger || live[j].isTrigger) && (bodies[i] != null || bodies[j] != null) && bodies[i] != bodies[j] && bounds[i].Intersects(bounds[j]))
                     {
-                        contacts.Add(Tuple.Create(a, b));
+                        contacts.Add(Tuple.Create(live[i], live[j]));
                     }
                 }
             }
+            var alive = new HashSet<Collider>(live);
             foreach (Tuple<Collider, Collider> pair in contacts)
             {
                 Send(pair, s_contacts.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
             }
             foreach (Tuple<Collider, Collider> pair in s_contacts)
             {
-                if (!contacts.Contains(pair) && live.Contains(pair.Item1) && live.Contains(pair.Item2))
+                if (!contacts.Contains(pair) && alive.Contains(pair.Item1) && alive.Contains(pair.Item2))
                 {
                     Send(pair, "OnTriggerExit");
                 }
