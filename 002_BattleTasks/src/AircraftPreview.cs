@@ -316,6 +316,8 @@ public class AircraftPreview : MonoBehaviour, IDragHandler, IBeginDragHandler, I
         initdata.playerInfo = info;
         aircraft.Init(initdata);
         aircraft.State = BattleState.Fly;
+        flyControl.MaxSpeed = info.aircraft_param.max_speed;
+        flyControl.SteerStrength = aircraft.MaxRotateAngularVelocity;
 
         //爆炸之前需要的材质修改
         Bounds bounds = aircraft.bounds;

@@ -492,6 +492,8 @@ public class FlyControl : MonoBehaviour
 
     public int MaxSpeed { set => _maxSpeed = value; }
 
+    public Vector3 SteerStrength { set => steerStrength = value; }
+
     public Quaternion Rotation { get => wantedPlaneRotation; }
 
     public float OverloadFactor { get => overloadFactor; }

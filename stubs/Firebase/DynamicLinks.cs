@@ -1,6 +1,7 @@
 // Stand-in for Firebase Dynamic Links and Invites for Unity (Firebase.DynamicLinks, Firebase.Invites): the long link is built
-// from its parts; no service stands behind it, so no invite arrives unless a test's own call delivers one.
+// from its parts; no service stands behind it, so an invite arrives only as the Player or a test delivers a link opened.
 using System;
+using System.Linq;
 
 namespace Firebase.DynamicLinks
 {
@@ -74,10 +75,13 @@ namespace Firebase.Invites
     {
         public static event EventHandler<InviteReceivedEventArgs> InviteReceived;
 
-        // The app opened from a shared link (only a test's own call does this here); listeners of objects destroyed by an
-        // earlier run in the same process are left out.
-        public static void Receive(Uri deepLink)
+        // The app opened from a shared link (the Player's link command, or a test's own call): a dynamic link hands on the
+        // deep link of its link parameter, any other link itself. Listeners of objects destroyed by an earlier run in the
+        // same process are left out.
+        public static void Receive(Uri link)
         {
+            string parameter = link.Query.TrimStart('?').Split('&').FirstOrDefault(p => p.StartsWith("link="));
+            Uri deepLink = parameter == null ? link : new Uri(Uri.UnescapeDataString(parameter.Substring(5)));
             foreach (EventHandler<InviteReceivedEventArgs> handler in InviteReceived?.GetInvocationList() ?? new Delegate[0])
             {
                 if (!(handler.Target is UnityEngine.Object owner) || owner)

@@ -10,7 +10,9 @@ namespace StandInServer
         // guest, pilot made and tutorial done, whose account is printed for the Player's PlayerPrefData.GuestAccount),
         // --trial <aircraft id> (that guest flies the aircraft on a trial of --trial-seconds, one hour if not given), --gold <n> and --diamonds <n> (that
         // guest's money), --maintenance <minutes from the start>
-        // and --maintenance-minutes <how long> (the maintenance plan the login hands out).
+        // and --maintenance-minutes <how long> (the maintenance plan the login hands out), --closed-week <rating> and
+        // --closed-season <rating> (that guest's last week or season closed at that rating, hundredths of a percent from
+        // the top: its rank award waits).
         public static void Main(string[] args)
         {
             int port = 20010;
@@ -22,6 +24,7 @@ namespace StandInServer
             int diamonds = 0;
             int maintenanceIn = 0;
             int maintenanceMinutes = 0;
+            var closed = new System.Collections.Generic.Dictionary<Protocols.ScoreCycle, int>();
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 if (args[i] == "--port")
@@ -60,6 +63,10 @@ namespace StandInServer
                 {
                     maintenanceMinutes = int.Parse(args[i + 1]);
                 }
+                else if (args[i] == "--closed-week" || args[i] == "--closed-season")
+                {
+                    closed[args[i] == "--closed-week" ? Protocols.ScoreCycle.Week : Protocols.ScoreCycle.Season] = int.Parse(args[i + 1]);
+                }
             }
             var server = new GameServer();
             if (maintenanceIn > 0)
@@ -76,6 +83,10 @@ namespace StandInServer
                     server.Lend(account, trial, trialSeconds);
                 }
                 server.Fund(account, gold, diamonds);
+                foreach (var cycle in closed)
+                {
+                    server.CloseCycle(account, cycle.Key, cycle.Value);
+                }
                 Console.WriteLine("returning guest account: " + account);
             }
             Console.WriteLine("login " + GameServer.Host + ":" + server.LoginPort + ", world :" + server.WorldPort + ", battle :" + server.BattlePort);

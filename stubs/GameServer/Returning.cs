@@ -1,4 +1,5 @@
 // Stand-in for the game's servers: a returning guest, as a first session leaves one (pilot made, tutorial done).
+using System.Linq;
 using Protocols;
 
 namespace StandInServer
@@ -49,6 +50,23 @@ namespace StandInServer
                 Player player = server.State.FindPlayer(server.State.Accounts[account].PlayerId);
                 player.Data.gold = gold;
                 player.Data.diamond = diamonds;
+            }
+        }
+
+        // The account's pilot closed a week or a season at that rating (hundredths of a percent from the top, as the client
+        // reads it): the award of that cycle ("3-" a week's, "4-" a season's) with the smallest Percent the rating is within
+        // waits in its list to be claimed.
+        public static void CloseCycle(this GameServer server, string account, ScoreCycle cycle, int rating)
+        {
+            string prefix = cycle == ScoreCycle.Week ? "3-" : "4-";
+            string award = ConfigManager.GetRankAwardIds().Where(id => id.StartsWith(prefix) && ConfigManager.GetRankAwardConfig(id).Percent * 100 >= rating)
+                .OrderBy(id => ConfigManager.GetRankAwardConfig(id).Percent).FirstOrDefault();
+            lock (server.Lock)
+            {
+                if (award != null)
+                {
+                    server.State.FindPlayer(server.State.Accounts[account].PlayerId).Items.rankAward_list.Add(new RankAwardData { id = award, rating = rating });
+                }
             }
         }
 

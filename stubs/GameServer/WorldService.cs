@@ -778,6 +778,11 @@ namespace StandInServer
                 post.topicID = post.replyToID > 0 ? post.replyToID : id;
                 post.replayIndex = State.Posts.Count(o => o.topicID == post.topicID);
                 State.Posts.Add(post);
+                // A new ticket waits for an answer; a reply sets its ticket's state to the one it carries.
+                foreach (PostData o in State.Posts.Where(o => o.topicID == post.topicID))
+                {
+                    o.topicState = post.replyToID > 0 ? req.post.postState : PostState.PsPending;
+                }
                 p.LastPostTime = now;
             }
             c.Send(ack, serial);

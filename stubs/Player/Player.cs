@@ -88,6 +88,15 @@ public static class Player
                     Press(key, words.Length > 2 ? Seconds(words[2]) : 0f);
                 }
                 break;
+            case "link":
+                // A shared link opened on the phone, which hands it to the app.
+                Uri link = null;
+                done = words.Length > 1 && Uri.TryCreate(words[1], UriKind.Absolute, out link);
+                if (done)
+                {
+                    Firebase.Invites.FirebaseInvites.Receive(link);
+                }
+                break;
             case "wait":
                 RunUntil(() => false, words.Length > 1 ? Seconds(words[1]) : 1f, true);
                 break;
@@ -98,7 +107,7 @@ public static class Player
             case "quit":
                 return false;
             default:
-                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | set PATH VALUE | drag PATH TOPATH|X Y [SECONDS] | key KEY [SECONDS] | wait SECONDS | show [PATH] | quit");
+                Console.WriteLine("commands: click PATH | type PATH TEXT | toggle PATH on|off | set PATH VALUE | drag PATH TOPATH|X Y [SECONDS] | key KEY [SECONDS] | link URL | wait SECONDS | show [PATH] | quit");
                 break;
         }
         if (!done)

@@ -24,7 +24,14 @@ namespace Tests
         {
             using (var game = new Game())
             {
+                string refused = null;
+                Application.LogCallback hear = (text, trace, type) => refused = text.Contains("is not valid") ? text : refused;
+                Application.logMessageReceived += hear;
                 StandInServer.Player pilot = Hub.Enter(game);
+                game.RunUntil(() => false, 1f);
+                Application.logMessageReceived -= hear;
+                // The preview aircraft flies at its own speed and turn rates: no rotation the engine refuses.
+                Assert.Null(refused);
                 PlayerManager players = Singleton<PlayerManager>.Instance;
                 Assert.Equal(pilot.Info.name, Text(Hub.Main + "Title/PlayerNameText"));
                 Assert.Equal("1", Text(Hub.Main + "Title/Text1"));

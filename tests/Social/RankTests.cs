@@ -44,6 +44,9 @@ namespace Tests
                 Assert.Equal(new[] { "Bee", "Ace" }, Rows());
                 Assert.True(UIInput.SetToggle(Panel + "Rank/Week", true));
                 Assert.Equal(new[] { "Ace", "Bee" }, Rows());
+                // Season and week are one choice, and so are the world and the friends.
+                Assert.False(GameObject.Find(Panel + "Rank/Season").GetComponent<Toggle>().isOn);
+                Assert.False(GameObject.Find(Panel + "Rank/Rank").GetComponent<Toggle>().isOn);
             }
         }
     }

@@ -1,5 +1,6 @@
 using System.Linq;
 using Protocols;
+using StandInServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,21 +11,23 @@ namespace Tests
     [Collection("Engine")]
     public class RewardTests
     {
-        // J34: a weekly rank reward waiting on the server shows its card in the hub; a tap takes the gold.
+        // J34: a season closed in the top 3% leaves the 5% tier's reward waiting on the server; the hub shows its card and a
+        // tap takes the gold.
         [Fact]
         public void AWaitingRankRewardIsShownAndTakenWithATap()
         {
             using (var game = new Game())
             {
-                StandInServer.Player p = Hub.Pilot(game, "Ace");
-                p.Items.rankAward_list.Add(new RankAwardData { id = "week_1", rating = 5 });
+                Hub.Pilot(game, "Ace");
+                game.Server.CloseCycle("Ace", ScoreCycle.Season, 300);
                 Hub.Enter(game, "Ace");
                 const string popup = "GameMain/ScreenCenter/RankAwardPopup(Clone)";
                 Assert.True(game.RunUntil(() => Game.Shown<RankAwardPopup>()));
-                Assert.Equal("500", GameObject.Find(popup + "/Popup/Main/Get/Num").GetComponent<Text>().text);
+                Assert.Equal("1600", GameObject.Find(popup + "/Popup/Main/Get/Num").GetComponent<Text>().text);
+                Assert.Equal(StringManager.GetString("140130"), GameObject.Find(popup + "/Popup/Main/Title").GetComponent<Text>().text);
 
                 Assert.True(Game.Click(popup));
-                Assert.True(game.RunUntil(() => PlayerManager.Instance.PlayerData.gold == 500));
+                Assert.True(game.RunUntil(() => PlayerManager.Instance.PlayerData.gold == 1600));
                 Assert.Empty(PlayerManager.Instance.RankAwardList);
                 Assert.False(Game.Shown<RankAwardPopup>());
             }

@@ -54,6 +54,8 @@ namespace Tests
                 Assert.True(Game.Click(Submit));
                 Write("Crash", "On the second lap");
                 Assert.True(game.RunUntil(() => Topics().SequenceEqual(new[] { "Old", "Crash" })));
+                Transform crash = GameObject.Find(Tickets + "RecordPanel/Content").transform.GetChild(1);
+                Assert.Equal(StringManager.GetString("alreadyask"), crash.Find("Label").GetComponent<Text>().text);
                 Assert.True(Hub.Hinted(StringManager.GetString("PostSuccess_New")));
                 Assert.Equal("On the second lap", game.Server.State.Posts.Last().brief);
             }

@@ -44,8 +44,11 @@ namespace UnityEngine.UI
             {
                 return false;
             }
-            field.text = text;
-            field.onEndEdit.Invoke(field.text);
+            Deliver(() =>
+            {
+                field.text = text;
+                field.onEndEdit.Invoke(field.text);
+            });
             return true;
         }
 
@@ -56,7 +59,7 @@ namespace UnityEngine.UI
             {
                 return false;
             }
-            toggle.isOn = on;
+            Deliver(() => toggle.isOn = on);
             return true;
         }
 
@@ -71,13 +74,26 @@ namespace UnityEngine.UI
             }
             if (control is Slider slider)
             {
-                slider.value = value;
+                Deliver(() => slider.value = value);
             }
             else
             {
-                ((Dropdown)control).value = (int)value;
+                Deliver(() => ((Dropdown)control).value = (int)value);
             }
             return true;
+        }
+
+        // As the event system does, an exception a handler raises is logged and the input goes on.
+        private static void Deliver(System.Action change)
+        {
+            try
+            {
+                change();
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         // A finger pressed on the object, slid to the screen point and lifted, held still while hold runs frames after the
