@@ -1,8 +1,25 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngineExt;
 
 public partial class ArmorPackManager
 {
+    /// <summary>
+    /// Packs are copies of the map's armour pack (PowerUp_Diamond) that bounce in the cross-section
+    /// the battle's aircraft start in (CreateAircraft's slots, 3 by 1, 7 apart); every aircraft's
+    /// death is heard.
+    /// </summary>
+    public ArmorPackManager()
+    {
+        mArmorPackPrefab = AssetManager.Load<GameObject>("Maps/PowerUp_Diamond");
+        mEdgeX = 42f;
+        mEdgeY = 14f;
+        foreach (Aircraft aircraft in Singleton<BattleRoom>.Instance.m_aircrafts)
+        {
+            aircraft.onStateChanged.AddListener(OnAircraftStateChanged);
+        }
+    }
+
     private partial class PackPath
     {
         /// <summary>

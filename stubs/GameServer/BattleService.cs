@@ -16,11 +16,7 @@ namespace StandInServer
             On<ReqAckHeartBeat>((c, req, serial) => c.Send(new ReqAckHeartBeat { ctime = req.ctime, stime = GameServer.Now() }, serial));
             On<NtfLoadReady>(OnLoadReady);
             On<NtfPlayerMove>(OnMove);
-            On<NtfDeath>((c, ntf, s) =>
-            {
-                Kill(c.Battle, ntf.idfrom, 0);
-                Relay(c, ntf);
-            });
+            On<NtfDeath>((c, ntf, s) => Kill(c.Battle, ntf.idfrom, 0, ntf.DeathType));
             On<NtfLeaveBattle>((c, ntf, s) => Leave(c));
             On<ReqAckBurnItem>((c, req, s) => Relay(c, req, true));
             On<NtfItemResult>(OnItemResult);
@@ -81,8 +77,10 @@ namespace StandInServer
             return result;
         }
 
-        // A death counts once: the aircraft's hp is 0 until it lives again; the killer (0: none) gets the kill.
-        private static void Kill(Battle battle, long victim, long killer)
+        // A death counts once: the aircraft's hp is 0 until it lives again; the killer (0: none) gets the kill. Every
+        // client hears it (NtfDeath) with the armour pack it leaves, numbered by the battle's deaths below 0, apart
+        // from the track's pick-ups (1 up).
+        private static void Kill(Battle battle, long victim, long killer, DeathType type = DeathType.Normal)
         {
             BattleResult dead = Result(battle, victim);
             if (dead == null || battle.Hp[victim] <= 0)
@@ -95,6 +93,11 @@ namespace StandInServer
             if (winner != null)
             {
                 winner.kill++;
+            }
+            var death = new NtfDeath { idfrom = victim, DeathType = type, medKitID = -battle.Results.Values.Sum(r => r.death), time = GameServer.Now() };
+            foreach (Connection c in battle.Clients.Values)
+            {
+                c.Send(death);
             }
         }
 

@@ -228,6 +228,35 @@ namespace Tests
             }
         }
 
+        // J47: a death the server counts (here the member's, by this client's hits) is told to every client, with the
+        // armour pack it leaves: a copy of the map's pack (a trigger on the PowerUp layer) at the dead aircraft, which
+        // this client's aircraft flies through and takes, told to the others.
+        [Fact]
+        public void ADeathLeavesAnArmourPackThatIsFlownThroughAndTaken()
+        {
+            using (var game = new Game())
+            {
+                TeamRoomTests.Member member;
+                using (Flyer wing = ToBattleWithMember(game, out member))
+                {
+                    var other = (Aircraft)Singleton<BattleRoom>.Instance.GetUnitByID(member.Id);
+                    var hit = new NtfItemResult { idfrom = Singleton<PlayerManager>.Instance.PlayerID, itemID = "skill3", index = 1, result_mask = EResultMask.FLY, idto = { new PlayerResult { object_guid = member.Id, wingmanIndex = -1 } } };
+                    Assert.True(TeamRoomTests.Wait(game, () => wing.Peer.Notify(hit) && other.State == BattleState.Die));
+                    GameObject pack = GameObject.Find("PowerUp_Diamond(Clone)-1");
+                    Assert.NotNull(pack);
+                    Assert.Equal(GameLayers.PowerUpLayer, pack.layer);
+                    Assert.True(Vector3.Distance(pack.transform.position, other.transform.position) < 10f);
+                    Assert.True(TeamRoomTests.Wait(game, () =>
+                    {
+                        Aircraft.Self.transform.position = pack.transform.position;
+                        return !pack.activeSelf;
+                    }));
+                    Assert.Contains(wing.Got.OfType<NtfPickItem>(), p => p.index == -1 && p.item_id == GlobalVar.Const.DiamondIcon);
+                }
+                member.Dispose();
+            }
+        }
+
         // Leaving a running battle from the pause menu: the others hear it and the AI planes this client flew go over
         // to the member's client; this player is back in the hub.
         [Fact]
