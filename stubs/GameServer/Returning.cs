@@ -59,13 +59,13 @@ namespace StandInServer
         public static void CloseCycle(this GameServer server, string account, ScoreCycle cycle, int rating)
         {
             string prefix = cycle == ScoreCycle.Week ? "3-" : "4-";
-            string award = ConfigManager.GetRankAwardIds().Where(id => id.StartsWith(prefix) && ConfigManager.GetRankAwardConfig(id).Percent * 100 >= rating)
-                .OrderBy(id => ConfigManager.GetRankAwardConfig(id).Percent).FirstOrDefault();
+            RankAwardConfig award = ConfigManager.GetRankAwardIds().Where(id => id.StartsWith(prefix)).Select(ConfigManager.GetRankAwardConfig)
+                .Where(c => c.Percent * 100 >= rating).OrderBy(c => c.Percent).FirstOrDefault();
             lock (server.Lock)
             {
                 if (award != null)
                 {
-                    server.State.FindPlayer(server.State.Accounts[account].PlayerId).Items.rankAward_list.Add(new RankAwardData { id = award, rating = rating });
+                    server.State.FindPlayer(server.State.Accounts[account].PlayerId).Items.rankAward_list.Add(new RankAwardData { id = award.ID, rating = rating });
                 }
             }
         }
