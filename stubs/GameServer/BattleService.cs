@@ -102,7 +102,8 @@ namespace StandInServer
         }
 
         // A hit as the victim's client reports it: the server takes the skill's damage (SkillConfig) off the victim's
-        // hp unless the hit was parried, and tells every client the hp left; a hit that empties it is a kill.
+        // hp when the hit flies (the FLY bit, as Aircraft.HitBy reads it; a repair's negative damage stops at max_hp),
+        // and tells every client the hp left; a hit that empties it is a kill.
         private void OnItemResult(Connection c, NtfItemResult ntf, uint serial)
         {
             Battle battle = c.Battle;
@@ -118,7 +119,7 @@ namespace StandInServer
                 {
                     continue;
                 }
-                if (hp > 0 && skill != null && (ntf.result_mask & EResultMask.Parry) == 0)
+                if (hp > 0 && skill != null && (ntf.result_mask & EResultMask.FLY) != 0)
                 {
                     if (hp <= skill.Damage)
                     {
@@ -126,7 +127,7 @@ namespace StandInServer
                     }
                     else
                     {
-                        battle.Hp[hit.object_guid] = hp - skill.Damage;
+                        battle.Hp[hit.object_guid] = Math.Min(hp - skill.Damage, battle.Load.player_list.First(p => p.id == hit.object_guid).aircraft_param.max_hp);
                     }
                 }
                 hit.hp = battle.Hp[hit.object_guid];

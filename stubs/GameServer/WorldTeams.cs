@@ -238,7 +238,8 @@ namespace StandInServer
             TeamChanged(team);
         }
 
-        // The owner starts matching once every other member is ready; after the wait the team plays with AI players.
+        // The owner starts matching once every other member is ready; after the wait the team plays with the teams matching
+        // meanwhile and AI players.
         private void OnTeamMatch(Connection c, ReqTeamMatch req, uint serial)
         {
             Team team = TeamOf(c, req.team_id);
@@ -306,10 +307,15 @@ namespace StandInServer
             ToTeam(team, new NtfQuitMatch { failError = reason }, null);
         }
 
+        // The teams matching in the same mode meanwhile fly the battle too, each in a camp of its own.
         private void StartBattle(Team team)
         {
-            team.Matching = false;
-            team.MatchTimer?.Dispose();
+            List<Team> teams = State.Teams.Values.Where(t => t == team || t.Matching && t.SubMode == team.SubMode).ToList();
+            foreach (Team t in teams)
+            {
+                t.Matching = false;
+                t.MatchTimer?.Dispose();
+            }
             var battle = new Battle { Id = State.NextId() };
             var load = new NtfBattleLoad
             {
@@ -329,20 +335,23 @@ namespace StandInServer
                 load.map_id = maps.Length > 0 ? maps[Server.Random.Next(maps.Length)] : string.Empty;
             }
             PlayerBattleInfo owner = null;
-            foreach (Player member in team.Members)
+            foreach (Team t in teams)
             {
-                PlayerBattleInfo info = BattleInfo(member, team);
-                info.camp = 1;
-                owner = owner ?? info;
-                load.player_list.Add(info);
-                battle.Tokens[member.Id] = System.Guid.NewGuid().ToString("N");
-                member.Info.state = PlayerState.PvpGaming;
-                member.Recent.RemoveAll(id => team.Members.Any(m => m.Id == id));
-                member.Recent.InsertRange(0, team.Members.Where(m => m != member).Select(m => m.Id));
+                foreach (Player member in t.Members)
+                {
+                    PlayerBattleInfo info = BattleInfo(member, t);
+                    info.camp = teams.IndexOf(t) + 1;
+                    owner = owner ?? info;
+                    load.player_list.Add(info);
+                    battle.Tokens[member.Id] = System.Guid.NewGuid().ToString("N");
+                    member.Info.state = PlayerState.PvpGaming;
+                    member.Recent.RemoveAll(id => t.Members.Any(m => m.Id == id));
+                    member.Recent.InsertRange(0, t.Members.Where(m => m != member).Select(m => m.Id));
+                }
             }
             string[] aircraft = ConfigManager.GetAircraftIds().Where(id => ConfigManager.GetAircraftConfig(id).IsDefault == 1).ToArray();
             string[] avatars = ConfigManager.GetAvatarIds().Where(id => ConfigManager.GetAvatarConfig(id).Default == 1).ToArray();
-            for (int camp = 2; load.player_list.Count < BattlePlayers && aircraft.Length > 0; camp++)
+            for (int camp = teams.Count + 1; load.player_list.Count < BattlePlayers && aircraft.Length > 0; camp++)
             {
                 long id = State.NextId();
                 load.player_list.Add(new PlayerBattleInfo { id = id, isAI = true, isReady = true, camp = camp, level = 1, avatar = avatars[Server.Random.Next(avatars.Length)], aircraft_info = new AircraftInfo { aircraft_id = aircraft[Server.Random.Next(aircraft.Length)], level = 1 } });
@@ -355,7 +364,7 @@ namespace StandInServer
             }
             battle.Load = load;
             State.Battles.Add(battle.Id, battle);
-            foreach (Player member in team.Members)
+            foreach (Player member in teams.SelectMany(t => t.Members))
             {
                 NtfBattleLoad mine = load.Clone();
                 mine.token = battle.Tokens[member.Id];

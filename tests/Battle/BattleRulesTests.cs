@@ -118,8 +118,11 @@ namespace Tests
             victim.bufferManager.CreateStateBuffer(BufferState.Invincible, GlobalVar.Const.RespawnInvincibleTime / 1000f);
             Assert.True(victim.HasState(BufferState.Invincible));
 
+            // Fired with no target (the Space key's gun), the gun flies at the aircraft in its owner's sight.
+            attacker.Target = victim;
             FXBase gun = new GameObject("Gun").AddComponent<FXBase>();
-            gun.Init(attacker, "SkillID_Default", ConfigManager.GetSkillConfig("SkillID_Default"), 0, 1, new List<Entity> { victim });
+            gun.Init(attacker, "SkillID_Default", ConfigManager.GetSkillConfig("SkillID_Default"), 0, 1, new List<Entity>());
+            Assert.Same(victim, gun.target);
             Assert.False(victim.HitBy(gun, EResultMask.All | EResultMask.FLY));
             Assert.Equal(1200f, victim.HP);
 

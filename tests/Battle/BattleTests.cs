@@ -148,11 +148,11 @@ namespace Tests
                 falcon.HP = falcon.MaxHP - 100f;
                 Assert.True(game.RunUntil(() => falcon.HP > falcon.MaxHP - 100f, round));
                 Assert.Equal(falcon.MaxHP, falcon.HP);
-                Assert.True(game.RunUntil(() => !Object.FindObjectOfType<FXRepair>(), 1f));
-                // Unless a hit damages it again meanwhile.
-                bool hit = false;
-                falcon.onAttackedEvent.AddListener(id => hit = true);
-                Assert.False(game.RunUntil(() => Object.FindObjectOfType<FXRepair>() && !hit, round));
+                // Unless its HP falls again meanwhile (by a hit or otherwise), its own Medics start no repair; the other
+                // Falcon's may.
+                bool full = true, started = false;
+                falcon.onSkillChanged.AddListener((id, slot, action) => started |= id == repair.ID);
+                Assert.False(game.RunUntil(() => (full &= falcon.HP == falcon.MaxHP) && started, round));
             }
         }
     

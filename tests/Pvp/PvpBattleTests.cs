@@ -172,9 +172,10 @@ namespace Tests
             }
         }
 
-        // The server keeps each aircraft's hp: a hit its client reports costs the skill's damage (a parried one none),
-        // every client hears the hp left, and the hit that empties it is a kill, counted for both at the end. A roll
-        // escapes the items in flight at the roller, each once.
+        // The server keeps each aircraft's hp: a hit its client reports costs the skill's damage when it flies (the FLY
+        // bit, with the Parry bit as the gun sends it; none without), a repair mends up to max hp, every client hears the
+        // hp left, and the hit that empties it is a kill, counted for both at the end. A roll escapes the items in
+        // flight at the roller, each once.
         [Fact]
         public void HitsCostTheSkillsDamageUntilAKillAndARollEscapesAnItemOnce()
         {
@@ -202,7 +203,7 @@ namespace Tests
                     Assert.Empty(escapes[1].idfrom_list);
 
                     int damage = (int)ConfigManager.GetSkillConfig("skill3").Damage;
-                    var hit = new NtfItemResult { idfrom = me, itemID = "skill3", index = 1, result_mask = EResultMask.FLY, idto = { new PlayerResult { object_guid = member.Id, wingmanIndex = -1 } } };
+                    var hit = new NtfItemResult { idfrom = me, itemID = "skill3", index = 1, result_mask = EResultMask.EAll, idto = { new PlayerResult { object_guid = member.Id, wingmanIndex = -1 } } };
                     wing.Peer.Notify(hit);
                     Assert.True(TeamRoomTests.Wait(game, () => other.HP == other.MaxHP - damage));
                     hit.result_mask = EResultMask.Parry;
@@ -210,8 +211,15 @@ namespace Tests
                     System.Func<NtfItemResult[]> hits = () => wing.Got.OfType<NtfItemResult>().Where(r => r.idto[0].object_guid == member.Id).ToArray();
                     Assert.True(TeamRoomTests.Wait(game, () => hits().Length == 2));
                     Assert.Equal(other.MaxHP - damage, hits()[1].idto[0].hp);
-                    hit.result_mask = EResultMask.FLY;
-                    for (int hp = other.MaxHP - damage; hp > 0; hp -= damage)
+                    var repair = new NtfItemResult { idfrom = member.Id, itemID = "#44706", index = 1, result_mask = EResultMask.EAll, idto = { new PlayerResult { object_guid = member.Id, wingmanIndex = -1 } } };
+                    for (int mended = 0; mended < damage; mended += 50)
+                    {
+                        wing.Peer.Notify(repair);
+                    }
+                    Assert.True(TeamRoomTests.Wait(game, () => hits().Length == 5));
+                    Assert.Equal(other.MaxHP, hits()[4].idto[0].hp);
+                    hit.result_mask = EResultMask.EAll;
+                    for (int hp = other.MaxHP; hp > 0; hp -= damage)
                     {
                         wing.Peer.Notify(hit);
                     }

@@ -160,6 +160,27 @@ namespace Tests
             }
         }
 
+        // Two teams matching meanwhile fly one battle, each in a camp of its own: the other team's pilot is an opponent.
+        [Fact]
+        public void TwoTeamsMatchingMeanwhileFlyOneBattleAsOpponents()
+        {
+            using (var game = new Game())
+            {
+                game.Server.MatchSeconds = 5;
+                ToRoom(game);
+                var rival = new Member(game, "Rival");
+                long team = 0;
+                rival.Peer.RequestAndReceive<ReqCreateTeam, AckCreateTeam>(new ReqCreateTeam(), ack => team = ack.teamID, 5f);
+                Assert.True(Wait(game, () => team != 0 && rival.Peer.Notify(new ReqTeamMatch { team_id = team, gameSubMode = GameSubMode.CompetitionSeasonOne })));
+                Assert.True(Wait(game, () => rival.Match != null));
+                Assert.True(Game.Click(Start));
+                Assert.True(Wait(game, () => rival.Load != null));
+                long me = Singleton<PlayerManager>.Instance.PlayerID;
+                Assert.NotEqual(System.Linq.Enumerable.Single(rival.Load.player_list, p => p.id == me).camp, System.Linq.Enumerable.Single(rival.Load.player_list, p => p.id == rival.Id).camp);
+                rival.Dispose();
+            }
+        }
+
         // Leaving a team with others in it asks first (the owner's text); the team passes to the member, who is
         // left alone in it.
         [Fact]
