@@ -1,19 +1,21 @@
 using UnityEngine;
 
-// In-race states come first, then the states that put an aircraft out of the race: Aircraft
-// compares them (State >= Finish, IsFinished is State >= NotFinish, BattleUI counts >= Die as out).
+// The states an aircraft has on the track, from the load to the flight, are 1 to 4
+// (AircraftTitle places its title only then); NotStart and PreStart stay below Fly (the survival
+// step is State < Fly, the invite pause >= Fly && < Die). The states that put an aircraft out of
+// the race come last: State >= Finish, IsFinished is State >= NotFinish, >= Die counts as out.
 public enum BattleState
 {
     None,
-    Idle,
-    Waiting,
-    WaitConnect,
     NotStart,
-    Ready,
-    Planed,
     PreStart,
     Confrontation,
     Fly,
+    Idle,
+    Waiting,
+    WaitConnect,
+    Ready,
+    Planed,
     Die,
     Knockout,
     Disconnected,

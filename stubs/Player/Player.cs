@@ -102,7 +102,8 @@ public static class Player
                 break;
             case "show":
                 string prefix = words.Length > 1 ? words[1] : string.Empty;
-                Console.Write(string.Concat(UIInput.Describe().Split('\n').Where(l => l.Length > 0 && l.StartsWith(prefix)).Select(l => l + "\n")));
+                string shown = string.Concat(UIInput.Describe().Split('\n').Where(l => l.Length > 0 && l.StartsWith(prefix)).Select(l => l + "\n"));
+                Console.Write(shown.Length == 0 && prefix.Length > 0 ? State(prefix) : shown);
                 break;
             case "quit":
                 return false;
@@ -115,6 +116,21 @@ public static class Player
             Console.WriteLine("not on screen: " + line);
         }
         return true;
+    }
+
+    // An object with no text or control (the title over an aircraft, its health bar), named in full: active, or set
+    // active under a hidden parent (the nearest active one found by its path).
+    private static string State(string path)
+    {
+        int cut = path.Length;
+        GameObject above = null;
+        while (above == null && (cut = path.LastIndexOf('/', cut - 1)) > 0)
+        {
+            above = GameObject.Find(path.Substring(0, cut));
+        }
+        Transform named = cut < 0 ? GameObject.Find(path)?.transform : above?.transform.Find(path.Substring(cut + 1));
+        return named == null || !named.gameObject.activeSelf ? string.Empty
+            : path + (named.gameObject.activeInHierarchy ? "  active\n" : "  active under a hidden parent\n");
     }
 
     private static float Seconds(string text)

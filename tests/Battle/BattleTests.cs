@@ -156,8 +156,9 @@ namespace Tests
             }
         }
     
-        // J46: a missile fired at a damaged AI kills it (a kill for the pilot, a death for the AI, its wreck thrown
-        // from the fracture pool); the next missile is refused until the cool-down is over.
+        // J46: a missile's hit in flight shows the health bar over the AI it hit (its title placed while it flies);
+        // the next missile is refused until the cool-down is over, and then one fired at the damaged AI kills it (a
+        // kill for the pilot, a death for the AI, its wreck thrown from the fracture pool).
         [Fact]
         public void AMissileKillsAndTheNextWaitsOutTheCoolDown()
         {
@@ -165,20 +166,24 @@ namespace Tests
             {
                 Aircraft self = Enter(game);
                 Aircraft victim = Singleton<BattleRoom>.Instance.m_aircrafts.Find(a => a != self);
-                victim.HP = 50f;
+                GameObject healthBar = victim.AirplaneTitle.transform.Find("biaotililiang/wangguan").gameObject;
+                Assert.False(healthBar.activeSelf);
                 self.PowerUp("skill3");
                 self.Shoot(ShootType.Left, victim, true, 1);
-                Assert.True(game.RunUntil(() => victim.State == BattleState.Die, 10f));
-                Assert.Equal(1, self.Kills);
-                Assert.Equal(1, victim.Deaths);
+                Assert.True(game.RunUntil(() => victim.HP < victim.MaxHP, 5f));
+                game.RunUntil(() => false, 0.1f);
+                Assert.True(healthBar.activeSelf);
 
                 self.PowerUp("skill3");
                 self.Shoot(ShootType.Left, null, true, 1);
                 game.RunUntil(() => false, 0.5f);
                 Assert.True(self.LeftSkillSlot.On);
                 game.RunUntil(() => false, ConfigManager.GetSkillConfig("skill3").CD / 1000f);
-                self.Shoot(ShootType.Left, null, true, 1);
-                Assert.True(game.RunUntil(() => !self.LeftSkillSlot.On, 1f));
+                victim.HP = 50f;
+                self.Shoot(ShootType.Left, victim, true, 1);
+                Assert.True(game.RunUntil(() => victim.State == BattleState.Die, 10f));
+                Assert.Equal(1, self.Kills);
+                Assert.Equal(1, victim.Deaths);
             }
         }
     

@@ -95,6 +95,8 @@ namespace UnityEngine
             {
                 Run(action);
             }
+            // What the posted work destroyed (a network answer's scene load) is gone before LateUpdate, as after an Update.
+            RunDueTimers();
             CallAll("LateUpdate");
             StepCoroutines(true);
         }
