@@ -107,8 +107,10 @@ namespace Tests
                 Assert.Contains(skill, used);
 
                 Assert.True(game.RunUntil(() => self.transform.position.z > 980f, 40f));
-                float cruising = self.GetEffectProPercent("moveSpeed");
-                Assert.True(game.RunUntil(() => self.GetEffectProPercent("moveSpeed") > cruising, 2f));
+                // The passive overload (its own speed-up buffer) grows with the energy, so the ring's part is read without it.
+                System.Func<float> ring = () => self.GetEffectProPercent("moveSpeed") - self.OverloadFactor;
+                float cruising = ring();
+                Assert.True(game.RunUntil(() => ring() > cruising + GlobalVar.Const.BoostOverloadPercent1 / 200f, 2f));
                 Assert.InRange(self.transform.position.z, 990f, 1010f);
             }
         }
