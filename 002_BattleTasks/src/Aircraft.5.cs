@@ -68,7 +68,7 @@ public partial class Aircraft : Unit {
     }
 
     bufferManager.RemoveAllBuffer();
-    if (!IsNetPlayer() || !IsNpc()) {
+    if (!IsNetPlayer() && !IsNpc()) {
       StartCoroutine(CheckRespawn());
     }
 
