@@ -161,9 +161,8 @@ public partial class Aircraft : Unit
         {
             for (int i = 0; i < BattleRoom.Instance.m_aircrafts.Count; i++)
             {
-                // In this sub mode the nearest living enemy is chosen by squared distance. Because
-                // the search sits inside the outer loop, it repeats once per aircraft and can add
-                // the same target several times.
+                // In this sub mode the nearest living enemy is chosen by squared distance. The
+                // search runs once and the outer loop ends after it.
                 if (GameInfo.subMode == GameSubMode.HeiKe)
                 {
                     float num = float.PositiveInfinity;
@@ -186,7 +185,7 @@ public partial class Aircraft : Unit
                     {
                         list.Add(nearest);
                     }
-                    continue;
+                    break;
                 }
                 // Otherwise the first living, unfinished enemy in list order is the missile
                 // target.
