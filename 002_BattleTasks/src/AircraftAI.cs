@@ -17,6 +17,7 @@ public class AircraftAI : MonoBehaviour
     float _minDistance;
     bool _doShot;
     float _shotTime;
+    SkillSlot _missileSlot;
     string[] _skills0;
     string[] _skills1;
 
@@ -80,7 +81,7 @@ public class AircraftAI : MonoBehaviour
             {
                 _shotTime = 0;
                 _doShot = false;
-                _aircraftControl.Shoot(_aircraftControl.LeftSkillSlot.shootType, null, false, 1);
+                _aircraftControl.Shoot(_missileSlot.shootType, null, false, 1);
             }
         }
 
@@ -190,8 +191,11 @@ public class AircraftAI : MonoBehaviour
             return;
 
         // Queues the follow-up shot that Update fires later.
+        _missileSlot = _aircraftControl.LeftSkillSlot;
+        if (!(_missileSlot.On && _missileSlot.Id == "skill3"))
+            _missileSlot = _aircraftControl.RightSkillSlot;
         _doShot = true;
-        _aircraftControl.Shoot(_aircraftControl.LeftSkillSlot.shootType, target, true, _ai);
+        _aircraftControl.Shoot(_missileSlot.shootType, target, true, _ai);
     }
 
     bool TryUseSkill(SkillSlot slot)
