@@ -54,7 +54,7 @@ public class AircraftTitle : MonoBehaviour
 		testStyle.font = m_titleText.font;
 		testStyle.fontSize = m_titleText.fontSize;
 		testStyle.fontStyle = m_titleText.fontStyle;
-		Vector2 stringSizeInPixels = testStyle.CalcSize(new GUIContent(name));
+		Vector2 stringSizeInPixels = testStyle.CalcSize(new GUIContent(airPlane.Name));
 
 		var parAd = m_text.transform.Find("Nameadd");
 		// Width of the name backing comes from the measured text width: 100 px gives a scale of
@@ -499,6 +499,7 @@ public class AircraftTitle : MonoBehaviour
         {
 			string emoji = m_battlePlayerInfoFirework[item.Key];
 			var itemX = ConfigManager.GetEmojiConfig(emoji);
+			if (itemX == null) continue;
 			var texture2D = AtlasManager.LoadSprite(itemX.Icon);
             if (!m_icons.ContainsKey(emoji))
             {
