@@ -97,7 +97,7 @@ public class BackPlane : MonoBehaviour
             Vector3 pVec = Vector3.ProjectOnPlane(Vec, player.forward);
             // The sideways offset is scaled so that 41 units map to PanMax. For example, x = 20.5
             // with PanMax 660 gives 330.
-            Planes[item].transform.localPosition = new Vector3(pVec.x / 41 * PanMax, local.y, local.z);
+            Planes[item].transform.localPosition = new Vector3(Vector3.Dot(pVec, player.right) / 41 * PanMax, local.y, local.z);
         }
     }
 }
