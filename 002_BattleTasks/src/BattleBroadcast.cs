@@ -312,7 +312,10 @@ public partial class BattleBroadcast : MonoBehaviour
             // Records that killed was killed by aircraftKiller. If killed had earlier killed
             // aircraftKiller, this kill is a revenge, and that old entry is cleared so the same
             // revenge is only announced once.
-            this.killer[killed].Add(aircraftKiller);
+            if (killed != aircraftKiller)
+            {
+                this.killer[killed].Add(aircraftKiller);
+            }
             if (this.killer[aircraftKiller].Contains(killed))
             {
                 tip.text = Utility.ColorText(Palette.Yellow_Battle, StringManager.GetString(StringManager.Revenge));
