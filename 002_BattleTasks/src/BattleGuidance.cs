@@ -505,9 +505,9 @@ public class BattleGuidance : MonoBehaviour
 	/// </summary>
 	void ProcessChanged(Aircraft sender, Unit killer, string skillID, DeathType deathType = DeathType.Killed)
 	{
-		// Up to the burn step, if the player's current target dies with no killer, the missile
-		// pickup step starts again.
-		if (currentTaskIdIndex <= TaskID.GuideBurnSkill)
+		// From the missile pickup step through the missile attack step, if the player's current
+		// target dies with no killer, the missile pickup step starts again.
+		if (currentTaskIdIndex > TaskID.GuideBurnSkill && currentTaskIdIndex <= TaskID.GuideMissileAtk)
 		{
 			if (killer == null && Aircraft.Self.Target != null)
 			{
