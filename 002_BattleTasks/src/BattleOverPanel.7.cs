@@ -61,7 +61,7 @@ public partial class BattleOverPanel : UIControllerBase
         {
             // Stars light 0.5 seconds apart, e.g. three stars start at 0, 0.5 and 1.0 seconds
             // after the initial 1 second wait; only the last one gets the high sound.
-            StartCoroutine(HighStarLit(brightStarList[i], i * 0.5f, i == brightStarList.Count - 1 && i != 0, i == brightStarList.Count - 1));
+            StartCoroutine(HighStarLit(brightStarList[i], i * 0.5f, i == brightStarList.Count - 1, i == brightStarList.Count - 1));
         }
 
         // With no stars earned, the flag is set here so the waiting PVP progress animation is not
