@@ -292,7 +292,7 @@ public partial class BattleOverPanel : UIControllerBase
                 starImages.Add(trans);
                 // Icons are staggered by 0.1 s per index and each slide takes 0.2 s, so icon 0
                 // starts at once and icon 7 starts at 0.7 s and settles at 0.9 s.
-                starImages[i].DOMoveX(posX[i], 0.2f, false).SetDelay(0.1f * i);
+                starImages[i].DOLocalMoveX(posX[i], 0.2f, false).SetDelay(0.1f * i);
             }
         }
         else
@@ -306,7 +306,7 @@ public partial class BattleOverPanel : UIControllerBase
                 posX.Add(pos.x);
                 trans.localPosition = pos + new Vector3(1760f, 0f, 0f);
                 starImages.Add(trans);
-                starImages[i].DOMoveX(posX[i], 0.2f, false).SetDelay(0.1f * i);
+                starImages[i].DOLocalMoveX(posX[i], 0.2f, false).SetDelay(0.1f * i);
             }
         }
 
