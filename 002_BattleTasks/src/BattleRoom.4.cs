@@ -160,8 +160,9 @@ public partial class BattleRoom : Singleton<BattleRoom>
             }
             else
             {
-                // victim may be null here if the guid has no unit.
-                victim.HitByNet(result.itemID, playerAttackUnit, playerResults[i], result.index, result.result_mask);
+                // victim is skipped here if the guid has no unit.
+                if (victim != null)
+                    victim.HitByNet(result.itemID, playerAttackUnit, playerResults[i], result.index, result.result_mask);
             }
         }
     }
@@ -284,14 +285,17 @@ public partial class BattleRoom : Singleton<BattleRoom>
         if (data.idfrom == KeeperId)
         {
             var k = GetUnitByID(KeeperId) as Keeper;
-            // This assumes the Keeper unit exists. A null lookup throws here.
-            MySceneManager.ArmorPackManager.CreateArmorPackFromKeeper(k.transform.position, k.transform.forward, data.time, data.medKitID);
+            // Nothing is spawned when the Keeper unit is missing.
+            if (k != null)
+                MySceneManager.ArmorPackManager.CreateArmorPackFromKeeper(k.transform.position, k.transform.forward, data.time, data.medKitID);
         }
         else
         {
             Aircraft k = GetUnitByID(data.idfrom) as Aircraft;
+            if (k == null)
+                return;
             // A crash death is played here only for remote human players, since the local player
-            // and AI handle their own. k is assumed to be non-null.
+            // and AI handle their own. k is non-null here.
             if (data.DeathType == DeathType.Crash && !k.IsSelfPlayer() && !k.IsAIPlayer())
             {
                 k.KillBy(null, null, DeathType.Crash);
@@ -307,7 +311,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         Aircraft defender = GetUnitByID(data.idto.object_guid) as Aircraft;
         PlayerResult result = data.idto;
         // Damage is applied only while the defender is flying.
-        if (defender.State != BattleState.Fly)
+        if (defender == null || defender.State != BattleState.Fly)
         {
             return;
         }
