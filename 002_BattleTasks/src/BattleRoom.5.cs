@@ -49,7 +49,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         {
             if (ntf.wingmanAction == WingmanAction.Return)
             {
-                if (toP)
+                if (toP && ntf.itemIdTo.Count > 0 && ntf.itemIdTo[0] != -1)
                 {
                     fromP.WingPlaneUseSkillEnd(ntf.wingmanIndex, toP.sfxManager.GetSkill((int)ntf.itemIdTo[0]));
                 }
@@ -237,7 +237,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
             if (left == right)
                 return 0;
 
-            return -1;
+            return 0;
         }
         // Non-racing states (below Confrontation) and Knockout count as downed. Downed aircraft
         // sort after live ones but before disconnected ones.
