@@ -26,10 +26,14 @@
             // sits.
             Tween tween = _award.transform.DOLocalMoveX(_award.transform.localPosition.x + 1000f, 0.4f).From().OnComplete(() =>
             {
-                // Cards with no experience gain stay put, so no count runs for them and the
-                // level-up display is not started from them.
+                // Cards with no experience gain stay put, so no count runs for them; the last
+                // card still starts the level-up display directly.
                 if (MonsterExperienceList[_index] <= 0)
                 {
+                    if (_index == BoxNumberList.Count - 1)
+                    {
+                        SetValueLvData(Singleton<PlayerManager>.Instance.PlayerInfo.level - Singleton<PlayerManager>.Instance.LastLevel, Singleton<PlayerManager>.Instance.PlayerInfo.experience, Singleton<PlayerManager>.Instance.LastLevel);
+                    }
                     return;
                 }
 
