@@ -766,7 +766,7 @@ public class BattleUI : UIControllerBase
         {
             m_topRight.GetComponent<CanvasGroup>().DOFade(0f, 0.5f);
             m_topRight.GetComponent<CanvasGroup>().blocksRaycasts = false;
-            m_skillBtnGroup.GetComponent<CanvasGroup>().DOFade(1f, 0.5f);
+            m_skillBtnGroup.GetComponent<CanvasGroup>().DOFade(0f, 0.5f);
         }
     }
 
@@ -813,7 +813,7 @@ public class BattleUI : UIControllerBase
             }
             else
             {
-                float start = (euler.z + 360f * angle > 0f) ? 1f : -1f;
+                float start = euler.z + ((euler.z - angle - 180f > 0f) ? -360f : 360f);
                 tip.rotation = Quaternion.Euler(new Vector3(0f, 0f, Mathf.Lerp(start, angle + 180f, 0.1f)));
             }
         }
