@@ -370,7 +370,7 @@ public partial class BattleUIBtn : MonoBehaviour
     {
         Aircraft.Self.SelfOverLoad();
         // The animation is placed at the button that received the press.
-        GetComponent<PlanControlByUI>().SetSpeedUpAnim(eventData.selectedObject.transform.position);
+        GetComponent<PlanControlByUI>().SetSpeedUpAnim(ExecuteEvents.GetEventHandler<IPointerDownHandler>(eventData.pointerEnter).transform.position);
     }
 
     private void SpeedUp()
@@ -435,8 +435,8 @@ public partial class BattleUIBtn : MonoBehaviour
             CurrentSkillSlotL = skill;
             if (Cache.leftShoot != null)
             {
-                // SetupShootButton adds a listener without clearing the previous ones first,
-                // except on the zero-count and speed-up paths.
+                // SetupShootButton clears the button's previous bindings before binding the
+                // current slot.
                 SetupShootButton(Cache.leftShoot, CurrentSkillSlotL);
                 PlayLeftFlash(leftFlashTween, Cache.leftShoot, flashType);
             }
@@ -504,14 +504,19 @@ public partial class BattleUIBtn : MonoBehaviour
         tfrm.Find(CountPath).GetComponent<Text>().text = skill.Count.ToString();
         if (skill.Id != SpecialSkillID.SPARE_SPEED_UP)
         {
+            EventTriggerListener.RemoveComponent(tfrm.gameObject);
+            tfrm.GetComponent<Button>().onClick.RemoveAllListeners();
             tfrm.GetComponent<Button>().onClick.AddListener(() => Aircraft.Self.Shoot(skill.shootType, null, true, 1));
         }
         else
         {
             GlobalData.shootType = skill.shootType;
-            GlobalData.isGun = true;
             tfrm.GetComponent<Button>().onClick.RemoveAllListeners();
-            EventTriggerListener.GetObjectComponent(tfrm.gameObject).onDown = () => Aircraft.Self.Shoot(skill.shootType, null, true, 1);
+            EventTriggerListener.GetObjectComponent(tfrm.gameObject).onDown = () =>
+            {
+                GlobalData.isGun = true;
+                Aircraft.Self.Shoot(skill.shootType, null, true, 1);
+            };
             EventTriggerListener.GetObjectComponent(tfrm.gameObject).onUp = () =>
             {
                 Aircraft.Self.Shoot(skill.shootType, null, false, 1);
@@ -932,7 +937,7 @@ public partial class BattleUIBtn : MonoBehaviour
             SetLocalX(speedUp2Right0, edgeOffset - Screen.width / 2);
             SetLocalX(speedUp2Left1, Screen.width / 2 - edgeOffset);
             SetLocalX(speedUp2Right1, Screen.width / 2 - edgeOffset);
-            SetLocalX(speedUp2SpeedUpLeft, speedUp2Left1.localPosition.x + 220f);
+            SetLocalX(speedUp2SpeedUpLeft, speedUp2Left0.localPosition.x + 220f);
             SetLocalX(speedUp2SpeedUpRight, speedUp2Right1.localPosition.x - 220f);
             SetLocalX(speedUp1Left, edgeOffset - Screen.width / 2);
             SetLocalX(speedUp1Right, Screen.width / 2 - edgeOffset);
