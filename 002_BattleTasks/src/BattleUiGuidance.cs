@@ -47,6 +47,11 @@ public class BattleUiGuidance : MonoBehaviour
         PlayerPrefData.onChanged.AddListener(PlayerPrefChanged);
     }
 
+    private void OnDestroy()
+    {
+        PlayerPrefData.onChanged.RemoveListener(PlayerPrefChanged);
+    }
+
     private void OnEnable()
     {
         battleGuidance.doTwistAnim.AddListener(PlayDodgeTween);
