@@ -324,9 +324,8 @@ public class BattleWaring : MonoBehaviour
             Debug.Log("BattleWaring: finish");
             // The panel fade starts 0.5 s before the finish animation time ends and lasts 0.5 s,
             // so both end together.
-            StartCoroutine(FadeOutPanel());
-            // The coroutine was started before deactivating this object. Unity stops coroutines on
-            // deactivation, so the fade may never run.
+            this.transform.parent.GetComponent<CanvasGroup>().DOFade(0.0f, 0.5f).SetDelay(GlobalVar.FinishAnimationSeconds - 0.5f).SetUpdate(true);
+            // The fade is a tween, not a coroutine, so deactivating this object does not stop it.
             HideBattleWaring();
         }
         else if (state == BattleState.NotFinish || state == BattleState.Knockout)
@@ -347,7 +346,7 @@ public class BattleWaring : MonoBehaviour
                 Debug.Log("BattleWaring: not finish");
             }
 
-            StartCoroutine(FadeOutPanel());
+            this.transform.parent.GetComponent<CanvasGroup>().DOFade(0.0f, 0.5f).SetDelay(GlobalVar.FinishAnimationSeconds - 0.5f).SetUpdate(true);
             HideBattleWaring();
         }
     }
