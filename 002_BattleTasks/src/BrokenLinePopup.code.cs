@@ -50,7 +50,7 @@ public class BrokenLinePopup : UIControllerBase
             closeButton = transform.Find("CloseBtn").GetComponent<Button>();
 
             legend = transform.Find("legend");
-            bar = transform.Find("chart");
+            bar = legend.Find("point/Image");
             barHeight = bar.GetComponent<RectTransform>().rect.height;
             barStartPos = legend.Find("point/Image").localPosition;
 
