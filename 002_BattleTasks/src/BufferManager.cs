@@ -196,8 +196,9 @@ public class BufferManager {
         int mIndex = 0;
         while (mIndex < buffers.Count) {
             StateTimeBuffer sBuffer = buffers[mIndex] as StateTimeBuffer;
-            // Only the first matching state buffer is removed, and Destroy is not called on it.
+            // Only the first matching state buffer is removed, and Destroy is called on it first.
             if (sBuffer != null && sBuffer.bufferState == state) {
+                sBuffer.Destroy();
                 buffers.RemoveAt(mIndex);
                 break;
             }
