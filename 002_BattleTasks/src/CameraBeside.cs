@@ -85,7 +85,7 @@ public class CameraBeside : MonoBehaviour {
 		sDgPos = eventData.position;
 		// The drag works in the target's local space so the orbit axes stay fixed while the
 		// aircraft turns.
-		DGE2d = mTargetT.worldToLocalMatrix.MultiplyVector(mPositionOff);
+		DGE2d = mPositionOff;
 		nmlV2 = Vector3.Cross(Vector3.up, DGE2d);
 		nmlV3 = Vector3.Cross(nmlV2, DGE2d);
 	}
@@ -97,7 +97,6 @@ public class CameraBeside : MonoBehaviour {
 		Vector2 hAngel = (eventData.position - sDgPos) * 350 / camera.pixelHeight;
 		mPositionOff = Quaternion.AngleAxis(-hAngel.x, nmlV3) * DGE2d;
 		mPositionOff = Quaternion.AngleAxis(hAngel.y, nmlV2) * mPositionOff;
-		mPositionOff = mTargetT.localToWorldMatrix.MultiplyVector(mPositionOff);
 		// The shared static offset is updated so cameras re-enabled later start from this angle.
 		if(cachePositionOff) {
 			sInitDistanceOff = mPositionOff;
