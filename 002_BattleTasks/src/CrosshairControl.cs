@@ -160,6 +160,10 @@ public class CrosshairControl : MonoBehaviour {
         {
             m_lock.gameObject.SetActive(true);
         }
+        else
+        {
+            m_lock.gameObject.SetActive(false);
+        }
 
         if (m_leftState == State.Bead || m_rightState == State.Bead)
         {
