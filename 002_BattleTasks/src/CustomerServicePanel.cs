@@ -174,7 +174,7 @@ public class CustomerServicePanel : MonoBehaviour
         {
             PlayerPrefData.NewPost = "noPost";
             PlayerPrefData.ServiceHint = "noPost";
-            GetListPostIdx(0, 15, -1);
+            GetListPostIdx(0, 15, -1, !firstOpen);
         }
         else
         {
@@ -477,9 +477,14 @@ public class CustomerServicePanel : MonoBehaviour
         Debug.Log("GetListPostIdx ack.list.Count:" + ack.list.Count);
         Debug.Log("GetListPostIdx pageStart:" + pageStart);
 
-        // On any error the reply is dropped silently and no view is updated.
+        // On any error the reply is dropped silently and no view is updated; pulling, paused
+        // while the request was out, starts again.
         if (ack.errorCode != PostError.PeNone)
         {
+            if (topicID == -1)
+                canPullListPost = true;
+            else
+                dic_canPullPost[topicID] = true;
             return;
         }
 
@@ -803,11 +808,9 @@ public class CustomerServicePanel : MonoBehaviour
             {
                 if (canPullListPost)
                 {
-                    // The page index is advanced before the reply arrives, so a failed request
-                    // skips that page. canPullListPost is not cleared here, so further scroll
-                    // events can send more requests before the reply.
-                    pageStartIdx++;
-                    GetListPostIdx(pageStartIdx, postCountPerPull, -1);
+                    // The page index moves when the reply is stored; pulling is paused until then.
+                    canPullListPost = false;
+                    GetListPostIdx(pageStartIdx + 1, postCountPerPull, -1);
                 }
             }
             else
@@ -815,8 +818,9 @@ public class CustomerServicePanel : MonoBehaviour
                 long topicID = choosedTopicPostData.topicID;
                 if (dic_canPullPost.ContainsKey(topicID) && dic_canPullPost[topicID] && dic_pageStartIdx.ContainsKey(topicID))
                 {
-                    // The thread's page index only moves when the reply is stored, so scroll
-                    // events before that resend the same page.
+                    // The thread's page index only moves when the reply is stored; pulling is
+                    // paused until then.
+                    dic_canPullPost[topicID] = false;
                     GetListPostIdx(dic_pageStartIdx[topicID] + 1, postCountPerPull, topicID);
                 }
             }
