@@ -226,15 +226,15 @@ public class DebugMgr : MonoBehaviour
     /// </summary>
     public void ClearDebug()
     {
-        // DebugContent is the original panel; every clone made on overflow is a sibling under the
+        // ErrorPanel is the original panel; every clone made on overflow is a sibling under the
         // same parent and is destroyed here.
-        var debugContent = m_LogPanel.parent.Find("DebugContent");
+        var debugContent = m_LogPanel.parent.Find("ErrorPanel");
         m_LogPanel = debugContent;
 
         foreach (var o in m_LogPanel.parent)
         {
             var item = (Transform)o;
-            if(item != debugContent)
+            if(item != debugContent && item.name.StartsWith("ErrorPanel(Clone)"))
                 Destroy(item.gameObject);
         }
         m_LogPanel.GetComponent<Text>().text = string.Empty;
