@@ -88,6 +88,7 @@ public class DestroySkill : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
         {
             if (btn.SkillSlotR.Count <= 0) return;
         }
+        if (!dicGO.ContainsKey(eventData.pointerId) || dicGO[eventData.pointerId] == null) return;
         Vector2 newPos;
         RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, (Vector2)dicGO[eventData.pointerId].transform.position, canvas.GetComponent<Camera>(), out newPos);
         Vector2 offset = newPos - _mpos;
@@ -151,14 +152,19 @@ public class DestroySkill : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
             //移动动画
             seq.Append(dicGO[eventData.pointerId].transform.GetComponent<Image>().DOFade(1f, time));
             seq.Insert(0f, dicGO[eventData.pointerId].transform.DOLocalMove(oldPos, time).SetEase(Ease.OutQuad));
+            GameObject tweenGO = dicGO[eventData.pointerId];
+            int pointerId = eventData.pointerId;
             seq.OnComplete(delegate ()
             {
-                // Checked again on completion because a new drag from the same pointer may have
-                // replaced or cleared the entry meanwhile.
-                if (dicGO[eventData.pointerId] != null)
+                // Only this tween's copy is destroyed, because a new drag from the same pointer may
+                // have replaced or cleared the entry meanwhile.
+                if (tweenGO != null)
                 {
-                    Destroy(dicGO[eventData.pointerId]);
-                    dicGO[eventData.pointerId] = null;
+                    Destroy(tweenGO);
+                }
+                if (dicGO.ContainsKey(pointerId) && dicGO[pointerId] == tweenGO)
+                {
+                    dicGO[pointerId] = null;
                 }
             });
         }
