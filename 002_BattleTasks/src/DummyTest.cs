@@ -56,7 +56,7 @@ public class DummyTest : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Nothing moves until linearArrived is set, which only happens on the second Ack_Move.
+        // Nothing moves until linearArrived is set, which happens on the first Ack_Move.
         if (GetComponent<Aircraft>().State == BattleState.Fly && linearArrived)
         {
             GamingFly();
@@ -84,8 +84,7 @@ public class DummyTest : MonoBehaviour
 
     public void Ack_Move(NtfPlayerMove xData)
     {
-        // The first update only seeds the state and returns, so linearArrived is set only by the
-        // second call.
+        // The first update only seeds the state, sets linearArrived and returns.
         if (!linearArrived)
         {
             startTime = Time.time;
@@ -97,6 +96,8 @@ public class DummyTest : MonoBehaviour
             velocity = serverV;
             deltaSpeed = Vector3.Dot(velocity, serverR * Vector3.forward);
             endReceived = false;
+            linearArrived = true;
+            lastSyncTime = Time.time;
             return;
         }
 
