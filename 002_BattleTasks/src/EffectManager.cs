@@ -33,6 +33,11 @@ public class EffectManager : Singleton<EffectManager>
     private InstancePool fractureParticle;
 
     /// <summary>
+    /// 碎片粒子初始大小
+    /// </summary>
+    private float fractureParticleStartSize = 1f;
+
+    /// <summary>
     /// 块状碎片（大）
     /// </summary>
     private InstancePool blockFragmentBig;
@@ -111,6 +116,11 @@ public class EffectManager : Singleton<EffectManager>
         request = AssetManager.LoadAsync("Effect/ImpactCircle");
         yield return request;
         fractureParticle = new InstancePool(request.asset as GameObject, 40);
+        ParticleSystem impactParticle = (request.asset as GameObject).GetComponent<ParticleSystem>();
+        if (impactParticle)
+        {
+            fractureParticleStartSize = impactParticle.startSize;
+        }
 
         request = AssetManager.LoadAsync("Effect/Fracture1");
         yield return request;
@@ -241,7 +251,7 @@ public class EffectManager : Singleton<EffectManager>
             {
                 // Size scales with the square root of the mass ratio, so a body with 4× the base
                 // mass gets 2× the size.
-                particle.startSize *= Mathf.Sqrt(fractureBodies[i].mass / baseMass);
+                particle.startSize = fractureParticleStartSize * Mathf.Sqrt(fractureBodies[i].mass / baseMass);
             }
 
             // Parented to the body so the particle follows the falling piece.
