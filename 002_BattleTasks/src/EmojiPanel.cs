@@ -33,7 +33,7 @@ public class EmojiPanel : MonoBehaviour
     //表情组
     private ToggleGroup emojiGroup;
     //表情是否播放动画
-    private bool isTweening;
+    private bool isTweening = true;
     //表情使用中检测
     private Transform emojiUsingTrans;
     //记录表情是否处于使用状态的bool
@@ -81,6 +81,7 @@ public class EmojiPanel : MonoBehaviour
         UpdataEmojiUsing();
         ResetEmoji();
         GetServerEmoji();
+        StartCoroutine(WaitFrameEnd());
     }
 
     public void OnDisable()
