@@ -108,7 +108,7 @@ public class FXGun : FXBase
 		{
 			return;
 		}
-		if ((bool)target)
+		if (mIsHitAircarft && (bool)target)
 		{
 			Apply(target, add: true, EResultMask.EAll);
 		}
