@@ -110,7 +110,7 @@ public class FeedBackPopup : UIControllerBase
 
         if (phoneInput.text.Length > 0)
         {
-            num = long.Parse(phoneInput.text);
+            long.TryParse(phoneInput.text, out num);
         }
 
         // A phone number of the wrong length is reduced to zero instead of blocking the submit.
