@@ -149,7 +149,13 @@ public class FlyControl : MonoBehaviour
         float f5 = 0;
         float f6 = Mathf.Tan(radian * Mathf.Deg2Rad);
 
-        // Divides by f3 squared, so a zero y component gives NaN here.
+        // A zero y component gives zero x and y, the limit of the formulas below.
+        if (f3 == 0f)
+        {
+            vector2.x = 0f;
+            vector2.y = 0f;
+            return vector2;
+        }
         f4 = f3 * f3 * f2 * f2 / (f2 * f2 + f3 * f3 * f6 * f6);
         f5 = f2 * f2 * (1 - f4 / (f3 * f3));
         vector2.y = Mathf.Sqrt(f4 + f5);
