@@ -406,14 +406,14 @@ public class HangarPanel : UIControllerBase
                 txtDesc.text = acAircraftConfig.Desc + "  " + Utility.ColorText(Palette.Cyan_AircraftSpecial, acAircraftConfig.Special);
             }
             imgSpecial.gameObject.SetActive(false);
-            if (ScenePreview && isChange)
-            {
-                // The 3D preview reloads only when isChange is set, and the flag is cleared right
-                // after, so repeated refreshes of the same aircraft skip the reload.
-                ScenePreview.Load(m_aircraftId, playTipIndex, true, true);
-                aircraftSkin = ScenePreview.GetAircraftItems();
-                isChange = false;
-            }
+        }
+        if (ScenePreview && isChange)
+        {
+            // The 3D preview reloads only when isChange is set, and the flag is cleared right
+            // after, so repeated refreshes of the same aircraft skip the reload.
+            ScenePreview.Load(m_aircraftId, playTipIndex, true, true);
+            aircraftSkin = ScenePreview.GetAircraftItems();
+            isChange = false;
         }
         // The property tip is instantiated once and reused on later refreshes.
         if (gobProperty == null)
@@ -574,9 +574,9 @@ public class HangarPanel : UIControllerBase
     private IEnumerator VehicleUpdateCo(string id)
     {
         yield return new WaitForSeconds(0.1f);
-        // The vehicle_index argument is looked up by the current m_aircraftId, not by the target
-        // id. The lookup throws if that key is absent from DictionaryVehicle.
-        SendVehicleRequest(id, Singleton<PlayerManager>.Instance.DictionaryVehicle[m_aircraftId]);
+        // The vehicle_index argument is looked up by the target id. The lookup throws if that key
+        // is absent from DictionaryVehicle.
+        SendVehicleRequest(id, Singleton<PlayerManager>.Instance.DictionaryVehicle[id]);
         yield return new WaitForSeconds(0.8f);
         btnRight.interactable = true;
         btnLeft.interactable = true;
@@ -656,7 +656,7 @@ public class HangarPanel : UIControllerBase
             GameMain.PlaySound(AudioId.Inside, false);
             text.DOFade(1f, 0.2f);
             ShowPaintList();
-            changeToggle = togglePaintCollection;
+            changeToggle = togglePaint;
         }
         else
         {
