@@ -209,8 +209,9 @@ public class LoginPanel : UIControllerBase
         else if (PlayerPrefData.AccountType == (int)AccountType.SelreZo)
         {
             m_lastLoginIconImg.overrideSprite = m_officialIconSprite;
-            string prefix = PlayerPrefData.SelreZoAccount.Substring(0, 3);
-            m_lastLoginNameTxt.text = prefix + StringDecoder.Jtim2KgS1JV(74000) + PlayerPrefData.SelreZoAccount[10];
+            string account = PlayerPrefData.SelreZoAccount;
+            string prefix = account.Substring(0, Mathf.Min(3, account.Length));
+            m_lastLoginNameTxt.text = prefix + StringDecoder.Jtim2KgS1JV(74000) + (account.Length > 10 ? account[10].ToString() : string.Empty);
             m_lastLoginBtn.onClick.AddListener(OnSelreZoButtonClick);
         }
         else if (PlayerPrefData.AccountType == (int)AccountType.Guest)
