@@ -61,7 +61,7 @@ public class MapMaterialManager
         // Each texture row becomes one sample entry, with columns 0 to 3 holding the main, white
         // and light colours and the packed values. lightingMap is null here if no renderer has
         // UseTexColor enabled.
-        for (var row = 0; row < lightingMap.height; row++)
+        for (var row = 0; lightingMap != null && row < lightingMap.height; row++)
         {
             var samplePixel = new SamplePixel();
             samplePixel.MainColor = lightingMap.GetPixel(0, row);
