@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 using Configs;
 using DG.Tweening;
 using Protocols;
@@ -592,18 +593,18 @@ System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             // NullReferenceException, and a malformed value throws from Parse.
             RenderSettings.fog = bool.Parse(envSetting.Attributes["fog"].Value);
             RenderSettings.fogMode = (FogMode)Enum.Parse(typeof(FogMode), envSetting.Attributes["fogMode"].Value);
-            RenderSettings.fogDensity = float.Parse(envSetting.Attributes["fogDensity"].Value);
+            RenderSettings.fogDensity = float.Parse(envSetting.Attributes["fogDensity"].Value, CultureInfo.InvariantCulture);
             XmlElement fogColor = (XmlElement)envSetting.SelectSingleNode("fogColor");
-            Color fogcolor = new Color(float.Parse(fogColor.Attributes["r"].Value), float.Parse(fogColor.Attributes["g"].Value), float.Parse(fogColor.Attributes["b"].Value), float.Parse(fogColor.Attributes["a"].Value));
+            Color fogcolor = new Color(float.Parse(fogColor.Attributes["r"].Value, CultureInfo.InvariantCulture), float.Parse(fogColor.Attributes["g"].Value, CultureInfo.InvariantCulture), float.Parse(fogColor.Attributes["b"].Value, CultureInfo.InvariantCulture), float.Parse(fogColor.Attributes["a"].Value, CultureInfo.InvariantCulture));
             RenderSettings.fogColor = fogcolor;
 
-            float fogcurvatureRangeZ = float.Parse(envSetting.Attributes["fogcurvatureRangeZ"].Value);
+            float fogcurvatureRangeZ = float.Parse(envSetting.Attributes["fogcurvatureRangeZ"].Value, CultureInfo.InvariantCulture);
             Shader.SetGlobalFloat("_fogCurvatureRangeZ", fogcurvatureRangeZ);
 
             RenderSettings.ambientMode = AmbientMode.Flat;
-            float ambientintensity = float.Parse(envSetting.Attributes["ambientIntensity"].Value);
+            float ambientintensity = float.Parse(envSetting.Attributes["ambientIntensity"].Value, CultureInfo.InvariantCulture);
             XmlElement ambient = (XmlElement)envSetting.SelectSingleNode("Ambient");
-            Color ambientColor = new Color(float.Parse(ambient.Attributes["r"].Value), float.Parse(ambient.Attributes["g"].Value), float.Parse(ambient.Attributes["b"].Value), float.Parse(ambient.Attributes["a"].Value));
+            Color ambientColor = new Color(float.Parse(ambient.Attributes["r"].Value, CultureInfo.InvariantCulture), float.Parse(ambient.Attributes["g"].Value, CultureInfo.InvariantCulture), float.Parse(ambient.Attributes["b"].Value, CultureInfo.InvariantCulture), float.Parse(ambient.Attributes["a"].Value, CultureInfo.InvariantCulture));
             // Flat ambient uses this one color, scaled by the intensity; for example, an intensity
             // of 0.5 halves each channel.
             RenderSettings.ambientLight = ambientColor * ambientintensity;
