@@ -272,7 +272,7 @@ public class PersonalGamePanel : UIControllerBase
                 starPowerLayerTex2.text = string.Empty;
                 // Inside an unlocked stage, a level is locked until the previous level in the same
                 // stage has at least one star.
-                if (LittleconfigToggleList[prevCampaignId].Stage == littleCfg[i].Stage && prevCampaignId != i)
+                if (LittleconfigToggleList[prevCampaignId].Stage == littleCfg[i].Stage && prevCampaignId != currentCampaignId)
                 {
                     if (getCampaignId2starDict.ContainsKey(prevId) && getCampaignId2starDict[prevId] > 0)
                     {
