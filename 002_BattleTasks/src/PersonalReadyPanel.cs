@@ -429,9 +429,9 @@ public class PersonalReadyPanel : UIControllerBase
                 // A basic_stars value above 3 lights no star, since only three star images exist.
                 if (star <= 3)
                 {
-                    for (int i = 0; i < star; i++)//显示亮的星星数量
+                    for (int i = 0; i < 3; i++)//显示亮的星星数量
                     {
-                        list_panel1[0].Find("Image_Star" + i).Find("GameObject").gameObject.SetActive(true);
+                        list_panel1[0].Find("Image_Star" + i).Find("GameObject").gameObject.SetActive(i < star);
                     }
                 }
             }
