@@ -24,7 +24,7 @@ public class PlanControlByUI : MonoBehaviour, IPointerDownHandler, IDragHandler,
     private Dictionary<int, Vector2> pointDownPosition = new Dictionary<int, Vector2>();
 
     private bool pointDownOK;
-    private bool AimShowed;
+    private bool AimShowed = true;
 
     private bool HasVectorThrust;
 
