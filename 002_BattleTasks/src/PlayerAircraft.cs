@@ -425,12 +425,12 @@ public class PlayerAircraft : AircraftControl
             float baseDegree = CaculateCircularDegree2(xaxis, zaxis);
             float curDegree = CaculateCircularDegree2(Input.gyro.gravity.y, Input.gyro.gravity.z);
             // Pitch is the signed angular difference on a 0–360 circle. The 270/90 branches handle
-            // crossing 0°. For example, base 10 and current 350 gives -340 here, and base 350 and
+            // crossing 0°. For example, base 10 and current 350 gives -20 here, and base 350 and
             // current 10 gives +20.
             if (curDegree > baseDegree)
             {
                 if (curDegree > 270f && baseDegree < 90f)
-                    pitch = -Mathf.Abs(curDegree - baseDegree);
+                    pitch = curDegree - baseDegree - 360f;
                 else
                     pitch = curDegree - baseDegree;
             }
@@ -1289,6 +1289,8 @@ public class PlayerAircraft : AircraftControl
     protected override void OnDestroy()
     {
         base.OnDestroy();
+        PlayerPrefData.onChanged.RemoveListener(PlayerPrefDataOnChanged);
+        Singleton<BattleRoom>.Instance.onCountDown.RemoveListener(OnBattleCountDown);
         boundSign = null;
     }
     #endregion
