@@ -54,7 +54,7 @@ public class PlayerManager : Singleton<PlayerManager> {
     float lastErrerTime;
     float lastTime;
     long dTime;
-    long delayTime;
+    long delayTime = long.MaxValue;
     long pingDelay;
     bool isExitLogin = false;
     bool isSwitchlanguage = false;
@@ -931,9 +931,9 @@ public class PlayerManager : Singleton<PlayerManager> {
             req.gameSubMode = GameSubMode.Pvp;
             Singleton<PlayerManager>.Instance.RequestAndReceiveMessage<ReqCreateTeam, AckCreateTeam>(req, (ack) =>
             {
+                UIManager.ShowUI(UIInfo.MultiplayerReadyPanel, true);
                 MultiplayerReadyPanel mpRdPanel = UIManager.Instance.m_NoPopcurrentController.GetComponent<MultiplayerReadyPanel>();
                 mpRdPanel.GetTeamData(ack.teamID, ack.owner, ack.battle_info, GameSubMode.Pvp);
-                UIManager.ShowUI(UIInfo.MultiplayerReadyPanel);
             }, 5);
 
         }, null);
