@@ -85,6 +85,7 @@ public class PostEffects : MonoBehaviour
 			Graphics.Blit(sourceTexture, destTexture);
 			return;
 		}
+		CreateMaterial();
 		// DownSample divides the frame size, so it must be at least 1; at 0 this throws. For
 		// example, 1920x1080 with DownSample 4 gives a 480x270 buffer.
 		int width = sourceTexture.width / DownSample;
