@@ -54,10 +54,14 @@ public class PreviewDynamic : BaseDynamic
 
 	protected override void UpdateDynamic()
 	{
+		if (m_camera == null)
+		{
+			return;
+		}
 		foreach (Pair current in list)
 		{
 			Vector3 vector = m_camera.WorldToScreenPoint(current.trans.position);
-			Rect pixelRect = Camera.main.pixelRect;
+			Rect pixelRect = m_camera.pixelRect;
 			// Spinning is skipped off screen, behind the camera (z <= 0) or 3000 units or more
 			// away.
 			if (!pixelRect.Contains(vector))
