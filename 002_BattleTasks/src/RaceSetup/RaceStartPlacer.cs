@@ -12,6 +12,8 @@ namespace RaceSetup
 
         private Vector3 startForward;
 
+        private float arriveTime;
+
 		private void Start()
 		{
 		}
@@ -19,6 +21,7 @@ namespace RaceSetup
 		public void PlaceAtStart(float distance)
         {
             control = base.gameObject.GetComponent<AircraftControl>();
+            arriveTime = Time.time + GlobalVar.StartCountDownSeconds;
             UnityEngineExt.RacePathNew racePath = control.RacePath;
             Quaternion rotation = default(Quaternion);
             int segment = 0;
@@ -58,7 +61,7 @@ namespace RaceSetup
         {
             // MoveTo is asked to arrive within 5 units when the countdown ends; the camera
             // switches to follow only once it reports true.
-            if (!control.MoveTo(startPosition, 5f, startForward, -1f, Time.time + GlobalVar.StartCountDownSeconds, 50f))
+            if (!control.MoveTo(startPosition, 5f, startForward, -1f, arriveTime, 50f))
             {
                 return;
             }
