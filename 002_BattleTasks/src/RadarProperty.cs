@@ -12,11 +12,11 @@ public class RadarProperty : Graphic
     /// <summary>
     /// 数据
     /// </summary>
-    float[] dates;
+    float[] dates = new float[4];
     /// <summary>
     /// 在图里的坐标
     /// </summary>
-    Vector3[] poss;
+    Vector3[] poss = new Vector3[4];
 
     /// <summary>
     /// 飞机配置
