@@ -726,8 +726,8 @@ public class RankPanel : UIControllerBase
             seasonFriendList.Add(a.friend_list[i]);
         }
 
-        ScoreData seasonScore = null;
-        ScoreData weekScore = null;
+        ScoreData seasonScore = new ScoreData();
+        ScoreData weekScore = new ScoreData();
         RepeatedField<ScoreData> weekScores = Singleton<PlayerManager>.Instance.WeekScoreDataList;
         RepeatedField<ScoreData> totalScores = Singleton<PlayerManager>.Instance.TotalScoreDataList;
         for (int i = 0; i < weekScores.Count; i++)
@@ -746,15 +746,18 @@ public class RankPanel : UIControllerBase
         }
 
         // The player is appended to both lists so they are ranked among friends. If no Normal sub
-        // mode score exists, the score fields stay null.
+        // mode score exists, empty score data is used.
         FriendData selfData = new FriendData();
         selfData.info = Singleton<PlayerManager>.Instance.PlayerInfo;
         selfData.scoreDataOfSeason = seasonScore;
         selfData.scoreDataOfWeek = weekScore;
         weekFriendList.Add(selfData);
         seasonFriendList.Add(selfData);
-        // Sorting happens on arrival, but the visible list is only redrawn by the next toggle
-        // change.
+        // Sorting happens on arrival, and the friend view is redrawn when it is the one shown.
         SortFriendLists();
+        if (m_RankType == RankType.Friend)
+        {
+            RefreshRankList(GameSubMode.Normal, m_ScoreClass, m_RankType);
+        }
     }
 }
