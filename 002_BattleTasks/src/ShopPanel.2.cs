@@ -87,6 +87,7 @@ public partial class ShopPanel : UIControllerBase
                 dvkmSmuGmYj.Add(tempObj);
             }
             Transform itemTrans = dvkmSmuGmYj[index].transform;
+            itemTrans.gameObject.SetActive(true);
             itemTrans.SetParent(parent, false);
             itemTrans.Find("VehicleName").GetComponent<Text>().text = tempItem.Name;
             Transform icon = itemTrans.Find("Icon");
