@@ -36,14 +36,14 @@ public partial class ShopPanel : UIControllerBase
             }
             else if (!string.IsNullOrEmpty(awardItemList[i].item_id))
             {
-                shopInfo = ConfigManager.GetShopConfig(awardItemList[i].item_id);
-                if (shopInfo != null)
+                ShopConfig itemShopInfo = ConfigManager.GetShopConfig(awardItemList[i].item_id);
+                if (itemShopInfo != null)
                 {
+                    shopInfo = itemShopInfo;
                     awardInfo = awardItemList[i];
                     // Only type 4 selects the emoji layout. Every other type falls to the item
                     // branch, which handles type 2 as an aircraft and type 3 as a skin.
-                    if (shopInfo.Type == 4)
-                        hasEmoji = true;
+                    hasEmoji = shopInfo.Type == 4;
                 }
             }
         }
