@@ -78,7 +78,7 @@ public class ShowFPS : MonoBehaviour {
         // Reuses one builder, cleared in place, for every frame's text.
         sb.Length = 0;
         sb.ConcatFormat("{0} ms, {1} fps\n", frameTimeMs, avgFPS);
-        sb.ConcatFormat("fps={0}, avg={1}, min={2}", minFPS, maxFPS, dropRate);
+        sb.ConcatFormat("min={0}, max={1}, drop={2}", minFPS, maxFPS, dropRate);
     }
 
     /// <summary>
