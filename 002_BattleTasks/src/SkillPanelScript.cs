@@ -133,6 +133,8 @@ public class SkillPanelScript : UIControllerBase
     private void OnPlayerInfoChanged()
     {
         // Redraws the selected skill; before any selection skillConfig is null.
+        this.diamond = PlayerManager.Instance.PlayerData.diamond;
+        this.playerLevel = PlayerManager.Instance.PlayerInfo.level;
         this.ShowSkillDetail(skillConfig, RequiredLevel);
     }
 
@@ -414,7 +416,7 @@ public class SkillPanelScript : UIControllerBase
                     if (signIndex != 0)
                     {
                         value = float.Parse(buffConfig.Value.Remove(percentIndex));
-                        delta = float.Parse(buffConfig.ValueDelta.Remove(deltaPercentIndex));
+                        delta = float.Parse(deltaPercentIndex >= 0 ? buffConfig.ValueDelta.Remove(deltaPercentIndex) : buffConfig.ValueDelta);
                     }
                     else if (deltaSignIndex >= 0)
                     {
@@ -422,12 +424,12 @@ public class SkillPanelScript : UIControllerBase
                         // afterwards because the sign sits before it, e.g. "-20%" becomes "-20"
                         // and then "20".
                         value = float.Parse(buffConfig.Value.Remove(percentIndex).Remove(signIndex, 1));
-                        delta = float.Parse(buffConfig.ValueDelta.Remove(deltaPercentIndex).Remove(deltaSignIndex, 1));
+                        delta = float.Parse((deltaPercentIndex >= 0 ? buffConfig.ValueDelta.Remove(deltaPercentIndex) : buffConfig.ValueDelta).Remove(deltaSignIndex, 1));
                     }
                     else
                     {
                         value = float.Parse(buffConfig.Value.Remove(percentIndex).Remove(signIndex, 1));
-                        delta = float.Parse(buffConfig.ValueDelta.Remove(deltaPercentIndex));
+                        delta = float.Parse(deltaPercentIndex >= 0 ? buffConfig.ValueDelta.Remove(deltaPercentIndex) : buffConfig.ValueDelta);
                     }
                 }
                 else
@@ -475,15 +477,24 @@ public class SkillPanelScript : UIControllerBase
     }
 
 	/// <summary>
-	/// Shows the next stat row and moves index on by one; the index must stay below the seven rows
-	/// found in Create.
+	/// Shows the next stat row and moves index on by one; rows past the seven found in Create are
+	/// not shown.
 	/// </summary>
 	private void QmxmAddRow(ref int index, long level, string skillDesc, string val, string nextVal)
 	{
+		if (index >= labelTexts.Count)
+		{
+			return;
+		}
 		labelTexts[index].transform.parent.gameObject.SetActive(true);
 		labelTexts[index].text = skillDesc;
         valueTexts[index].gameObject.SetActive(true);
 		valueTexts[index].text = val;
+		if (nextVal != null)
+		{
+			incValueTexts[index].gameObject.SetActive(true);
+			incValueTexts[index].text = nextVal;
+		}
 		index += 1;
     }
 }
