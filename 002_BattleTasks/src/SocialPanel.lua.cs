@@ -388,7 +388,7 @@ public class SocialPanel : UIControllerBase
                         SendReqForFriendList(Protocols.FriendListType.Nomal);
                     }
 
-                    if (this.m_Transform_RecommendContent.gameObject.activeSelf)
+                    if (this.m_Transform_RecommendPanel.gameObject.activeSelf)
                     {
                         SendReqForFriendList(Protocols.FriendListType.NoFriendApply);
                     }
