@@ -60,7 +60,9 @@ public partial class Statistics : Singleton<Statistics> {
         List<RecordData> sortedRecords = new List<RecordData>(transformRecords.Values);
         // Ascending order of collected over total puts the least-covered block first.
         sortedRecords.Sort (delegate(RecordData a, RecordData b) {
-            return ((float)(a.collectedBlocks)/ (float)(a.totalBlocks)).CompareTo((float)(b.collectedBlocks)/ (float)(b.totalBlocks));
+            float ra = a.totalBlocks == 0 ? float.PositiveInfinity : (float)(a.collectedBlocks)/ (float)(a.totalBlocks);
+            float rb = b.totalBlocks == 0 ? float.PositiveInfinity : (float)(b.collectedBlocks)/ (float)(b.totalBlocks);
+            return ra.CompareTo(rb);
         });
         string coverMap = sortedRecords[0].blockName;
         // Descending hit count puts the most-crashed block first.
