@@ -41,6 +41,7 @@ public class SystemSettingPrefab : MonoBehaviour
     [SerializeField] Button[] _Button_invertBtns;
     UIControllerBase mUIControllerBase;
     LanguagePanel _LanguagePanel;
+    Vector3 _controlGrLocalPos;
 
     private void Awake()
     {
@@ -77,6 +78,7 @@ public class SystemSettingPrefab : MonoBehaviour
         // under ControlObj by the name "Toggle_control" plus its index. Those names must exist for
         // every index.
         _Toggle_controlTogs = new Toggle[_controlObj.Find("ControlGr").childCount];
+        _controlGrLocalPos = _controlObj.Find("ControlGr").localPosition;
         _Button_exitBtns[0] = _controlObj.Find("Button_exit_0").GetComponent<Button>();
         _Button_exitBtns[1] = _controlObj.Find("Button_exit_1").GetComponent<Button>();
         _Slider_touchSensitivity = _controlObj.Find("Slider_touchSensitivity").GetComponent<Slider>();
@@ -597,12 +599,12 @@ public class SystemSettingPrefab : MonoBehaviour
             Text text = _Toggle_controlTogs[PlayerPrefData.ControlMode].transform.Find("Text").GetComponent<Text>();
             text.color = Utility.UIColor(Palette.Yellow_Common);
 
-            // For control mode 3 the toggle group is moved 442 units left of its current local
-            // position on every opening of the page.
+            // For control mode 3 the toggle group is placed 442 units left of its original local
+            // position when the page is opened.
             if (PlayerPrefData.ControlMode == 3)
             {
                 Transform trans = _controlObj.Find("ControlGr");
-                trans.localPosition = new Vector3(trans.localPosition.x - 442, trans.localPosition.y, trans.localPosition.z);
+                trans.localPosition = new Vector3(_controlGrLocalPos.x - 442, _controlGrLocalPos.y, _controlGrLocalPos.z);
             }
 
             ModifyControl();
