@@ -48,6 +48,8 @@ public abstract class Turret : Unit{
 
     public override bool HitBy(FXBase skill, EResultMask resultType)
     {
+        if (dead)
+            return true;
         // A missing skill counts as a kill outright and sets health to zero.
         if (skill == false)
             health = 0.0f;
@@ -70,11 +72,13 @@ public abstract class Turret : Unit{
         gameObject.SetActive(true);
 
         health = 400f;
+        dead = false;
         transform.rotation = originRotation;
     }
 
     protected void Die(string skillID = "")
     {
+        dead = true;
         health = 0.0f;
         // Kills by this one skill id grant the player no energy.
         if (skillID != GlobalVar.Zimiwei_Q1_Chemical)
@@ -112,6 +116,8 @@ public abstract class Turret : Unit{
     List<Transform> weaponPoints = new List<Transform>();
 
     float health;
+    // Set by Die; Destroy waits for the end of the frame, so later hits in that frame are ignored.
+    bool dead;
     InstancePool poolInstance = null;
     protected override void OnDestroy()
     {
