@@ -217,13 +217,13 @@ public abstract class Unit : Entity
   }
 
   /// <summary>
-  /// In PVP, speed and duration always return 0 regardless of the base value. Otherwise base 10
+  /// In PVP, speed and duration always return the base value unmodified. Otherwise base 10
   /// with +50% and +2 gives 10 + 5 + 2 = 17.
   /// </summary>
   public float BufferedValue(string key, float value)
   {
     if (GameInfo.gameType == GameType.PVP && (key == "speed" || key == "duration"))
-      return 0.0f;
+      return value;
     int effectProNum = this.GetEffectProNum(key);
     float effectProPercent = this.GetEffectProPercent(key);
     // Clamping at -100% keeps the percentage part from going below zero: -1.5 is treated as -1, so
