@@ -328,6 +328,7 @@ public class UserInfoPanel : UIControllerBase
 			{
 				m_ownedAvatorDict.Add (m_avatorConfigList [panel.temp].ID, m_avatorTrans.GetChild (panel.temp));
 			}
+			m_avatorTrans.GetChild (panel.temp).GetComponent <Toggle> ().onValueChanged.RemoveAllListeners ();
 			m_avatorTrans.GetChild (panel.temp).GetComponent <Toggle> ().onValueChanged.AddListener (panel.AvatarToggleClick);
 		}
 	}
@@ -493,7 +494,7 @@ public class UserInfoPanel : UIControllerBase
 		m_paintText.transform.parent.gameObject.SetActive (false);
 		m_userLevelSlider.gameObject.SetActive (true);
 		m_userLevelSlider.maxValue = levelConfig.UpExp;
-		m_userLevelSlider.value = Singleton <PlayerManager>.Instance.PlayerInfo.experience;
+		m_userLevelSlider.value = m_playerInfo.experience;
 	}
 
 	void RefreshCampaignRecord (int campaign_time, int stars)
@@ -590,6 +591,7 @@ public class UserInfoPanel : UIControllerBase
 		m_survivalScoreText.text = score.ToString ();
 		Utility.SetTOPTextColor (m_survivalWeekRatingText, Utility.GetPercent (weekRating), Utility.GetRankString (weekRating));
 		m_survivalWeekScoreText.text = weekScore.ToString ();
+		m_survivalRankIcon.gameObject.SetActive (true);
 		// The own profile shows weekly values as received. For other players, the checks below
 		// follow.
 		if (m_playerInfo.id == Singleton<PlayerManager>.Instance.PlayerID)
