@@ -395,7 +395,7 @@ public class WingPlane : Unit
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void UpdateShadow()
 	{
-		if (VeryFarFromCamera())
+		if (m_shadow == null || VeryFarFromCamera())
 		{
 			return;
 		}
