@@ -88,9 +88,9 @@ public class WingPlaneBomber : WingPlane
                 }
             }
 
-            // This skill ID empties hp outright whatever its damage value, so the skill can fire a
-            // second time in the same call.
-            if (skill.skillId == "10000022")
+            // This skill ID empties hp outright whatever its damage value, unless the damage above
+            // already emptied it.
+            if (skill.skillId == "10000022" && m_hp > 0)
             {
                 m_hp = 0;
                 UseSkill(null);
