@@ -302,8 +302,9 @@ public class AccountPanel : MonoBehaviour {
 			m_LoginRoot.gameObject.SetActive(b);
 			if (b)
 			{
-				var prefix = PlayerPrefData.SelreZoAccount.Substring(0, 3);
-				m_AccountUsername.text = prefix + "****" + PlayerPrefData.SelreZoAccount[10];
+				var account = PlayerPrefData.SelreZoAccount;
+				var prefix = account.Substring(0, Mathf.Min(3, account.Length));
+				m_AccountUsername.text = prefix + "****" + (account.Length > 10 ? account[10].ToString() : string.Empty);
 			}
 		}
 		else if (PlayerPrefData.AccountType == 100)
