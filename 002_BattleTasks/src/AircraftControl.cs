@@ -87,6 +87,12 @@ public class AircraftControl : Aircraft
     }
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		PlayerPrefData.onChanged.RemoveListener(OnPlayerPrefChanged);
+	}
+
 	void OnPlayerPrefChanged(PlayerPrefKey key)
 	{
 		if(key == PlayerPrefKey.DynamicLens)

@@ -193,6 +193,11 @@ public partial class BattleUIBtn : MonoBehaviour
         speedAndHPgap = ConfigManager.GetSkillConfig(SpecialSkillID.SPARE_SPEED_UP).Consume;
     }
 
+    void OnDestroy()
+    {
+        PlayerPrefData.onChanged.RemoveListener(OnPrefsValueChanged);
+    }
+
     void OnEnable()
     {
         // The listener is paired with OnDisable, so hiding the UI stops skill updates.
