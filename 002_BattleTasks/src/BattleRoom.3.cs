@@ -419,6 +419,8 @@ public partial class BattleRoom : Singleton<BattleRoom>
         var idInvoke = data.idfrom;
 
         Aircraft aircraft = GetUnitByID(idInvoke) as Aircraft;
+        if (aircraft == null)
+            return;
 
         Debug.LogFormat("Test:Id {0}, itemId {1}", aircraft.name, data.item_id);
 
