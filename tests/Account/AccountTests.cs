@@ -472,6 +472,9 @@ namespace Tests
                     Assert.True(Game.Click(form + "#73774"));
                     Assert.True(game.RunUntil(() => Game.Shown<MainPanel>(), Net), "the hub is not shown");
                     Assert.Equal("pilot_1", PlayerPrefData.SelreZoAccount);
+                    // An id of ten characters or fewer shows its first three in the account tab.
+                    OpenAccountTab(game);
+                    Assert.Equal("pil****", GameObject.Find(Members + "LoginRoot/UserNameText").GetComponent<Text>().text);
                 }
                 finally
                 {
