@@ -231,6 +231,9 @@ namespace Tests
                 Assert.True(game.RunUntil(() => self.State == BattleState.Die, 10f));
                 float died = Time.time;
                 Assert.False(self.GetComponent<BoxCollider>().enabled);
+                // The skill buttons fade out while the pilot is down.
+                CanvasGroup skills = GameObject.Find("GameMain/bottomUI/BattlePanel(Clone)/SkillBtnGroup").GetComponent<CanvasGroup>();
+                Assert.True(game.RunUntil(() => skills.alpha == 0f, 1f), "the skill buttons stay shown");
 
                 Assert.True(game.RunUntil(() => self.State == BattleState.Fly, self.ReliveTime + 1f));
                 Assert.InRange(Time.time - died, self.ReliveTime, self.ReliveTime + 0.5f);
