@@ -261,7 +261,7 @@ public enum CommonIcoID
     NoSignal,
 }
 
-// Aircraft.13 casts the speed-up level (0-2) to this.
+// Aircraft.Properties casts the speed-up level (0-2) to this.
 public enum SpeedUpType
 {
     None,
@@ -300,7 +300,7 @@ namespace __NonObf
         Weapon,
     }
 
-    // Aircraft.4 switches on the speed-up gear under this name.
+    // Aircraft.PowerUps switches on the speed-up gear under this name.
     public static class Boost
     {
         public const SpeedUpType None = SpeedUpType.None;

@@ -110,7 +110,7 @@ namespace Protocols {
     public const int idFieldNumber = 2;
     private string id_ = "";
     /// <summary>
-    /// BattleRoom.6.cs names the campaign so
+    /// BattleRoom.Spawning.cs names the campaign so
     /// </summary>
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public string id {
@@ -498,7 +498,7 @@ namespace Protocols {
     public const int is_winFieldNumber = 3;
     private bool is_win_;
     /// <summary>
-    /// BattleRoom.6.cs
+    /// BattleRoom.Spawning.cs
     /// </summary>
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     public bool is_win {
