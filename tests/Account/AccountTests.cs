@@ -65,7 +65,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J07J09J17_AGuestConsentsLogsInAndCreatesThePilot()
+        public void AGuestConsentsLogsInAndCreatesThePilot()
         {
             using (var game = new Game())
             {
@@ -86,7 +86,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J07_UntickedConsentRefusesEveryLoginButton()
+        public void UntickedConsentRefusesEveryLoginButton()
         {
             using (var game = new Game())
             {
@@ -101,7 +101,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J08_TheNextStartLogsTheKeptGuestInAndAFailedOneOffersTheCardAndTheSwitch()
+        public void TheNextStartLogsTheKeptGuestInAndAFailedOneOffersTheCardAndTheSwitch()
         {
             using (var game = new Game())
             {
@@ -126,7 +126,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_ABlankLongOrTakenNameIsRefused()
+        public void ABlankLongOrTakenNameIsRefused()
         {
             using (var game = new Game())
             {
@@ -155,7 +155,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J11J12_NotSignedInGivesTheFailureHintAndAGooglePlayUserReachesTheServer()
+        public void NotSignedInGivesTheFailureHintAndAGooglePlayUserReachesTheServer()
         {
             var user = (LocalUser)Social.localUser;
             using (var game = new Game())
@@ -185,10 +185,10 @@ namespace Tests
             }
         }
 
-        // J11: a Facebook user signed in reaches the server; the login reads the account's picture and name from the
+        // A Facebook user signed in reaches the server; the login reads the account's picture and name from the
         // Graph addresses it builds (hidden strings).
         [Fact]
-        public void J11_AFacebookUserReachesTheServerWithItsGraphProfile()
+        public void AFacebookUserReachesTheServerWithItsGraphProfile()
         {
             using (var game = new Game())
             {
@@ -212,7 +212,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J05_TheLobbyKeepsTheClockAndLogsInAgainAfterADrop()
+        public void TheLobbyKeepsTheClockAndLogsInAgainAfterADrop()
         {
             using (var game = new Game())
             {
@@ -263,7 +263,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J05_ALoginElsewhereKicksThisOne()
+        public void ALoginElsewhereKicksThisOne()
         {
             using (var game = new Game())
             {
@@ -277,7 +277,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J04_TheBackKeyAsksAndQuits()
+        public void TheBackKeyAsksAndQuits()
         {
             using (var game = new Game())
             {
@@ -305,7 +305,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_AGuestBindsGooglePlayInTheAccountTabAndLogsInWithItNextTime()
+        public void AGuestBindsGooglePlayInTheAccountTabAndLogsInWithItNextTime()
         {
             var user = (LocalUser)Social.localUser;
             using (var game = new Game())
@@ -335,9 +335,9 @@ namespace Tests
             }
         }
 
-        // J15 with Facebook: the signed-in account's picture and name come from the Graph API, then the guest is bound.
+        // Binding with Facebook: the signed-in account's picture and name come from the Graph API, then the guest is bound.
         [Fact]
-        public void J15_AGuestBindsFacebookWithItsGraphProfile()
+        public void AGuestBindsFacebookWithItsGraphProfile()
         {
             using (var game = new Game())
             {
@@ -364,7 +364,7 @@ namespace Tests
         // Binding's rules: not signed in to Google Play or Facebook gives the code's failure hint; an id bound
         // before is refused by the server (the guest stays a guest).
         [Fact]
-        public void J15_BindingNeedsASignInAndAnIdNotTaken()
+        public void BindingNeedsASignInAndAnIdNotTaken()
         {
             var user = (LocalUser)Social.localUser;
             var answers = new List<AccountUpgradeError>();
@@ -436,11 +436,11 @@ namespace Tests
             }
         }
 
-        // J10: a build for the official channel (the channel the code names by a hidden string; its key in the manifest and
+        // A build for the official channel (the channel the code names by a hidden string; its key in the manifest and
         // ChannelConfig) logs in by id and password: the form's checks, a wrong password, then the hub. Its other button
-        // opens the register form (J13).
+        // opens the register form.
         [Fact]
-        public void J10_TheOfficialChannelLogsInByIdAndPassword()
+        public void TheOfficialChannelLogsInByIdAndPassword()
         {
             const string form = Login + "#73668/";
             string channel = AndroidJavaObject.MetaData["CHANNEL"];
@@ -497,7 +497,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J14_TheAccountTabChangesThePasswordWithTheMailedCode()
+        public void TheAccountTabChangesThePasswordWithTheMailedCode()
         {
             using (var game = new Game())
             {
@@ -519,7 +519,7 @@ namespace Tests
 
         // The form's checks on the sure button, then a wrong code that the server refuses.
         [Fact]
-        public void J14_TheFormChecksItsFieldsAndTheServerRefusesAWrongCode()
+        public void TheFormChecksItsFieldsAndTheServerRefusesAWrongCode()
         {
             using (var game = new Game())
             {
@@ -551,10 +551,10 @@ namespace Tests
             return GameObject.Find(Register + name).GetComponent<Text>().text;
         }
 
-        // J13: a build for the dev channel (its manifest's CHANNEL) registers from the account tab: the submit waits for
+        // A build for the dev channel (its manifest's CHANNEL) registers from the account tab: the submit waits for
         // the agreement, the form's checks, an id the server holds, then a new id that logs in and names its pilot.
         [Fact]
-        public void J13_TheDevChannelRegistersAnAccountFromTheAccountTab()
+        public void TheDevChannelRegistersAnAccountFromTheAccountTab()
         {
             string channel = AndroidJavaObject.MetaData["CHANNEL"];
             AndroidJavaObject.MetaData["CHANNEL"] = "DevChannel";
@@ -599,7 +599,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_TheAccountTabLogsOutBackToTheLoginSceneWithTheLoginTypes()
+        public void TheAccountTabLogsOutBackToTheLoginSceneWithTheLoginTypes()
         {
             using (var game = new Game())
             {
@@ -615,7 +615,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J06_TheStartKeepsTheMaintenancePlanTheServerHandsOut()
+        public void TheStartKeepsTheMaintenancePlanTheServerHandsOut()
         {
             using (var game = new Game())
             {

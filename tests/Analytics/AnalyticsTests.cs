@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J51: GameAnalytics' calls reach the Umeng stand-in, which records them.
+    // GameAnalytics' calls reach the Umeng stand-in, which records them.
     [Collection("Engine")]
     public class AnalyticsTests
     {

@@ -7,7 +7,7 @@ namespace Tests
     [Collection("Engine")]
     public class ArenaTests
     {
-        // J44: a new guest's tutorial battle (what role creation starts) builds the arena from the test map: the race
+        // A new guest's tutorial battle (what role creation starts) builds the arena from the test map: the race
         // path, the camera, the aircraft of every player (the player's own flown by PlayerAircraft), then the battle HUD.
         [Fact]
         public void TheTutorialBuildsTheArenaWithAnAircraftForEachPlayer()

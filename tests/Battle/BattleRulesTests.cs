@@ -136,7 +136,7 @@ namespace Tests
             Assert.Equal(1190f, victim.HP);
         }
 
-        // J49: a missile tracking an AI's aircraft that flies with decoys (TNT0004) is handed to them: the decoy whose
+        // A missile tracking an AI's aircraft that flies with decoys (TNT0004) is handed to them: the decoy whose
         // window of the roll (30 points each) it falls in takes it, its Intercept turning the missile on itself, and the
         // aircraft hears it intercepted and is spared; past the windows the aircraft hears that none took it, and is hit.
         [Fact]

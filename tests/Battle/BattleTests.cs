@@ -27,7 +27,7 @@ namespace Tests
             game.RunUntil(() => false, 0.1f);
         }
 
-        // J45: on a desktop (no touch screen) the right arrow held (the settings' axis) takes over from the auto-drive and steers the aircraft off the race path while the camera
+        // On a desktop (no touch screen) the right arrow held (the settings' axis) takes over from the auto-drive and steers the aircraft off the race path while the camera
         // stays behind it; let go, the auto-drive takes it back along the path.
         [Fact]
         public void TheStickSteersTheAircraftAndTheAutoDriveTakesItBack()
@@ -53,7 +53,7 @@ namespace Tests
             }
         }
 
-        // J45: in the rocker layout (the default control mode) a finger pressed on the battle screen's touch area and
+        // In the rocker layout (the default control mode) a finger pressed on the battle screen's touch area and
         // slid right, held there, turns the aircraft to the right, off the race path.
         [Fact]
         public void AFingerSlidOnTheTouchAreaSteersTheAircraft()
@@ -67,7 +67,7 @@ namespace Tests
             }
         }
 
-        // J45: outside the tutorial the speed-up touch boosts (its button is the pressed object the event carries).
+        // Outside the tutorial the speed-up touch boosts (its button is the pressed object the event carries).
         [Fact]
         public void TheSpeedUpTouchBoosts()
         {
@@ -82,7 +82,7 @@ namespace Tests
             }
         }
 
-        // J45/J46/J47: flown through, the track's pick-ups act: the armour pack (the diamond power-up beside the start)
+        // Flown through, the track's pick-ups act: the armour pack (the diamond power-up beside the start)
         // restores a damaged pilot's HP, a power-up gives a skill in the left slot, which its key fires and uses up,
         // and the speed ring speeds the aircraft up for a while.
         [Fact]
@@ -115,7 +115,7 @@ namespace Tests
             }
         }
     
-        // J48/J49: each AI pilot fires the missile its pick-up gave it on its own, and a missile hits; the Falcon
+        // Each AI pilot fires the missile its pick-up gave it on its own, and a missile hits; the Falcon
         // (TNT0003) flies with its two escorts of its wingman config, which repair it.
         [Fact]
         public void TheAIPilotsFireTheirMissilesAndTheFalconFliesWithItsEscorts()
@@ -158,7 +158,7 @@ namespace Tests
             }
         }
     
-        // J46: a missile's hit in flight shows the health bar over the AI it hit (its title placed while it flies);
+        // A missile's hit in flight shows the health bar over the AI it hit (its title placed while it flies);
         // the next missile is refused until the cool-down is over, and then one fired at the damaged AI kills it (a
         // kill for the pilot, a death for the AI, its wreck thrown from the fracture pool).
         [Fact]
@@ -189,7 +189,7 @@ namespace Tests
             }
         }
     
-        // J46: the skills F3 gives (the gun left, a missile right) show on the shown layout's buttons (their counts), and
+        // The skills F3 gives (the gun left, a missile right) show on the shown layout's buttons (their counts), and
         // a touch on a button fires its skill, its view running.
         [Fact]
         public void ASkillButtonsTouchFiresTheSkill()
@@ -215,7 +215,7 @@ namespace Tests
             }
         }
 
-        // J48: a pilot shot down by an AI's missile respawns after the relive time, invincible for a while, with
+        // A pilot shot down by an AI's missile respawns after the relive time, invincible for a while, with
         // full HP and flying again; the death stays counted.
         [Fact]
         public void AKilledPilotRespawnsAfterTheReliveTime()
@@ -244,7 +244,7 @@ namespace Tests
             }
         }
 
-        // J46: the pilot's Swift (TNT0001) scouts on its own each cool-down, the Scout effect lasting its duration; a
+        // The pilot's Swift (TNT0001) scouts on its own each cool-down, the Scout effect lasting its duration; a
         // stealthed opponent within the scouting range is seen, one beyond it is not.
         [Fact]
         public void TheSwiftScoutsOnItsOwnAndSeesStealthedOpponentsInRange()

@@ -23,7 +23,7 @@ namespace Tests
             return GameObject.Find(List + "AllGameLevelPanel/Viewport/Content").transform.GetChild(level).GetComponent<Button>().interactable;
         }
 
-        // J40/J41: the hub's campaign tile opens the stage list; a stage's first level is open, the next one locked until
+        // The hub's campaign tile opens the stage list; a stage's first level is open, the next one locked until
         // the one before has a star, a stage locked until the stars reach its StarNeeded. A level opens the ready panel,
         // whose start sends ReqSingleGameStart and flies the stage; the pause menu pauses and continues it, restarts it
         // (ReqSingleGameStart again, the battle loaded anew) and leaves it (the quit sent; the hub opens on the stage's
@@ -81,7 +81,7 @@ namespace Tests
             }
         }
 
-        // J40: stars open the way: the list opens on the stage the stars have reached (all the stars at its StarNeeded),
+        // Stars open the way: the list opens on the stage the stars have reached (all the stars at its StarNeeded),
         // its level open; a stage's next level opens once the one before has a star (the stage's stars shown against
         // five a level).
         [Fact]

@@ -8,7 +8,7 @@ namespace Tests
     [Collection("Engine")]
     public class CampaignTests
     {
-        // J40/J45/J50: a campaign stage started as the ready panel starts it (ReqSingleGameStart) is flown along the
+        // A campaign stage started as the ready panel starts it (ReqSingleGameStart) is flown along the
         // race path to the finish line, ranked in flight; the finish sends the result (ReqSingleGameEnd, kept in prefs until answered).
         // The server answers the stars the run met and pays the award of the run's rank for new stars; the game keeps
         // what it sends: the stage's stars (NtfCampaignList), the gold and the experience (NtfPlayerInfo). (The results

@@ -56,7 +56,7 @@ namespace Tests
             Input.SetKey(key, false);
         }
 
-        // J39: the tutorial flown through its steps as they ask: a slide straightens the aircraft off the take-off, so
+        // The tutorial flown through its steps as they ask: a slide straightens the aircraft off the take-off, so
         // it flies through the steering ring; a speed-up touch, the pick-up flown through, the burn key, the second
         // pick-up; a sweep of the sight locks a computer plane and the battle stops until the fire key, whose missile
         // kills it; the roll key dodges the computer plane's missile while the battle stops for it; then the finish. The
@@ -113,7 +113,7 @@ namespace Tests
             }
         }
 
-        // J39: the skip button of the steering step ends the tutorial on its end panel, which takes no touch until its
+        // The skip button of the steering step ends the tutorial on its end panel, which takes no touch until its
         // text shows a second later; a touch then reports the tutorial done and opens the hub.
         [Fact]
         public void TheSkipButtonEndsTheTutorialOnItsEndPanel()
@@ -134,7 +134,7 @@ namespace Tests
             }
         }
 
-        // J39/J41: the steering step shows the skip button; the pause button pauses the tutorial; leaving it from the
+        // The steering step shows the skip button; the pause button pauses the tutorial; leaving it from the
         // pause menu reports it done (ReqAckGuidance) and loads the hub.
         [Fact]
         public void LeavingTheTutorialFromThePauseMenuMarksItDone()

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J22: an aircraft bought from the hangar: the paint panel of a time-limited aircraft unlocks it in its shop page
+    // An aircraft bought from the hangar: the paint panel of a time-limited aircraft unlocks it in its shop page
     // (PlaneDetailPanel), whose buttons buy it (ReqBuyItem with the item package).
     [Collection("Engine")]
     public class PlaneDetailTests
@@ -71,7 +71,7 @@ namespace Tests
         }
     
 
-        // J22 trial: the page's arrow steps to an aircraft the pilot has not got; its trial (ReqBuyItem, Trial package)
+        // A trial: the page's arrow steps to an aircraft the pilot has not got; its trial (ReqBuyItem, Trial package)
         // lends it for the shop's TrialTime, selects it and shows the time left.
         [Fact]
         public void AnAircraftTakenOnTrialIsLentSelectedAndCountsDown()
@@ -91,7 +91,7 @@ namespace Tests
             }
         }
 
-        // J20/J22: the hangar counts the flown aircraft's trial down; at its end the server ends it.
+        // The hangar counts the flown aircraft's trial down; at its end the server ends it.
         [Fact]
         public void TheHangarCountsATrialDownToItsEnd()
         {

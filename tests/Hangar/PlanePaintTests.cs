@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J21: the hangar's paint button opens the paints of the shown aircraft: a paint is bought (ReqBuyItem), equipped
+    // The hangar's paint button opens the paints of the shown aircraft: a paint is bought (ReqBuyItem), equipped
     // and coloured (ReqSetVehiclePaint).
     [Collection("Engine")]
     public class PlanePaintTests

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J24: a wingman bought in the shop: its card on the second tab opens WingmanBuyPanel, whose button buys it
+    // A wingman bought in the shop: its card on the second tab opens WingmanBuyPanel, whose button buys it
     // (ReqBuyItem) for the ShopConfig price.
     [Collection("Engine")]
     public class WingmanTests
@@ -53,7 +53,7 @@ namespace Tests
             }
         }
 
-        // J24: the hangar's wingman choice for the aircraft it shows: an owned wingman's toggle equips it (ReqSetWingman)
+        // The hangar's wingman choice for the aircraft it shows: an owned wingman's toggle equips it (ReqSetWingman)
         // and the server keeps it for that aircraft; "no wingman" takes it off.
         [Fact]
         public void AWingmanIsEquippedOnTheAircraftTheHangarShows()

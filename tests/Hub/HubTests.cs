@@ -18,7 +18,7 @@ namespace Tests
             return GameObject.Find(path).GetComponent<Text>().text;
         }
 
-        // J18: the hub shows the pilot from the server's state; an arrow selects the next aircraft there.
+        // The hub shows the pilot from the server's state; an arrow selects the next aircraft there.
         [Fact]
         public void TheHubShowsThePilotAndTheArrowsSelectTheNextAircraft()
         {
@@ -46,7 +46,7 @@ namespace Tests
             }
         }
 
-        // J23: the skill button opens the overview of SkillConfig's upgradable skills, the first one chosen; with fewer
+        // The skill button opens the overview of SkillConfig's upgradable skills, the first one chosen; with fewer
         // than 50 diamonds the upgrade button takes no click.
         [Fact]
         public void TheSkillButtonOpensTheSkillOverview()
@@ -64,7 +64,7 @@ namespace Tests
             }
         }
 
-        // J20: the hangar shows the selected aircraft; its arrow selects the next one (ReqSelectVehicle), the list
+        // The hangar shows the selected aircraft; its arrow selects the next one (ReqSelectVehicle), the list
         // behind BtnSelect (hidden until then) holds every owned aircraft and a row selects its aircraft.
         [Fact]
         public void TheHangarSelectsAircraftByArrowAndFromTheList()
@@ -93,7 +93,7 @@ namespace Tests
             }
         }
 
-        // J19: the head opens the own profile with the id to copy; a new name goes to the server (ReqChangeNickAvatar).
+        // The head opens the own profile with the id to copy; a new name goes to the server (ReqChangeNickAvatar).
         [Fact]
         public void TheProfileCopiesTheIdAndChangesTheName()
         {
@@ -115,7 +115,7 @@ namespace Tests
             }
         }
 
-        // J19's rule: the server refuses a name over its length (TooLong) and the code's hint says so; the name stays.
+        // The name's rule: the server refuses a name over its length (TooLong) and the code's hint says so; the name stays.
         [Fact]
         public void ANameTheServerRefusesGivesTheCodesHint()
         {

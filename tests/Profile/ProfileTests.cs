@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J19 from the hub: the profile's score trend (BrokenLinePopup) and another player's profile (ReqPlayerInfo).
+    // From the hub: the profile's score trend (BrokenLinePopup) and another player's profile (ReqPlayerInfo).
     [Collection("Engine")]
     public class ProfileTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J43 as far as it runs here: the match completes, the battle server verifies the player, the battle loads (load
+    // The PVP battle as far as it runs here: the match completes, the battle server verifies the player, the battle loads (load
     // progress to the server), NtfBattleStart starts the race, the finish line reached on the test map's track ends the
     // match (NtfBattleEnd with the results and awards, handed to the results panel's listeners).
     [Collection("Engine")]
@@ -142,7 +142,7 @@ namespace Tests
             }
         }
 
-        // J43/J47: the server gives the track's pick-ups: the first to reach one gets the skill it rolls from the pick-up
+        // The server gives the track's pick-ups: the first to reach one gets the skill it rolls from the pick-up
         // table, told to every client (the member's aircraft holds it here, the pick-up hidden); reached again before it
         // is back, it is refused; this client's own flights through the pick-ups are answered the same way.
         [Fact]
@@ -236,7 +236,7 @@ namespace Tests
             }
         }
 
-        // J47: a death the server counts (here the member's, by this client's hits) is told to every client, with the
+        // A death the server counts (here the member's, by this client's hits) is told to every client, with the
         // armour pack it leaves: a copy of the map's pack (a trigger on the PowerUp layer) at the dead aircraft, which
         // this client's aircraft flies through and takes, told to the others.
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J42: the team room (MultiplayerReadyPanel) and matching, from the hub of a returning guest.
+    // The team room (MultiplayerReadyPanel) and matching, from the hub of a returning guest.
     [Collection("Engine")]
     public class TeamRoomTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J38 outside the login screen: the settings from a battle's pause menu and the language switch from the hub,
+    // Outside the login screen: the settings from a battle's pause menu and the language switch from the hub,
     // which asks first (ChoosePopup), then saves the language and goes back to the login screen in it.
     [Collection("Engine")]
     public class PauseSettingsTests

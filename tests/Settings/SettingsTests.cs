@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J38: the settings from the login screen (InsideSettingPanel over SystemSettingPrefab), applied at once by
+    // The settings from the login screen (InsideSettingPanel over SystemSettingPrefab), applied at once by
     // GameMain.ApplyUserSetting and kept by PlayerPrefData across a restart.
     [Collection("Engine")]
     public class SettingsTests

@@ -63,7 +63,7 @@ namespace Tests
             }
         }
 
-        // J25/J22: the shop opens with its pop-ups hidden; an aircraft's card opens its page (PlaneDetailPanel) with its
+        // The shop opens with its pop-ups hidden; an aircraft's card opens its page (PlaneDetailPanel) with its
         // shop prices; the Heron, not owned, offers its trial.
         [Fact]
         public void AnAircraftCardOpensItsPageWithItsTrial()

@@ -18,7 +18,7 @@ namespace Tests
             return new Uri(string.Format("https://selrovia.page.link/gameteam?friend={0}&gameteam=0&type=5&code={1}", friend, code));
         }
 
-        // J31: the invite button of the add panel builds the pilot's share link; a link of a friend opened in the hub
+        // The invite button of the add panel builds the pilot's share link; a link of a friend opened in the hub
         // sends that pilot a friend request.
         [Fact]
         public void AShareLinkIsBuiltAndAnOpenedLinkAsksItsPilotAsFriend()
@@ -43,7 +43,7 @@ namespace Tests
             }
         }
 
-        // J31 rule: a link older than five minutes is refused with a notice and asks nobody.
+        // The link rule: a link older than five minutes is refused with a notice and asks nobody.
         [Fact]
         public void ALinkOlderThanFiveMinutesIsRefused()
         {

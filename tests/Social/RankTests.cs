@@ -23,7 +23,7 @@ namespace Tests
                 .Select(t => t.Find("NameCon/Name").GetComponent<Text>().text).ToArray();
         }
 
-        // J33: the world season board from the server's scores, then the friends' board by week.
+        // The world season board from the server's scores, then the friends' board by week.
         [Fact]
         public void TheBoardsRankTheWorldAndTheFriendsBySeasonAndWeek()
         {

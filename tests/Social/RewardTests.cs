@@ -11,7 +11,7 @@ namespace Tests
     [Collection("Engine")]
     public class RewardTests
     {
-        // J34: a season closed in the top 3% leaves the 5% tier's reward waiting on the server; the hub shows its card and a
+        // A season closed in the top 3% leaves the 5% tier's reward waiting on the server; the hub shows its card and a
         // tap takes the gold.
         [Fact]
         public void AWaitingRankRewardIsShownAndTakenWithATap()
@@ -33,7 +33,7 @@ namespace Tests
             }
         }
 
-        // J35: the medal panel lists an earned medal first; its claim button takes the award once.
+        // The medal panel lists an earned medal first; its claim button takes the award once.
         [Fact]
         public void AnEarnedMedalIsListedAndItsAwardTaken()
         {
@@ -58,7 +58,7 @@ namespace Tests
             }
         }
 
-        // J35: a new medal of this pilot slides its banner in with the medal's name; another pilot's is ignored.
+        // A new medal of this pilot slides its banner in with the medal's name; another pilot's is ignored.
         [Fact]
         public void ANewMedalOfThisPilotShowsItsBanner()
         {

@@ -17,7 +17,7 @@ namespace Tests
                 .Select(t => t.GetComponent<Text>().text).ToArray();
         }
 
-        // J36: the service centre opens on NewsConfig's news and the homepage icons of the system language; an entry opens
+        // The service centre opens on NewsConfig's news and the homepage icons of the system language; an entry opens
         // its article, and the title bar's back returns to the list.
         [Fact]
         public void TheServiceCentreShowsTheNewsTheirArticlesAndTheHomepageLinks()
@@ -49,7 +49,7 @@ namespace Tests
             }
         }
 
-        // J36: the help tab lists the FAQ topics (ids with one dot), a topic its questions, a question its answer;
+        // The help tab lists the FAQ topics (ids with one dot), a topic its questions, a question its answer;
         // the title bar's back steps back one page.
         [Fact]
         public void TheHelpTabWalksFromTopicsToAnAnswerAndBack()
@@ -76,7 +76,7 @@ namespace Tests
             }
         }
 
-        // J36: the strategy tab lists GuideConfig's guides; a guide opens its text, and back returns to the list.
+        // The strategy tab lists GuideConfig's guides; a guide opens its text, and back returns to the list.
         [Fact]
         public void TheStrategyTabOpensAGuide()
         {

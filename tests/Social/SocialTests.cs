@@ -18,7 +18,7 @@ namespace Tests
                 .Select(t => t.Find(nameChild).GetComponent<Text>().text).ToArray();
         }
 
-        // J29: a friend request sent by id; two requests answered, one accepted and one refused; the new friend removed.
+        // A friend request sent by id; two requests answered, one accepted and one refused; the new friend removed.
         [Fact]
         public void FriendsAreAskedByIdAcceptedRefusedAndRemoved()
         {
@@ -57,7 +57,7 @@ namespace Tests
             }
         }
 
-        // J29: a friend request arriving in the hub (the server's news of it) lights the friend button and the request tab.
+        // A friend request arriving in the hub (the server's news of it) lights the friend button and the request tab.
         [Fact]
         public void ARequestArrivingInTheHubLightsTheFriendMarks()
         {
@@ -85,7 +85,7 @@ namespace Tests
             Assert.True(Game.Click("GameMain/ScreenCenter/AddPanel/Toggle0/Toggle1/Button_0"));
         }
 
-        // J29 rules: an id of other than digits is refused on the panel; a friend already made, or oneself, by the server.
+        // The friend rules: an id of other than digits is refused on the panel; a friend already made, or oneself, by the server.
         [Fact]
         public void AnAddByIdIsCheckedOnThePanelThenByTheServer()
         {
@@ -114,7 +114,7 @@ namespace Tests
                 .Select(t => t.Find(text).GetComponent<Text>().text).ToArray();
         }
 
-        // J30: a chat opened from an online friend's row: the line sent is taken by the server, the friend's answer shows;
+        // A chat opened from an online friend's row: the line sent is taken by the server, the friend's answer shows;
         // a line to a player who is no longer a friend is refused.
         [Fact]
         public void AChatWithAnOnlineFriendSendsAndShowsTheLines()

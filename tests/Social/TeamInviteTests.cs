@@ -7,7 +7,7 @@ namespace Tests
     [Collection("Engine")]
     public class TeamInviteTests
     {
-        // J32: a friend's team invitation in the hub (the server's news of it) asks the pilot; the yes joins the team on the
+        // A friend's team invitation in the hub (the server's news of it) asks the pilot; the yes joins the team on the
         // server, and a yes to a team that broke up meanwhile is answered with the no-join hint.
         [Fact]
         public void AnInvitationIsAskedAndItsYesJoinsTheTeam()
@@ -50,7 +50,7 @@ namespace Tests
             return Hub.PathOf("InviteItem(Clone)") + "/" + child;
         }
 
-        // J32: the owner invites an online friend from the team room; the friend's no is told, then its yes fills the
+        // The owner invites an online friend from the team room; the friend's no is told, then its yes fills the
         // room's slot.
         [Fact]
         public void TheOwnerInvitesAFriendWhoDeclinesThenJoins()

@@ -39,7 +39,7 @@ namespace Tests
             Game.Click(Submit);
         }
 
-        // J37: the service tab lists the pilot's tickets from the server; a new ticket is posted and listed.
+        // The service tab lists the pilot's tickets from the server; a new ticket is posted and listed.
         [Fact]
         public void TicketsAreListedAndANewOnePosted()
         {
@@ -61,7 +61,7 @@ namespace Tests
             }
         }
 
-        // J37 rules: an empty ticket cannot be sent, one of blanks is refused by the server, and a second ticket
+        // The ticket rules: an empty ticket cannot be sent, one of blanks is refused by the server, and a second ticket
         // right after one is refused as too soon.
         [Fact]
         public void EmptyBlankAndTooQuickTicketsAreRefused()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // J52: the debug menu on GameMain (log console, server and map pickers) and the code's hotkeys.
+    // The debug menu on GameMain (log console, server and map pickers) and the code's hotkeys.
     [Collection("Engine")]
     public class DeveloperToolsTests
     {
