@@ -41,69 +41,69 @@ public partial class Aircraft : Unit
             {
                 // In strafe mode the wing side flips on every call, so successive shots alternate
                 // between left and right.
-                find = JAmL9tE2k0 ? fM5LcYjgLv : K4vLWYNGHM;
-                JAmL9tE2k0 = !JAmL9tE2k0;
+                find = m_useLeftWingPoint ? m_leftWeaponPoint : m_rightWeaponPoint;
+                m_useLeftWingPoint = !m_useLeftWingPoint;
                 return find;
             }
             // Outside strafe mode the side comes from the receiver list. Any entry with the flag
             // set picks the right point, and the toggle is left pointing at the other side for a
             // later strafe shot.
-            find = fM5LcYjgLv;
-            JAmL9tE2k0 = true;
+            find = m_leftWeaponPoint;
+            m_useLeftWingPoint = true;
             foreach (AlternateShot weapon in m_alternateShots)
             {
                 if (weapon.IsLeft)
                 {
-                    find = K4vLWYNGHM;
-                    JAmL9tE2k0 = false;
+                    find = m_rightWeaponPoint;
+                    m_useLeftWingPoint = false;
                 }
             }
             return find;
         }
         if (type == WeaponPoint.Right)
         {
-            find = K4vLWYNGHM;
+            find = m_rightWeaponPoint;
             return find;
         }
         if (type == WeaponPoint.Left)
         {
-            find = fM5LcYjgLv;
+            find = m_leftWeaponPoint;
             return find;
         }
         if (type == WeaponPoint.Tail)
         {
-            find = Ex1LssNGCB;
+            find = m_rightTailPoint;
             return find;
         }
         if (type == WeaponPoint.Gun1)
         {
-            find = KypLjCZahw;
+            find = m_gunPoint1;
             return find;
         }
         if (type == WeaponPoint.Gun2)
         {
-            find = ceLLIXLq6e;
+            find = m_gunPoint2;
             return find;
         }
         if (type == WeaponPoint.Gun)
         {
-            vikLxgqNx8++;
-            if (vikLxgqNx8 % jsELy8BWub == 0)
+            m_gunShotCount++;
+            if (m_gunShotCount % m_gunPointCount == 0)
             {
                 // Gun alternates between the two gun points: with the divisor at 2, odd shots use
                 // the second point and even shots the first. The counter keeps growing and would
                 // wrap on overflow; a divisor of zero throws.
-                find = KypLjCZahw;
+                find = m_gunPoint1;
             }
             else
             {
-                find = ceLLIXLq6e;
+                find = m_gunPoint2;
             }
             return find;
         }
         if (type == WeaponPoint.Front)
         {
-            find = OjuLp8Xc1H;
+            find = m_leftTailPoint;
             return find;
         }
         if (type == WeaponPoint.Center)
@@ -203,7 +203,7 @@ public partial class Aircraft : Unit
             if (IsSelfPlayer())
             {
                 float distance;
-                Entity entity = (this as PlayerAircraft).AimAt(pnNLNtnX0y, out distance, true, 0.5f);
+                Entity entity = (this as PlayerAircraft).AimAt(m_laserAimRange, out distance, true, 0.5f);
                 if (entity)
                 {
                     list.Add(entity);
@@ -367,12 +367,12 @@ public partial class Aircraft : Unit
         }
 
         Entity attacker = skill.owner;
-        if (Time.time >= zoqLDwhe5J)
+        if (Time.time >= m_selfSkillReadyTime)
         {
             PlayDoorCounter(attacker);
             // The cooldown is in milliseconds, so a value of 1500 blocks the next counter for 1.5
             // seconds.
-            zoqLDwhe5J = Time.time + m_selfSkill.CD / 1000f;
+            m_selfSkillReadyTime = Time.time + m_selfSkill.CD / 1000f;
         }
         return true;
     }

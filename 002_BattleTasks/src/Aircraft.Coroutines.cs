@@ -45,7 +45,7 @@ public partial class Aircraft : Unit
         }
 
         // The normal fire routine is over, so Shoot may start it again.
-        grnLkJCGPc = null;
+        m_normalWeaponRoutine = null;
     }
 
     IEnumerator CameraFocus()

@@ -91,7 +91,7 @@ public partial class Aircraft : Unit
         // from the damage branch.
         if (damage > 0 && attacker != null && attacker.IsSelfPlayer())
         {
-            Jl1FK87w7H = Time.time;
+            m_beHitTime = Time.time;
         }
         // Unlike Shield, HP is not clamped, so it can fall below zero before KillBy.
         HP -= damage;
@@ -118,7 +118,7 @@ public partial class Aircraft : Unit
         // the old value.
         if (victim.HP - newHP > 0 && atker != null && atker.IsSelfPlayer())
         {
-            Jl1FK87w7H = Time.time;
+            m_beHitTime = Time.time;
         }
         victim.Shield = newShield;
         victim.Energy = newEnergy;
@@ -186,7 +186,7 @@ public partial class Aircraft : Unit
 
         // Only the first Track while not already tracking starts wingman skills; later Track
         // events are ignored until a Miss, Elude or Hit resets the flag.
-        if (state == TrackState.Track && fx != null && !UogLrGgfyI)
+        if (state == TrackState.Track && fx != null && !m_wingmenTracking)
         {
             // Each slot i owns the roll window [30*i, 30*(i+1)). Example: a roll of 45 picks slot
             // 1. A roll of 90 or above matches none with fewer than four slots.
@@ -215,8 +215,8 @@ public partial class Aircraft : Unit
                 }
             }
 
-            q6tLulY6Uc = fx;
-            UogLrGgfyI = true;
+            m_wingmanTrackedFx = fx;
+            m_wingmenTracking = true;
 
             // When no wingman took the fx, a Track event is raised with distance -3.
             if (!flag)
@@ -226,12 +226,12 @@ public partial class Aircraft : Unit
         }
         else if (state == TrackState.Miss || state == TrackState.Elude || state == TrackState.Hit)
         {
-            if (q6tLulY6Uc != null)
+            if (m_wingmanTrackedFx != null)
             {
                 sfxManager.RemoveWingPlaneSkill();
-                q6tLulY6Uc = null;
+                m_wingmanTrackedFx = null;
             }
-            UogLrGgfyI = false;
+            m_wingmenTracking = false;
         }
     }
 
@@ -265,7 +265,7 @@ public partial class Aircraft : Unit
         }
 
         // Harvest also waits at least one second after that time value, besides the CD gate.
-        if (m_selfSkill.ID == Consts.g_strHarvest && UnityEngine.Time.time >= zoqLDwhe5J && UnityEngine.Time.time - LTtKuPHOWW > 1f)
+        if (m_selfSkill.ID == Consts.g_strHarvest && UnityEngine.Time.time >= m_selfSkillReadyTime && UnityEngine.Time.time - m_lastPickupTime > 1f)
         {
             int count;
             bool harvested = MySceneManager.PowerUpManager.TryHarvest(this, m_selfSkill.AttackRange, out count);
@@ -292,27 +292,27 @@ public partial class Aircraft : Unit
                 }
 
                 // CD is in milliseconds. Example: a CD of 2500 sets the next use 2.5 s ahead.
-                zoqLDwhe5J = UnityEngine.Time.time + m_selfSkill.CD / 1000f;
+                m_selfSkillReadyTime = UnityEngine.Time.time + m_selfSkill.CD / 1000f;
             }
         }
 
-        if (m_selfSkill.ID == Consts.g_strScout && UnityEngine.Time.time >= zoqLDwhe5J)
+        if (m_selfSkill.ID == Consts.g_strScout && UnityEngine.Time.time >= m_selfSkillReadyTime)
         {
             OnSkill(m_selfSkill.ID, null, null);
-            zoqLDwhe5J = UnityEngine.Time.time + m_selfSkill.CD / 1000f;
+            m_selfSkillReadyTime = UnityEngine.Time.time + m_selfSkill.CD / 1000f;
         }
 
         if (m_selfSkill.ID == Consts.g_strUFOShield && (IsSelfPlayer() || IsAIPlayer()))
         {
-            if (UnityEngine.Time.time >= zoqLDwhe5J)
+            if (UnityEngine.Time.time >= m_selfSkillReadyTime)
             {
                 OnSkill(m_selfSkill.ID, null, null);
-                zoqLDwhe5J = UnityEngine.Time.time + m_selfSkill.CD / 1000f;
+                m_selfSkillReadyTime = UnityEngine.Time.time + m_selfSkill.CD / 1000f;
 
-                if (NojFnBKtqv)
+                if (m_playUfoShieldSound)
                 {
                     GameMain.PlaySound(ConfigManager.GetSoundConfig().UFOShield, false);
-                    NojFnBKtqv = false;
+                    m_playUfoShieldSound = false;
                 }
             }
         }

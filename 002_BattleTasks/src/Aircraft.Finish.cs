@@ -66,7 +66,7 @@ public partial class Aircraft : Unit
         // room's begin time; SetResult later overwrites it with result.total_time.
         if (GameInfo.gameType == GameType.Single)
         {
-            JqiKw0HfyK = Singleton<PlayerManager>.Instance.ServerTime - Singleton<BattleRoom>.Instance.GameBeginTime;
+            m_totalTimeMs = Singleton<PlayerManager>.Instance.ServerTime - Singleton<BattleRoom>.Instance.GameBeginTime;
         }
 
         FXBase[] fXBase = this.GetComponentsInChildren<FXBase>();
@@ -210,7 +210,7 @@ public partial class Aircraft : Unit
     public void SetResult(BattleResult result)
     {
         // A total_time above 0 counts as a successful finish. An aircraft that has already
-        // finished only takes the reported rank into iEaL0AnQ2i and does not run the finish logic
+        // finished only takes the reported rank into m_rank and does not run the finish logic
         // again.
         if (State < BattleState.Finish)
         {
@@ -218,16 +218,16 @@ public partial class Aircraft : Unit
         }
         else
         {
-            iEaL0AnQ2i = result.rank;
+            m_rank = result.rank;
         }
 
-        JqiKw0HfyK = result.total_time;
-        As5LLLcm4U = result.kill;
-        vCCLFHYaoc = result.death;
-        kCeLQVsh4E = result.impact;
-        McdLbBYqsB = result.escape;
+        m_totalTimeMs = result.total_time;
+        m_kills = result.kill;
+        m_deaths = result.death;
+        m_impacts = result.impact;
+        m_escapes = result.escape;
 
-        Debug.LogFormat("Kill({0}) {1} Death={2} {3} Impact={4} {5} Escape={6} {7}", As5LLLcm4U, result.kill, vCCLFHYaoc, result.death, kCeLQVsh4E, result.impact, McdLbBYqsB, result.escape);
+        Debug.LogFormat("Kill({0}) {1} Death={2} {3} Impact={4} {5} Escape={6} {7}", m_kills, result.kill, m_deaths, result.death, m_impacts, result.impact, m_escapes, result.escape);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -257,9 +257,9 @@ public partial class Aircraft : Unit
         m_shadowMaterial = null;
         m_lightning.material = null;
 
-        if (pFML2ducyg != null)
+        if (m_glowTween != null)
         {
-            pFML2ducyg.Kill();
+            m_glowTween.Kill();
         }
 
         m_instancePool.CleanUp(true);
@@ -281,10 +281,10 @@ public partial class Aircraft : Unit
     {
         while (true)
         {
-            // The inner loop runs only after more than a second past zoqLDwhe5J has elapsed since
-            // xZuLGIRIrQ. Once the aircraft is Finish or NotFinish, xZuLGIRIrQ is reset to the
+            // The inner loop runs only after more than a second past m_selfSkillReadyTime has elapsed since
+            // m_lastRightWayTime. Once the aircraft is Finish or NotFinish, m_lastRightWayTime is reset to the
             // current time, which ends the loop.
-            while (Time.time - xZuLGIRIrQ > zoqLDwhe5J + 1)
+            while (Time.time - m_lastRightWayTime > m_selfSkillReadyTime + 1)
             {
                 if (State < BattleState.Finish && State != BattleState.NotFinish)
                 {
@@ -292,7 +292,7 @@ public partial class Aircraft : Unit
                 }
                 else
                 {
-                    xZuLGIRIrQ = Time.time;
+                    m_lastRightWayTime = Time.time;
                 }
             }
             yield return null;
@@ -302,14 +302,14 @@ public partial class Aircraft : Unit
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Respawn()
     {
-        Respawn(ULWKxhM7aD, l1OKyrKVL0);
+        Respawn(m_respawnPosition, m_respawnDirection);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override void Respawn(Vector3 position, Vector3 direction)
     {
-        ULWKxhM7aD = position;
-        l1OKyrKVL0 = direction;
+        m_respawnPosition = position;
+        m_respawnDirection = direction;
         Quaternion rotation = Quaternion.LookRotation(direction, Vector3.up);
         transform.position = position;
         transform.rotation = rotation;
@@ -332,21 +332,21 @@ public partial class Aircraft : Unit
             bufferManager.CreateStateBuffer(BufferState.Invincible, GlobalVar.Const.RespawnInvincibleTime / 1000f);
         }
 
-        xZuLGIRIrQ = Time.time;
+        m_lastRightWayTime = Time.time;
         Reset();
 
         if (IsSelfPlayer() || IsAIPlayer())
         {
-            RequireRelive(ULWKxhM7aD, l1OKyrKVL0);
+            RequireRelive(m_respawnPosition, m_respawnDirection);
         }
 
         // The skill cooldown restarts from the respawn time. For example, a CD of 5000 ms gives
-        // zoqLDwhe5J = now + 5 s.
+        // m_selfSkillReadyTime = now + 5 s.
         if (m_selfSkill != null && m_selfSkill.ID != Const.X9zaYeZvKE4)
         {
-            zoqLDwhe5J = Time.time + m_selfSkill.CD / 1000f;
+            m_selfSkillReadyTime = Time.time + m_selfSkill.CD / 1000f;
         }
 
-        NojFnBKtqv = true;
+        m_playUfoShieldSound = true;
     }
 }

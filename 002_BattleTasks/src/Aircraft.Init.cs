@@ -15,8 +15,8 @@ public partial class Aircraft : Unit
         InitProperty(data.playerInfo, data.config, data.index, data.enemy);
         InitWeaponPoints();
         State = data.state;
-        aVWKAmXK0i = data.playerInfo.aircraft_info.aircraft_id;
-        NZ2LUgOTu6 = 0;
+        m_aircraftId = data.playerInfo.aircraft_info.aircraft_id;
+        m_finishCount = 0;
 
         m_leftSkillSlot.Init(this, ShootType.Left);
         m_rightSkillSlot.Init(this, ShootType.Right);
@@ -86,7 +86,7 @@ public partial class Aircraft : Unit
             return;
         }
 
-        PJDKV3JLXB = 0;
+        m_pathCounter = 0;
         if (MySceneManager.PathRoot != null)
         {
             // In the show and challenge sub-modes the path is given int.MaxValue instead of 1.
@@ -128,14 +128,14 @@ public partial class Aircraft : Unit
             tmp.name = item.name;
         }
 
-        YvYKpFoW7U = transform.Find(Const.s_peakPoints);
+        m_peakPoints = transform.Find(Const.s_peakPoints);
 
 		var eventTestObj = GameObject.Instantiate (AssetManager.Load ("SliderRemnantsObj"), transform.position, transform.rotation) as GameObject;
 		eventTestObj.transform.parent = transform;
 
         // Peak points are read in pairs; with an odd child count the last child is ignored, e.g. 7
         // children give 3 pairs from 6 positions.
-        int pCount = YvYKpFoW7U.childCount / 2;
+        int pCount = m_peakPoints.childCount / 2;
         Vector3[] pPos = new Vector3[pCount * 2];
          
         m_lightning = new LiveLightning(pCount, 4, 0.0f, 0.2f, Color.white, 1.0f, 0.1f, 0.3f);
@@ -143,12 +143,12 @@ public partial class Aircraft : Unit
 
         for (int i = 0; i < pPos.Length; i++)
         {
-            pPos[i] = YvYKpFoW7U.GetChild(i).localPosition;
+            pPos[i] = m_peakPoints.GetChild(i).localPosition;
         }
         m_lightning.CreatePairs(eventTestObj.transform, pPos);
         // The peak markers are hidden once their positions have been copied into the lightning
         // pairs.
-        YvYKpFoW7U.gameObject.SetActive(false);
+        m_peakPoints.gameObject.SetActive(false);
 
         foreach (MeshRenderer renderer in transform.GetComponentsInChildren<MeshRenderer>())
         {
@@ -169,7 +169,7 @@ public partial class Aircraft : Unit
             if (i == 0)
             {
                 // The first piece's colour is kept as the base colour for all pieces.
-                j85K9ZyAm0 = m_materials[i].GetColor(Const.s_colorProperty);
+                m_flameBaseColor = m_materials[i].GetColor(Const.s_colorProperty);
             }
         }
 
@@ -195,28 +195,28 @@ public partial class Aircraft : Unit
         trail.transform.parent = transform;
         // The trail sits at half the mesh's lowest bound, e.g. a min.y of -2 puts it at y = -1.
         trail.transform.localPosition = new Vector3(0f, m_bounds.min.y / 2f, 0f);
-        l4ALBeI8vD = trail.GetComponent<ParticleSystem>();
+        m_smokeParticle = trail.GetComponent<ParticleSystem>();
         // The original emission rate and lifetime are stored so later changes can be undone.
-        ksSLCPhiZN = l4ALBeI8vD.emissionRate;
-        lWXLikQVxk = l4ALBeI8vD.startLifetime;
+        m_smokeEmissionRate = m_smokeParticle.emissionRate;
+        m_smokeLifetime = m_smokeParticle.startLifetime;
 
         m_mesh = AssetManager.Load<Mesh>(data.config.ModelPath + Const.s_fractureMesh);     
-        y1DLRD4NAn = GameObject.Instantiate(AssetManager.Load(Const.s_fracturedModel), transform.position, transform.rotation) as GameObject;
-        y1DLRD4NAn.transform.parent = transform;
-        y1DLRD4NAn.GetComponent<MeshFilter>().sharedMesh = m_mesh;
-        y1DLRD4NAn.SetActive(false);
+        m_fracturedModel = GameObject.Instantiate(AssetManager.Load(Const.s_fracturedModel), transform.position, transform.rotation) as GameObject;
+        m_fracturedModel.transform.parent = transform;
+        m_fracturedModel.GetComponent<MeshFilter>().sharedMesh = m_mesh;
+        m_fracturedModel.SetActive(false);
 
-        n4NL3bOmnM = GameObject.Instantiate(AssetManager.Load(Const.s_aircraftTitle)) as GameObject;
-        n4NL3bOmnM.transform.SetParent(transform);
-        m_title = n4NL3bOmnM.GetComponent<AircraftTitle>();
+        m_titleObject = GameObject.Instantiate(AssetManager.Load(Const.s_aircraftTitle)) as GameObject;
+        m_titleObject.transform.SetParent(transform);
+        m_title = m_titleObject.GetComponent<AircraftTitle>();
         m_title.Init(data, this);
 
-        DKnLtocj7U = data.spawnPos;
-        K1cL8sbFWL = data.spawnDirection;
-        mmsLKX4J0B = data.spawnDistance;
+        m_spawnPosition = data.spawnPos;
+        m_spawnDirection = data.spawnDirection;
+        m_spawnDistance = data.spawnDistance;
 
-        OTuLYZSfMP = new string[3];
-        OtherExtensions.Shuffle(OTuLYZSfMP);
+        m_shuffledNames = new string[3];
+        OtherExtensions.Shuffle(m_shuffledNames);
 
         ShadowManager.AddReceiver(gameObject);
         ShadowManager.AddReceiver(m_shadow);
@@ -233,8 +233,8 @@ public partial class Aircraft : Unit
 
         GameObject effectObj = GameObject.Instantiate<GameObject>(AssetManager.Load<GameObject>(Const.s_aircraftEffect));
         effectObj.transform.SetParent(transform, false);
-        kpKLvawmAH = effectObj.GetComponent<ParticleSystem>();
-        kpKLvawmAH.Stop();
+        m_waveParticle = effectObj.GetComponent<ParticleSystem>();
+        m_waveParticle.Stop();
 
         // The model bundle is unloaded only after every asset under the model path has been loaded
         // above.

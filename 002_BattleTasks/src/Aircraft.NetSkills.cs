@@ -70,12 +70,12 @@ public partial class Aircraft : Unit
                     return;
 
                 Entity owner = skill.owner;
-                // zoqLDwhe5J holds the next time the counter may fire. CD is in milliseconds, so a
+                // m_selfSkillReadyTime holds the next time the counter may fire. CD is in milliseconds, so a
                 // CD of 3000 blocks the counter for 3 seconds.
-                if (Time.time >= zoqLDwhe5J)
+                if (Time.time >= m_selfSkillReadyTime)
                 {
                     PlayDoorCounter(owner);
-                    zoqLDwhe5J = Time.time + m_selfSkill.CD / 1000f;
+                    m_selfSkillReadyTime = Time.time + m_selfSkill.CD / 1000f;
                 }
             }
         }
@@ -199,20 +199,20 @@ public partial class Aircraft : Unit
     /// </summary>
     private void PlayDoorCounter(Entity target)
     {
-        if (jJZLVnTpQG == null || HNvL4sNDes == null)
+        if (m_leftDoor == null || m_rightDoor == null)
             return;
 
         // The left door's return is scheduled both here and below. The check guards against the
         // transform being destroyed before the first tween ends.
-        jJZLVnTpQG.DOLocalMoveX(-0.46f, 0.2f).OnComplete(() =>
+        m_leftDoor.DOLocalMoveX(-0.46f, 0.2f).OnComplete(() =>
         {
-            if (jJZLVnTpQG == null)
+            if (m_leftDoor == null)
                 return;
-            jJZLVnTpQG.DOLocalMoveX(SLvLwqP1yE.x, 0.2f).SetDelay(0.6f);
+            m_leftDoor.DOLocalMoveX(m_leftDoorRestPos.x, 0.2f).SetDelay(0.6f);
         });
-        HNvL4sNDes.DOLocalMoveX(0.46f, 0.2f);
-        jJZLVnTpQG.DOLocalMoveX(SLvLwqP1yE.x, 0.2f).SetDelay(0.6f);
-        HNvL4sNDes.DOLocalMoveX(Y4eLzVvYIy.x, 0.2f).SetDelay(0.6f);
+        m_rightDoor.DOLocalMoveX(0.46f, 0.2f);
+        m_leftDoor.DOLocalMoveX(m_leftDoorRestPos.x, 0.2f).SetDelay(0.6f);
+        m_rightDoor.DOLocalMoveX(m_rightDoorRestPos.x, 0.2f).SetDelay(0.6f);
     }
 
     public void WingPlaneRotate(Quaternion rotate, bool usebackCamera)

@@ -229,7 +229,7 @@ public partial class Aircraft : Unit
         }
 
         AlternateShot shadow = new AlternateShot();
-        shadow.IsLeft = JAmL9tE2k0;
+        shadow.IsLeft = m_useLeftWingPoint;
         shadow.Effect = weaponObj;
         shadow.SkillId = powerUpID;
         m_alternateShots.Add(shadow);
@@ -256,7 +256,7 @@ public partial class Aircraft : Unit
         // energy.
         if (GameInfo.gameType == GameType.PVE)
         {
-            switch (uH3F87kPge)
+            switch (m_speedUpLevel)
             {
                 case Boost.None:
                     Energy += Time.deltaTime * EnergyChargingSpeed * GlobalVar.Const.EnergyChargePerSecond;
@@ -289,17 +289,17 @@ public partial class Aircraft : Unit
 
         if (GameInfo.gameType == GameType.PVP)
         {
-            if (uH3F87kPge == Boost.None)
+            if (m_speedUpLevel == Boost.None)
             {
                 OverloadFactor = 1 + boosterFactor;
             }
             else
             {
-                if (uH3F87kPge == Boost.FirstGear)
+                if (m_speedUpLevel == Boost.FirstGear)
                 {
                     OverloadFactor = 1 + GlobalVar.Const.BoostOverloadPercent1 / 100f + boosterFactor;
                 }
-                else if (uH3F87kPge == Boost.SecondGear)
+                else if (m_speedUpLevel == Boost.SecondGear)
                 {
                     OverloadFactor = 1 + GlobalVar.Const.BoostOverloadPercent2 / 100f + boosterFactor;
                 }
@@ -312,21 +312,21 @@ public partial class Aircraft : Unit
 
         // The glow only changes on an energy change: it turns on when energy first reaches the
         // maximum and stops when it leaves the maximum, unless super armor keeps it on.
-        if (hjMLHfgmG9 != Energy)
+        if (m_lastGlowEnergy != Energy)
         {
             if (Energy == MaxEnergy)
             {
-                if (hjMLHfgmG9 != MaxEnergy)
+                if (m_lastGlowEnergy != MaxEnergy)
                 {
                     LuminousAnimation(LuminousAnimationType.Always);
                 }
             }
-            else if (hjMLHfgmG9 == MaxEnergy && !HasState(BufferState.SuperArmor))
+            else if (m_lastGlowEnergy == MaxEnergy && !HasState(BufferState.SuperArmor))
             {
                 LuminousAnimation(LuminousAnimationType.Stop);
             }
 
-            hjMLHfgmG9 = Energy;
+            m_lastGlowEnergy = Energy;
         }
     }
 
@@ -335,9 +335,9 @@ public partial class Aircraft : Unit
     /// </summary>
     public void ResetSpeedLevel()
     {
-        uH3F87kPge = Boost.None;
+        m_speedUpLevel = Boost.None;
         OverloadFactor = 1;
-        GameMain.StopSound(yZmLeVSw6J, 0.5f);
+        GameMain.StopSound(m_boostSoundId, 0.5f);
         // Super armor owns the glow while active, so resetting speed leaves it running.
         if (!HasState(BufferState.SuperArmor))
         {

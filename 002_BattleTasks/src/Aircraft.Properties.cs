@@ -8,34 +8,34 @@ using UnityEngine.Events;
 public partial class Aircraft : Unit
 {
     #region Personal
-    public float ASpeed { get { return IRMFTA2Lri; } set { IRMFTA2Lri = Mathf.Clamp(value, 0, MaxAcceleration); } }
+    public float ASpeed { get { return m_acceleration; } set { m_acceleration = Mathf.Clamp(value, 0, MaxAcceleration); } }
     /// <summary>
     /// HP is kept within 0 and MaxHP.
     /// </summary>
-    public float HP { get { return h2HFhnBgDb; } set { h2HFhnBgDb = Mathf.Clamp(value, 0, (float)MaxHP); } }
+    public float HP { get { return m_hp; } set { m_hp = Mathf.Clamp(value, 0, (float)MaxHP); } }
     /// <summary>
     /// Shield has no upper bound, only a floor of 0.
     /// </summary>
-    public float Shield { get { return rAcFiuwOvP; } set { rAcFiuwOvP = Mathf.Max(0, value); } }
+    public float Shield { get { return m_shield; } set { m_shield = Mathf.Max(0, value); } }
 
     /// <summary>
     /// 转弯时，机上倾角
     /// </summary>
-    public float MaxRollAngleOnTurn { get { return cUmFUCnsg4; } }
-    public Vector2 AngularVelocityTrend { get { return lX2FR8G8xB; } set { lX2FR8G8xB = value; } }
+    public float MaxRollAngleOnTurn { get { return m_maxRollAngleOnTurn; } }
+    public Vector2 AngularVelocityTrend { get { return m_angularVelocityTrend; } set { m_angularVelocityTrend = value; } }
 
-    public float BeHitTime { get { return Jl1FK87w7H; } }
+    public float BeHitTime { get { return m_beHitTime; } }
     /// <summary>
     /// Lead point is kept within 0 to 1.
     /// </summary>
-    public float LeadPoint { get { return F7mFLa9v4R; } set { F7mFLa9v4R = Mathf.Clamp01(value); } }
+    public float LeadPoint { get { return m_leadPoint; } set { m_leadPoint = Mathf.Clamp01(value); } }
 
     public int GetSkillLevel(string skillID)
     {
         // Unknown skill IDs read as level 0 instead of throwing.
-        if (lZ5FF85V6X.ContainsKey(skillID))
+        if (m_talentLevels.ContainsKey(skillID))
         {
-            return lZ5FF85V6X[skillID];
+            return m_talentLevels[skillID];
         }
         else
         {
@@ -47,19 +47,19 @@ public partial class Aircraft : Unit
     {
         get
         {
-            return SQxFBxNuEY;
+            return m_overloadFactor;
         }
         set
         {
             // Factor is kept within 0.6 to 2, so the buff amount stays within -0.4 to 1.
             float clamped = Mathf.Clamp(value, 0.6f, 2);
-            if (SQxFBxNuEY != clamped)
+            if (m_overloadFactor != clamped)
             {
-                SQxFBxNuEY = clamped;
+                m_overloadFactor = clamped;
                 // Creates a buff only when the clamped value actually changes, so repeated writes
                 // of the same factor add nothing. Amount is factor minus 1, e.g. 1.5 gives 0.5 and
                 // 0.6 gives -0.4.
-                bufferManager.CreateSpeedUpBuffer(Brisanix.Language.LanguageTable.GetContent(45282), SQxFBxNuEY - 1, -1f);
+                bufferManager.CreateSpeedUpBuffer(Brisanix.Language.LanguageTable.GetContent(45282), m_overloadFactor - 1, -1f);
             }
         }
     }
@@ -67,16 +67,16 @@ public partial class Aircraft : Unit
     public float AIAutoSpeedFactor
     {
         get { 
-            return W6IFCn10S9; 
+            return m_aiAutoSpeedFactor; 
         }
         set {
             float clamped = Mathf.Clamp(value, 0.6f, 2);
-            if (W6IFCn10S9 != clamped)
+            if (m_aiAutoSpeedFactor != clamped)
             {
-                W6IFCn10S9 = clamped;
+                m_aiAutoSpeedFactor = clamped;
                 // Same rule as OverloadFactor: a buff of factor minus 1, created only on a real
                 // change after clamping to 0.6 to 2.
-                bufferManager.CreateSpeedUpBuffer(Brisanix.Language.LanguageTable.GetContent(45314), W6IFCn10S9 - 1, -1f);
+                bufferManager.CreateSpeedUpBuffer(Brisanix.Language.LanguageTable.GetContent(45314), m_aiAutoSpeedFactor - 1, -1f);
             }
         }
     }
@@ -85,7 +85,7 @@ public partial class Aircraft : Unit
     {
         // Screen effect plays only for the player's own aircraft and only when the level differs
         // from the stored one; levels other than 1 or 2 play nothing.
-        if (this == Self && level != (int)uH3F87kPge)
+        if (this == Self && level != (int)m_speedUpLevel)
         {
             if (level == 1)
             {
@@ -98,18 +98,18 @@ public partial class Aircraft : Unit
         }
 
         // Stored for every aircraft and every level, even when no effect plays.
-        uH3F87kPge = (SpeedUpType)level;
+        m_speedUpLevel = (SpeedUpType)level;
     }
 
     public int GetSpeedUpLevel()
     {
-        return (int)uH3F87kPge;
+        return (int)m_speedUpLevel;
     }
     #endregion
 
     private void RestoreBaseValue()
     {
-        s6HFP8SsFw = upPFtMPdCT;
+        m_maxAcceleration = m_baseMaxAcceleration;
     }
 
     #region 事件

@@ -22,14 +22,14 @@ public partial class Aircraft : Unit {
     // The state changes before the event is raised, so listeners and re-entrant calls see the
     // aircraft as dead.
     State = BattleState.Die;
-    mlsKvqfUha = killer == null ? null : killer as Aircraft;
+    m_killer = killer == null ? null : killer as Aircraft;
     onKilled.Invoke(this, killer, skillID, deathType);
-    vCCLFHYaoc++;
-    if (mlsKvqfUha != null) {
-      mlsKvqfUha.As5LLLcm4U++;
+    m_deaths++;
+    if (m_killer != null) {
+      m_killer.m_kills++;
       // Kills with no skill ID are counted separately on the killer.
       if (string.IsNullOrEmpty(skillID)) {
-        mlsKvqfUha.kCeLQVsh4E++;
+        m_killer.m_impacts++;
       }
 
       if (killer.IsSelfPlayer()) {
@@ -37,7 +37,7 @@ public partial class Aircraft : Unit {
       }
 
       if (GameInfo.gameType == 0 && skillID != "1008") {
-        mlsKvqfUha.Energy += (int) GlobalVar.Const.KillingEnergyCharge;
+        m_killer.Energy += (int) GlobalVar.Const.KillingEnergyCharge;
       }
 
       if (GlobalData.instance.firstBlood) {
@@ -47,7 +47,7 @@ public partial class Aircraft : Unit {
 
     enMind = null;
     Energy -= GlobalVar.Const.DeadEnergyLose;
-    l4ALBeI8vD.Stop();
+    m_smokeParticle.Stop();
     StopSparks();
     m_lightning.Stop();
     GetComponent<BoxCollider>().enabled = false;
@@ -56,10 +56,10 @@ public partial class Aircraft : Unit {
     PlaySound(GlobalVar.AudioId.Dead, false);
     // The child is detached while the aircraft is hidden and then reattached, so hiding the
     // aircraft does not hide it.
-    y1DLRD4NAn.transform.parent = null;
+    m_fracturedModel.transform.parent = null;
     UnityEngineExt.GameObjectExtensions.Hide(gameObject, true);
-    UnityEngineExt.GameObjectExtensions.Show(n4NL3bOmnM, true);
-    y1DLRD4NAn.transform.parent = transform;
+    UnityEngineExt.GameObjectExtensions.Show(m_titleObject, true);
+    m_fracturedModel.transform.parent = transform;
     ResetSpeedLevel();
     FXBase[] components = GetComponentsInChildren<FXBase>();
     FXBase[] array = components;
@@ -77,9 +77,9 @@ public partial class Aircraft : Unit {
       StartCoroutine(Relive());
     }
 
-    if (grnLkJCGPc != null) {
-      StopCoroutine(grnLkJCGPc);
-      grnLkJCGPc = null;
+    if (m_normalWeaponRoutine != null) {
+      StopCoroutine(m_normalWeaponRoutine);
+      m_normalWeaponRoutine = null;
     }
 
     if (m_selfSkill != null && m_selfSkill.ID == "SKILL_ID") {
@@ -105,7 +105,7 @@ public partial class Aircraft : Unit {
     float time = 0.5f;
     // Super armor or a positive counter overrides the requested type with a steady highlight, and
     // full energy overrides it with a looping pulse.
-    if (HasState(BufferState.SuperArmor) || uH3F87kPge > 0) {
+    if (HasState(BufferState.SuperArmor) || m_speedUpLevel > 0) {
       animType = LuminousAnimationType.HightLight;
     } else if (Energy == MaxEnergy) {
       animType = LuminousAnimationType.Always;
@@ -113,8 +113,8 @@ public partial class Aircraft : Unit {
 
     // Any running glow tween is killed first so two tweens never write the shader value at once.
     // The one-shot pulse is not stored and is not killed here.
-    if (pFML2ducyg != null) {
-      pFML2ducyg.Kill();
+    if (m_glowTween != null) {
+      m_glowTween.Kill();
     }
 
     switch (animType) {
@@ -124,7 +124,7 @@ public partial class Aircraft : Unit {
       case LuminousAnimationType.Always:
         // This yoyos the value between 0 and 2 every half second and loops without end until it is
         // killed.
-        pFML2ducyg = DOTween.To(() => value, delegate(float t) { value = t; }, 2f, time)
+        m_glowTween = DOTween.To(() => value, delegate(float t) { value = t; }, 2f, time)
           .SetLoops(-1, LoopType.Yoyo).OnUpdate(delegate { characterMat.SetFloat("_fOne", value); });
         break;
       case LuminousAnimationType.Ones:
@@ -141,21 +141,21 @@ public partial class Aircraft : Unit {
   private void UpdateRaceProgress() {
     RacePathNew.ProgressResult progressResult = m_racePath.Progress();
     if (progressResult.correctDirection) {
-      xZuLGIRIrQ = Time.time;
-      W54L70NFNk = false;
+      m_lastRightWayTime = Time.time;
+      m_wrongWayWarned = false;
     }
 
     // The wrong-way warning fires once, more than two seconds after the last correct-direction
     // frame; the flag is cleared only when the direction becomes correct again, so the event is
     // not raised every frame.
-    if (Time.time - xZuLGIRIrQ > 2f && !W54L70NFNk) {
+    if (Time.time - m_lastRightWayTime > 2f && !m_wrongWayWarned) {
       onGeneralEvent.Invoke(GeneralEventType.WrongDirection);
-      W54L70NFNk = true;
+      m_wrongWayWarned = true;
     }
 
     // After three seconds in total going the wrong way the aircraft is respawned, one second after
     // the warning.
-    if (Time.time - xZuLGIRIrQ > 3f) {
+    if (Time.time - m_lastRightWayTime > 3f) {
       Respawn();
     }
 
@@ -172,8 +172,8 @@ public partial class Aircraft : Unit {
       return;
     }
 
-    l1OKyrKVL0 = progressResult.projectedDirection;
-    ULWKxhM7aD = progressResult.projectedPosition;
+    m_respawnDirection = progressResult.projectedDirection;
+    m_respawnPosition = progressResult.projectedPosition;
     if (progressResult.newLap) {
       FollowPath component = GetComponent<FollowPath>();
       if ((bool) component) {
@@ -185,8 +185,8 @@ public partial class Aircraft : Unit {
   [MethodImpl(MethodImplOptions.NoInlining)]
   private void RecordSafePosition() {
     // Sampling runs at most once per second.
-    if (Time.time > kwSKrRLTvo + 1f) {
-      kwSKrRLTvo = Time.time;
+    if (Time.time > m_lastSafeSampleTime + 1f) {
+      m_lastSafeSampleTime = Time.time;
       // A sample is skipped if solid geometry or a bound lies within three times the basic max
       // speed ahead, so a respawn never faces straight into a wall.
       if (Physics.Raycast(transform.position, transform.forward, BasicMaxSpeed * 3f,
@@ -197,10 +197,10 @@ public partial class Aircraft : Unit {
       // Two samples are kept: the position and heading from one second ago become the current
       // respawn point, and the current pose becomes the new pending sample. The respawn point
       // therefore always trails by at least one accepted sample.
-      ULWKxhM7aD = ToCKNqeyCH;
-      l1OKyrKVL0 = LnKKOCmUmA;
-      ToCKNqeyCH = transform.position;
-      LnKKOCmUmA = Vector3.ProjectOnPlane(base.transform.forward, Vector3.up).normalized;
+      m_respawnPosition = m_pendingSafePosition;
+      m_respawnDirection = m_pendingSafeDirection;
+      m_pendingSafePosition = transform.position;
+      m_pendingSafeDirection = Vector3.ProjectOnPlane(base.transform.forward, Vector3.up).normalized;
     }
   }
 
@@ -213,9 +213,9 @@ public partial class Aircraft : Unit {
     if (GameInfo.subMode != GameSubMode.Strafe) {
       Game.DemoController component = gameObject
         .AddComponent<Game.DemoController>();
-      component.Init(DKnLtocj7U, K1cL8sbFWL);
+      component.Init(m_spawnPosition, m_spawnDirection);
     } else {
-      gameObject.AddComponent<RaceSetup.RaceStartPlacer>().PlaceAtStart(mmsLKX4J0B);
+      gameObject.AddComponent<RaceSetup.RaceStartPlacer>().PlaceAtStart(m_spawnDistance);
     }
   }
 
@@ -243,12 +243,12 @@ public partial class Aircraft : Unit {
 
     // The respawn point and the pending sample both start at the launch pose, and the wrong-way
     // timer starts now.
-    ULWKxhM7aD = ToCKNqeyCH = base.transform.position;
-    l1OKyrKVL0 = LnKKOCmUmA = base.transform.forward;
-    xZuLGIRIrQ = Time.time;
+    m_respawnPosition = m_pendingSafePosition = base.transform.position;
+    m_respawnDirection = m_pendingSafeDirection = base.transform.forward;
+    m_lastRightWayTime = Time.time;
     if (m_selfSkill != null) {
       // The skill cooldown is in milliseconds, so 3000 gives three seconds.
-      zoqLDwhe5J = Time.time + m_selfSkill.CD / 1000f;
+      m_selfSkillReadyTime = Time.time + m_selfSkill.CD / 1000f;
     }
 
     Transform transform = this.transform.Find("Road");
@@ -263,7 +263,7 @@ public partial class Aircraft : Unit {
   public void Finish(bool ok) {
     if (GameInfo.gameType == 0) {
       // The finish counter is passed before it is incremented.
-      DoFinish(ok, NZ2LUgOTu6++);
+      DoFinish(ok, m_finishCount++);
       Singleton<BattleRoom>.Instance.PVEFinish(this, ok);
       if (IsSelfPlayer()) {
         Debug.Log("读取最后结果: " + Distance + "-" + Deaths + "-" + Kills + "-" + Impact + "-" + Escape +

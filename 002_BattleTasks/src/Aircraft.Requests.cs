@@ -167,98 +167,98 @@ public partial class Aircraft : Unit
         else
             planeType = PlaneType.net;
         InitUnit(info.name, info.id, planeType, info.camp, enemy);
-        zRUFmXyAqC = index;
-        WGcFExw60H = info.aircraft_param.max_hp;
+        m_index = index;
+        m_maxHP = info.aircraft_param.max_hp;
         // Server max_speed is in thousandths of the scene base speed; e.g. 1500 with BaseSpeed 20
         // gives 30.
-        zKkF1pteTU = info.aircraft_param.max_speed / 1000f * SingletonTemplate<MySceneManager>.Instance.BaseSpeed;
+        m_basicMaxSpeed = info.aircraft_param.max_speed / 1000f * SingletonTemplate<MySceneManager>.Instance.BaseSpeed;
         int mn = info.aircraft_param.maneuverability;
         // Maneuverability is a percentage, scaled up more in Bullet sub-mode: 80 gives 0.8 × 1.7 =
         // 1.36 there, else 0.8 × 1.1 = 0.88.
         float m = (mn / 100f) * (GameInfo.subMode == Protocols.GameSubMode.Bullet ? 1.7f : 1.1f);
-        s6HFP8SsFw = 30f;
-        cUmFUCnsg4 = config.MaxRollAngleOnTurn;
+        m_maxAcceleration = 30f;
+        m_maxRollAngleOnTurn = config.MaxRollAngleOnTurn;
         // The base turn rate falls as the roll angle grows; at 0 degrees it is 30, and at 60 it is
         // about 30 / (1 + 95000 / 308700), near 23.
-        float baseRate = 30f / (1f + Mathf.Pow(cUmFUCnsg4, 2.8f) / 308700f);
+        float baseRate = 30f / (1f + Mathf.Pow(m_maxRollAngleOnTurn, 2.8f) / 308700f);
         // Roll rate gets up to +50% at a 60 degree roll; with base 23 at 60 degrees, rate is about
         // 34.5.
-        float rate = baseRate * (1f + 0.5f * cUmFUCnsg4 / 60f);
+        float rate = baseRate * (1f + 0.5f * m_maxRollAngleOnTurn / 60f);
         // x is the roll rate, y the base turn rate, both scaled by maneuverability; z is four
         // times the max roll angle.
-        GcuFqQ5xQi = new Vector3(rate * m, baseRate * m, cUmFUCnsg4 * 4f);
+        m_maxRotateAngularVelocity = new Vector3(rate * m, baseRate * m, m_maxRollAngleOnTurn * 4f);
         // Depends on rate being non-zero; at a 0 degree roll this is 30 / 30 = 1.
-        nWMF03tHum = 30f / rate;
-        HJdFlk2Nt2 = info.aircraft_param.boost_power;
+        m_rotateAspect = 30f / rate;
+        m_maxEnergy = info.aircraft_param.boost_power;
         // Charging speed is boost_power / 100, so a full bar of boost_power units refills in 100
         // seconds at this rate.
-        xJEFSqq435 = info.aircraft_param.boost_power / 100f;
-        HhHFJxMEi9 = info.aircraft_param.aim_range;
-        NqRFGRYMhX = 1f;
-        tRfF7JVraD = GlobalVar.Const.ReliveTime / 1000f;
-        YlTFMKvQCL = info.aircraft_param.stability;
-        gjVFXjgd9D = info.aircraft_param.attack;
-        vjjFavSrMe = info.avatar;
+        m_energyChargingSpeed = info.aircraft_param.boost_power / 100f;
+        m_aimRange = info.aircraft_param.aim_range;
+        m_aimLockTime = 1f;
+        m_reliveTime = GlobalVar.Const.ReliveTime / 1000f;
+        m_stability = info.aircraft_param.stability;
+        m_bulletDamage = info.aircraft_param.attack;
+        m_avatar = info.avatar;
         // Derived from max_speed minus half of max_hp, over 10; e.g. speed 1500, hp 1000 gives
         // 100.
-        upPFtMPdCT = (info.aircraft_param.max_speed - info.aircraft_param.max_hp / 2f) / 10f;
+        m_baseMaxAcceleration = (info.aircraft_param.max_speed - info.aircraft_param.max_hp / 2f) / 10f;
 
         foreach (var talent in info.talent_info)
         {
             // Dictionary.Add throws on a duplicate talent_id, so the server list must not repeat
             // one.
-            lZ5FF85V6X.Add(talent.talent_id, talent.level);
+            m_talentLevels.Add(talent.talent_id, talent.level);
         }
         // Must run last, since it reads max HP and base max speed set above.
         ResetFlightState();
     }
-    public int Index { get { return zRUFmXyAqC; } set { zRUFmXyAqC = value; } }
+    public int Index { get { return m_index; } set { m_index = value; } }
     //最大生命值
-    public int MaxHP { get { return WGcFExw60H; } set { WGcFExw60H = value; } }
+    public int MaxHP { get { return m_maxHP; } set { m_maxHP = value; } }
 
     //最大速度
     public float MaxSpeed
     {
         get
         {
-            float fMax = BufferedValue(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(45208), zKkF1pteTU);
+            float fMax = BufferedValue(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(45208), m_basicMaxSpeed);
             // Buffed speed is capped at twice the base, the same ceiling the Speed setter clamps
             // to.
-            return Mathf.Min(fMax, zKkF1pteTU * 2f);
+            return Mathf.Min(fMax, m_basicMaxSpeed * 2f);
         }
     }
     //基础最大速度，飞机本身信息来的最大速度，而非使用技能后修正过的速度
-    public float BasicMaxSpeed { get { return zKkF1pteTU; } set { zKkF1pteTU = value; } }
+    public float BasicMaxSpeed { get { return m_basicMaxSpeed; } set { m_basicMaxSpeed = value; } }
 
     //最大加速度
     public float MaxAcceleration
     {
-        get { return s6HFP8SsFw; }
+        get { return m_maxAcceleration; }
     }
 
     //最大旋转角速度
     public Vector3 MaxRotateAngularVelocity
     {
-        get { return GcuFqQ5xQi; }
+        get { return m_maxRotateAngularVelocity; }
     }
 
     //俯仰偏转方向
     public float RotateAspect
     {
-        get { return nWMF03tHum; }
+        get { return m_rotateAspect; }
     }
     //最大能量值
     public int MaxEnergy
     {
         get
         {
-            return HJdFlk2Nt2;
+            return m_maxEnergy;
         }
     }
     //能量充能速度
     public float EnergyChargingSpeed
     {
-        get { return xJEFSqq435; }
+        get { return m_energyChargingSpeed; }
     }
     //能量获得率
     public float EnergyGain
@@ -274,31 +274,31 @@ public partial class Aircraft : Unit
     }
 
     //瞄准距离
-    public int AimRange { get { return HhHFJxMEi9; } }
+    public int AimRange { get { return m_aimRange; } }
     //锁定时间
-    public float AimLockTime { get { return NqRFGRYMhX; } }
+    public float AimLockTime { get { return m_aimLockTime; } }
     //复活时间
-    public float ReliveTime { get { return tRfF7JVraD; } }
+    public float ReliveTime { get { return m_reliveTime; } }
     //稳定度
-    public int Stability { get { return YlTFMKvQCL; } }
+    public int Stability { get { return m_stability; } }
     // 激光伤害
-    public int BulletDamage { get { return gjVFXjgd9D; } }
+    public int BulletDamage { get { return m_bulletDamage; } }
 
     // 头像
-    public string Avatar { get { return vjjFavSrMe; } }
+    public string Avatar { get { return m_avatar; } }
 
     /// <summary>
     /// Speed stays between 0 and twice the base max speed, whatever buffs report.
     /// </summary>
-    public float Speed { get { return FRbF3tGG4L; } set { FRbF3tGG4L = Mathf.Clamp(value, 0f, zKkF1pteTU*2); } }
+    public float Speed { get { return m_speed; } set { m_speed = Mathf.Clamp(value, 0f, m_basicMaxSpeed*2); } }
     public float Energy { 
-        get { return ap7F6xk84y; }
+        get { return m_energy; }
         set {
             // The charge sound plays only for the local player, only when energy rises, and not
             // while recording.
             if (IsSelfPlayer())
             {
-                if (value > ap7F6xk84y)
+                if (value > m_energy)
                 {
                     if (!GameInfo.Recoding)
                     {
@@ -308,7 +308,7 @@ public partial class Aircraft : Unit
             }
             // Clamping happens after the sound check, so an overshooting value still compares
             // against the old energy.
-            ap7F6xk84y = Mathf.Clamp(value, 0, MaxEnergy);
+            m_energy = Mathf.Clamp(value, 0, MaxEnergy);
         }
     }
 
@@ -323,17 +323,17 @@ public partial class Aircraft : Unit
                 // Death moves the state back to Fly; Idle keeps its state.
                 State = BattleState.Fly;
             }
-            Jl1FK87w7H = -100f;
-            h2HFhnBgDb = WGcFExw60H;
-            rAcFiuwOvP = 0f;
-            F7mFLa9v4R = 0f;
+            m_beHitTime = -100f;
+            m_hp = m_maxHP;
+            m_shield = 0f;
+            m_leadPoint = 0f;
         }
         // Every reset starts flight at a third of base max speed.
-        FRbF3tGG4L = zKkF1pteTU / 3f;
-        IRMFTA2Lri = 0f;
-        SQxFBxNuEY = 1f;
-        GameMain.StopSound(yZmLeVSw6J, 0.5f);
-        lX2FR8G8xB = Vector2.zero;
+        m_speed = m_basicMaxSpeed / 3f;
+        m_acceleration = 0f;
+        m_overloadFactor = 1f;
+        GameMain.StopSound(m_boostSoundId, 0.5f);
+        m_angularVelocityTrend = Vector2.zero;
     }
 
 }

@@ -20,41 +20,41 @@ public partial class Aircraft : Unit
         {
             // The stored value is in milliseconds and read back in seconds, e.g. 83500 gives 83.5,
             // but the setter stores its argument unscaled.
-            return JqiKw0HfyK / 1000.0f;
+            return m_totalTimeMs / 1000.0f;
         }
         set
         {
-            JqiKw0HfyK = value;
+            m_totalTimeMs = value;
         }
     }
 
-    public int LapCount => shYK43bDGX;
+    public int LapCount => m_lapCount;
     public int Rank
     {
-        get { return iEaL0AnQ2i; }
+        get { return m_rank; }
         set
         {
             // Repeated assignment of the same rank does not raise onRankChanged.
-            if (iEaL0AnQ2i == value)
+            if (m_rank == value)
             {
                 return;
             }
-            iEaL0AnQ2i = value;
+            m_rank = value;
             onRankChanged.Invoke();
         }
     }
 
-    public Aircraft Killer => mlsKvqfUha;
-    public int Kills => As5LLLcm4U;
+    public Aircraft Killer => m_killer;
+    public int Kills => m_kills;
 
-    public int Deaths => vCCLFHYaoc;
+    public int Deaths => m_deaths;
 
-    public int Impact => kCeLQVsh4E;
+    public int Impact => m_impacts;
 
     public int Escape
     {
-        get { return McdLbBYqsB; }
-        set { McdLbBYqsB = value; }
+        get { return m_escapes; }
+        set { m_escapes = value; }
     }
 
     public RacePathNew RacePath
@@ -66,7 +66,7 @@ public partial class Aircraft : Unit
 
     public SkillSlot RightSkillSlot => m_rightSkillSlot;
 
-    public string AircraftId => aVWKAmXK0i;
+    public string AircraftId => m_aircraftId;
 
     /// <summary>
     /// Side slots only count while On; the self skill counts whenever it is set.
@@ -150,7 +150,7 @@ public partial class Aircraft : Unit
                 m_audio.Stop();
                 break;
             case BattleState.Fly:
-                xZuLGIRIrQ = Time.time;
+                m_lastRightWayTime = Time.time;
                 // Doppler is off on the local player's own engine while flying and comes back on
                 // at Knockout, Finish and NotFinish.
                 if (IsSelfPlayer())
@@ -191,11 +191,11 @@ public partial class Aircraft : Unit
     public virtual void Reset()
     {
         m_throttle = 0.0f;
-        mlsKvqfUha = null;
+        m_killer = null;
         // Goes through ApplyShaderFeature directly, skipping the priority check, so any current
         // look is forced back to Normal.
         ApplyShaderFeature( CharacterShaderFeature.Normal);
-        ElFKohHQYy = 0.0f;
+        m_sparkEndTime = 0.0f;
         ResetFlightState();
     }
 
@@ -344,40 +344,40 @@ public partial class Aircraft : Unit
 
     public void InitWeaponPoints()
     {        
-        kYYLoTVvhj = transform.Find("aircraft01_custom");
+        m_customModel = transform.Find("aircraft01_custom");
         
-        fM5LcYjgLv = kYYLoTVvhj.Find("G7");
-        K4vLWYNGHM = kYYLoTVvhj.Find("epee");
-        OjuLp8Xc1H = kYYLoTVvhj.Find("EquipPoints/LeftTail");
-        Ex1LssNGCB = kYYLoTVvhj.Find("EquipPoints/RightTail");
-        KypLjCZahw = kYYLoTVvhj.Find("beam");
-        ceLLIXLq6e = kYYLoTVvhj.Find("plane");
+        m_leftWeaponPoint = m_customModel.Find("G7");
+        m_rightWeaponPoint = m_customModel.Find("epee");
+        m_leftTailPoint = m_customModel.Find("EquipPoints/LeftTail");
+        m_rightTailPoint = m_customModel.Find("EquipPoints/RightTail");
+        m_gunPoint1 = m_customModel.Find("beam");
+        m_gunPoint2 = m_customModel.Find("plane");
 
         // Two attachments are counted only when both beam and plane exist.
-        if (KypLjCZahw != null && ceLLIXLq6e != null)
+        if (m_gunPoint1 != null && m_gunPoint2 != null)
         {
-            jsELy8BWub = 2;
+            m_gunPointCount = 2;
         }
 
         // The attachment root is hidden after its children are looked up; it is searched without a
         // null check, so it must exist.
-        kYYLoTVvhj.gameObject.SetActive(false);
-        pnNLNtnX0y = ConfigManager.GetSkillConfig("drawer04").AttackRange;
+        m_customModel.gameObject.SetActive(false);
+        m_laserAimRange = ConfigManager.GetSkillConfig("drawer04").AttackRange;
 
-        jJZLVnTpQG = transform.Find("main");
-        HNvL4sNDes = transform.Find("spark");
+        m_leftDoor = transform.Find("main");
+        m_rightDoor = transform.Find("spark");
 
         // Without both main and spark, the local positions and RevengePoint are left unchanged.
-        if (jJZLVnTpQG == null || HNvL4sNDes == null)
+        if (m_leftDoor == null || m_rightDoor == null)
         {
             return;
         }
 
-        SLvLwqP1yE = jJZLVnTpQG.localPosition;
-        Y4eLzVvYIy = HNvL4sNDes.localPosition;
+        m_leftDoorRestPos = m_leftDoor.localPosition;
+        m_rightDoorRestPos = m_rightDoor.localPosition;
         // RevengePoint is the midpoint of the two local positions, e.g. (0,0,2) and (0,0,4) give
         // (0,0,3).
-        RevengePoint = Vector3.Lerp(SLvLwqP1yE, Y4eLzVvYIy, 0.5f);
+        RevengePoint = Vector3.Lerp(m_leftDoorRestPos, m_rightDoorRestPos, 0.5f);
     }
 
 }

@@ -27,10 +27,10 @@ public partial class Aircraft : Unit {
         PlayTrail();
 
         // Wave effects are throttled to at most one every 0.1 seconds.
-        if (Time.time - sWqLfoXmo3 > 0.1f)
+        if (Time.time - m_lastWaveTime > 0.1f)
         {
             PlayWave();
-            sWqLfoXmo3 = Time.time;
+            m_lastWaveTime = Time.time;
         }
 
         m_audio.pitch = m_throttle * 0.5f;
@@ -107,7 +107,7 @@ public partial class Aircraft : Unit {
             FXHarvest harvest;
             // For one second after a pickup, further power-up triggers only destroy their harvest
             // effect and are not eaten. Objects named "Powerup..." do not start this window.
-            if (Time.time - LTtKuPHOWW < 1)
+            if (Time.time - m_lastPickupTime < 1)
             {
                 harvest = other.GetComponent<FXHarvest>();
                 if (harvest != null)
@@ -119,7 +119,7 @@ public partial class Aircraft : Unit {
 
             if (!other.gameObject.name.StartsWith("Powerup"))
             {
-                LTtKuPHOWW = Time.time;
+                m_lastPickupTime = Time.time;
             }
 
             if (IsSelfPlayer())
@@ -153,18 +153,18 @@ public partial class Aircraft : Unit {
         {
             return false;
         }
-        if ((int)uH3F87kPge >= 2)
+        if ((int)m_speedUpLevel >= 2)
         {
             return true;
         }
 
         LuminousAnimation(LuminousAnimationType.HightLight);
 
-        uH3F87kPge++;
+        m_speedUpLevel++;
 
-        if ((int)uH3F87kPge == 1 && IsSelfPlayer())
+        if ((int)m_speedUpLevel == 1 && IsSelfPlayer())
         {
-            yZmLeVSw6J = GameMain.PlaySound(GlobalVar.AudioId.Boost1, false);
+            m_boostSoundId = GameMain.PlaySound(GlobalVar.AudioId.Boost1, false);
             if (GameInfo.gameType == GameType.PVE)
             {
                 // Colour components are given on a 0..255 scale, so dividing by 255 brings them to
@@ -172,12 +172,12 @@ public partial class Aircraft : Unit {
                 Singleton<EffectManager>.Instance.SetScreenEffect(ScreenEffectType.Enhance, new Color(240, 130, 0, 255) / 255.0f * 0.2f, 0.5f);
             }
         }
-        if ((int)uH3F87kPge == 2 && IsSelfPlayer())
+        if ((int)m_speedUpLevel == 2 && IsSelfPlayer())
         {
             // Stage two fades out the stage-one sound over half a second before its own sound
             // starts, so only one boost sound plays at a time.
-            GameMain.StopSound(yZmLeVSw6J, 0.5f);
-            yZmLeVSw6J = GameMain.PlaySound(GlobalVar.AudioId.Boost2, false);
+            GameMain.StopSound(m_boostSoundId, 0.5f);
+            m_boostSoundId = GameMain.PlaySound(GlobalVar.AudioId.Boost2, false);
             if (GameInfo.gameType == GameType.PVE)
             {
                 Singleton<EffectManager>.Instance.SetScreenEffect(ScreenEffectType.Enhance, Color.cyan * 0.2f, 0.5f);
@@ -188,8 +188,8 @@ public partial class Aircraft : Unit {
         // counter does not advance here.
         if ((IsSelfPlayer() || IsAIPlayer()) && GameInfo.gameType == GameType.PVP)
         {
-            RequireTurbo((int)uH3F87kPge);
-            uH3F87kPge--;
+            RequireTurbo((int)m_speedUpLevel);
+            m_speedUpLevel--;
         }
 
         onActionEvent.Invoke(TaskID.GuideSpeedUP);
@@ -207,29 +207,29 @@ public partial class Aircraft : Unit {
     {
         // A negative duration means the sparks run until StopSparks sets the end time back to 0.
         if (duration < 0)
-            ElFKohHQYy = float.PositiveInfinity;
+            m_sparkEndTime = float.PositiveInfinity;
         else
-            ElFKohHQYy = Time.time + duration;
+            m_sparkEndTime = Time.time + duration;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void StopSparks()
     {
-        ElFKohHQYy = 0;
+        m_sparkEndTime = 0;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     public void StartBurning(Color tintColor)
     {
-        y1DLRD4NAn.SetActive(true);
-        var anim = y1DLRD4NAn.GetComponent<AnimationParameter>();
+        m_fracturedModel.SetActive(true);
+        var anim = m_fracturedModel.GetComponent<AnimationParameter>();
 
         anim.tintColor = tintColor;
-        var mat = y1DLRD4NAn.GetComponent<MeshRenderer>().material;
+        var mat = m_fracturedModel.GetComponent<MeshRenderer>().material;
         anim.TuneMaterialTintColor(mat, AnimationParameter.ColorBlendMode.Override);
 
-        anim.TuneGameObjectActivation(y1DLRD4NAn);
-        anim.TuneTransformScale(y1DLRD4NAn.transform);
+        anim.TuneGameObjectActivation(m_fracturedModel);
+        anim.TuneTransformScale(m_fracturedModel.transform);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -250,41 +250,41 @@ public partial class Aircraft : Unit {
             case ShootType.Left:
                 if (!on)
                 {
-                    if (dlyLZWo7Af != null)
+                    if (m_leftWeaponRoutine != null)
                     {
-                        StopCoroutine(dlyLZWo7Af);
-                        dlyLZWo7Af = null;
+                        StopCoroutine(m_leftWeaponRoutine);
+                        m_leftWeaponRoutine = null;
                     }
                 }
                 else
                 {
-                    dlyLZWo7Af = StartCoroutine(LeftWeaponRoutine(customTarget, AI));
+                    m_leftWeaponRoutine = StartCoroutine(LeftWeaponRoutine(customTarget, AI));
                 }
                 break;
             case ShootType.Normal:
                 if (!on)
                 {
-                    if (grnLkJCGPc != null)
+                    if (m_normalWeaponRoutine != null)
                     {
-                        StopCoroutine(grnLkJCGPc);
-                        grnLkJCGPc = null;
+                        StopCoroutine(m_normalWeaponRoutine);
+                        m_normalWeaponRoutine = null;
                     }
                 }
-                else if (grnLkJCGPc == null)
+                else if (m_normalWeaponRoutine == null)
                 {
-                    grnLkJCGPc = StartCoroutine(NormalWeaponRoutine(customTarget));
+                    m_normalWeaponRoutine = StartCoroutine(NormalWeaponRoutine(customTarget));
                 }
                 // Only normal fire reports true. Left and right return false even when they start.
                 return true;
             case ShootType.Right:
                 if (!on)
                 {
-                    if (guQL5F3Oe0 != null) StopCoroutine(guQL5F3Oe0);
-                    guQL5F3Oe0 = null;
+                    if (m_rightWeaponRoutine != null) StopCoroutine(m_rightWeaponRoutine);
+                    m_rightWeaponRoutine = null;
                 }
                 else
                 {
-                    guQL5F3Oe0 = StartCoroutine(RightWeaponRoutine(customTarget, AI));
+                    m_rightWeaponRoutine = StartCoroutine(RightWeaponRoutine(customTarget, AI));
                 }
                 break;
             default:
@@ -304,7 +304,7 @@ public partial class Aircraft : Unit {
             m_leftSkillSlot.Use();
             yield return new WaitForSeconds(m_leftSkillSlot.CD);
         }
-        dlyLZWo7Af = null;
+        m_leftWeaponRoutine = null;
     }
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     [System.Diagnostics.DebuggerHiddenAttribute]
@@ -316,7 +316,7 @@ public partial class Aircraft : Unit {
             m_rightSkillSlot.Use();
             yield return new WaitForSeconds(m_rightSkillSlot.CD);
         }
-        guQL5F3Oe0 = null;
+        m_rightWeaponRoutine = null;
     }
 
 
@@ -342,17 +342,17 @@ public partial class Aircraft : Unit {
 
         // The preferred wingman alternates. The flag flips after every successful pick, whether
         // the first or the second wingman was taken.
-        int first = OhgLgmkjJS ? 0 : 1;
-        int second = OhgLgmkjJS ? 1 : 0;
+        int first = m_pickFirstWingman ? 0 : 1;
+        int second = m_pickFirstWingman ? 1 : 0;
 
         if (m_wingPlanes[first].SkillEnable)
         {
-            OhgLgmkjJS = !OhgLgmkjJS;
+            m_pickFirstWingman = !m_pickFirstWingman;
             return m_wingPlanes[first];
         }
         if (m_wingPlanes[second].SkillEnable)
         {
-            OhgLgmkjJS = !OhgLgmkjJS;
+            m_pickFirstWingman = !m_pickFirstWingman;
             return m_wingPlanes[second];
         }
         return null;

@@ -49,11 +49,11 @@ public partial class Aircraft : Unit {
             // surface. If the hit triangle is narrower than a third of it, the cast is repeated
             // from just past the hit point.
             float iteDeltaLen = 5 / Mathf.Abs(Vector3.Dot(hit.normal, lightDirection));
-            Vector3 moved = qw1LaHVxaH - hit.point;
+            Vector3 moved = m_shadowHitPoint - hit.point;
             // The walk is skipped when the shadow moved no more than about five frames of travel
             // and the surface normal is still within about 60 degrees of last frame's. This keeps
             // the shadow from jittering.
-            if (moved.magnitude <= Speed * Time.smoothDeltaTime * 5 && !(Vector3.Dot(cjILENPTEV, hit.normal) < 0.5f)) {
+            if (moved.magnitude <= Speed * Time.smoothDeltaTime * 5 && !(Vector3.Dot(m_shadowHitNormal, hit.normal) < 0.5f)) {
                 break;
             }
             if (!(MapMaterialManager.GetTriangleMinWidthAtPoint(hit.collider, hit.triangleIndex, hit.point) < iteDeltaLen / 3)) {
@@ -67,9 +67,9 @@ public partial class Aircraft : Unit {
             }
         }
 
-        qw1LaHVxaH = hit.point;
+        m_shadowHitPoint = hit.point;
         //更新影子投射位置的平面法线
-        cjILENPTEV = hit.normal;
+        m_shadowHitNormal = hit.normal;
 
         if (!m_shadow.activeSelf) {
             m_shadow.SetActive(true);
@@ -118,7 +118,7 @@ public partial class Aircraft : Unit {
     private void LateUpdateLight() {
         // The flame colour stays the base tint up to the basic max speed. It reaches white at 1.5x
         // that speed, since the term (s / max) * 2 - 2 is clamped to 0..1.
-        Color TheColor = Color.Lerp(j85K9ZyAm0, Color.white, Mathf.Clamp01((Speed / BasicMaxSpeed) * 2 - 2));
+        Color TheColor = Color.Lerp(m_flameBaseColor, Color.white, Mathf.Clamp01((Speed / BasicMaxSpeed) * 2 - 2));
         foreach (MeshRenderer renderer in m_meshRenderers) {
             renderer.material.SetColor(ShaderProps._Color, TheColor);
             Vector3 localScale = renderer.transform.localScale;
@@ -171,8 +171,8 @@ public partial class Aircraft : Unit {
     private void LateUpdateSpark() {
         // While the current time is before the first timestamp, one random spark point fires again
         // after a random delay of 0 to 0.1 seconds.
-        if (Time.time < ElFKohHQYy && Time.time >= bvgKckiA7t) {
-            bvgKckiA7t = Time.time + UnityEngine.Random.Range(0f, 0.1f);
+        if (Time.time < m_sparkEndTime && Time.time >= m_nextSparkTime) {
+            m_nextSparkTime = Time.time + UnityEngine.Random.Range(0f, 0.1f);
             ParticleSystem[] sparks = m_sparkPoints.GetComponentsInChildren<ParticleSystem>();
             if (sparks.Length > 0) {
                 ParticleSystem spark = sparks[UnityEngine.Random.Range(0, sparks.Length)];
@@ -187,18 +187,18 @@ public partial class Aircraft : Unit {
         // Smoke starts below 40% HP. Emission goes from 0 at 40% up to the full base at 0.
         // Lifetime goes from 20% of its base at 40% HP up to 100% at 0.
         if (!IsDead() && HP / MaxHP < 0.4f) {
-            l4ALBeI8vD.emissionRate = ksSLCPhiZN * (1 - (HP / MaxHP) * 2.5f);
-            l4ALBeI8vD.startLifetime = lWXLikQVxk * (1 - (HP / MaxHP * 2));
-            l4ALBeI8vD.startSpeed = Speed / 2;
-            if (!l4ALBeI8vD.isPlaying) {
+            m_smokeParticle.emissionRate = m_smokeEmissionRate * (1 - (HP / MaxHP) * 2.5f);
+            m_smokeParticle.startLifetime = m_smokeLifetime * (1 - (HP / MaxHP * 2));
+            m_smokeParticle.startSpeed = Speed / 2;
+            if (!m_smokeParticle.isPlaying) {
                 // The smoke is attached to a random spark point only when it starts, so it does
                 // not jump between points while it plays.
-                l4ALBeI8vD.transform.SetParent(m_sparkPoints.GetChild(UnityEngine.Random.Range(0, m_sparkPoints.childCount)), false);
-                l4ALBeI8vD.transform.forward = -transform.forward;
-                l4ALBeI8vD.Play();
+                m_smokeParticle.transform.SetParent(m_sparkPoints.GetChild(UnityEngine.Random.Range(0, m_sparkPoints.childCount)), false);
+                m_smokeParticle.transform.forward = -transform.forward;
+                m_smokeParticle.Play();
             }
-        } else if (l4ALBeI8vD.isPlaying) {
-            l4ALBeI8vD.Stop();
+        } else if (m_smokeParticle.isPlaying) {
+            m_smokeParticle.Stop();
         }
     }
 
@@ -206,7 +206,7 @@ public partial class Aircraft : Unit {
     public void PlayWave() {
         // Spray happens only in flight, within 5 units of solid ground.
         if (!Physics.Raycast(transform.position, Vector3.down, out RaycastHit hit, 5f, GameLayers.SolidMask) || State != BattleState.Fly) {
-            kpKLvawmAH.Stop();
+            m_waveParticle.Stop();
             return;
         }
 
@@ -216,10 +216,10 @@ public partial class Aircraft : Unit {
         if (materialConfig.Name == "SnowTexture") {
             Color waveParticleColor = Color.white;
             waveParticleColor.a = 0.33333334f;
-            ParticleSystemRenderer rendererFlag = kpKLvawmAH.GetComponent<ParticleSystemRenderer>();
+            ParticleSystemRenderer rendererFlag = m_waveParticle.GetComponent<ParticleSystemRenderer>();
             Material waveMaterial = rendererFlag.material;
             waveMaterial.SetColor(ShaderProps._WaveColor, waveParticleColor);
-            ParticleSystem.MainModule mainModule = kpKLvawmAH.main;
+            ParticleSystem.MainModule mainModule = m_waveParticle.main;
             mainModule.gravityModifier = 3f;
             mainModule.startLifetime = new ParticleSystem.MinMaxCurve(0.1f, 1);
             //shadow相关
@@ -230,7 +230,7 @@ public partial class Aircraft : Unit {
             }
             Color color = IndirectLightManager.GetColor(transform.gameObject);
             waveMaterial.SetColor(ShaderProps._Color, color);
-            ShadowManager.AddReceiver(kpKLvawmAH.gameObject);
+            ShadowManager.AddReceiver(m_waveParticle.gameObject);
             rendererFlag.material = waveMaterial;
         } else if (materialConfig.Name == "GroundTextureA" || materialConfig.Name == "GroundTextureB") {
             //接触点颜色
@@ -238,10 +238,10 @@ public partial class Aircraft : Unit {
             Color brightColor = new Color(waveParticleColor.maxColorComponent + 0.2f, waveParticleColor.maxColorComponent + 0.2f, waveParticleColor.maxColorComponent + 0.2f);
             waveParticleColor = Color.Lerp(waveParticleColor, brightColor, 0.3f);
             waveParticleColor.a = 0.2509804f;
-            ParticleSystemRenderer rendererFlag = kpKLvawmAH.GetComponent<ParticleSystemRenderer>();
+            ParticleSystemRenderer rendererFlag = m_waveParticle.GetComponent<ParticleSystemRenderer>();
             Material waveMaterial = rendererFlag.material;
             waveMaterial.SetColor(ShaderProps._WaveColor, waveParticleColor);
-            ParticleSystem.MainModule mainModule = kpKLvawmAH.main;
+            ParticleSystem.MainModule mainModule = m_waveParticle.main;
             mainModule.gravityModifier = 1.5f;
             mainModule.startLifetime = new ParticleSystem.MinMaxCurve(0.5f, 2);
             randAngle = 45;
@@ -254,7 +254,7 @@ public partial class Aircraft : Unit {
             }
             Color color = IndirectLightManager.GetColor(transform.gameObject);
             waveMaterial.SetColor(ShaderProps._Color, color);
-            ShadowManager.AddReceiver(kpKLvawmAH.gameObject);
+            ShadowManager.AddReceiver(m_waveParticle.gameObject);
             rendererFlag.material = waveMaterial;
         } else {
             // Other surface materials give no spray, and a spray that is already playing keeps
@@ -267,13 +267,13 @@ public partial class Aircraft : Unit {
         axidLater = axidLater.normalized;
         // The emitter sits up to 5 units behind the aircraft at height 0 and moves to directly
         // below it at height 5. At the same time the arc narrows from 180 down to randAngle.
-        kpKLvawmAH.transform.position = hit.point + axidLater * -Mathf.Lerp(5, 0, waveParticle / 5);
-        ParticleSystem.ShapeModule shapeModule = kpKLvawmAH.shape;
+        m_waveParticle.transform.position = hit.point + axidLater * -Mathf.Lerp(5, 0, waveParticle / 5);
+        ParticleSystem.ShapeModule shapeModule = m_waveParticle.shape;
         shapeModule.arc = Mathf.Lerp(180, randAngle, waveParticle / 5);
         shapeModule.angle = Mathf.Lerp(45, 90, Vector3.Dot(Vector3.forward, transform.forward));
-        kpKLvawmAH.transform.LookAt(kpKLvawmAH.transform.position + new Vector3(0, 1, 0), Quaternion.AngleAxis(90 - shapeModule.arc / 2, Vector3.up) * -axidLater);
-        if (!kpKLvawmAH.isPlaying) {
-            kpKLvawmAH.Play();
+        m_waveParticle.transform.LookAt(m_waveParticle.transform.position + new Vector3(0, 1, 0), Quaternion.AngleAxis(90 - shapeModule.arc / 2, Vector3.up) * -axidLater);
+        if (!m_waveParticle.isPlaying) {
+            m_waveParticle.Play();
         }
     }
 

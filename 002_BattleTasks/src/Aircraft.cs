@@ -213,51 +213,51 @@ public partial class Aircraft : Unit
     // State the other parts keep under the obfuscator's names, typed as they use it.
     List<AlternateShot> m_alternateShots = new List<AlternateShot>();
     // The normal, left and right fire routines, and the glow tween.
-    Coroutine grnLkJCGPc, dlyLZWo7Af, guQL5F3Oe0;
-    Tween pFML2ducyg;
+    Coroutine m_normalWeaponRoutine, m_leftWeaponRoutine, m_rightWeaponRoutine;
+    Tween m_glowTween;
     // Spawn pose and distance (Player_InitData), aircraft id, index in the room.
-    Vector3 DKnLtocj7U, K1cL8sbFWL;
-    float mmsLKX4J0B;
-    string aVWKAmXK0i;
-    int zRUFmXyAqC;
+    Vector3 m_spawnPosition, m_spawnDirection;
+    float m_spawnDistance;
+    string m_aircraftId;
+    int m_index;
     // Flight values from the aircraft's parameters: max HP, boost power, aim range, stability,
     // attack, max speed, speed, acceleration, lead point, roll angle, turn rates, boost charge, aim
     // lock time, relive time, base and speed-up factors, avatar and talents.
-    int WGcFExw60H, HJdFlk2Nt2, HhHFJxMEi9, YlTFMKvQCL, gjVFXjgd9D;
-    float zKkF1pteTU, FRbF3tGG4L, IRMFTA2Lri, F7mFLa9v4R, cUmFUCnsg4, nWMF03tHum, xJEFSqq435;
-    float NqRFGRYMhX, tRfF7JVraD, upPFtMPdCT, s6HFP8SsFw, SQxFBxNuEY, W6IFCn10S9;
-    Vector3 GcuFqQ5xQi;
-    Vector2 lX2FR8G8xB;
-    string vjjFavSrMe;
-    Dictionary<string, int> lZ5FF85V6X = new Dictionary<string, int>();
+    int m_maxHP, m_maxEnergy, m_aimRange, m_stability, m_bulletDamage;
+    float m_basicMaxSpeed, m_speed, m_acceleration, m_leadPoint, m_maxRollAngleOnTurn, m_rotateAspect, m_energyChargingSpeed;
+    float m_aimLockTime, m_reliveTime, m_baseMaxAcceleration, m_maxAcceleration, m_overloadFactor, m_aiAutoSpeedFactor;
+    Vector3 m_maxRotateAngularVelocity;
+    Vector2 m_angularVelocityTrend;
+    string m_avatar;
+    Dictionary<string, int> m_talentLevels = new Dictionary<string, int>();
     // HP, shield, energy and the energy last shown.
-    float h2HFhnBgDb, rAcFiuwOvP, ap7F6xk84y, hjMLHfgmG9;
-    SpeedUpType uH3F87kPge;
-    int yZmLeVSw6J;
+    float m_hp, m_shield, m_energy, m_lastGlowEnergy;
+    SpeedUpType m_speedUpLevel;
+    int m_boostSoundId;
     // Last hit time, total time (ms), rank, kills, deaths, impacts, escapes, finishes, laps, killer.
-    float Jl1FK87w7H, JqiKw0HfyK;
-    int iEaL0AnQ2i, As5LLLcm4U, vCCLFHYaoc, kCeLQVsh4E, McdLbBYqsB, NZ2LUgOTu6, PJDKV3JLXB, shYK43bDGX;
-    Aircraft mlsKvqfUha;
+    float m_beHitTime, m_totalTimeMs;
+    int m_rank, m_kills, m_deaths, m_impacts, m_escapes, m_finishCount, m_pathCounter, m_lapCount;
+    Aircraft m_killer;
     // Timers: self-skill cooldown, last correct direction, last pick-up, safe-position sample,
     // wave, spark end and next spark.
-    float zoqLDwhe5J, xZuLGIRIrQ, LTtKuPHOWW, kwSKrRLTvo, sWqLfoXmo3, ElFKohHQYy, bvgKckiA7t;
-    bool W54L70NFNk, NojFnBKtqv, OhgLgmkjJS, JAmL9tE2k0, UogLrGgfyI;
-    FXBase q6tLulY6Uc;
+    float m_selfSkillReadyTime, m_lastRightWayTime, m_lastPickupTime, m_lastSafeSampleTime, m_lastWaveTime, m_sparkEndTime, m_nextSparkTime;
+    bool m_wrongWayWarned, m_playUfoShieldSound, m_pickFirstWingman, m_useLeftWingPoint, m_wingmenTracking;
+    FXBase m_wingmanTrackedFx;
     // Respawn point and heading, and the pending sample.
-    Vector3 ULWKxhM7aD, l1OKyrKVL0, ToCKNqeyCH, LnKKOCmUmA;
+    Vector3 m_respawnPosition, m_respawnDirection, m_pendingSafePosition, m_pendingSafeDirection;
     // Model parts: custom model, weapon points, doors, peak points and their rest positions.
-    Transform kYYLoTVvhj, fM5LcYjgLv, K4vLWYNGHM, OjuLp8Xc1H, Ex1LssNGCB, KypLjCZahw, ceLLIXLq6e;
-    Transform HNvL4sNDes, jJZLVnTpQG, YvYKpFoW7U;
-    Vector3 SLvLwqP1yE, Y4eLzVvYIy;
-    int jsELy8BWub, vikLxgqNx8;
-    float pnNLNtnX0y;
+    Transform m_customModel, m_leftWeaponPoint, m_rightWeaponPoint, m_leftTailPoint, m_rightTailPoint, m_gunPoint1, m_gunPoint2;
+    Transform m_rightDoor, m_leftDoor, m_peakPoints;
+    Vector3 m_leftDoorRestPos, m_rightDoorRestPos;
+    int m_gunPointCount, m_gunShotCount;
+    float m_laserAimRange;
     // Shadow hit point and normal, flame colour, fractured model, title, wave and smoke particles.
-    Vector3 qw1LaHVxaH, cjILENPTEV;
-    Color j85K9ZyAm0;
-    GameObject y1DLRD4NAn, n4NL3bOmnM;
-    ParticleSystem kpKLvawmAH, l4ALBeI8vD;
-    float ksSLCPhiZN, lWXLikQVxk;
-    string[] OTuLYZSfMP;
+    Vector3 m_shadowHitPoint, m_shadowHitNormal;
+    Color m_flameBaseColor;
+    GameObject m_fracturedModel, m_titleObject;
+    ParticleSystem m_waveParticle, m_smokeParticle;
+    float m_smokeEmissionRate, m_smokeLifetime;
+    string[] m_shuffledNames;
 
     // Arena standing: whether an interception put the aircraft back, and its achievement score.
     public bool HasBeenIntercepted;
