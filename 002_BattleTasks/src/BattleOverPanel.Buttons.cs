@@ -11,13 +11,13 @@ public partial class BattleOverPanel : UIControllerBase
 {
     private void RefreshUI()
     {
-        // Normal games with pAPdtVJSGN set hide CPiHp1D1Cn before LevelAward; non-normal games
+        // Normal games with hasStars set hide starsGroup before LevelAward; non-normal games
         // always hide it.
         if (GameInfo.gameType == GameType.Normal)
         {
-            if (pAPdtVJSGN)
+            if (hasStars)
             {
-                CPiHp1D1Cn.gameObject.SetActive(false);
+                starsGroup.gameObject.SetActive(false);
                 LevelAward();
             }
             else
@@ -27,7 +27,7 @@ public partial class BattleOverPanel : UIControllerBase
         }
         else
         {
-            CPiHp1D1Cn.gameObject.SetActive(false);
+            starsGroup.gameObject.SetActive(false);
             ShowBattleResult();
         }
     }
@@ -68,7 +68,7 @@ public partial class BattleOverPanel : UIControllerBase
         // blocked forever.
         if (brightStarList.Count == 0)
         {
-            MA8dpxAnNx = true;
+            starsShown = true;
         }
     }
 
@@ -92,7 +92,7 @@ public partial class BattleOverPanel : UIControllerBase
 
         if (islast)
         {
-            MA8dpxAnNx = true;
+            starsShown = true;
         }
     }
 
@@ -100,7 +100,7 @@ public partial class BattleOverPanel : UIControllerBase
     /// PVP相关的UI逻辑
     /// </summary>
     /// <returns></returns>
-    IEnumerator PVPEF(Transform MyPanel_pvp)
+    IEnumerator PlayFightCountProgress(Transform MyPanel_pvp)
     {
         Text gold = MyPanel_pvp.Find("gold_ui/val_bg/Text").GetComponent<Text>();
         Text des = MyPanel_pvp.Find("tit_bg/Text").GetComponent<Text>();
@@ -119,9 +119,9 @@ public partial class BattleOverPanel : UIControllerBase
         Text text = ((Component)slider).transform.Find("ball/Text").GetComponent<Text>();//今日胜利次数
         text.text = todayfightcount + "/" + neddcount;
 
-        // Polls once per frame until the star sequence sets MA8dpxAnNx, so the count and slider
+        // Polls once per frame until the star sequence sets starsShown, so the count and slider
         // animate only after the stars finish lighting.
-        while (!MA8dpxAnNx)
+        while (!starsShown)
         {
             yield return 0;
         }
@@ -159,12 +159,12 @@ public partial class BattleOverPanel : UIControllerBase
     /// </summary>
     private void DefeatBtn_onClick()
     {
-        zvodSf5G3h.gameObject.SetActive(false);
+        levelUpPanel.gameObject.SetActive(false);
     }
 
     private void DefeatCloseBtn_onClick()
     {
-        zvodSf5G3h.gameObject.SetActive(false);
+        levelUpPanel.gameObject.SetActive(false);
     }
 
     /// <summary>
@@ -172,10 +172,10 @@ public partial class BattleOverPanel : UIControllerBase
     /// </summary>
     private void RetryBtn_onClick()
     {
-        xA8HItpkkV.gameObject.SetActive(false);
+        countDownLabel.gameObject.SetActive(false);
     }
 
-    private static void rw_onclick()
+    private static void RestartStageBtn_onClick()
     {
         ReqSingleGameStart req = new ReqSingleGameStart();
         req.campaign_id = MySceneManager.Instance.m_campaignConfig.ID;

@@ -13,13 +13,13 @@ public partial class BattleOverPanel : UIControllerBase
 	{
 		base.Show();
 		GameMain.PlayBackgroundMusic(GlobalVar.AudioId.Rank, true);
-		G6qd2NFuFv.Clear();
+		clearedObjects1.Clear();
 		UpdateRank();
-		OOgdhAuWCy.Clear();
-		cw2ddwPt79.Clear();
-		BZWdXWC1jB.Clear();
-		fOHdM5I0cJ.Clear();
-		homdHPZFYO.Clear();
+		clearedObjects2.Clear();
+		clearedObjects3.Clear();
+		clearedObjects4.Clear();
+		prizeItems.Clear();
+		clearedObjects5.Clear();
 		ClearPrizes();
 		// Listeners are attached only after the lists are cleared, so a countdown arriving right
 		// away never reads leftovers from the last match.
@@ -57,7 +57,7 @@ public partial class BattleOverPanel : UIControllerBase
 			}
 		}
 
-		UNoHyNfume.DOKill ();
+		expSlider.DOKill ();
 		BattleRoom.Instance.onCountDown.RemoveListener(OnUpdateCountDown);
 		BattleRoom.Instance.onSingleGameEnd.RemoveListener(OnSingleGameEnd);
 		BattleRoom.Instance.onBattleEnd.RemoveListener(OnBattleEnd);
@@ -68,31 +68,31 @@ public partial class BattleOverPanel : UIControllerBase
 	/// </summary>
 	private void OnUpdateCountDown(BattleState state, int timeOut)
 	{
-		for (int i = 0; i < qOvHDaNMXw.Count; i++)
+		for (int i = 0; i < rankRows.Count; i++)
 		{
-			qOvHDaNMXw[i].gameObject.SetActive(false);
-			qOvHDaNMXw[i].Find("RankInfo").gameObject.SetActive(false);
+			rankRows[i].gameObject.SetActive(false);
+			rankRows[i].Find("RankInfo").gameObject.SetActive(false);
 		}
 
-		if (ca9dFHy0QF)
+		if (canConfirmOnCountDown)
 		{
-			xA8HItpkkV.gameObject.SetActive(true);
-			xA8HItpkkV.GetComponent<Text>().text = string.Format(StringManager.GetString(ConstText.MainText_CountDown), timeOut);
-			KsLHsR2NJf.interactable = true;
-			DxCH9HlyyT.gameObject.SetActive(true);
+			countDownLabel.gameObject.SetActive(true);
+			countDownLabel.GetComponent<Text>().text = string.Format(StringManager.GetString(ConstText.MainText_CountDown), timeOut);
+			confirmButton.interactable = true;
+			confirmButtonFrame.gameObject.SetActive(true);
 		}
 		else
 		{
-			xA8HItpkkV.gameObject.SetActive(true);
-			xA8HItpkkV.GetComponent<Text>().text = string.Format(StringManager.GetString(ConstText.MainText_CountDown), timeOut);
-			KsLHsR2NJf.interactable = false;
-			DxCH9HlyyT.gameObject.SetActive(false);
+			countDownLabel.gameObject.SetActive(true);
+			countDownLabel.GetComponent<Text>().text = string.Format(StringManager.GetString(ConstText.MainText_CountDown), timeOut);
+			confirmButton.interactable = false;
+			confirmButtonFrame.gameObject.SetActive(false);
 			// Once the battle-end notice has arrived, the button is enabled again even on this
 			// path, so a later countdown tick cannot lock the player out.
 			if (newMsg != null)
 			{
-				DxCH9HlyyT.gameObject.SetActive(true);
-				KsLHsR2NJf.interactable = true;
+				confirmButtonFrame.gameObject.SetActive(true);
+				confirmButton.interactable = true;
 			}
 		}
 
@@ -100,7 +100,7 @@ public partial class BattleOverPanel : UIControllerBase
 		{
 			// At zero the label fades over half a second after a half-second wait, and the next
 			// step runs only once the fade ends.
-			xA8HItpkkV.GetComponent<Text>().DOFade(0f, 0.5f).SetDelay(0.5f).OnComplete(RefreshUI);
+			countDownLabel.GetComponent<Text>().DOFade(0f, 0.5f).SetDelay(0.5f).OnComplete(RefreshUI);
 		}
 		UpdateRank();
 	}
@@ -115,19 +115,19 @@ public partial class BattleOverPanel : UIControllerBase
 
 	private void OnSingleGameEnd(AckSingleGameEnd ackSingleGameEnd)
 	{
-		pAPdtVJSGN = false;
+		hasStars = false;
 		oldMsg = ackSingleGameEnd;
 		if (ackSingleGameEnd.award.basic_stars > 0)
 		{
-			pAPdtVJSGN = true;
+			hasStars = true;
 		}
-		KsLHsR2NJf.interactable = true;
-		DxCH9HlyyT.gameObject.SetActive(true);
+		confirmButton.interactable = true;
+		confirmButtonFrame.gameObject.SetActive(true);
 		// In these modes the button's click handler runs at once, so the panel moves on without
 		// player input.
 		if (GameInfo.StrafeMode || GameInfo.subMode == GameSubMode.Roguelike)
 		{
-			KsLHsR2NJf.onClick.Invoke();
+			confirmButton.onClick.Invoke();
 		}
 		OnGameEnd(ackSingleGameEnd);
 	}
@@ -164,13 +164,13 @@ public partial class BattleOverPanel : UIControllerBase
 		UpdateRank();
 		if (newMsg != null)
 		{
-			DxCH9HlyyT.gameObject.SetActive(true);
-			KsLHsR2NJf.interactable = true;
+			confirmButtonFrame.gameObject.SetActive(true);
+			confirmButton.interactable = true;
 		}
 		else
 		{
-			KsLHsR2NJf.interactable = false;
-			DxCH9HlyyT.gameObject.SetActive(false);
+			confirmButton.interactable = false;
+			confirmButtonFrame.gameObject.SetActive(false);
 		}
 		ShowBattleEndAwards(info);
 	}
@@ -187,58 +187,58 @@ public partial class BattleOverPanel : UIControllerBase
 	/// </summary>
 	private void GetLvInfo(long beforeLv, LevelConfig levelConfig, int lvNum)
 	{
-		x0lHNEYByN.text = Utility.ColorText(Palette.Yellow_Common, beforeLv.ToString());
+		levelText.text = Utility.ColorText(Palette.Yellow_Common, beforeLv.ToString());
 		// The next-level label shows the maximum text once beforeLv + 1 goes past the level cap.
-		XpuHOhYsCO.text = Utility.ColorText(Palette.White,
+		nextLevelText.text = Utility.ColorText(Palette.White,
 			beforeLv + 1 > oldLevel ? StringManager.GetString(ConstText.STR_MAXIMUM) : (beforeLv + 1).ToString());
 		if (lvNum > 0)
 		{
 			// While more level-ups remain, the text shows a full bar, for example 500/500, rather
 			// than the current experience.
-			AH0HuY0C4v.text = levelConfig.UpExp.ToString() + StringManager.GetString(StrTokenType.STR_SLASH) +
+			expProgressText.text = levelConfig.UpExp.ToString() + StringManager.GetString(StrTokenType.STR_SLASH) +
 							  levelConfig.UpExp.ToString();
 		}
 		else
 		{
-			AH0HuY0C4v.text = PlayerManager.Instance.PlayerInfo.experience + StringManager.GetString(StrTokenType.STR_SLASH) +
+			expProgressText.text = PlayerManager.Instance.PlayerInfo.experience + StringManager.GetString(StrTokenType.STR_SLASH) +
 							  levelConfig.UpExp.ToString();
 		}
 	}
 
 	private void SetValueLvData(int lvNum, long addExp, long beforeLv)
 	{
-		fo valueCycle = new fo();
+		ExpBarStep valueCycle = new ExpBarStep();
 		valueCycle.beforeLv = beforeLv;
 		valueCycle.lvNum = lvNum;
 		valueCycle.exp = addExp;
-		valueCycle.aeb = this;
-		valueCycle.colorTune = UNoHyNfume.transform.Find("Boom/KeyValue/Image/ExpBarFill").GetComponent<ColorTune>();
-		valueCycle.img = UNoHyNfume.transform.Find("Boom/KeyValue/Image/ExpBarFill").GetComponent<Image>();
+		valueCycle.panel = this;
+		valueCycle.colorTune = expSlider.transform.Find("Boom/KeyValue/Image/ExpBarFill").GetComponent<ColorTune>();
+		valueCycle.img = expSlider.transform.Find("Boom/KeyValue/Image/ExpBarFill").GetComponent<Image>();
 		LevelConfig levelConfig = ConfigManager.GetLevelConfig(Constants.Constants.battle_level_config_prefix + valueCycle.beforeLv);
 		valueCycle.boxenabled = null;
-		if (aYKdUTIxN3.Find("AddLv/Right").gameObject.activeSelf)
+		if (singleStarsRoot.Find("AddLv/Right").gameObject.activeSelf)
 		{
-			valueCycle.boxenabled = aYKdUTIxN3.Find("AddLv/Right").transform;
+			valueCycle.boxenabled = singleStarsRoot.Find("AddLv/Right").transform;
 		}
 		else
 		{
-			valueCycle.boxenabled = aYKdUTIxN3.Find("Boom/KeyValue/LvDataBg").transform;
+			valueCycle.boxenabled = singleStarsRoot.Find("Boom/KeyValue/LvDataBg").transform;
 		}
 
-		UNoHyNfume.maxValue = levelConfig.UpExp;
+		expSlider.maxValue = levelConfig.UpExp;
 		GetLvInfo(valueCycle.beforeLv, levelConfig, valueCycle.lvNum);
 
 		// Each level gained fills the bar to its max first; the callback handles the next level.
 		// Leftover experience is filled only when no level-up is left.
 		if (valueCycle.lvNum > 0)
 		{
-			UNoHyNfume.DOValue(UNoHyNfume.maxValue, 1.5f).OnComplete(valueCycle.aec);
+			expSlider.DOValue(expSlider.maxValue, 1.5f).OnComplete(valueCycle.OnLevelFilled);
 		}
 		else if (valueCycle.exp != 0)
 		{
-			UNoHyNfume.DOValue((float)valueCycle.exp, 1.5f).OnComplete(valueCycle.aed);
+			expSlider.DOValue((float)valueCycle.exp, 1.5f).OnComplete(valueCycle.OnExpFilled);
 		}
-		else if (xAIdAf2rsJ)
+		else if (showNextViewAfterExp)
 		{
 			ShowNextView();
 		}

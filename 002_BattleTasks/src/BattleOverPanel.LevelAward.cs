@@ -16,11 +16,11 @@ public partial class BattleOverPanel : UIControllerBase
 	{
 		if (issuccess)
 		{
-			myvdPBG69R = awardInfo.Find("GoldAward");
-			LmSd1uch9K = awardInfo.Find("3starsAward");
-			w5tdqnCNer = awardInfo.Find("TotalStars");
-			FgBd0xXOiK = awardInfo.Find("SingleGold");
-			Transform starsholder = myvdPBG69R ? myvdPBG69R : LmSd1uch9K;
+			goldAwardRoot = awardInfo.Find("GoldAward");
+			threeStarsAwardRoot = awardInfo.Find("3starsAward");
+			totalStarsRoot = awardInfo.Find("TotalStars");
+			singleGoldRoot = awardInfo.Find("SingleGold");
+			Transform starsholder = goldAwardRoot ? goldAwardRoot : threeStarsAwardRoot;
 			if (starsholder)
 			{
 				for (int i = 0; i < 3; i++)
@@ -30,38 +30,38 @@ public partial class BattleOverPanel : UIControllerBase
 				starImages.Add(starsholder.Find("StarSuccessEntry1").Find("Stars"));
 				starImages.Add(starsholder.Find("StarSuccessEntry3").Find("Stars"));
 			}
-			if (myvdPBG69R)
+			if (goldAwardRoot)
 			{
-				j3PdlKYEEV = myvdPBG69R.Find("ADTip").GetComponent<Text>();
-				aYKdUTIxN3 = myvdPBG69R.Find("SingleStars");
-				UNoHyNfume = myvdPBG69R.Find("ExpSlider").GetComponent<Slider>();
-				x0lHNEYByN = UNoHyNfume.transform.Find("Level").GetComponent<Text>();
-				XpuHOhYsCO = UNoHyNfume.transform.Find("Exp").GetComponent<Text>();
-				wV8HrgBPXr = UNoHyNfume.transform.Find("LastExp").GetComponent<Text>();
-				AH0HuY0C4v = UNoHyNfume.transform.Find("ADLvl").GetComponent<Text>();
+				adTipText = goldAwardRoot.Find("ADTip").GetComponent<Text>();
+				singleStarsRoot = goldAwardRoot.Find("SingleStars");
+				expSlider = goldAwardRoot.Find("ExpSlider").GetComponent<Slider>();
+				levelText = expSlider.transform.Find("Level").GetComponent<Text>();
+				nextLevelText = expSlider.transform.Find("Exp").GetComponent<Text>();
+				gainedExpText = expSlider.transform.Find("LastExp").GetComponent<Text>();
+				expProgressText = expSlider.transform.Find("ADLvl").GetComponent<Text>();
 			}
 		}
 		else
 		{
-			xnNHVH6Bl3 = base.transform.Find("BackgroundHideRay");
-			isnH4CrPux = xnNHVH6Bl3.GetComponent<Button>();
-			CgtHwx0aoj = xnNHVH6Bl3.Find("Retry").GetComponent<Button>();
-			FehHzuUIHW = xnNHVH6Bl3.Find("Another").GetComponent<Button>();
-			if (P9edIxj2pS == null)
+			retryPanel = base.transform.Find("BackgroundHideRay");
+			retryBgButton = retryPanel.GetComponent<Button>();
+			retryButton = retryPanel.Find("Retry").GetComponent<Button>();
+			anotherButton = retryPanel.Find("Another").GetComponent<Button>();
+			if (closeAction == null)
 			{
-				P9edIxj2pS = new UnityAction(DefeatCloseBtn_onClick);
+				closeAction = new UnityAction(DefeatCloseBtn_onClick);
 			}
-			isnH4CrPux.onClick.AddListener(P9edIxj2pS);
-			if (Qdqd958QrV == null)
+			retryBgButton.onClick.AddListener(closeAction);
+			if (retryAction == null)
 			{
-				Qdqd958QrV = new UnityAction(rw_onclick);
+				retryAction = new UnityAction(RestartStageBtn_onClick);
 			}
-			CgtHwx0aoj.onClick.AddListener(Qdqd958QrV);
-			if (qQEdxsKXBU == null)
+			retryButton.onClick.AddListener(retryAction);
+			if (anotherAction == null)
 			{
-				qQEdxsKXBU = new UnityAction(DefeatBtn_onClick);
+				anotherAction = new UnityAction(DefeatBtn_onClick);
 			}
-			FehHzuUIHW.onClick.AddListener(qQEdxsKXBU);
+			anotherButton.onClick.AddListener(anotherAction);
 		}
 	}
 
@@ -88,13 +88,13 @@ public partial class BattleOverPanel : UIControllerBase
 		{
 			LoadAsset("GoldAward", awardInfo);
 			InitComponent(true);
-			awardholder = myvdPBG69R;
+			awardholder = goldAwardRoot;
 		}
 		else
 		{
 			LoadAsset("3starsAward", awardInfo);
 			InitComponent(true);
-			awardholder = LmSd1uch9K;
+			awardholder = threeStarsAwardRoot;
 		}
 		// InitComponent(true) has already filled this list from the same holder, so it is cleared
 		// first. Without the clear the list would hold ten entries, and indexes 3 and 4 would
@@ -137,7 +137,7 @@ public partial class BattleOverPanel : UIControllerBase
 		}
 		// Only the gold prefab has the experience slider, so it is shown only when gold was
 		// awarded.
-		if (awardholder == myvdPBG69R)
+		if (awardholder == goldAwardRoot)
 		{
 			ShowExpSlider();
 		}
@@ -220,34 +220,34 @@ public partial class BattleOverPanel : UIControllerBase
 		// The "+N EXP" label and its parent are hidden when no experience was gained.
 		if (oldMsg.award.exp > 0)
 		{
-			wV8HrgBPXr.transform.parent.gameObject.SetActive(true);
-			wV8HrgBPXr.text = "+" + oldMsg.award.exp + "EXP";
+			gainedExpText.transform.parent.gameObject.SetActive(true);
+			gainedExpText.text = "+" + oldMsg.award.exp + "EXP";
 		}
 		else
 		{
-			wV8HrgBPXr.transform.parent.gameObject.SetActive(false);
-			wV8HrgBPXr.text = string.Empty;
+			gainedExpText.transform.parent.gameObject.SetActive(false);
+			gainedExpText.text = string.Empty;
 		}
-		j3PdlKYEEV.text = "";
+		adTipText.text = "";
 
 		LevelConfig currentlevelConfig = ConfigManager.GetLevelConfig("Level:" + Singleton<PlayerManager>.Instance.LastLevel);
 		// The slider starts from the level and experience held before this battle. The final
 		// argument is the number of levels gained. For example, going from level 4 to level 6
 		// passes 2.
-		UNoHyNfume.maxValue = currentlevelConfig.UpExp;
-		UNoHyNfume.value = Singleton<PlayerManager>.Instance.LastExperience;
+		expSlider.maxValue = currentlevelConfig.UpExp;
+		expSlider.value = Singleton<PlayerManager>.Instance.LastExperience;
 		GetLvInfo(Singleton<PlayerManager>.Instance.LastLevel, currentlevelConfig, Singleton<PlayerManager>.Instance.PlayerInfo.level - Singleton<PlayerManager>.Instance.LastLevel);
 		// The Award suffix picks which reward icon to show. Any other suffix leaves both icons as
 		// they are in the prefab.
 		if (currentlevelConfig.Award.EndsWith("lvgold"))
 		{
-			aYKdUTIxN3.Find("GameObject").gameObject.SetActive(false);
-			aYKdUTIxN3.Find("GameObject (1)").gameObject.SetActive(true);
+			singleStarsRoot.Find("GameObject").gameObject.SetActive(false);
+			singleStarsRoot.Find("GameObject (1)").gameObject.SetActive(true);
 		}
 		else if (currentlevelConfig.Award.EndsWith("lvanss"))
 		{
-			aYKdUTIxN3.Find("GameObject").gameObject.SetActive(true);
-			aYKdUTIxN3.Find("GameObject (1)").gameObject.SetActive(false);
+			singleStarsRoot.Find("GameObject").gameObject.SetActive(true);
+			singleStarsRoot.Find("GameObject (1)").gameObject.SetActive(false);
 		}
 		StartCoroutine(ShowExpSliderEntry());
 	}

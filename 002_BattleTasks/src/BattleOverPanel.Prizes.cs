@@ -14,11 +14,11 @@ public partial class BattleOverPanel : UIControllerBase
     {
         GameMain.PlaySound(ConfigManager.GetSoundConfig().LevelUp, false);
 
-        CanvasGroup awardTip = zvodSf5G3h.Find("GroupRight").GetComponent<CanvasGroup>();
+        CanvasGroup awardTip = levelUpPanel.Find("GroupRight").GetComponent<CanvasGroup>();
 
-        CanvasGroup content = zvodSf5G3h.Find("ImageCenter").GetComponent<CanvasGroup>();
+        CanvasGroup content = levelUpPanel.Find("ImageCenter").GetComponent<CanvasGroup>();
 
-        Text lbLevel = zvodSf5G3h.Find("ImageIcon/LabelLevel").GetComponent<Text>();
+        Text lbLevel = levelUpPanel.Find("ImageIcon/LabelLevel").GetComponent<Text>();
         lbLevel.text = string.Format(StringManager.GetString("huodedengji"), Singleton<PlayerManager>.Instance.PlayerInfo.level.ToString());
 
         LevelConfig lastCfg = ConfigManager.GetLevelConfig(ProtoEnum.AdventMode.Primaval.ToString() + Singleton<PlayerManager>.Instance.LastLevel);
@@ -28,24 +28,24 @@ public partial class BattleOverPanel : UIControllerBase
         // match.
         if (lastCfg.Award.EndsWith("bitems"))
         {
-            zvodSf5G3h.Find("GroupLeft/LabelPre").gameObject.SetActive(true);
-            zvodSf5G3h.Find("ImageIconPre").gameObject.SetActive(false);
+            levelUpPanel.Find("GroupLeft/LabelPre").gameObject.SetActive(true);
+            levelUpPanel.Find("ImageIconPre").gameObject.SetActive(false);
         }
         else if (lastCfg.Award.EndsWith("items"))
         {
-            zvodSf5G3h.Find("GroupLeft/LabelPre").gameObject.SetActive(false);
-            zvodSf5G3h.Find("ImageIconPre").gameObject.SetActive(true);
+            levelUpPanel.Find("GroupLeft/LabelPre").gameObject.SetActive(false);
+            levelUpPanel.Find("ImageIconPre").gameObject.SetActive(true);
         }
 
         randCfg = ConfigManager.GetRandItemConfig(lastCfg.Award);
 
-        Text aw = zvodSf5G3h.Find("GroupAward/LabelAward").GetComponent<Text>();
+        Text aw = levelUpPanel.Find("GroupAward/LabelAward").GetComponent<Text>();
 
         aw.text = randCfg.Name;
 
-        RectTransform rect = zvodSf5G3h.Find("ScrowViewRight/ScrollElement/Group/Viewport/Content").GetComponent<RectTransform>();
+        RectTransform rect = levelUpPanel.Find("ScrowViewRight/ScrollElement/Group/Viewport/Content").GetComponent<RectTransform>();
 
-        zvodSf5G3h.gameObject.SetActive(true);
+        levelUpPanel.gameObject.SetActive(true);
 
         // Both groups start hidden; the award tip fades in at once, and the centre content fades
         // in only after the fill tween completes.
@@ -212,9 +212,9 @@ public partial class BattleOverPanel : UIControllerBase
     void ClearPrizes()
     {
         // Entries are destroyed, but the list itself is not emptied here.
-        for (int i = 0; i < fOHdM5I0cJ.Count; i++)
+        for (int i = 0; i < prizeItems.Count; i++)
         {
-            Destroy(fOHdM5I0cJ[i].gameObject);
+            Destroy(prizeItems[i].gameObject);
         }
     }
 

@@ -15,13 +15,13 @@ public partial class BattleOverPanel : UIControllerBase
 		{
 			LoadAsset(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(48348), awardInfo);
 			InitComponent(true);
-			root = w5tdqnCNer;
+			root = totalStarsRoot;
 		}
 		else
 		{
 			LoadAsset(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50136), awardInfo);
 			InitComponent(true);
-			root = FgBd0xXOiK;
+			root = singleGoldRoot;
 		}
 
 		Transform resultTitle = root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50158));
@@ -29,7 +29,7 @@ public partial class BattleOverPanel : UIControllerBase
 
 		if (GameInfo.teamType == TeamType.Team)
 		{
-			if (WPKdk943e2)
+			if (teamWon)
 			{
 				resultTitle.gameObject.SetActive(true);
 				resultInfo.gameObject.SetActive(false);
@@ -44,11 +44,11 @@ public partial class BattleOverPanel : UIControllerBase
 		}
 		else if (GameInfo.teamType == TeamType.Single)
 		{
-			if (HLXdZFvfAA.State != BattleState.NotFinish)
+			if (singleAircraft.State != BattleState.NotFinish)
 			{
 				resultTitle.gameObject.SetActive(true);
 				resultInfo.gameObject.SetActive(false);
-				resultTitle.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50316)).GetComponent<Text>().text = StringManager.GetString(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50436) + IIKdLDtWlh);
+				resultTitle.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50316)).GetComponent<Text>().text = StringManager.GetString(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50436) + singleRank);
 			}
 			else
 			{
@@ -68,14 +68,14 @@ public partial class BattleOverPanel : UIControllerBase
 		starImages.Add(root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50570)).Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50558)));
 		starImages.Add(root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50652)).Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50558)));
 
-		aYKdUTIxN3 = root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50734));
-		UNoHyNfume = root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50766)).GetComponent<Slider>();
-		x0lHNEYByN = UNoHyNfume.transform.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50832)).GetComponent<Text>();
-		XpuHOhYsCO = UNoHyNfume.transform.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50852)).GetComponent<Text>();
-		wV8HrgBPXr = UNoHyNfume.transform.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50874)).GetComponent<Text>();
-		AH0HuY0C4v = UNoHyNfume.transform.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50902)).GetComponent<Text>();
-		Transform bonusExp = UNoHyNfume.transform.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50926));
-		wV8HrgBPXr.gameObject.SetActive(false);
+		singleStarsRoot = root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50734));
+		expSlider = root.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50766)).GetComponent<Slider>();
+		levelText = expSlider.transform.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50832)).GetComponent<Text>();
+		nextLevelText = expSlider.transform.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50852)).GetComponent<Text>();
+		gainedExpText = expSlider.transform.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50874)).GetComponent<Text>();
+		expProgressText = expSlider.transform.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50902)).GetComponent<Text>();
+		Transform bonusExp = expSlider.transform.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50926));
+		gainedExpText.gameObject.SetActive(false);
 		bonusExp.gameObject.SetActive(true);
 
 		battleAwardConfigs = new List<BattleAwardConfig>();
@@ -130,28 +130,28 @@ public partial class BattleOverPanel : UIControllerBase
 		// animate from there; the last argument is how many levels were gained, zero when the
 		// level did not change.
 		LevelConfig levelConfig = ConfigManager.GetLevelConfig(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(50128) + Singleton<PlayerManager>.Instance.LastLevel);
-		UNoHyNfume.maxValue = (float)levelConfig.UpExp;
-		UNoHyNfume.value = (float)Singleton<PlayerManager>.Instance.LastExperience;
+		expSlider.maxValue = (float)levelConfig.UpExp;
+		expSlider.value = (float)Singleton<PlayerManager>.Instance.LastExperience;
 		GetLvInfo(Singleton<PlayerManager>.Instance.LastLevel, levelConfig, Singleton<PlayerManager>.Instance.PlayerInfo.level - Singleton<PlayerManager>.Instance.LastLevel);
 
 		// The ending of the level's award id picks which of the two reward markers to show; any
 		// other ending leaves both as they were.
 		if (levelConfig.Award.EndsWith(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51046)))
 		{
-			aYKdUTIxN3.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51062)).gameObject.SetActive(false);
-			aYKdUTIxN3.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51072)).gameObject.SetActive(true);
+			singleStarsRoot.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51062)).gameObject.SetActive(false);
+			singleStarsRoot.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51072)).gameObject.SetActive(true);
 		}
 		else if (levelConfig.Award.EndsWith(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51090)))
 		{
-			aYKdUTIxN3.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51062)).gameObject.SetActive(true);
-			aYKdUTIxN3.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51072)).gameObject.SetActive(false);
+			singleStarsRoot.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51062)).gameObject.SetActive(true);
+			singleStarsRoot.Find(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51072)).gameObject.SetActive(false);
 		}
 
 		// Only the reward layout runs the slot animation coroutine on its root; the plain layout
 		// goes straight on.
-		if (root == w5tdqnCNer)
+		if (root == totalStarsRoot)
 		{
-			StartCoroutine(PVPEF(root));
+			StartCoroutine(PlayFightCountProgress(root));
 		}
 		else
 		{
@@ -197,11 +197,11 @@ public partial class BattleOverPanel : UIControllerBase
 
 	private void ShowNextView()
 	{
-		CPiHp1D1Cn.gameObject.SetActive(false);
+		starsGroup.gameObject.SetActive(false);
 		LoadAsset(Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(51436), transform);
 		// Called with false here, where the result screen passes true, as the view switches away
 		// from the result.
 		InitComponent(false);
-		xnNHVH6Bl3.gameObject.SetActive(true);
+		retryPanel.gameObject.SetActive(true);
 	}
 }

@@ -30,8 +30,8 @@ public partial class BattleOverPanel : UIControllerBase
         // 2000 gives 6 s capped to 3, and under 200 gives 1 s.
         float totalTime = Mathf.Clamp(addDelay, 1, 3);
 
-        // Nothing starts until _bp is set, so the count and sound wait for the screen.
-        while (!_bp)
+        // Nothing starts until isViewReady is set, so the count and sound wait for the screen.
+        while (!isViewReady)
         {
             yield return null;
         }
@@ -55,7 +55,7 @@ public partial class BattleOverPanel : UIControllerBase
         Transform trans;
         Text tempText, cacheTempText;
 
-        while (!_bp)
+        while (!isViewReady)
         {
             yield return null;
         }

@@ -167,25 +167,25 @@ public partial class BattleOverPanel : UIControllerBase
     // State the other parts keep under the obfuscator's names, typed as they use it.
     // Award panels: the gold, three-star, total-stars and single-gold layouts, the stars, the
     // experience slider and its texts.
-    private Transform myvdPBG69R, LmSd1uch9K, w5tdqnCNer, FgBd0xXOiK, aYKdUTIxN3;
-    private Slider UNoHyNfume;
-    private Text j3PdlKYEEV, x0lHNEYByN, XpuHOhYsCO, wV8HrgBPXr, AH0HuY0C4v;
+    private Transform goldAwardRoot, threeStarsAwardRoot, totalStarsRoot, singleGoldRoot, singleStarsRoot;
+    private Slider expSlider;
+    private Text adTipText, levelText, nextLevelText, gainedExpText, expProgressText;
     // The retry panel and its buttons and actions.
-    private Transform xnNHVH6Bl3;
-    private Button isnH4CrPux, CgtHwx0aoj, FehHzuUIHW;
-    private UnityEngine.Events.UnityAction P9edIxj2pS, Qdqd958QrV, qQEdxsKXBU;
+    private Transform retryPanel;
+    private Button retryBgButton, retryButton, anotherButton;
+    private UnityEngine.Events.UnityAction closeAction, retryAction, anotherAction;
     // The countdown label, the confirm button and its frame, the stars group, the rank rows, the
     // level-up panel and the prize items.
-    private Transform xA8HItpkkV, DxCH9HlyyT, CPiHp1D1Cn, zvodSf5G3h;
-    private Button KsLHsR2NJf;
-    private List<Transform> qOvHDaNMXw = new List<Transform>();
-    private List<Transform> fOHdM5I0cJ = new List<Transform>();
-    private List<GameObject> G6qd2NFuFv = new List<GameObject>(), OOgdhAuWCy = new List<GameObject>(), cw2ddwPt79 = new List<GameObject>(), BZWdXWC1jB = new List<GameObject>(), homdHPZFYO = new List<GameObject>();
+    private Transform countDownLabel, confirmButtonFrame, starsGroup, levelUpPanel;
+    private Button confirmButton;
+    private List<Transform> rankRows = new List<Transform>();
+    private List<Transform> prizeItems = new List<Transform>();
+    private List<GameObject> clearedObjects1 = new List<GameObject>(), clearedObjects2 = new List<GameObject>(), clearedObjects3 = new List<GameObject>(), clearedObjects4 = new List<GameObject>(), clearedObjects5 = new List<GameObject>();
     // Countdown may enable the button, stars were earned, stars shown, team won, next view after
     // the bar, experience left as it is, the panel is ready.
-    private bool ca9dFHy0QF, pAPdtVJSGN, MA8dpxAnNx, WPKdk943e2, xAIdAf2rsJ, isNotUpdateExp, _bp;
-    private Aircraft HLXdZFvfAA;
-    private int IIKdLDtWlh;
+    private bool canConfirmOnCountDown, hasStars, starsShown, teamWon, showNextViewAfterExp, isNotUpdateExp, isViewReady;
+    private Aircraft singleAircraft;
+    private int singleRank;
     // The standings view (UpdateRank).
     private bool _isSingleMode, _isMyTeamWin;
     private List<Transform> _ranks = new List<Transform>();
@@ -200,11 +200,11 @@ public partial class BattleOverPanel : UIControllerBase
     private Text GoldText;
     private Transform speedUpRoot;
 
-    // One step of the experience bar: aec goes on to the next level once the bar is full, aed
+    // One step of the experience bar: OnLevelFilled goes on to the next level once the bar is full, OnExpFilled
     // ends the run once the leftover experience is in.
-    private class fo
+    private class ExpBarStep
     {
-        public BattleOverPanel aeb;
+        public BattleOverPanel panel;
         public long beforeLv;
         public int lvNum;
         public long exp;
@@ -212,17 +212,17 @@ public partial class BattleOverPanel : UIControllerBase
         public Image img;
         public Transform boxenabled;
 
-        public void aec()
+        public void OnLevelFilled()
         {
-            aeb.UNoHyNfume.value = 0f;
-            aeb.SetValueLvData(lvNum - 1, exp, beforeLv + 1);
+            panel.expSlider.value = 0f;
+            panel.SetValueLvData(lvNum - 1, exp, beforeLv + 1);
         }
 
-        public void aed()
+        public void OnExpFilled()
         {
-            if (aeb.xAIdAf2rsJ)
+            if (panel.showNextViewAfterExp)
             {
-                aeb.ShowNextView();
+                panel.ShowNextView();
             }
         }
     }
