@@ -10,46 +10,46 @@ public partial class ShopPanel : UIControllerBase
 {
     void GoldButton()
     {
-        lccmUHJeyXc.gameObject.SetActive(false);
+        m_TranGoldButton.gameObject.SetActive(false);
         // Destroy is deferred to the end of the frame, so childCount does not drop inside this
         // loop and every child is visited once.
-        for (int i = 0; i < i8YmUexVKMn.childCount; i++)
-            Destroy(i8YmUexVKMn.GetChild(i).gameObject);
+        for (int i = 0; i < m_TranAwardItems.childCount; i++)
+            Destroy(m_TranAwardItems.GetChild(i).gameObject);
         GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
     }
 
     private void DiamondButton()
     {
-        lccmUHJeyXc.gameObject.SetActive(false);
+        m_TranGoldButton.gameObject.SetActive(false);
         GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
-        for (int i = 0; i < i8YmUexVKMn.childCount; i++)
-            Destroy(i8YmUexVKMn.GetChild(i).gameObject);
+        for (int i = 0; i < m_TranAwardItems.childCount; i++)
+            Destroy(m_TranAwardItems.GetChild(i).gameObject);
     }
 
     void LotteryButton()
     {
-        wK3m0whGEiP.gameObject.SetActive(false);
+        m_TranAwardPanel.gameObject.SetActive(false);
         int i = 0;
-        while (i < lFymUn7ro2w.childCount)
+        while (i < m_TranAwardRect.childCount)
         {
-            lFymUn7ro2w.GetChild(i).gameObject.SetActive(false);
+            m_TranAwardRect.GetChild(i).gameObject.SetActive(false);
             i++;
         }
     }
 
     void VipButton()
     {
-        YpgmUFDjKJv.enabled = false;
-        O7umUhk9r7l.gameObject.SetActive(true);
-        HypmU8mki2P.gameObject.SetActive(true);
+        m_ButtonVip.enabled = false;
+        m_TranSlot3.gameObject.SetActive(true);
+        m_TranTopRect.gameObject.SetActive(true);
         SetVehicleList();
         GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
     }
 
     void OpenExchangeButton()
     {
-        E74mUKAvSLw.gameObject.SetActive(false);
-        ShKmSEDTs5P.gameObject.SetActive(false);
+        m_TranItemRoot.gameObject.SetActive(false);
+        m_Tran6.gameObject.SetActive(false);
         SetTipsActive(false);
         GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
     }
@@ -58,25 +58,25 @@ public partial class ShopPanel : UIControllerBase
     {
         // Unity's overloaded bool check is false for a destroyed object, so the preview is only
         // hidden and SetTipsActive only called while it still exists.
-        if (ShKmSEDTs5P)
+        if (m_Tran6.gameObject)
         {
-            ShKmSEDTs5P.SetActive(false);
+            m_Tran6.gameObject.SetActive(false);
             SetTipsActive(false);
         }
 
-        CxbmU1sCsSV.gameObject.SetActive(false);
+        m_Transform0.gameObject.SetActive(false);
         GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
     }
 
     void CloseVipButton()
     {
-        if (ShKmSEDTs5P)
+        if (m_Tran6.gameObject)
         {
-            ShKmSEDTs5P.SetActive(false);
+            m_Tran6.gameObject.SetActive(false);
             SetTipsActive(false);
         }
 
-        mrxmU6pHIWf.gameObject.SetActive(false);
+        m_TranSlot3.gameObject.SetActive(false);
         GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
     }
 
@@ -144,15 +144,15 @@ public partial class ShopPanel : UIControllerBase
         {
             ShopPanel panel = boxes.panel;
             // The index must be within boxList, or the indexer throws before anything is shown.
-            panel.WWhmS7ZkBNU = boxes.boxList[index];
-            panel.YpgmUFDjKJv.enabled = true;
-            panel.E74mUKAvSLw.gameObject.SetActive(true);
-            panel.TKWmULk4PrE.gameObject.SetActive(true);
+            panel.m_SelectedBoxId = boxes.boxList[index];
+            panel.m_ButtonVip.enabled = true;
+            panel.m_TranItemRoot.gameObject.SetActive(true);
+            panel.m_ButtonExchange.gameObject.SetActive(true);
             panel.SetTipsActive(true);
             // The coroutine runs on the panel, so destroying or deactivating the panel stops the
             // preview before its second step.
-            panel.StartCoroutine(panel.WaitToFly(panel.WWhmS7ZkBNU));
-            panel.EMdmUbGIwCi.text = randItemConfig.Name;
+            panel.StartCoroutine(panel.WaitToFly(panel.m_SelectedBoxId));
+            panel.m_TextTitle0.text = randItemConfig.Name;
             GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
         }
     }
@@ -211,7 +211,7 @@ public partial class ShopPanel : UIControllerBase
 
         private void ShowCards()
         {
-            Transform root = panel.ShKmSEDTs5P.transform;
+            Transform root = panel.m_Tran6;
             mainRenderer = root.Find(Name.Ui.Element).GetComponent<MeshRenderer>();
             model = root.Find(Name.Ui.Extent);
             modelRenderer = model.GetComponent<MeshRenderer>();
@@ -265,7 +265,7 @@ public partial class ShopPanel : UIControllerBase
 
             // The preview root is activated only after every material is assigned, so it never
             // shows with the previous box's look.
-            panel.ShKmSEDTs5P.SetActive(true);
+            panel.m_Tran6.gameObject.SetActive(true);
         }
 
         private void StopEffects()
@@ -332,7 +332,7 @@ public partial class ShopPanel : UIControllerBase
                 case ItemError.Success:
                     // The reward widget is hidden before the award animation starts, and the shop
                     // refresh runs right after the coroutine is started, not after it finishes.
-                    panel.TKWmULk4PrE.gameObject.SetActive(false);
+                    panel.m_ButtonExchange.gameObject.SetActive(false);
                     panel.StartCoroutine(panel.AwardGirlFlyToCar(ack.award_list, ack.diamond, ack.gold, dictionaryVehicle));
                     GameAnalytics.GetAward(ack.award_list);
                     panel.RefreshData();

@@ -16,13 +16,13 @@ public partial class ShopPanel : UIControllerBase
         m_ToggleTab1.onValueChanged.AddListener(OnWingmanToggleChanged);
         m_ToggleTab2.onValueChanged.AddListener(OnDIYToggleChanged);
         m_ToggleTab3.onValueChanged.AddListener(OnRechargeToggleChanged);
-        lccmUHJeyXc.GetComponent<Button>().onClick.AddListener(GoldButton);
-        lDimUvZ5one.onClick.AddListener(DiamondButton);
-        wQxmUmtSUty.onClick.AddListener(LotteryButton);
-        TKWmULk4PrE.onClick.AddListener(OpenExchangeButton);
-        YpgmUFDjKJv.onClick.AddListener(VipButton);
-        mG0mUPkBYGF.onClick.AddListener(OpenDiamondsButton);
-        jhTmU3R5f2U.onClick.AddListener(CloseVipButton);
+        m_TranGoldButton.GetComponent<Button>().onClick.AddListener(GoldButton);
+        m_ButtonDiamond.onClick.AddListener(DiamondButton);
+        m_ButtonLottery.onClick.AddListener(LotteryButton);
+        m_ButtonExchange.onClick.AddListener(OpenExchangeButton);
+        m_ButtonVip.onClick.AddListener(VipButton);
+        m_ButtonDiamonds.onClick.AddListener(OpenDiamondsButton);
+        m_ButtonCloseVip.onClick.AddListener(CloseVipButton);
     }
 
     /// <summary>
@@ -32,9 +32,9 @@ public partial class ShopPanel : UIControllerBase
     /// <param name="givenState"></param>
     private void SetShopPanelBtn(bool vehicleState, bool givenState, bool boxState)
     {
-        jjIm0rxnF7j.gameObject.SetActive(vehicleState);
-        iwEmUa4uueA.gameObject.SetActive(givenState);
-        CA7m0ug7sPL.gameObject.SetActive(boxState);
+        m_TranVehicleBtn.gameObject.SetActive(vehicleState);
+        m_TranGivenBtn.gameObject.SetActive(givenState);
+        m_TranBoxBtn.gameObject.SetActive(boxState);
     }
 
     private void SetContainerAnimation(Text textTxt, int lastDiamondOrGold)
@@ -55,23 +55,23 @@ public partial class ShopPanel : UIControllerBase
         // Opening the list clears the new-box flag and its marker, so Show only lights the marker
         // again after the flag is set back to "1".
         PlayerPrefData.NewBox = "0";
-        FIJm0xjlFbA.gameObject.SetActive(false);
+        m_TranTab3Tip.gameObject.SetActive(false);
         // More than three boxes use the first container, three or fewer use the second; only the
         // chosen one stays active.
         if (Singleton<PlayerManager>.Instance.BoxList.Count > 3)
         {
-            parent = qhhm0NGKHbF;
-            qhhm0NGKHbF.gameObject.SetActive(true);
-            vEBm0O9npUe.gameObject.SetActive(false);
+            parent = m_TranSlotContent;
+            m_TranSlotContent.gameObject.SetActive(true);
+            m_TranTopContent.gameObject.SetActive(false);
         }
         else
         {
-            parent = vEBm0O9npUe;
-            qhhm0NGKHbF.gameObject.SetActive(false);
-            vEBm0O9npUe.gameObject.SetActive(true);
+            parent = m_TranTopContent;
+            m_TranSlotContent.gameObject.SetActive(false);
+            m_TranTopContent.gameObject.SetActive(true);
         }
         var boxList = Singleton<PlayerManager>.Instance.BoxList;
-        ctvmSnlUgS1.Clear();
+        m_ShownBoxItems.Clear();
         for (int i = 0; i < boxList.Count; i++)
         {
             // Copy of the loop index so each click handler keeps its own slot instead of the final
@@ -81,12 +81,12 @@ public partial class ShopPanel : UIControllerBase
             GameObject tempObj = null;
             // The pool only grows; items beyond the current box count are reused on later calls
             // and hidden by the loop below.
-            if (dvkmSmuGmYj.Count < boxList.Count)
+            if (m_BoxItemPool.Count < boxList.Count)
             {
-                tempObj = Instantiate(pxNm0DKg7tl);
-                dvkmSmuGmYj.Add(tempObj);
+                tempObj = Instantiate(m_PropItemPrefab);
+                m_BoxItemPool.Add(tempObj);
             }
-            Transform itemTrans = dvkmSmuGmYj[index].transform;
+            Transform itemTrans = m_BoxItemPool[index].transform;
             itemTrans.gameObject.SetActive(true);
             itemTrans.SetParent(parent, false);
             itemTrans.Find("VehicleName").GetComponent<Text>().text = tempItem.Name;
@@ -105,45 +105,45 @@ public partial class ShopPanel : UIControllerBase
             }
             // Pooled buttons keep handlers from earlier calls, so they are cleared before binding
             // the current box.
-            dvkmSmuGmYj[index].GetComponent<Button>().onClick.RemoveAllListeners();
-            dvkmSmuGmYj[index].GetComponent<Button>().onClick.AddListener(delegate
+            m_BoxItemPool[index].GetComponent<Button>().onClick.RemoveAllListeners();
+            m_BoxItemPool[index].GetComponent<Button>().onClick.AddListener(delegate
             {
                 BlindBoxDetailEvent(index, tempItem);
             });
         }
         // Hides pooled slots left over from a larger earlier list, e.g. 5 pooled items and 3 boxes
         // hides slots 3 and 4.
-        for (int i = boxList.Count; i < dvkmSmuGmYj.Count; i ++)
+        for (int i = boxList.Count; i < m_BoxItemPool.Count; i ++)
         {
-            dvkmSmuGmYj[i].gameObject.SetActive(false);
+            m_BoxItemPool[i].gameObject.SetActive(false);
         }
         // With no boxes the grid stays empty, so a single placeholder is created once and reused;
         // later calls only toggle its visibility.
         if (boxList.Count == 0)
         {
-            if (bNHm04bQaBF == null)
+            if (m_EmptyBoxItem == null)
             {
-                bNHm04bQaBF = Instantiate(vRmm0VV443o);
-                bNHm04bQaBF.transform.SetParent(parent, false);
+                m_EmptyBoxItem = Instantiate(m_PropItemPrefab);
+                m_EmptyBoxItem.transform.SetParent(parent, false);
             }
             else
             {
-                bNHm04bQaBF.gameObject.SetActive(true);
+                m_EmptyBoxItem.gameObject.SetActive(true);
             }
-            Text tipText = bNHm04bQaBF.transform.Find("VehicleName").GetComponent<Text>();
+            Text tipText = m_EmptyBoxItem.transform.Find("VehicleName").GetComponent<Text>();
             tipText.text = StringManager.GetString("添加好友");
         }
-        else if (bNHm04bQaBF != null)
+        else if (m_EmptyBoxItem != null)
         {
-            bNHm04bQaBF.gameObject.SetActive(false);
+            m_EmptyBoxItem.gameObject.SetActive(false);
         }
     }
 
     private void SetTipsActive(bool active)
     {
-        YDAmSlke2FS.gameObject.SetActive(active);
-        zcDmUQyiUDT.gameObject.SetActive(active);
-        oEjmS1fTGPB.gameObject.SetActive(active);
+        m_TextTitle6.gameObject.SetActive(active);
+        m_ButtonCancle.gameObject.SetActive(active);
+        m_ButtonBuy1.gameObject.SetActive(active);
     }
 
     /// <summary>
@@ -165,7 +165,7 @@ public partial class ShopPanel : UIControllerBase
         }
         ReqGetAward tempReq = new ReqGetAward();
 
-        tempReq.award_id = WWhmS7ZkBNU;
+        tempReq.award_id = m_SelectedBoxId;
 
 
         // The award display and its follow-up coroutine run only when the reply arrives; 5f is
@@ -203,11 +203,11 @@ public partial class ShopPanel : UIControllerBase
         Utility.PanelTitleAnimation(m_TranPanelRect, m_PanelRectPosY, true);
         if (PlayerPrefData.NewBox == "1")
         {
-            FIJm0xjlFbA.gameObject.SetActive(true);
+            m_TranTab3Tip.gameObject.SetActive(true);
         }
         else
         {
-            FIJm0xjlFbA.gameObject.SetActive(false);
+            m_TranTab3Tip.gameObject.SetActive(false);
         }
         RefreshData();
 

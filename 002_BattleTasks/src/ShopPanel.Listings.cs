@@ -63,8 +63,8 @@ public partial class ShopPanel : UIControllerBase {
     /// </summary>
     private void RefreshAirCraftInfo(PanelIndex jumpPanel) {
         m_PanelIndex = jumpPanel;
-        lccmUHJeyXc.gameObject.SetActive(false);
-        hxSmUcO6eDU.alpha = 0;
+        m_TranGoldButton.gameObject.SetActive(false);
+        m_CanvasGroup.alpha = 0;
         if (jumpPanel == PanelIndex.None)
         {
             //刷新飞机

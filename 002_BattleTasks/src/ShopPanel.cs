@@ -121,16 +121,12 @@ public partial class ShopPanel : UIControllerBase
 
     // State the other parts keep under the obfuscator's names, typed as they use it.
     // The shop button bar, its panels and the box (decree) view.
-    private Transform CA7m0ug7sPL, iwEmUa4uueA, jjIm0rxnF7j, lccmUHJeyXc, i8YmUexVKMn, lFymUn7ro2w, qhhm0NGKHbF, vEBm0O9npUe;
-    private Transform CxbmU1sCsSV, E74mUKAvSLw, HypmU8mki2P, O7umUhk9r7l, mrxmU6pHIWf, wK3m0whGEiP, FIJm0xjlFbA;
-    private Transform YDAmSlke2FS, zcDmUQyiUDT, oEjmS1fTGPB;
-    private Button TKWmULk4PrE, YpgmUFDjKJv, lDimUvZ5one, wQxmUmtSUty, mG0mUPkBYGF, jhTmU3R5f2U;
-    private Text EMdmUbGIwCi;
-    private CanvasGroup hxSmUcO6eDU;
-    private GameObject ShKmSEDTs5P, bNHm04bQaBF, vRmm0VV443o, pxNm0DKg7tl;
-    private List<GameObject> dvkmSmuGmYj = new List<GameObject>(), ctvmSnlUgS1 = new List<GameObject>();
+    private Transform m_TranBoxBtn, m_TranGivenBtn, m_TranVehicleBtn, m_TranGoldButton;
+    private Button m_ButtonExchange, m_ButtonVip, m_ButtonDiamond, m_ButtonLottery, m_ButtonDiamonds, m_ButtonCloseVip;
+    private GameObject m_EmptyBoxItem;
+    private List<GameObject> m_BoxItemPool = new List<GameObject>(), m_ShownBoxItems = new List<GameObject>();
     // The box chosen for an award.
-    private string WWhmS7ZkBNU;
+    private string m_SelectedBoxId;
     // Shop lists: aircraft and wingman configs and their cards, what the player owns, and the
     // time left on each owned vehicle (GlobalData.perpetual for a permanent one).
     private Transform m_AircraftItemDetail, m_AircraftShopPanel, m_PayItemListPanel;
@@ -451,33 +447,16 @@ public partial class ShopPanel : UIControllerBase
         m_BuyPopupBtn = m_AircraftShopPanel.Find("BuyButton").GetComponent<Button>();
         m_BuyPopupDesText = m_AircraftShopPanel.Find("DesText").GetComponent<Text>();
         m_BuyPopupCountText = m_AircraftShopPanel.Find("CountText").GetComponent<Text>();
-        FIJm0xjlFbA = m_TranTab3Tip;
-        hxSmUcO6eDU = m_CanvasGroup;
-        lccmUHJeyXc = base.transform.Find("GoldButton");
-        lDimUvZ5one = base.transform.Find("DiamondButton").GetComponent<Button>();
-        wQxmUmtSUty = base.transform.Find("LotteryButton").GetComponent<Button>();
-        TKWmULk4PrE = base.transform.Find("ExchangeButton").GetComponent<Button>();
-        YpgmUFDjKJv = base.transform.Find("VipButton").GetComponent<Button>();
-        mG0mUPkBYGF = base.transform.Find("DiamondsButton").GetComponent<Button>();
-        jhTmU3R5f2U = base.transform.Find("CloseVipButton").GetComponent<Button>();
+        m_TranGoldButton = base.transform.Find("GoldButton");
+        m_ButtonDiamond = base.transform.Find("DiamondButton").GetComponent<Button>();
+        m_ButtonLottery = base.transform.Find("LotteryButton").GetComponent<Button>();
+        m_ButtonExchange = base.transform.Find("ExchangeButton").GetComponent<Button>();
+        m_ButtonVip = base.transform.Find("VipButton").GetComponent<Button>();
+        m_ButtonDiamonds = base.transform.Find("DiamondsButton").GetComponent<Button>();
+        m_ButtonCloseVip = base.transform.Find("CloseVipButton").GetComponent<Button>();
         // The box buttons' panels are the ones looked up above: the award's items and rect, the box list (slot
         // window with its content for more than three boxes, the top row for three or fewer, closed again by
         // CloseVipButton), the box detail with its name, its parts shown with the tips, and the card preview.
-        i8YmUexVKMn = m_TranAwardItems;
-        wK3m0whGEiP = m_TranAwardPanel;
-        lFymUn7ro2w = m_TranAwardRect;
-        O7umUhk9r7l = mrxmU6pHIWf = m_TranSlot3;
-        HypmU8mki2P = m_TranTopRect;
-        qhhm0NGKHbF = m_TranSlotContent;
-        vEBm0O9npUe = m_TranTopContent;
-        E74mUKAvSLw = m_TranItemRoot;
-        EMdmUbGIwCi = m_TextTitle0;
-        CxbmU1sCsSV = m_Transform0;
-        YDAmSlke2FS = m_TextTitle6.transform;
-        zcDmUQyiUDT = m_ButtonCancle.transform;
-        oEjmS1fTGPB = m_ButtonBuy1.transform;
-        ShKmSEDTs5P = m_Tran6.gameObject;
-        pxNm0DKg7tl = vRmm0VV443o = m_PropItemPrefab;
         RegisterListeners();
 
         // Items are set up only after the gold and diamond icons are loaded.
