@@ -342,7 +342,7 @@ public partial class Aircraft : Unit
 
         // The skill cooldown restarts from the respawn time. For example, a CD of 5000 ms gives
         // m_selfSkillReadyTime = now + 5 s.
-        if (m_selfSkill != null && m_selfSkill.ID != Const.X9zaYeZvKE4)
+        if (m_selfSkill != null && m_selfSkill.ID != Const.s_keepCooldownSkillID)
         {
             m_selfSkillReadyTime = Time.time + m_selfSkill.CD / 1000f;
         }

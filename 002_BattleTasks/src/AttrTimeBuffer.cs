@@ -62,7 +62,7 @@ public class DynamicAttrBuffer : AttrTimeBuffer
         // In PVP these three properties are left unchanged by this buffer.
         if (GameInfo.gameType == GameType.PVP)
         {
-            if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd112 || propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd113 || propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd111)
+            if (propertyName == Configs.Language.ReadEnergy || propertyName == Configs.Language.ReadShield || propertyName == Configs.Language.ReadHp)
             {
                 return;
             }
@@ -76,41 +76,41 @@ public class DynamicAttrBuffer : AttrTimeBuffer
         }
         // 每次执行前重置一下generalValue   
         float generalValue = 0;
-        if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd111)
+        if (propertyName == Configs.Language.ReadHp)
         {
             if (owner != null)
             {
                 generalValue = owner.HP;
             }
         }
-        else if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd112)
+        else if (propertyName == Configs.Language.ReadEnergy)
         {
             if (owner != null)
             {
                 generalValue = owner.Energy;
             }
         }
-        else if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd113)
+        else if (propertyName == Configs.Language.ReadShield)
         {
             if (owner != null)
             {
                 generalValue = owner.Shield;
             }
         }
-        else if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd114)
+        else if (propertyName == Configs.Language.ReadSpeed)
         {
             if (owner != null)
             {
                 generalValue = owner.Speed;
             }
         }
-        else if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd115)
+        else if (propertyName == Configs.Language.Ignored)
         {
             return;
         }
         else
         {
-            UnityEngine.Debug.LogError(Configs.Language.DquashiaishZeoxYZaCdmbd117 + propertyName);
+            UnityEngine.Debug.LogError(Configs.Language.UnknownPropertyLog + propertyName);
         }
 
         // 执行时的实际值
@@ -118,28 +118,28 @@ public class DynamicAttrBuffer : AttrTimeBuffer
         if (addPercent != 0) generalValue *= (1 + addPercent);
         // The write-back compares against a separate set of names from the read step; a property
         // is only written if it matches here.
-        if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd118)
+        if (propertyName == Configs.Language.WriteHp)
         {
             if (owner != null)
             {
                 owner.HP = generalValue;
             }
         }
-        else if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd119)
+        else if (propertyName == Configs.Language.WriteEnergy)
         {
             if (owner != null)
             {
                 owner.Energy = generalValue;
             }
         }
-        else if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd120)
+        else if (propertyName == Configs.Language.WriteShield)
         {
             if (owner != null)
             {
                 owner.Shield = generalValue;
             }
         }
-        else if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd121)
+        else if (propertyName == Configs.Language.WriteSpeed)
         {
             if (owner != null)
             {
@@ -155,7 +155,7 @@ public class DynamicAttrBuffer : AttrTimeBuffer
     {
         Aircraft owner = this.owner as Aircraft;
         // On removal only the shield property is cleared, to zero; other values stay as set.
-        if (propertyName == Configs.Language.DquashiaishZeoxYZaCdmbd122)
+        if (propertyName == Configs.Language.ClearShieldOnRemove)
         {
             if (owner)
             {

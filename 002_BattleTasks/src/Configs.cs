@@ -4,17 +4,17 @@ namespace Configs
     // opaque key of its trailing number.
     public static class Language
     {
-        public const string DquashiaishZeoxYZaCdmbd111 = "111";
-        public const string DquashiaishZeoxYZaCdmbd112 = "112";
-        public const string DquashiaishZeoxYZaCdmbd113 = "113";
-        public const string DquashiaishZeoxYZaCdmbd114 = "114";
-        public const string DquashiaishZeoxYZaCdmbd115 = "115";
-        public const string DquashiaishZeoxYZaCdmbd117 = "117";
-        public const string DquashiaishZeoxYZaCdmbd118 = "118";
-        public const string DquashiaishZeoxYZaCdmbd119 = "119";
-        public const string DquashiaishZeoxYZaCdmbd120 = "120";
-        public const string DquashiaishZeoxYZaCdmbd121 = "121";
-        public const string DquashiaishZeoxYZaCdmbd122 = "122";
+        public const string ReadHp = "111";
+        public const string ReadEnergy = "112";
+        public const string ReadShield = "113";
+        public const string ReadSpeed = "114";
+        public const string Ignored = "115";
+        public const string UnknownPropertyLog = "117";
+        public const string WriteHp = "118";
+        public const string WriteEnergy = "119";
+        public const string WriteShield = "120";
+        public const string WriteSpeed = "121";
+        public const string ClearShieldOnRemove = "122";
     }
 
     // Child names in the turret views: weapon points start with FinalFire, the barrel is FinalAnimatorComponent.

@@ -7,7 +7,7 @@ public static class Const
     // Skill ids.
     public const string s_trackSkillID = Consts.g_strWingPlane;
     // The self skill whose cooldown does not restart on respawn.
-    public const string X9zaYeZvKE4 = "X9zaYeZvKE4";
+    public const string s_keepCooldownSkillID = "X9zaYeZvKE4";
 
     // Children of the aircraft view.
     public const string s_sparkPoints = "SparkPoints";
