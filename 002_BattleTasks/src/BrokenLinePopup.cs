@@ -178,23 +178,23 @@ public class BrokenLinePopup : UIControllerBase
         }
     }
 
-    private void SetListPosXY(ScoreData a, ScoreCycle b)
+    private void SetListPosXY(ScoreData scoreData, ScoreCycle cycle)
     {
         Vector2 pointPos = pointItem.GetComponent<RectTransform>().anchoredPosition;
         float itemWidth = levelLine.GetComponent<RectTransform>().rect.width;
         Vector2 beginPos = levelLine.GetComponent<RectTransform>().anchoredPosition;
-        float c = 0;
+        float step = 0;
         int count = 0;
-        if (b == ScoreCycle.season)
+        if (cycle == ScoreCycle.season)
         {
             // There are count points spread over count-1 gaps across the level line width: 13
             // points in 12 gaps for a season, 7 points in 6 gaps for a week.
-            c = itemWidth / 12;
+            step = itemWidth / 12;
             count = 13;
         }
-        else if (b == ScoreCycle.week)
+        else if (cycle == ScoreCycle.week)
         {
-            c = itemWidth / 6;
+            step = itemWidth / 6;
             count = 7;
         }
 
@@ -215,10 +215,10 @@ public class BrokenLinePopup : UIControllerBase
         {
             listLineList[i].gameObject.SetActive(true);
             listLineList[i].transform.SetParent(graph, false);
-            listLineList[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(beginPos.x + c * i, pointPos.y);
+            listLineList[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(beginPos.x + step * i, pointPos.y);
             RectTransform rectTransform = listLineList[i].GetComponent<RectTransform>();
             // Each point item is widened by one gap spacing beyond the template width.
-            float maxWidthModify = parentWidth + c;
+            float maxWidthModify = parentWidth + step;
             Utility.SetRectTransformSize(rectTransform, new Vector2(maxWidthModify, rectTransform.rect.height));
             linePointsList[i].gameObject.SetActive(true);
             linePointsList[i].transform.SetParent(graph, false);
@@ -230,21 +230,21 @@ public class BrokenLinePopup : UIControllerBase
             listLineList[i].gameObject.SetActive(false);
             linePointsList[i].gameObject.SetActive(false);
         }
-        SetPointLabels(a, b, count);
+        SetPointLabels(scoreData, cycle, count);
     }
 
-    private void SetPointLabels(ScoreData a, ScoreCycle b, int count)
+    private void SetPointLabels(ScoreData scoreData, ScoreCycle cycle, int count)
     {
-        if (b == ScoreCycle.week)
+        if (cycle == ScoreCycle.week)
         {
             for (int i = 0; i < count; i++)
             {
                 listLineList[i].Find("Text").GetComponent<Text>().text = GetWeekDayName(i + 1);
             }
         }
-        else if (b == ScoreCycle.season)
+        else if (cycle == ScoreCycle.season)
         {
-            if (a.history.Count == 0)
+            if (scoreData.history.Count == 0)
             {
                 for (int i = 0; i < count; i++)
                 {
@@ -260,9 +260,9 @@ public class BrokenLinePopup : UIControllerBase
                     int time = 0;
                     // Season labels count up from the first history entry's time, read as a week
                     // number. On a failed parse the error is logged and labels start from 0.
-                    if (!int.TryParse(a.history[0].time, out time))
+                    if (!int.TryParse(scoreData.history[0].time, out time))
                     {
-                        Debug.LogError("parse failed:" + a.history[0].time);
+                        Debug.LogError("parse failed:" + scoreData.history[0].time);
                     }
                     listLineList[i].Find("Text").GetComponent<Text>().text = (time + i).ToString();
                 }
@@ -270,12 +270,12 @@ public class BrokenLinePopup : UIControllerBase
         }
     }
 
-    private int GetWeekOfYear(float a)
+    private int GetWeekOfYear(float epochSeconds)
     {
         // Epoch seconds are added to a DateTime of unspecified kind, so the weeks and years come
         // out in UTC calendar terms, not local time.
         DateTime dt = new DateTime(1970, 1, 1);
-        dt = dt.AddSeconds(a);
+        dt = dt.AddSeconds(epochSeconds);
         GregorianCalendar gCalendar = new GregorianCalendar();
         // With FirstDay and Monday, week 1 is the partial week containing Jan 1, so year
         // boundaries can give 53 weeks.
@@ -283,10 +283,10 @@ public class BrokenLinePopup : UIControllerBase
         return weekOfYear;
     }
 
-    private int GetYear(float a)
+    private int GetYear(float epochSeconds)
     {
         DateTime dt = new DateTime(1970, 1, 1);
-        dt = dt.AddSeconds(a);
+        dt = dt.AddSeconds(epochSeconds);
         GregorianCalendar gCalendar = new GregorianCalendar();
         int year = gCalendar.GetYear(dt);
         return year;
@@ -295,57 +295,57 @@ public class BrokenLinePopup : UIControllerBase
     /// <summary>
     /// Day 1 to 7 map to the localized keys. Any other value gives an empty label.
     /// </summary>
-    private string GetWeekDayName(int a)
+    private string GetWeekDayName(int day)
     {
-        string c;
-        switch (a)
+        string name;
+        switch (day)
         {
             case 1:
-                c = StringManager.GetString("Weekly1");
+                name = StringManager.GetString("Weekly1");
                 break;
             case 2:
-                c = StringManager.GetString("Weekly2");
+                name = StringManager.GetString("Weekly2");
                 break;
             case 3:
-                c = StringManager.GetString("Weekly3");
+                name = StringManager.GetString("Weekly3");
                 break;
             case 4:
-                c = StringManager.GetString("Weekly4");
+                name = StringManager.GetString("Weekly4");
                 break;
             case 5:
-                c = StringManager.GetString("Weekly5");
+                name = StringManager.GetString("Weekly5");
                 break;
             case 6:
-                c = StringManager.GetString("Weekly6");
+                name = StringManager.GetString("Weekly6");
                 break;
             case 7:
-                c = StringManager.GetString("Weekly7");
+                name = StringManager.GetString("Weekly7");
                 break;
             default:
-                c = string.Empty;
+                name = string.Empty;
                 break;
         }
-        return c;
+        return name;
     }
 
-    private void ShowHistoryLine(ScoreData a)
+    private void ShowHistoryLine(ScoreData scoreData)
     {
         rateList.Clear();
         scoreList.Clear();
-        Debug.LogFormat("HistoryData:Score:{0},Rate{1}", a.score, a.rating);
-        Debug.Log("****************************ddddddddddddddddddd**************" + a.history.Count);
-        for (int i = 0; i < a.history.Count; i++)
+        Debug.LogFormat("HistoryData:Score:{0},Rate{1}", scoreData.score, scoreData.rating);
+        Debug.Log("****************************ddddddddddddddddddd**************" + scoreData.history.Count);
+        for (int i = 0; i < scoreData.history.Count; i++)
         {
-            Debug.Log(a.history[i]);
+            Debug.Log(scoreData.history[i]);
         }
 
         List<float> sortedRates = new List<float>();
         List<float> listRates = new List<float>();
-        for (int i = 0; i < a.history.Count; i++)
+        for (int i = 0; i < scoreData.history.Count; i++)
         {
-            float rateChartY = Utility.GetPercent(a.history[i].rating);
-            rateList.Add(a.history[i].rating);
-            scoreList.Add(a.history[i].score);
+            float rateChartY = Utility.GetPercent(scoreData.history[i].rating);
+            rateList.Add(scoreData.history[i].rating);
+            scoreList.Add(scoreData.history[i].score);
             if (rateChartY < 0f)
             {
                 rateChartY = 0f;
@@ -353,9 +353,9 @@ public class BrokenLinePopup : UIControllerBase
             sortedRates.Add(rateChartY);
             listRates.Add(rateChartY);
         }
-        float lastRate = Utility.GetPercent(a.rating);
-        rateList.Add(a.rating);
-        scoreList.Add(a.score);
+        float lastRate = Utility.GetPercent(scoreData.rating);
+        rateList.Add(scoreData.rating);
+        scoreList.Add(scoreData.score);
         if (lastRate < 0f)
         {
             lastRate = 0f;
@@ -389,8 +389,8 @@ public class BrokenLinePopup : UIControllerBase
             linePointsList[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(vector2pos.x, vector2pos.y + (height - height * ((listRates[i] - minRate) / (maxRate - minRate))));
             if (i == listRates.Count - 1)
             {
-                scoreText.text = a.score.ToString();
-                Utility.SetTOPTextColor(rateText, Utility.GetPercent(a.rating), Utility.GetRankString(a.rating));
+                scoreText.text = scoreData.score.ToString();
+                Utility.SetTOPTextColor(rateText, Utility.GetPercent(scoreData.rating), Utility.GetRankString(scoreData.rating));
                 linePointsList[i].transform.Find("Text").gameObject.SetActive(true);
             }
             else
@@ -486,7 +486,7 @@ public class BrokenLinePopup : UIControllerBase
         return results;
     }
 
-    private void ShowRewardTips(float a, float b)
+    private void ShowRewardTips(float minRate, float maxRate)
     {
         List<Transform> tipsList = new List<Transform>();
         Vector2 levelPos = levelLine.GetComponent<RectTransform>().anchoredPosition;
@@ -494,7 +494,7 @@ public class BrokenLinePopup : UIControllerBase
         Vector2 tipsPos = new Vector2(levelPos.x + levelWidth / 2f, listLineList[0].GetComponent<RectTransform>().anchoredPosition.y);
         float height = listLineList[0].GetComponent<RectTransform>().rect.height;
 
-        if (b > rankAwardConfigList[rankAwardConfigList.Count - 1].Percent)
+        if (maxRate > rankAwardConfigList[rankAwardConfigList.Count - 1].Percent)
         {
             GameObject topTips = UnityEngine.Object.Instantiate(tipsItem.gameObject);
             topTips.SetActive(true);
@@ -508,7 +508,7 @@ public class BrokenLinePopup : UIControllerBase
 
         for (int i = 0; i < rankAwardConfigList.Count; i++)
         {
-            if (rankAwardConfigList[i].Percent >= a && rankAwardConfigList[i].Percent <= b)
+            if (rankAwardConfigList[i].Percent >= minRate && rankAwardConfigList[i].Percent <= maxRate)
             {
                 GameObject tips = UnityEngine.Object.Instantiate(tipsItem.gameObject);
                 tips.SetActive(true);
@@ -518,7 +518,7 @@ public class BrokenLinePopup : UIControllerBase
                 tips.transform.SetAsFirstSibling();
                 // Uses the same vertical mapping as the history points, so tier lines line up with
                 // point heights.
-                tips.GetComponent<RectTransform>().anchoredPosition = new Vector2(tipsPos.x, tipsPos.y + (height - height * ((rankAwardConfigList[i].Percent - a) / (b - a))));
+                tips.GetComponent<RectTransform>().anchoredPosition = new Vector2(tipsPos.x, tipsPos.y + (height - height * ((rankAwardConfigList[i].Percent - minRate) / (maxRate - minRate))));
                 Text tipsText = tips.transform.Find("Text").GetComponent<Text>();
                 tipsText.text = "TOP" + rankAwardConfigList[i].Percent + "%";
                 if (rankAwardConfigList[i].Percent == 0)
@@ -549,21 +549,21 @@ public class BrokenLinePopup : UIControllerBase
     /// Returns degrees counter-clockwise from +X, in the range -180 to 180, as used for the Z
     /// rotation.
     /// </summary>
-    private float GetAngle(Vector2 a, Vector2 b)
+    private float GetAngle(Vector2 from, Vector2 to)
     {
-        float x = b.x - a.x;
-        float y = b.y - a.y;
+        float x = to.x - from.x;
+        float y = to.y - from.y;
         float radian = Mathf.Atan2(y, x);
         return radian * Mathf.Rad2Deg;
     }
 
-    private void DrawLine(Vector3 a, Vector3 b)
+    private void DrawLine(Vector3 from, Vector3 to)
     {
         // Stretches one link to the segment length, centres it between the two points and rotates
         // it to their angle. This assumes the link's pivot is at its centre.
-        float distance = Vector3.Distance(a, b);
-        Vector3 center = Vector3.Lerp(a, b, 0.5f);
-        float angle = GetAngle(a, b);
+        float distance = Vector3.Distance(from, to);
+        Vector3 center = Vector3.Lerp(from, to, 0.5f);
+        float angle = GetAngle(from, to);
         GameObject link = UnityEngine.Object.Instantiate(linkItem.gameObject);
         link.gameObject.SetActive(true);
         link.name = "ppppp";
@@ -575,11 +575,11 @@ public class BrokenLinePopup : UIControllerBase
         link.transform.localRotation = Quaternion.AngleAxis(angle, Vector3.forward);
     }
 
-    private void ShowRewardLevels(ScoreData a, ScoreCycle b)
+    private void ShowRewardLevels(ScoreData scoreData, ScoreCycle cycle)
     {
         rankAwardConfigList.Clear();
         string[] rankAwardIds = ConfigManager.GetRankAwardIds();
-        if (b == ScoreCycle.week)
+        if (cycle == ScoreCycle.week)
         {
             cycleText.text = string.Empty;
             float serverTime = Singleton<PlayerManager>.Instance.ServerTime / 1000f;
@@ -592,7 +592,7 @@ public class BrokenLinePopup : UIControllerBase
                 }
             }
         }
-        else if (b == ScoreCycle.season)
+        else if (cycle == ScoreCycle.season)
         {
             cycleText.text = StringManager.GetString("Season_Cycle");
             ConstConfig constConfig = ConfigManager.GetConstConfig();
@@ -632,7 +632,7 @@ public class BrokenLinePopup : UIControllerBase
             legend.Find("line" + w + "/goldText").GetComponent<Text>().text = gold.ToString();
         }
 
-        float rate = Utility.GetPercent(a.rating);
+        float rate = Utility.GetPercent(scoreData.rating);
         bool noRank = false;
         if (rate < 0f)
         {

@@ -219,12 +219,12 @@ public class CrosshairControl : MonoBehaviour {
 
         // The ratio grows as the camera narrows its field of view, so zooming in makes the sight
         // cover more of the screen for the same weapon range.
-        float a = Aircraft.Self.AimRange / Camera.main.fieldOfView;
+        float rangePerFov = Aircraft.Self.AimRange / Camera.main.fieldOfView;
         // Multiplying by the reference height over the panel's own height turns the range/FOV
         // ratio into a size relative to the authored panel. Example: a 300 px panel with a 1080 px
         // reference and a ratio of 0.5 gets 0.5 * 1080 / 300 = 1.8 times its authored size.
-        Vector2 b = m_panelSize * (a / (m_panelSize.y / m_c.referenceResolution.y));
-        m_panel.GetComponent<RectTransform>().sizeDelta = b;
+        Vector2 sightSize = m_panelSize * (rangePerFov / (m_panelSize.y / m_c.referenceResolution.y));
+        m_panel.GetComponent<RectTransform>().sizeDelta = sightSize;
 
         if (Aircraft.Self.Target)
         {
@@ -343,21 +343,21 @@ public class CrosshairControl : MonoBehaviour {
     }
 
     /// <summary>
-    /// Places icon b over entity a and sizes it to a's on-screen width. Does nothing when a is
+    /// Places icon over entity target and sizes it to target's on-screen width. Does nothing when target is
     /// null.
     /// </summary>
-    void UpdateTargetIcon(Entity a, Transform b)
+    void UpdateTargetIcon(Entity target, Transform icon)
     {
-        if (a == null)
+        if (target == null)
         {
             return;
         }
 
-        b.gameObject.SetActive(true);
-        b.transform.position = Utility.WordToUIWordPoint(a.Bounds.center);
+        icon.gameObject.SetActive(true);
+        icon.transform.position = Utility.WordToUIWordPoint(target.Bounds.center);
 
-        Vector3 off = Camera.main.WorldToScreenPoint(a.Bounds.center + Camera.main.transform.right * a.Bounds.size.x / 2f);
-        Vector3 pos = Camera.main.WorldToScreenPoint(a.Bounds.center);
+        Vector3 off = Camera.main.WorldToScreenPoint(target.Bounds.center + Camera.main.transform.right * target.Bounds.size.x / 2f);
+        Vector3 pos = Camera.main.WorldToScreenPoint(target.Bounds.center);
         // Projecting the centre and a point half the bounds width along the camera's right axis
         // gives the on-screen half-width; doubling it gives the diameter. Example: centre at x 500
         // and edge at x 560 gives 120.
@@ -368,7 +368,7 @@ public class CrosshairControl : MonoBehaviour {
         // m_diffuseSize is tweened between 0 and 1, so this adds up to 10 extra pixels and makes
         // the icon pulse.
         r = Mathf.Lerp(r, r + 10, m_diffuseSize);
-        b.GetComponent<RectTransform>().sizeDelta = new Vector2(r, r);
+        icon.GetComponent<RectTransform>().sizeDelta = new Vector2(r, r);
     }
 
     void UpdateAimActive()
@@ -394,8 +394,8 @@ public class CrosshairControl : MonoBehaviour {
         return m_diffuseSize;
     }
 
-    void SetDiffuseSize(float a)
+    void SetDiffuseSize(float size)
     {
-        m_diffuseSize = a;
+        m_diffuseSize = size;
     }
 }

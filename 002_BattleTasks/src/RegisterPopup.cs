@@ -152,11 +152,11 @@ public class RegisterPopup : UIControllerBase
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void HandlePreRegister(AckPreRegister a)
+    private void HandlePreRegister(AckPreRegister ack)
     {
         // This shows the same ID-exists message as GetRegisterErrorCode, HandleVerifyCodeError and
         // the upgrade handlers. Changing that text key should update all of them.
-        if (a.error_code == AccountError.Exist)
+        if (ack.error_code == AccountError.Exist)
         {
             uid_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(85228);
         }
@@ -190,33 +190,33 @@ public class RegisterPopup : UIControllerBase
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void HandleVerifyCodeError(VerifyCodeError a)
+    private void HandleVerifyCodeError(VerifyCodeError error)
     {
-        if (a == VerifyCodeError.AccountExist)
+        if (error == VerifyCodeError.AccountExist)
         {
             uid_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(85228);
         }
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void HandleAccountUpgrade(AckAccountUpgrade a)
+    private void HandleAccountUpgrade(AckAccountUpgrade ack)
     {
         // Only Success closes the popup. NicknameExist shows a message, and any other code gives
         // no feedback here.
-        if (a.error_code == AccountUpgradeError.Success)
+        if (ack.error_code == AccountUpgradeError.Success)
         {
             UIManager.CloseUI(panelInfo, null);
         }
-        else if (a.error_code == AccountUpgradeError.NicknameExist)
+        else if (ack.error_code == AccountUpgradeError.NicknameExist)
         {
             uid_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(85228);
         }
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void HandlePreAccountUpgrade(AckPreAccountUpgrade a)
+    private void HandlePreAccountUpgrade(AckPreAccountUpgrade ack)
     {
-        if (a.error_code == AccountUpgradeError.NicknameExist)
+        if (ack.error_code == AccountUpgradeError.NicknameExist)
         {
             uid_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(85228);
         }
@@ -247,86 +247,86 @@ public class RegisterPopup : UIControllerBase
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnUidEndEdit(string a)
+    private void OnUidEndEdit(string text)
     {
         // The error set here stays until the next keystroke, because OnUidChanged clears the label
         // on every change.
-        if (!SingletonTemplate<ServerConnectManager>.Instance.CheckaccountFormat(a))
+        if (!SingletonTemplate<ServerConnectManager>.Instance.CheckaccountFormat(text))
         {
             uid_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(83878);
         }
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnUidChanged(string a)
+    private void OnUidChanged(string text)
     {
         uid_Text.text = string.Empty;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnAffiliateChanged(string a)
+    private void OnAffiliateChanged(string text)
     {
         affiliate_Text.text = string.Empty;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnPasswordEndEdit(string a)
+    private void OnPasswordEndEdit(string text)
     {
-        if (!SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(a))
+        if (!SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(text))
         {
             pw_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(74754);
         }
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnPasswordChanged(string a)
+    private void OnPasswordChanged(string text)
     {
         pw_Text.text = string.Empty;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnCheckPasswordChanged(string a)
+    private void OnCheckPasswordChanged(string text)
     {
         check_pw_Text.text = string.Empty;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnCheckPasswordEndEdit(string a)
+    private void OnCheckPasswordEndEdit(string text)
     {
         // This compares against the password as it is when this field finishes editing. A later
         // edit to the password field does not rerun the comparison.
-        if (a != pw_Enter.text)
+        if (text != pw_Enter.text)
         {
             check_pw_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(83900);
         }
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnEmailEndEdit(string a)
+    private void OnEmailEndEdit(string text)
     {
-        if (!SingletonTemplate<ServerConnectManager>.Instance.CheckEmail(a))
+        if (!SingletonTemplate<ServerConnectManager>.Instance.CheckEmail(text))
         {
             email_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(85298);
         }
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnEmailChanged(string a)
+    private void OnEmailChanged(string text)
     {
         email_Text.text = string.Empty;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnEmailPasswordEndEdit(string a)
+    private void OnEmailPasswordEndEdit(string text)
     {
-        if (!SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(a))
+        if (!SingletonTemplate<ServerConnectManager>.Instance.AssertNonItemLegality(text))
         {
             email_Pw_Text.text = Mm4oTFMvDxfofOptOhn.h7pwFhMZfPVKcRZ4n6w.Jtim2KgS1JV(85318);
         }
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void OnEmailPasswordChanged(string a)
+    private void OnEmailPasswordChanged(string text)
     {
         email_Pw_Text.text = string.Empty;
     }

@@ -297,11 +297,11 @@ public class SkillPanelScript : UIControllerBase
 
         int index = 0;
         // 描述
-        QmxmAddRow(ref index, level, null, skillConfig.Desc, null);
+        AddStatRow(ref index, level, null, skillConfig.Desc, null);
 
         if (skillConfig.EnergyCharge != 0)
         {
-            QmxmAddRow(ref index, level, "Energy", Utility.ColorText(Palette.White, skillConfig.EnergyCharge.ToString()), null);
+            AddStatRow(ref index, level, "Energy", Utility.ColorText(Palette.White, skillConfig.EnergyCharge.ToString()), null);
         }
 
         if (skillConfig.Damage != 0)
@@ -310,28 +310,28 @@ public class SkillPanelScript : UIControllerBase
             {
                 // The displayed damage adds the per-level delta times the current level, e.g.
                 // Damage 100 with DamageDelta 20 at level 2 shows 140 and "+20".
-                QmxmAddRow(ref index, level, "Damage", Utility.ColorText(Palette.White, (skillConfig.Damage + skillConfig.DamageDelta * level).ToString()), Utility.ColorText(Palette.Lime_Common, "+" + skillConfig.DamageDelta.ToString()));
+                AddStatRow(ref index, level, "Damage", Utility.ColorText(Palette.White, (skillConfig.Damage + skillConfig.DamageDelta * level).ToString()), Utility.ColorText(Palette.Lime_Common, "+" + skillConfig.DamageDelta.ToString()));
             }
             else
             {
-                QmxmAddRow(ref index, level, "Damage", Utility.ColorText(Palette.White, (skillConfig.Damage + skillConfig.DamageDelta * level).ToString()), null);
+                AddStatRow(ref index, level, "Damage", Utility.ColorText(Palette.White, (skillConfig.Damage + skillConfig.DamageDelta * level).ToString()), null);
             }
         }
         
         if (skillConfig.AttackRange != 0)
         {
-            QmxmAddRow(ref index, level, "Range", Utility.ColorText(Palette.White, skillConfig.AttackRange.ToString()) + "m", null);
+            AddStatRow(ref index, level, "Range", Utility.ColorText(Palette.White, skillConfig.AttackRange.ToString()) + "m", null);
 		}
 
         if (skillConfig.DamageRadius != 0)
         {
             if (skillConfig.DamageRadiusDelta != 0)
             {
-                QmxmAddRow(ref index, level, "Radius", Utility.ColorText(Palette.White, (skillConfig.DamageRadius + skillConfig.DamageRadiusDelta * level).ToString()) + "m", Utility.ColorText(Palette.Lime_Common, "+" + skillConfig.DamageRadiusDelta.ToString()));
+                AddStatRow(ref index, level, "Radius", Utility.ColorText(Palette.White, (skillConfig.DamageRadius + skillConfig.DamageRadiusDelta * level).ToString()) + "m", Utility.ColorText(Palette.Lime_Common, "+" + skillConfig.DamageRadiusDelta.ToString()));
             }
             else
             {
-                QmxmAddRow(ref index, level, "Radius", Utility.ColorText(Palette.White, (skillConfig.DamageRadius + skillConfig.DamageRadiusDelta * level).ToString()) + "m", null);
+                AddStatRow(ref index, level, "Radius", Utility.ColorText(Palette.White, (skillConfig.DamageRadius + skillConfig.DamageRadiusDelta * level).ToString()) + "m", null);
             }
         }
 
@@ -344,17 +344,17 @@ public class SkillPanelScript : UIControllerBase
             if (skillConfig.DurationDelta != 0)
             {
                 float durationDelta = skillConfig.DurationDelta / 1000f;
-                QmxmAddRow(ref index, level, "Duration", Utility.ColorText(Palette.White, duration.ToString()) + "s", Utility.ColorText(Palette.Lime_Common, "+" + durationDelta.ToString()));
+                AddStatRow(ref index, level, "Duration", Utility.ColorText(Palette.White, duration.ToString()) + "s", Utility.ColorText(Palette.Lime_Common, "+" + durationDelta.ToString()));
             }
             else
             {
-                QmxmAddRow(ref index, level, "Duration", Utility.ColorText(Palette.White, duration.ToString()) + "s", null);
+                AddStatRow(ref index, level, "Duration", Utility.ColorText(Palette.White, duration.ToString()) + "s", null);
             }
         }
 
         if (skillConfig.Consume != 0)
         {
-            QmxmAddRow(ref index, level, "Cost", Utility.ColorText(Palette.White, skillConfig.Consume.ToString()), null);
+            AddStatRow(ref index, level, "Cost", Utility.ColorText(Palette.White, skillConfig.Consume.ToString()), null);
         }
 
         // 技能附带的Buff
@@ -389,13 +389,13 @@ public class SkillPanelScript : UIControllerBase
                     if (buffConfig.DurationDelta == 0)
                     {
                         float buffDuration = buffConfig.Duration / 1000f;
-                        QmxmAddRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, buffDuration.ToString()) + "s", null);
+                        AddStatRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, buffDuration.ToString()) + "s", null);
                     }
                     else
                     {
                         float buffDuration = (buffConfig.Duration + buffConfig.DurationDelta * level) / 1000f;
                         float buffDurationDelta = buffConfig.DurationDelta / 1000f;
-                        QmxmAddRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, buffDuration.ToString()) + "s", Utility.ColorText(Palette.Lime_Common, "+" + buffDurationDelta.ToString()));
+                        AddStatRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, buffDuration.ToString()) + "s", Utility.ColorText(Palette.Lime_Common, "+" + buffDurationDelta.ToString()));
                     }
                     continue;
                 }
@@ -445,17 +445,17 @@ public class SkillPanelScript : UIControllerBase
                     // Flat buff values grow linearly per level, e.g. Value "10" and ValueDelta "2"
                     // at level 3 give 10 + 2 * 3 = 16.
                     float currentValue = value + delta * level;
-                    QmxmAddRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, currentValue.ToString()), Utility.ColorText(Palette.Lime_Common, "+" + buffConfig.ValueDelta));
+                    AddStatRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, currentValue.ToString()), Utility.ColorText(Palette.Lime_Common, "+" + buffConfig.ValueDelta));
                 }
                 else if (buffConfig.ValueDelta == "0")
                 {
                     if (signIndex >= 0)
                     {
-                        QmxmAddRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, "-" + value.ToString() + "%"), null);
+                        AddStatRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, "-" + value.ToString() + "%"), null);
                     }
                     else
                     {
-                        QmxmAddRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, value.ToString() + "%"), null);
+                        AddStatRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, value.ToString() + "%"), null);
                     }
                 }
                 else
@@ -465,11 +465,11 @@ public class SkillPanelScript : UIControllerBase
                     {
                         // For a negative percentage the magnitude is shown after a prefixed "-",
                         // e.g. "-20%" with delta "5%" at level 2 shows "-30%".
-                        QmxmAddRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, "-" + currentValue.ToString() + "%"), Utility.ColorText(Palette.Lime_Common, buffConfig.ValueDelta));
+                        AddStatRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, "-" + currentValue.ToString() + "%"), Utility.ColorText(Palette.Lime_Common, buffConfig.ValueDelta));
                     }
                     else
                     {
-                        QmxmAddRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, currentValue.ToString() + "%"), Utility.ColorText(Palette.Lime_Common, "+" + buffConfig.ValueDelta));
+                        AddStatRow(ref index, level, buffConfig.Desc, Utility.ColorText(Palette.White, currentValue.ToString() + "%"), Utility.ColorText(Palette.Lime_Common, "+" + buffConfig.ValueDelta));
                     }
                 }
             }
@@ -480,7 +480,7 @@ public class SkillPanelScript : UIControllerBase
 	/// Shows the next stat row and moves index on by one; rows past the seven found in Create are
 	/// not shown.
 	/// </summary>
-	private void QmxmAddRow(ref int index, long level, string skillDesc, string val, string nextVal)
+	private void AddStatRow(ref int index, long level, string skillDesc, string val, string nextVal)
 	{
 		if (index >= labelTexts.Count)
 		{

@@ -34,17 +34,17 @@ namespace Game
             aircraft = gameObject.GetComponent<AircraftControl>();
             spawnPoint = MySceneManager.RacePath.SpawnPoint;
 
-            // n2 and n3 are 80 apart along the spawn axis; d is that spacing and scales the row
+            // n2 and n3 are 80 apart along the spawn axis; rowSpacing is that spacing and scales the row
             // offset below.
             Vector3 n2 = spawnPoint.position - spawnPoint.forward * 140;
             Vector3 n3 = spawnPoint.position - spawnPoint.forward * 220;
-            float d = (n3 - n2).magnitude;
+            float rowSpacing = (n3 - n2).magnitude;
 
-            // Grid slots come in pairs: with d = 80, slot 3 gives 3 / 2 = 1 (integer), so it sits
+            // Grid slots come in pairs: with rowSpacing = 80, slot 3 gives 3 / 2 = 1 (integer), so it sits
             // 80 * (1 + 15 / 80) = 95 back from n2, 3 % 2 * 2 - 1 = +1 puts it 13 to the right,
             // and the height uses a float halving, so 1.5 * 5 = 7.5 up.
-            Vector3 s = n2 - spawnPoint.forward * d * (1 + aircraft.Index / 2 * 15 / d) + spawnPoint.right * (aircraft.Index % 2 * 2 - 1) * 13 + spawnPoint.up * (float)aircraft.Index / 2 * 5;
-            transform.position = s;
+            Vector3 slotPosition = n2 - spawnPoint.forward * rowSpacing * (1 + aircraft.Index / 2 * 15 / rowSpacing) + spawnPoint.right * (aircraft.Index % 2 * 2 - 1) * 13 + spawnPoint.up * (float)aircraft.Index / 2 * 5;
+            transform.position = slotPosition;
 
             float t0 = Time.time;
             // Odd slots aim right of n2 and even slots left, so paired aircraft don't converge on
@@ -56,7 +56,7 @@ namespace Game
             float t1 = Time.time + GlobalVar.Const.StartWaitTime / 1000 - GlobalVar.StartCountDownSeconds + aircraft.Index / 2 * 0.5f;
             float tEnd = Time.time + GlobalVar.Const.StartWaitTime / 1000;
 
-            PathNode node1 = new PathNode(s, (n2 - s).normalized, t0, 50f);
+            PathNode node1 = new PathNode(slotPosition, (n2 - slotPosition).normalized, t0, 50f);
             // Later rows get 0.6 s more per row to reach the merge point, which staggers them.
             PathNode node2 = new PathNode(n1, (posEnd - n1).normalized, t0 + 0.5f + aircraft.Index / 2 * 0.6f, 100f);
             // A zero direction is passed on to MoveTo unchanged for this node.
@@ -90,10 +90,10 @@ namespace Game
                 return;
             }
 
-            for (int a = 0; a < pathNodes.Count - 1; a++)
+            for (int i = 0; i < pathNodes.Count - 1; i++)
             {
-                PathNode from = pathNodes[a];
-                PathNode to = pathNodes[a + 1];
+                PathNode from = pathNodes[i];
+                PathNode to = pathNodes[i + 1];
                 Debug.DrawLine(from.position, to.position);
             }
 
@@ -125,25 +125,25 @@ namespace Game
             }
         }
 
-        void OnCountDown(BattleState a, int b)
+        void OnCountDown(BattleState state, int count)
         {
             // Only the local player's aircraft moves the camera during the countdown.
             if (!aircraft.IsSelfPlayer())
             {
                 return;
             }
-            if (b == 2)
+            if (count == 2)
             {
                 // Places the camera ahead and to the right, using half the final node's speed as
                 // the forward distance.
                 CameraControl.Instance.Animate(transform, Vector3.zero, null, transform.position + spawnPoint.forward * pathNodes[pathNodes.Count - 1].speed * .5f + spawnPoint.right * (7) + spawnPoint.up * 2, 0, 0f);
             }
-            else if (b == 1)
+            else if (count == 1)
             {
                 CameraControl.Instance.Animate(transform, new Vector3(0, 0, 100), transform, new Vector3(0, 0, -5), 0, 0f);
                 CameraControl.Instance.Animate(transform, new Vector3(0, 2.5f, 100), transform, new Vector3(0, 2.5f, -7), 0, 0.8f);
             }
-            else if (b == 0)
+            else if (count == 0)
             {
                 CameraControl.Instance.Follow(transform);
             }
@@ -158,10 +158,10 @@ namespace Game
         {
             while (true)
             {
-                Vector3 a = CameraControl.Instance.transform.position;
+                Vector3 cameraPosition = CameraControl.Instance.transform.position;
                 PathNode node = pathNodes[2];
-                a = Vector3.MoveTowards(a, node.position - node.direction * 100, 10 * Time.smoothDeltaTime);
-                CameraControl.Instance.transform.position = a;
+                cameraPosition = Vector3.MoveTowards(cameraPosition, node.position - node.direction * 100, 10 * Time.smoothDeltaTime);
+                CameraControl.Instance.transform.position = cameraPosition;
                 yield return new WaitForEndOfFrame();
             }
         }

@@ -23,96 +23,96 @@ namespace IdentityValidation
 			7, 9, 10, 5, 8, 4, 2, 1, 6, 3, 7, 9, 10, 5, 8, 4, 2
 		};
 
-		public bool IsValidIdNumber(string a)
+		public bool IsValidIdNumber(string idNumber)
 		{
-			char[] b;
-			int d;
-			if (a == null)
+			char[] chars;
+			int weightedSum;
+			if (idNumber == null)
 			{
 				return false;
 			}
-			if (a.Length != 15 && a.Length != 18)
+			if (idNumber.Length != 15 && idNumber.Length != 18)
 			{
 				return false;
 			}
-			b = a.ToUpper().ToCharArray();
-			d = 0;
-			for (int e = 0; e < b.Length; e++)
+			chars = idNumber.ToUpper().ToCharArray();
+			weightedSum = 0;
+			for (int index = 0; index < chars.Length; index++)
 			{
 				// 'X' is accepted only in the last position. The break skips it, so the weighted
 				// sum covers just the first 17 digits.
-				if (e == (b.Length - 1) && b[e] == 'X')
+				if (index == (chars.Length - 1) && chars[index] == 'X')
 				{
 					break;
 				}
-				if (b[e] < '0' || b[e] > '9')
+				if (chars[index] < '0' || chars[index] > '9')
 				{
 					return false;
 				}
-				if (e < (b.Length - 1))
+				if (index < (chars.Length - 1))
 				{
-					d += (b[e] - '0') * this.weights[e];
+					weightedSum += (chars[index] - '0') * this.weights[index];
 				}
 			}
-			if (!this.areaCodes.ContainsKey(int.Parse(a.Substring(0, 2))))
+			if (!this.areaCodes.ContainsKey(int.Parse(idNumber.Substring(0, 2))))
 			{
 				return false;
 			}
 			// A 15-digit number holds a two-digit year at offset 6, read as 19xx. An 18-digit
 			// number holds four digits there.
-			int i = int.Parse((a.Length == 15) ? ("19" + a.Substring(6, 2)) : a.Substring(6, 4));
-			if (i < 1900 || i > DateTime.Now.Year)
+			int year = int.Parse((idNumber.Length == 15) ? ("19" + idNumber.Substring(6, 2)) : idNumber.Substring(6, 4));
+			if (year < 1900 || year > DateTime.Now.Year)
 			{
 				return false;
 			}
-			int o = int.Parse((a.Length == 15) ? a.Substring(8, 2) : a.Substring(10, 2));
-			if (o < 1 || o > 12)
+			int month = int.Parse((idNumber.Length == 15) ? idNumber.Substring(8, 2) : idNumber.Substring(10, 2));
+			if (month < 1 || month > 12)
 			{
 				return false;
 			}
-			int t = int.Parse((a.Length == 15) ? a.Substring(10, 2) : a.Substring(12, 2));
+			int day = int.Parse((idNumber.Length == 15) ? idNumber.Substring(10, 2) : idNumber.Substring(12, 2));
 			// The day check only bounds it to 1..31, so a date like 0231 passes.
-			if (t < 1 || t > 31)
+			if (day < 1 || day > 31)
 			{
 				return false;
 			}
-			if (a.Length == 15)
+			if (idNumber.Length == 15)
 			{
 				return true;
 			}
-			// Only 18-digit numbers reach here. d is the weighted sum of the first 17 digits, and
+			// Only 18-digit numbers reach here. weightedSum is the weighted sum of the first 17 digits, and
 			// the remainder picks the expected character from checkCodes. An 'X' compares by its
 			// char code.
-			if (b[b.Length - 1] != this.checkCodes[d % 11])
+			if (chars[chars.Length - 1] != this.checkCodes[weightedSum % 11])
 			{
 				return false;
 			}
 			return true;
 		}
 
-		public bool IsValidChineseName(string a)
+		public bool IsValidChineseName(string name)
 		{
-			char[] b;
-			int d;
-			if (string.IsNullOrEmpty(a))
+			char[] chars;
+			int dotCount;
+			if (string.IsNullOrEmpty(name))
 			{
 				return false;
 			}
-			b = ((IEnumerable<char>)a).ToArray();
-			d = 0;
-			for (int e = 0; e < b.Length; ++e)
+			chars = ((IEnumerable<char>)name).ToArray();
+			dotCount = 0;
+			for (int index = 0; index < chars.Length; ++index)
 			{
-				char g = b[e];
-				// Code 183 (middle dot) is allowed once, because d counts it. A second dot falls
+				char ch = chars[index];
+				// Code 183 (middle dot) is allowed once, because dotCount counts it. A second dot falls
 				// through to the range check and fails.
-				if (g == 183 && d == 0)
+				if (ch == 183 && dotCount == 0)
 				{
-					++d;
+					++dotCount;
 					continue;
 				}
-				int i = g;
+				int code = ch;
 				// Only chars from 19968 to 40869 count as Chinese characters here.
-				if (i < 19968 || i > 40869)
+				if (code < 19968 || code > 40869)
 				{
 					return false;
 				}

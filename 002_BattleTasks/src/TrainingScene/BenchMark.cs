@@ -14,12 +14,12 @@ namespace TrainingScene
             public float Speed;
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            public Waypoint(Vector3 a, Vector3 b, float d, float e)
+            public Waypoint(Vector3 position, Vector3 direction, float arrivalTime, float speed)
             {
-                Position = a;
-                Direction = b;
-                ArrivalTime = d;
-                Speed = e;
+                Position = position;
+                Direction = direction;
+                ArrivalTime = arrivalTime;
+                Speed = speed;
             }
         }
 
@@ -37,73 +37,73 @@ namespace TrainingScene
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void BuildPath(RacePathNew a)
+        public void BuildPath(RacePathNew racePath)
         {
             aircraft = gameObject.GetComponent<AircraftControl>();
 
-            var b = aircraft.Distance;
+            var distance = aircraft.Distance;
 
-            Vector3 d = new Vector3();
-            Quaternion f = new Quaternion();
-            var g = 0;
-            float i = 40;
+            Vector3 position = new Vector3();
+            Quaternion rotation = new Quaternion();
+            var nextNode = 0;
+            float finishSpeed = 40;
 
             if (aircraft.IsSelfPlayer())
             {
-                if (a.PathNodes.Count > 0)
+                if (racePath.PathNodes.Count > 0)
                 {
-                    // Looks ahead by the distance covered at speed i in half the animation time.
+                    // Looks ahead by the distance covered at speed finishSpeed in half the animation time.
                     // With FinishAnimationSeconds 2, that is 40 ahead of the current course
                     // distance.
-                    a.PositionFromDistance(b + i * GlobalVar.FinishAnimationSeconds / 2, ref d, ref f, ref g);
-                    d += a.LapOffset;
+                    racePath.PositionFromDistance(distance + finishSpeed * GlobalVar.FinishAnimationSeconds / 2, ref position, ref rotation, ref nextNode);
+                    position += racePath.LapOffset;
                 }
                 else
                 {
-                    d = transform.position +
-                        transform.forward * i * GlobalVar.FinishAnimationSeconds / 2;
-                    f = transform.rotation;
+                    position = transform.position +
+                        transform.forward * finishSpeed * GlobalVar.FinishAnimationSeconds / 2;
+                    rotation = transform.rotation;
                 }
 
                 waypoints.Add(
-                    new Waypoint(d, f * Vector3.forward, Time.time + GlobalVar.FinishAnimationSeconds / 2, i));
+                    new Waypoint(position, rotation * Vector3.forward, Time.time + GlobalVar.FinishAnimationSeconds / 2, finishSpeed));
 
-                if (a.PathNodes.Count > 0)
+                if (racePath.PathNodes.Count > 0)
                 {
-                    a.PositionFromDistance(b + i * GlobalVar.FinishAnimationSeconds, ref d, ref f, ref g);
-                    d += a.LapOffset;
+                    racePath.PositionFromDistance(distance + finishSpeed * GlobalVar.FinishAnimationSeconds, ref position, ref rotation, ref nextNode);
+                    position += racePath.LapOffset;
                 }
                 else
                 {
-                    d = transform.position +
-                        transform.forward * i * GlobalVar.FinishAnimationSeconds;
-                    f = transform.rotation;
+                    position = transform.position +
+                        transform.forward * finishSpeed * GlobalVar.FinishAnimationSeconds;
+                    rotation = transform.rotation;
                 }
 
                 waypoints.Add(
-                    new Waypoint(d, f * Vector3.forward, Time.time + GlobalVar.FinishAnimationSeconds, i));
+                    new Waypoint(position, rotation * Vector3.forward, Time.time + GlobalVar.FinishAnimationSeconds, finishSpeed));
 
                 // Sets the first waypoint's height to halfway between the plane and the second
                 // waypoint, so the climb or drop is spread over both legs.
-                Vector3 l = waypoints[0].Position;
-                l.y = (transform.position.y + waypoints[1].Position.y) / 2;
+                Vector3 firstPosition = waypoints[0].Position;
+                firstPosition.y = (transform.position.y + waypoints[1].Position.y) / 2;
 
-                Waypoint t = waypoints[0];
-                t.Position = l;
-                waypoints[0] = t;
+                Waypoint first = waypoints[0];
+                first.Position = firstPosition;
+                waypoints[0] = first;
 
-                Vector2 h = UnityEngine.Random.insideUnitCircle;
+                Vector2 cameraOffset = UnityEngine.Random.insideUnitCircle;
                 // Forces the horizontal offset to at least 0.3 before normalizing, so the camera
                 // never sits straight above or below the plane. The offset is then scaled to
                 // radius 12.
-                if (Mathf.Abs(h.x) < 0.3f)
+                if (Mathf.Abs(cameraOffset.x) < 0.3f)
                 {
-                    h.x += Mathf.Sign(h.x) * 0.3f;
-                    h.Normalize();
+                    cameraOffset.x += Mathf.Sign(cameraOffset.x) * 0.3f;
+                    cameraOffset.Normalize();
                 }
-                h *= 12.0f;
+                cameraOffset *= 12.0f;
 
-                var cameraPosition = transform.position + aircraft.CameraRotation * new Vector3(h.x, h.y, aircraft.Speed * 0.3f);
+                var cameraPosition = transform.position + aircraft.CameraRotation * new Vector3(cameraOffset.x, cameraOffset.y, aircraft.Speed * 0.3f);
                 CameraControl.Instance.Animate(transform, Vector3.zero, null, cameraPosition, 0f, 0f);
 
                 pathStartTime = Time.time;
@@ -112,28 +112,28 @@ namespace TrainingScene
             {
                 Vector3 ct;
 
-                if (a.PathNodes.Count > 0)
+                if (racePath.PathNodes.Count > 0)
                 {
-                    a.PositionFromDistance(b, ref d, ref f, ref g);
+                    racePath.PositionFromDistance(distance, ref position, ref rotation, ref nextNode);
 
                     // LapOffset is added only once the distance has passed the course length, so
                     // past the end the position is taken on the next lap.
-                    if (b >= a.MaxDistance)
+                    if (distance >= racePath.MaxDistance)
                     {
-                        d += a.LapOffset;
+                        position += racePath.LapOffset;
                     }
 
                     RaycastHit hit;
-                    if (Physics.Raycast(d, Vector3.down, out hit, float.PositiveInfinity, GameLayers.SolidMask))
+                    if (Physics.Raycast(position, Vector3.down, out hit, float.PositiveInfinity, GameLayers.SolidMask))
                     {
                         // Moves the point halfway down to the ground below it. If nothing solid is
                         // hit, the point stays where it is.
-                        d = Vector3.Lerp(d, hit.point, 0.5f);
+                        position = Vector3.Lerp(position, hit.point, 0.5f);
                     }
 
-                    ct = transform.position - d;
+                    ct = transform.position - position;
 
-                    // Keeps ct from pointing downward. If the plane stands exactly on d, ct stays
+                    // Keeps ct from pointing downward. If the plane stands exactly on position, ct stays
                     // zero and the path runs straight ahead.
                     if (ct.y < 0f)
                     {
@@ -150,27 +150,27 @@ namespace TrainingScene
                 // The ct term uses 1 - sqrt(3)/2 (about 0.134) of the full side offset, so the
                 // path bends away gently first. With FinishAnimationSeconds 2 this waypoint sits
                 // 40 ahead and about 10.7 along ct.
-                d = transform.position +
-                    transform.forward * i * GlobalVar.FinishAnimationSeconds / 2 +
-                    ct * i * GlobalVar.FinishAnimationSeconds * (1f - Mathf.Sqrt(3f) / 2f);
+                position = transform.position +
+                    transform.forward * finishSpeed * GlobalVar.FinishAnimationSeconds / 2 +
+                    ct * finishSpeed * GlobalVar.FinishAnimationSeconds * (1f - Mathf.Sqrt(3f) / 2f);
 
                 // A zero direction is passed because no heading is set for these waypoints.
                 waypoints.Add(
-                    new Waypoint(d, Vector3.zero, Time.time + GlobalVar.FinishAnimationSeconds / 2, i));
+                    new Waypoint(position, Vector3.zero, Time.time + GlobalVar.FinishAnimationSeconds / 2, finishSpeed));
 
-                d = transform.position +
-                    transform.forward * i * GlobalVar.FinishAnimationSeconds +
-                    ct * i * GlobalVar.FinishAnimationSeconds;
-
-                waypoints.Add(
-                    new Waypoint(d, Vector3.zero, Time.time + GlobalVar.FinishAnimationSeconds, i));
-
-                d = transform.position +
-                    transform.forward * i * (GlobalVar.FinishAnimationSeconds + 5f) +
-                    ct * i * (GlobalVar.FinishAnimationSeconds + 5f);
+                position = transform.position +
+                    transform.forward * finishSpeed * GlobalVar.FinishAnimationSeconds +
+                    ct * finishSpeed * GlobalVar.FinishAnimationSeconds;
 
                 waypoints.Add(
-                    new Waypoint(d, Vector3.zero, Time.time + GlobalVar.FinishAnimationSeconds + 5f, i));
+                    new Waypoint(position, Vector3.zero, Time.time + GlobalVar.FinishAnimationSeconds, finishSpeed));
+
+                position = transform.position +
+                    transform.forward * finishSpeed * (GlobalVar.FinishAnimationSeconds + 5f) +
+                    ct * finishSpeed * (GlobalVar.FinishAnimationSeconds + 5f);
+
+                waypoints.Add(
+                    new Waypoint(position, Vector3.zero, Time.time + GlobalVar.FinishAnimationSeconds + 5f, finishSpeed));
 
                 lastWaypointTime = Time.time;
             }
@@ -201,11 +201,11 @@ namespace TrainingScene
                 }
             }
 
-            Waypoint a = waypoints[waypointIndex];
+            Waypoint waypoint = waypoints[waypointIndex];
 
             // Only on arrival does it advance to the next waypoint. Until then the same waypoint
             // is retried every frame.
-            if (!aircraft.MoveTo(a.Position, 5f, a.Direction, -1f, a.ArrivalTime, a.Speed))
+            if (!aircraft.MoveTo(waypoint.Position, 5f, waypoint.Direction, -1f, waypoint.ArrivalTime, waypoint.Speed))
             {
                 return;
             }
