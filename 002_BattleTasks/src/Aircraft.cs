@@ -210,7 +210,7 @@ public partial class Aircraft : Unit
         {"wingR",100 }
     };
 
-    // State the other parts keep under the obfuscator's names, typed as they use it.
+    // State the other parts keep, typed as they use it.
     List<AlternateShot> m_alternateShots = new List<AlternateShot>();
     // The normal, left and right fire routines, and the glow tween.
     Coroutine m_normalWeaponRoutine, m_leftWeaponRoutine, m_rightWeaponRoutine;

@@ -164,7 +164,7 @@ public partial class BattleOverPanel : UIControllerBase
     private List<Tween> myTween1 = new List<Tween>();
     #endregion
 
-    // State the other parts keep under the obfuscator's names, typed as they use it.
+    // State the other parts keep, typed as they use it.
     // Award panels: the gold, three-star, total-stars and single-gold layouts, the stars, the
     // experience slider and its texts.
     private Transform goldAwardRoot, threeStarsAwardRoot, totalStarsRoot, singleGoldRoot, singleStarsRoot;

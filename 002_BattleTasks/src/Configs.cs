@@ -1,6 +1,6 @@
 namespace Configs
 {
-    // Buff property names (BuffConfig.Property) read by DynamicAttrBuffer; obfuscated, so each value is the
+    // Buff property names (BuffConfig.Property) read by DynamicAttrBuffer, named by their use; each value is the
     // opaque key of its trailing number.
     public static class Language
     {

@@ -119,7 +119,7 @@ public partial class ShopPanel : UIControllerBase
     private string m_SelectedName;
     private float m_PanelRectPosY;
 
-    // State the other parts keep under the obfuscator's names, typed as they use it.
+    // State the other parts keep, typed as they use it.
     // The shop button bar, its panels and the box (decree) view.
     private Transform m_TranBoxBtn, m_TranGivenBtn, m_TranVehicleBtn, m_TranGoldButton;
     private Button m_ButtonExchange, m_ButtonVip, m_ButtonDiamond, m_ButtonLottery, m_ButtonDiamonds, m_ButtonCloseVip;
