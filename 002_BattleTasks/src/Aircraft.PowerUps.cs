@@ -250,7 +250,7 @@ public partial class Aircraft : Unit
     {
         // Passive bonus scales with stored energy; at half energy and a PassiveSpeedUp of 20,
         // boosterFactor is 0.1.
-        float boosterFactor = (float)Energy / MaxEnergy * GlobalVar.Const.PassiveSpeedUp / 100f;
+        float boosterFactor = Energy / MaxEnergy * GlobalVar.Const.PassiveSpeedUp / 100f;
 
         // Only PVE charges and drains energy locally; PVP only sets the overload from the current
         // energy.

@@ -964,7 +964,7 @@ public class AircraftControl : Aircraft
             {
                 // 射射线做碰撞计算
                 var dir = pos - transform2.position;
-                if (((Collider)collider1).Raycast(new Ray(transform2.position, dir), out hit, 20))
+                if (collider1.Raycast(new Ray(transform2.position, dir), out hit, 20))
                 {   
                     return true;
                 }

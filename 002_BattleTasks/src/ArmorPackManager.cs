@@ -27,7 +27,7 @@ public partial class ArmorPackManager
 			mInitializeTime = serverTime;
 			// The pack's lifetime is counted from the server time it was spawned with. A pack
 			// created late from the network therefore expires sooner locally.
-			mDeathTime = serverTime + (long)GlobalVar.Const.ArmorPackDuration;
+			mDeathTime = serverTime + GlobalVar.Const.ArmorPackDuration;
 			mPath = new PackPath(edge, rabiitOffset);
 		}
 

@@ -116,7 +116,7 @@ public partial class BattleOverPanel : UIControllerBase
         // A zero FightsOfTodayAward gives an infinite or NaN slider value.
         slider.value = (float)todayfightcount / (float)neddcount;
         des.text = StringManager.GetString("day_count");
-        Text text = ((Component)slider).transform.Find("ball/Text").GetComponent<Text>();//今日胜利次数
+        Text text = slider.transform.Find("ball/Text").GetComponent<Text>();//今日胜利次数
         text.text = todayfightcount + "/" + neddcount;
 
         // Polls once per frame until the star sequence sets starsShown, so the count and slider

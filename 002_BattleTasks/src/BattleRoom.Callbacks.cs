@@ -37,7 +37,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
             {
                 if (toP)
                 {
-                    fromP.WingPlaneUseSkill(ntf.skillID, ntf.wingmanIndex, toP.sfxManager.GetSkill((int)ntf.itemIdTo[0]), ntf.skillIndex, position, rotation);
+                    fromP.WingPlaneUseSkill(ntf.skillID, ntf.wingmanIndex, toP.sfxManager.GetSkill(ntf.itemIdTo[0]), ntf.skillIndex, position, rotation);
                 }
             }
             else
@@ -51,7 +51,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
             {
                 if (toP && ntf.itemIdTo.Count > 0 && ntf.itemIdTo[0] != -1)
                 {
-                    fromP.WingPlaneUseSkillEnd(ntf.wingmanIndex, toP.sfxManager.GetSkill((int)ntf.itemIdTo[0]));
+                    fromP.WingPlaneUseSkillEnd(ntf.wingmanIndex, toP.sfxManager.GetSkill(ntf.itemIdTo[0]));
                 }
             }
         }

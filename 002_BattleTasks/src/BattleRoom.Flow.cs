@@ -271,7 +271,7 @@ public partial class BattleRoom : Singleton<BattleRoom>
         if (airplane != null)
         {
             airplane.TotleTime = a.total_time;
-            airplane.DoFinish(a.total_time > 0, (int)a.rank);
+            airplane.DoFinish(a.total_time > 0, a.rank);
             RaceRank();
         }
 

@@ -104,8 +104,8 @@ public partial class BattleRoom : Singleton<BattleRoom> {
             p.Init(initData);
             player.SetActive(true);
             // Both lists get the same aircraft, so m_aircraftsUnsorted keeps the spawn order.
-            m_aircraftsUnsorted.Add(p as Aircraft);
-            m_aircrafts.Add(p as Aircraft);
+            m_aircraftsUnsorted.Add(p);
+            m_aircrafts.Add(p);
         }
     }
 

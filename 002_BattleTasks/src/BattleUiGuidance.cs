@@ -369,7 +369,7 @@ public class BattleUiGuidance : MonoBehaviour
         HandObj.transform.localPosition = joystickPos;
         handinst.transform.localScale = new Vector3(-1, 1, 1);
         handinst.transform.rotation = Quaternion.Euler(0, 0, -20);
-        handinst.transform.localPosition = (Vector2)new Vector2(-200, -200);
+        handinst.transform.localPosition = new Vector2(-200, -200);
         HandObj.SetActive(false);
         handinst.SetActive(false);
 

@@ -21,7 +21,7 @@ public class CameraFollowSkill : MonoBehaviour
     Vector3 size = bounds.size;
     this.m_followOffset = new Vector3(0.0f, size.y, -1.5f * size.z);
     this.m_target = target.gameObject;
-    Debug.LogError((object) size.y + ",   " + (-1.5f * size.z));
+    Debug.LogError(size.y + ",   " + (-1.5f * size.z));
   }
 
   private void Update()
@@ -34,7 +34,7 @@ public class CameraFollowSkill : MonoBehaviour
   /// </summary>
   private void LateUpdate()
   {
-    if ((bool) (UnityEngine.Object) this.m_target)
+    if (this.m_target)
     {
       this.transform.forward = this.m_target.transform.forward;
       this.transform.position = this.m_target.transform.position + m_followOffset.x * this.m_target.transform.right + m_followOffset.y * Vector3.up + m_followOffset.z * this.m_target.transform.forward;

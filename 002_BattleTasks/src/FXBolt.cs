@@ -124,8 +124,8 @@ public class FXBolt : FXBase {
 	protected override void NormalUpdate(float progress, float relativeProgress) {
 		Halo.LookAt(tcamera.transform);
 		Ball2.LookAt(tcamera.transform);
-		Vector3 vector = ((Component)owner).transform.forward * ((Component)owner).GetComponent<Renderer>().bounds.size.z / 2f;
-		starSun.transform.position = vector + ((Component)owner).transform.position;
+		Vector3 vector = owner.transform.forward * owner.GetComponent<Renderer>().bounds.size.z / 2f;
+		starSun.transform.position = vector + owner.transform.position;
 		if (progress != 1f)
 		{
 			lightRenderer.SetPosition(0, base.transform.position + forward * speed * Time.smoothDeltaTime);
@@ -145,7 +145,7 @@ public class FXBolt : FXBase {
 		List<Entity> list = new List<Entity>();
 		foreach (Entity entity in Entity.AllEntities)
 		{
-			Vector3 offset = ((Component)entity).transform.position - base.transform.position;
+			Vector3 offset = entity.transform.position - base.transform.position;
 			float sqrMagnitude = offset.sqrMagnitude;
 			if (!(sqrMagnitude < range * range))
 			{

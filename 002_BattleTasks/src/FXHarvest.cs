@@ -44,7 +44,7 @@ public class FXHarvest : FXBase
 		base.transform.SetParent(owner.transform);
 		base.transform.localPosition = position;
 		mCreatedTime = Time.time;
-		mOwnerAircraft = (object)owner as Aircraft;
+		mOwnerAircraft = owner as Aircraft;
 	}
 
 	protected override void NormalUpdate(float progress, float relativeProgress)

@@ -201,7 +201,7 @@ public class FXMissle : FXBase
         {
             isSmokeFx = true;
 
-            ((MeshRenderer)trailPos.GetComponent<MeshRenderer>()).enabled = false;
+            trailPos.GetComponent<MeshRenderer>().enabled = false;
             particleSystems = fireNode.GetComponentsInChildren<ParticleSystem>();
             foreach (var p in particleSystems)
             {

@@ -85,7 +85,7 @@ public class FXStealth : FXBase
 
         foreach (var trailRenderer in renderer)
         {
-            ((Renderer)trailRenderer).enabled = enable;
+            trailRenderer.enabled = enable;
         }
     }
 
@@ -228,7 +228,7 @@ public class FXStealth : FXBase
         if (mReplaced && CleanUpOnDestory)
         {
             // 结束演出时清理
-            ((Component)owner).GetComponent<Aircraft>().RestoreShaderFrom(CharacterShaderFeature.Stealth);
+            owner.GetComponent<Aircraft>().RestoreShaderFrom(CharacterShaderFeature.Stealth);
         }
         // Runs whether or not the shader was swapped, so emission and trails are restored even
         // when stealth ended early.

@@ -25,9 +25,9 @@ public class FXWall : FXBase
 	{
 		ReplaceMaterial(base.gameObject);
 		radius = (float)(skillConfig.DamageRadius * 2);
-		material = ((Renderer)base.gameObject.GetComponent<MeshRenderer>()).material;
-		ap = ((FXBase)this).GetComponents<AnimationParameter>();
-		base.transform.LookAt(((Component)owner).transform.position);
+		material = base.gameObject.GetComponent<MeshRenderer>().material;
+		ap = GetComponents<AnimationParameter>();
+		base.transform.LookAt(owner.transform.position);
 		// Start point four units along the wall's forward; BeginAnimUpdate slides the wall toward
 		// it.
 		previousPos = base.transform.position + base.transform.forward * 4f;
@@ -72,7 +72,7 @@ public class FXWall : FXBase
 				continue;
 			}
 
-			position = ((Component)allAircrafts[i]).transform.position - transform.position;
+			position = allAircrafts[i].transform.position - transform.position;
 			float distance = Vector3.Dot(position, transform.forward);
 			// Local-space offset; x is half-width, y is height limited to two thirds of the
 			// half-width.
@@ -89,7 +89,7 @@ public class FXWall : FXBase
 
 			// Counts only aircraft facing the same way as the wall, within its face and closer
 			// than localScale.
-			bool inside = Vector3.Dot(transform.forward, ((Component)allAircrafts[i]).transform.forward) > 0f
+			bool inside = Vector3.Dot(transform.forward, allAircrafts[i].transform.forward) > 0f
 				&& Mathf.Abs(angle.x) < (localScale * 0.5f)
 				&& Mathf.Abs(angle.y) < (localScale * 0.5f) * 0.667f
 				&& distance < localScale;
@@ -115,10 +115,10 @@ public class FXWall : FXBase
 				FXBase item = allEntity as FXBase;
 				if (item.owner.TeamID != owner.TeamID)
 				{
-					position = ((Component)item).transform.position - transform.position;
+					position = item.transform.position - transform.position;
 					float distance = Vector3.Dot(position, transform.forward);
 					Vector2 angle = this.inverseRoation * position;
-					if (Vector3.Dot(transform.forward, ((Component)item).transform.forward) > 0f)
+					if (Vector3.Dot(transform.forward, item.transform.forward) > 0f)
 					{
 						if (Mathf.Abs(angle.x) < (localScale * 0.5f) && Mathf.Abs(angle.y) < (localScale * 0.5f) * 0.667f)
 						{

@@ -16,13 +16,13 @@ public class RankAwardPopup : UIControllerBase {
 	public override void Create () {
 		base.Create();
 		popupRoot = base.transform.Find("Popup");
-		titleText = ((UnityEngine.Component)popupRoot.Find("Main/Title")) .GetComponent<UnityEngine.UI.Text>();
-		ratingTitleText = ((UnityEngine.Component)popupRoot.Find("Main/RatingTitle")) .GetComponent<UnityEngine.UI.Text>();
-		seasonText = ((UnityEngine.Component)popupRoot.Find("Main/SeasonText")) .GetComponent<UnityEngine.UI.Text>();
-		ratingText = ((UnityEngine.Component)popupRoot.Find("Main/RatingText")) .GetComponent<UnityEngine.UI.Text>();
-		rankImage = ((UnityEngine.Component)popupRoot.Find("Main/RankFrame/Image")) .GetComponent<UnityEngine.UI.Image>();
-		goldNumText = ((UnityEngine.Component)popupRoot.Find("Main/Get/Num")) .GetComponent<UnityEngine.UI.Text>();
-		closeButton = ((UnityEngine.Component)base.transform) .GetComponent<UnityEngine.UI.Button>();
+		titleText = popupRoot.Find("Main/Title").GetComponent<UnityEngine.UI.Text>();
+		ratingTitleText = popupRoot.Find("Main/RatingTitle").GetComponent<UnityEngine.UI.Text>();
+		seasonText = popupRoot.Find("Main/SeasonText").GetComponent<UnityEngine.UI.Text>();
+		ratingText = popupRoot.Find("Main/RatingText").GetComponent<UnityEngine.UI.Text>();
+		rankImage = popupRoot.Find("Main/RankFrame/Image").GetComponent<UnityEngine.UI.Image>();
+		goldNumText = popupRoot.Find("Main/Get/Num").GetComponent<UnityEngine.UI.Text>();
+		closeButton = base.transform.GetComponent<UnityEngine.UI.Button>();
 		RegisterButtonEvents();
 	}
 	private void RegisterButtonEvents () {
@@ -53,17 +53,17 @@ public class RankAwardPopup : UIControllerBase {
 			if (rankAwardId == "4-8") {
 				AvatarConfig avatarConfig = ConfigManager.GetAvatarConfig(rankAward.Avatar);
 				rankImage.overrideSprite = UnityEngineExt.AtlasManager.LoadSprite(avatarConfig.IcoPath);
-				((UnityEngine.Component)((UnityEngine.Component)rankImage).transform.parent).gameObject.SetActive(true);
+				rankImage.transform.parent.gameObject.SetActive(true);
 			} else {
-				((UnityEngine.Component)((UnityEngine.Component)rankImage).transform.parent).gameObject.SetActive(false);
+				rankImage.transform.parent.gameObject.SetActive(false);
 			}
-			((UnityEngine.Component)goldNumText).transform.parent.position = new UnityEngine.Vector3(-17f, -4.3f, 0);
+			goldNumText.transform.parent.position = new UnityEngine.Vector3(-17f, -4.3f, 0);
 		} else if (rankAwardId.StartsWith("3-")) {
 			ratingTitleText.text = StringManager.GetString("140115");
 			titleText.text = StringManager.GetString("140115");
-			((UnityEngine.Component)((UnityEngine.Component)rankImage).transform.parent).gameObject.SetActive(false);
+			rankImage.transform.parent.gameObject.SetActive(false);
 			seasonText.text = StringManager.GetString("140140");
-			((UnityEngine.Component)goldNumText).transform.parent.position = new UnityEngine.Vector3(-5.7f, -4.3f, 0);
+			goldNumText.transform.parent.position = new UnityEngine.Vector3(-5.7f, -4.3f, 0);
 		}
 		goldNumText.text = rankAward.Gold.ToString();
 		// The colour comes from the percentile of rating, and the label comes from

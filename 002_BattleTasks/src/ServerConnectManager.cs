@@ -297,7 +297,7 @@ public class ServerConnectManager : SingletonTemplate<ServerConnectManager>
                                         else if (ackAction.accountType == AccountType.GameCenterAccount ||
                                                  ackAction.accountType == AccountType.GooglePlayAccount)
                                         {
-                                            PlayerPrefData.AccountUserName = ((IUserProfile) Social.localUser).userName;
+                                            PlayerPrefData.AccountUserName = Social.localUser.userName;
                                         }
                                         else if (ackAction.accountType == AccountType.FacebookAccount)
                                         {
@@ -506,7 +506,7 @@ public class ServerConnectManager : SingletonTemplate<ServerConnectManager>
                                 else if (ackPreLogin.accountType == AccountType.GameCenterAccount ||
                                          ackPreLogin.accountType == AccountType.GooglePlayAccount)
                                 {
-                                    PlayerPrefData.AccountUserName = ((IUserProfile) Social.localUser).userName;
+                                    PlayerPrefData.AccountUserName = Social.localUser.userName;
                                 }
                                 else if (ackPreLogin.accountType == AccountType.FacebookAccount)
                                 {

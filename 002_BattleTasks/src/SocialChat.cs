@@ -57,7 +57,7 @@ public class SocialChat : UIControllerBase
         chatSelfs = new List<GameObject>();
         // This is the viewport height, measured once; ListMove compares the content height against
         // it.
-        ChatContentMaxUpperLoc = ((RectTransform)ChatContent.parent.GetComponent<RectTransform>()).rect.height;
+        ChatContentMaxUpperLoc = ChatContent.parent.GetComponent<RectTransform>().rect.height;
         playerName = Singleton<PlayerManager>.Instance.PlayerInfo.name;
     }
 

@@ -67,7 +67,7 @@ public partial class Statistics : Singleton<Statistics> {
         string coverMap = sortedRecords[0].blockName;
         // Descending hit count puts the most-crashed block first.
         sortedRecords.Sort (delegate(RecordData a, RecordData b) {
-            return ((RecordData)b).hitTimes.CompareTo(((RecordData)a).hitTimes);
+            return b.hitTimes.CompareTo(a.hitTimes);
         });
         string crashMap = sortedRecords[0].blockName;
         NtfBattleStateToBS msg = new NtfBattleStateToBS ();

@@ -82,8 +82,8 @@ public class TitlePanel : UIControllerBase
         // both grids.
         UpdateMoney();
 
-        ((Button)m_diamondGrid.Find("AddGoldBtn").GetComponent<Button>()).onClick.AddListener(OnDiamondBtnClick);
-        ((Button)m_goldGrid.Find("AddDiamondBtn").GetComponent<Button>()).onClick.AddListener(OnGoldBtnClick);
+        m_diamondGrid.Find("AddGoldBtn").GetComponent<Button>().onClick.AddListener(OnDiamondBtnClick);
+        m_goldGrid.Find("AddDiamondBtn").GetComponent<Button>().onClick.AddListener(OnGoldBtnClick);
         m_netImg.GetComponent<Button>().onClick.AddListener(OnNetBtnClick);
         m_settingBtn.onClick.AddListener(OnSettingBtnClick);
 

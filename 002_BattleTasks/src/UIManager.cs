@@ -421,7 +421,7 @@ public class UIManager : MonoBehaviour {
             // OpenPanel, so the previous screen starts hiding as the new one shows.
             if (this.stackControllers.Count > 0 && a.bRecord)
             {
-                this.stackControllers.Peek().PreHide((TweenCallback)null);
+                this.stackControllers.Peek().PreHide(null);
             }
             this.uiChanged.Invoke();
             return;

@@ -202,7 +202,7 @@ public abstract class Unit : Entity
   {
     if (!this.HasState(buffState))
     {
-      Debug.Log((object) ("UNIT RemoveState has State" + (object) buffState));
+      Debug.Log("UNIT RemoveState has State" + buffState);
     }
     else
     {

@@ -38,7 +38,7 @@ namespace RaceNpcs
             HP = MaxHP;
             Index = index;
             UnityEngineExt.GameObjectExtensions.Show(base.gameObject, true);
-            ((Collider)GetComponent<BoxCollider>()).enabled = true;
+            GetComponent<BoxCollider>().enabled = true;
             StartCoroutine(WatchDistance(forward));
             // Despawn removes this listener, so a respawn adds it back without stacking
             // duplicates.
