@@ -61,9 +61,7 @@ public partial class Aircraft : Unit {
     UnityEngineExt.GameObjectExtensions.Show(m_titleObject, true);
     m_fracturedModel.transform.parent = transform;
     ResetSpeedLevel();
-    FXBase[] components = GetComponentsInChildren<FXBase>();
-    FXBase[] array = components;
-    foreach (FXBase fx in array) {
+    foreach (FXBase fx in GetComponentsInChildren<FXBase>()) {
       fx.DestroyFx(true);
     }
 

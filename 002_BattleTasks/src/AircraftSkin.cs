@@ -352,8 +352,7 @@ public class AircraftSkin : MonoBehaviour
     public Color GetMainTexDefaultColor()
     {
         // Pixel (0,0) is taken as the colour that AdjustChroma replaces.
-        var color = mainTexRef.DecompressPixel(0, 0);
-        return color;
+        return mainTexRef.DecompressPixel(0, 0);
     }
 
     /// <summary>
@@ -362,8 +361,7 @@ public class AircraftSkin : MonoBehaviour
     /// <returns></returns>
     public Color GetEmissionMapDefaultColor()
     {
-        var default_color = emissionMapRef.DecompressPixel(0, 0);
-        return default_color;
+        return emissionMapRef.DecompressPixel(0, 0);
     }
 
     /// <summary>

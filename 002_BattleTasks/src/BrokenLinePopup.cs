@@ -279,8 +279,7 @@ public class BrokenLinePopup : UIControllerBase
         GregorianCalendar gCalendar = new GregorianCalendar();
         // With FirstDay and Monday, week 1 is the partial week containing Jan 1, so year
         // boundaries can give 53 weeks.
-        int weekOfYear = gCalendar.GetWeekOfYear(dt, CalendarWeekRule.FirstDay, DayOfWeek.Monday);
-        return weekOfYear;
+        return gCalendar.GetWeekOfYear(dt, CalendarWeekRule.FirstDay, DayOfWeek.Monday);
     }
 
     private int GetYear(float epochSeconds)
@@ -288,8 +287,7 @@ public class BrokenLinePopup : UIControllerBase
         DateTime dt = new DateTime(1970, 1, 1);
         dt = dt.AddSeconds(epochSeconds);
         GregorianCalendar gCalendar = new GregorianCalendar();
-        int year = gCalendar.GetYear(dt);
-        return year;
+        return gCalendar.GetYear(dt);
     }
 
     /// <summary>

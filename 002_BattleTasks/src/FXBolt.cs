@@ -175,8 +175,7 @@ public class FXBolt : FXBase {
 
 	protected override void OnEndAnimUpdateStart() {
 		End.Play();
-		AnimationParameter component = base.gameObject.GetComponent<AnimationParameter>();
-		component.TuneLightIntensityBySize(BallLight);
+		base.gameObject.GetComponent<AnimationParameter>().TuneLightIntensityBySize(BallLight);
 		Ball2.gameObject.SetActive(false);
 		lightRenderer.enabled = false;
 	}

@@ -40,8 +40,7 @@ public class ReflectManager
         Type t = asm.GetType(sSpt[0]);
         if (t == null) return null;
 
-        MethodInfo m = t.GetMethod(sSpt[1]);
-        return m;
+        return t.GetMethod(sSpt[1]);
     }
 
     public static Type GetTypeByName(string className)

@@ -31,8 +31,7 @@ public class RiverDynamic : BaseDynamic
 	{
 		// Offset grows by 0.5 texture widths per second along V, e.g. 1.5 after 3 seconds.
 		m_material.mainTextureOffset = new Vector2(0f, Time.time / 2f);
-		ParticleSystem[] particleSystems = m_particleSystems;
-		foreach (ParticleSystem particleSystem2 in particleSystems)
+		foreach (ParticleSystem particleSystem2 in m_particleSystems)
 		{
 			// Restarts any particle system that has finished so the water effects loop regardless
 			// of their own loop setting.
@@ -41,8 +40,7 @@ public class RiverDynamic : BaseDynamic
 				particleSystem2.Play();
 			}
 		}
-		ParticleSystem[] waterSystems = m_waterSystems;
-		foreach (ParticleSystem particleSystem in waterSystems)
+		foreach (ParticleSystem particleSystem in m_waterSystems)
 		{
 			if (!particleSystem.isPlaying)
 			{

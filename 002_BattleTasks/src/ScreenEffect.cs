@@ -369,8 +369,7 @@ public class ScreenEffect : MonoBehaviour
             .SetDelay(time + delay)
             .SetEase(Ease.Linear).OnComplete(() => Destroy(brokenScreen));
         brokenScreen.transform.SetParent(t_BloodScreenEffect, false);
-        float num = Random.Range(0, 360);
-        brokenScreen.transform.Rotate(new Vector3(0f, 0f, num));
+        brokenScreen.transform.Rotate(new Vector3(0f, 0f, Random.Range(0, 360)));
         // index is 1..3, so it picks one of the three evenly spaced points around the inner
         // rectangle.
         brokenScreen.transform.position = main_camera.ScreenToWorldPoint(ScreenLineMaiming(index));
@@ -378,8 +377,7 @@ public class ScreenEffect : MonoBehaviour
 
     private void ParalysisEffect()
     {
-        var num = Random.Range(0, 4);
-        switch (num)
+        switch (Random.Range(0, 4))
         {
             case 0:
                 var paralysis = Instantiate(m_ParalysisPrefab);
@@ -422,8 +420,7 @@ public class ScreenEffect : MonoBehaviour
     {
         effect.transform.SetParent(t_Paralysis_effect, false);
         effect.transform.position = main_camera.ScreenToWorldPoint(position);
-        float num = Random.Range(0, 360);
-        effect.transform.Rotate(new Vector3(0f, 0f, num));
+        effect.transform.Rotate(new Vector3(0f, 0f, Random.Range(0, 360)));
         var canvasGroup = effect.GetComponent<CanvasGroup>();
         canvasGroup.alpha = 1f;
         canvasGroup.DOFade(0f, 1f).SetEase(Ease.InQuad).OnComplete(() => Destroy(effect));
@@ -521,8 +518,7 @@ public class ScreenEffect : MonoBehaviour
 
     private void PlayGlitch()
     {
-        var component = m_HealingBullet.GetComponent<GlitchScreen>();
-        component.Play();
+        m_HealingBullet.GetComponent<GlitchScreen>().Play();
     }
 
     private void minorEffectRander()

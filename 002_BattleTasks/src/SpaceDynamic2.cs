@@ -27,8 +27,7 @@ public class SpaceDynamic2 : BaseDynamic
 		array[3] = m_t2.localPosition;
 		array[4] = m_t1.localPosition;
 		array[5] = m_t2.localPosition;
-		Vector3[] pathPoints = array;
-		m_lightning.CreatePairs(m_powerLine.transform, pathPoints);
+		m_lightning.CreatePairs(m_powerLine.transform, array);
 		// A negative duration is passed so the effect plays until stopped.
 		m_lightning.Play(-1f);
 	}

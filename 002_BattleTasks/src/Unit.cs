@@ -124,8 +124,7 @@ public abstract class Unit : Entity
   {
     if (this.m_effectMixValues.ContainsKey(propertyName))
     {
-      int effectMixValue = this.m_effectMixValues[propertyName];
-      this.m_effectMixValues[propertyName] = effectMixValue + number;
+      this.m_effectMixValues[propertyName] += number;
     }
     else
       this.m_effectMixValues.Add(propertyName, number);
@@ -138,8 +137,7 @@ public abstract class Unit : Entity
   {
     if (this.m_effectMixPercents.ContainsKey(propertyName))
     {
-      float effectMixPercent = this.m_effectMixPercents[propertyName];
-      this.m_effectMixPercents[propertyName] = effectMixPercent + percent;
+      this.m_effectMixPercents[propertyName] += percent;
     }
     else
       this.m_effectMixPercents.Add(propertyName, percent);
@@ -298,15 +296,13 @@ public abstract class Unit : Entity
   /// </summary>
   protected InstancePool CreateFracturePool(string prefabPath, Material bodyMaterial)
   {
-    GameObject gameObject = AssetManager.Load<GameObject>(prefabPath);
-    GameObject target = UnityEngine.Object.Instantiate<GameObject>(gameObject);
+    GameObject target = UnityEngine.Object.Instantiate<GameObject>(AssetManager.Load<GameObject>(prefabPath));
     target.SetActive(false);
     target.name = this.transform.name + "_O";
     target.SetLayerRecursively(GameLayers.FractureLayer);
     // Cloning keeps edits to the fracture pieces from changing the shared body material.
     Material material = new Material(bodyMaterial);
-    MeshRenderer[] componentsInChildren = target.GetComponentsInChildren<MeshRenderer>();
-    foreach (MeshRenderer meshRenderer in componentsInChildren)
+    foreach (MeshRenderer meshRenderer in target.GetComponentsInChildren<MeshRenderer>())
       meshRenderer.material = material;
     return new InstancePool(target, 2);
   }

@@ -139,8 +139,7 @@ public class UserEventPopup : UIControllerBase
 	{
 		GameMain.PlaySound(GlobalVar.AudioId.Inside);
 		UIManager.ShowUI(UIInfo.SocialChatPanel);
-		SocialChat component = UIManager.GetController(UIInfo.SocialChatPanel).GetComponent<SocialChat>();
-		component.ShowChat(targetPlayerInfo, sourcePanel);
+		UIManager.GetController(UIInfo.SocialChatPanel).GetComponent<SocialChat>().ShowChat(targetPlayerInfo, sourcePanel);
 		UIManager.CloseUI(UIInfo.UserEventPopup);
 	}
 	public void GetData(List<UserEventPopupType> btnIndex, PlayerInfo playerInfo, Vector3 vec, long teamId = 0L, SocialPanel socialPanel = null)

@@ -659,8 +659,7 @@ public class UserInfoPanel : UIControllerBase
 		DateTime dateTime = new DateTime (1970, 1, 1);
 		dateTime = dateTime.AddSeconds ((double)timestamp);
 		GregorianCalendar gc = new GregorianCalendar();
-		int result = gc.GetWeekOfYear(dateTime, CalendarWeekRule.FirstDay, DayOfWeek.Monday);
-		return result;
+		return gc.GetWeekOfYear(dateTime, CalendarWeekRule.FirstDay, DayOfWeek.Monday);
 	}
 
 	private void CopyPlayerId ()
