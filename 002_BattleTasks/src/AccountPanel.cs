@@ -293,11 +293,11 @@ public class AccountPanel : MonoBehaviour {
 
 	public void GetData(bool b)
 	{
-		if (PlayerPrefData.AccountType == 2)
+		if (PlayerPrefData.AccountType == (int)AccountType.Guest)
 		{
 			m_Middle.gameObject.SetActive(b);
 		}
-		else if (PlayerPrefData.AccountType == 3)
+		else if (PlayerPrefData.AccountType == (int)AccountType.SelreZo)
 		{
 			m_LoginRoot.gameObject.SetActive(b);
 			if (b)
@@ -307,7 +307,7 @@ public class AccountPanel : MonoBehaviour {
 				m_AccountUsername.text = prefix + "****" + (account.Length > 10 ? account[10].ToString() : string.Empty);
 			}
 		}
-		else if (PlayerPrefData.AccountType == 100)
+		else if (PlayerPrefData.AccountType == (int)AccountType.GooglePlay)
 		{
 			m_UpgradeRoot.gameObject.SetActive(b);
 			if (!b)
@@ -342,7 +342,7 @@ public class AccountPanel : MonoBehaviour {
 				GameMain.PlaySound(GlobalVar.AudioId.Inside);
 			});
 		}
-		else if (PlayerPrefData.AccountType == 102)
+		else if (PlayerPrefData.AccountType == (int)AccountType.Facebook)
 		{
 			m_UpgradeRoot.gameObject.SetActive(b);
 			if (!b)
@@ -367,7 +367,7 @@ public class AccountPanel : MonoBehaviour {
 				GameMain.PlaySound(GlobalVar.AudioId.Disappear);
 			});
 		}
-		else if (PlayerPrefData.AccountType == 101)
+		else if (PlayerPrefData.AccountType == (int)AccountType.GameCenter)
 		{
 			m_UpgradeRoot.gameObject.SetActive(b);
 			if (!b)

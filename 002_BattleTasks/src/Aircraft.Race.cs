@@ -36,7 +36,7 @@ public partial class Aircraft : Unit {
         GameMain.PlaySound(GlobalVar.AudioId.Killing, false);
       }
 
-      if (GameInfo.gameType == 0 && skillID != "1008") {
+      if (GameInfo.gameType == GameType.PVE && skillID != "1008") {
         m_killer.Energy += (int) GlobalVar.Const.KillingEnergyCharge;
       }
 
@@ -259,7 +259,7 @@ public partial class Aircraft : Unit {
 
   [MethodImpl(MethodImplOptions.NoInlining)]
   public void Finish(bool ok) {
-    if (GameInfo.gameType == 0) {
+    if (GameInfo.gameType == GameType.PVE) {
       // The finish counter is passed before it is incremented.
       DoFinish(ok, m_finishCount++);
       Singleton<BattleRoom>.Instance.PVEFinish(this, ok);

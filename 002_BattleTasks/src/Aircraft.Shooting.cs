@@ -153,7 +153,7 @@ public partial class Aircraft : Unit {
         {
             return false;
         }
-        if ((int)m_speedUpLevel >= 2)
+        if (m_speedUpLevel >= SpeedUpType.SecondGear)
         {
             return true;
         }
@@ -162,7 +162,7 @@ public partial class Aircraft : Unit {
 
         m_speedUpLevel++;
 
-        if ((int)m_speedUpLevel == 1 && IsSelfPlayer())
+        if (m_speedUpLevel == SpeedUpType.FirstGear && IsSelfPlayer())
         {
             m_boostSoundId = GameMain.PlaySound(GlobalVar.AudioId.Boost1, false);
             if (GameInfo.gameType == GameType.PVE)
@@ -172,7 +172,7 @@ public partial class Aircraft : Unit {
                 Singleton<EffectManager>.Instance.SetScreenEffect(ScreenEffectType.Enhance, new Color(240, 130, 0, 255) / 255.0f * 0.2f, 0.5f);
             }
         }
-        if ((int)m_speedUpLevel == 2 && IsSelfPlayer())
+        if (m_speedUpLevel == SpeedUpType.SecondGear && IsSelfPlayer())
         {
             // Stage two fades out the stage-one sound over half a second before its own sound
             // starts, so only one boost sound plays at a time.

@@ -228,8 +228,8 @@ public class AircraftTitle : MonoBehaviour
 			gameObject.SetActive(false);
 		}
 
-		// States outside 1..4, or stealth, hide the wing and skip all positioning for this frame.
-		if ((int)m_aircraft.State < 1 || (int)m_aircraft.State > 4 || m_aircraft.HasState(BufferState.Stealth))
+		// States outside NotStart..Fly, or stealth, hide the wing and skip all positioning for this frame.
+		if (m_aircraft.State < BattleState.NotStart || m_aircraft.State > BattleState.Fly || m_aircraft.HasState(BufferState.Stealth))
 		{
 			m_wing.SetActive(false);
 		}

@@ -50,7 +50,7 @@ public class EmojiDrop : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPoi
         }
 
         // Six slots when nothing is stored yet; otherwise the length follows the stored string.
-        string[] emoji_id = new string[6];
+        string[] emoji_id = new string[GlobalData.emojiMaxCount];
         string resultEmoji = string.Empty;
 
         if (!string.IsNullOrEmpty(usingEmoji))

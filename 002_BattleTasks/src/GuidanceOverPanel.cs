@@ -46,7 +46,7 @@ public class GuidanceOverPanel : UIControllerBase, IPointerClickHandler
         GameMain.PlaySound(GlobalVar.AudioId.Inside, false);
         // Bit 0x2 of the player flags means the server already has the tutorial recorded, so the
         // request is skipped.
-        if ((Singleton<PlayerManager>.Instance.PlayerData.flags & 0x0000000000000002) == 0x0000000000000002)
+        if ((Singleton<PlayerManager>.Instance.PlayerData.flags & (long)PlayerState.Guided) == (long)PlayerState.Guided)
         {
             MySceneManager.Instance.LoadScene(SceneType.Main);
             return;
