@@ -324,8 +324,7 @@ public class BattleWaring : MonoBehaviour
             Debug.Log("BattleWaring: finish");
             // The panel fade starts 0.5 s before the finish animation time ends and lasts 0.5 s,
             // so both end together.
-            this.transform.parent.GetComponent<CanvasGroup>().DOFade(0.0f, 0.5f).SetDelay(GlobalVar.FinishAnimationSeconds - 0.5f).SetUpdate(true);
-            // The fade is a tween, not a coroutine, so deactivating this object does not stop it.
+            FadeOutPanel();
             HideBattleWaring();
         }
         else if (state == BattleState.NotFinish || state == BattleState.Knockout)
@@ -346,16 +345,15 @@ public class BattleWaring : MonoBehaviour
                 Debug.Log("BattleWaring: not finish");
             }
 
-            this.transform.parent.GetComponent<CanvasGroup>().DOFade(0.0f, 0.5f).SetDelay(GlobalVar.FinishAnimationSeconds - 0.5f).SetUpdate(true);
+            FadeOutPanel();
             HideBattleWaring();
         }
     }
 
-    IEnumerator FadeOutPanel()
+    // The fade is a delayed tween, not a coroutine, so deactivating this object does not stop it.
+    void FadeOutPanel()
     {
-        yield return new WaitForSeconds(GlobalVar.FinishAnimationSeconds - 0.5f);
-
-        this.transform.parent.GetComponent<CanvasGroup>().DOFade(0.0f, 0.5f).SetUpdate(true);
+        this.transform.parent.GetComponent<CanvasGroup>().DOFade(0.0f, 0.5f).SetDelay(GlobalVar.FinishAnimationSeconds - 0.5f).SetUpdate(true);
     }
 
     private void HideBattleWaring()

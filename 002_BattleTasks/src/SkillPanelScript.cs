@@ -406,6 +406,8 @@ public class SkillPanelScript : UIControllerBase
                 int signIndex = buffConfig.Value.IndexOf("-");
                 int deltaPercentIndex = buffConfig.ValueDelta.IndexOf("%");
                 int deltaSignIndex = buffConfig.ValueDelta.IndexOf("-");
+                // A delta without "%" (such as "0") is parsed as it stands.
+                string deltaText = deltaPercentIndex >= 0 ? buffConfig.ValueDelta.Remove(deltaPercentIndex) : buffConfig.ValueDelta;
 
                 float value;
                 float delta;
@@ -416,7 +418,7 @@ public class SkillPanelScript : UIControllerBase
                     if (signIndex != 0)
                     {
                         value = float.Parse(buffConfig.Value.Remove(percentIndex));
-                        delta = float.Parse(deltaPercentIndex >= 0 ? buffConfig.ValueDelta.Remove(deltaPercentIndex) : buffConfig.ValueDelta);
+                        delta = float.Parse(deltaText);
                     }
                     else if (deltaSignIndex >= 0)
                     {
@@ -424,12 +426,12 @@ public class SkillPanelScript : UIControllerBase
                         // afterwards because the sign sits before it, e.g. "-20%" becomes "-20"
                         // and then "20".
                         value = float.Parse(buffConfig.Value.Remove(percentIndex).Remove(signIndex, 1));
-                        delta = float.Parse((deltaPercentIndex >= 0 ? buffConfig.ValueDelta.Remove(deltaPercentIndex) : buffConfig.ValueDelta).Remove(deltaSignIndex, 1));
+                        delta = float.Parse(deltaText.Remove(deltaSignIndex, 1));
                     }
                     else
                     {
                         value = float.Parse(buffConfig.Value.Remove(percentIndex).Remove(signIndex, 1));
-                        delta = float.Parse(deltaPercentIndex >= 0 ? buffConfig.ValueDelta.Remove(deltaPercentIndex) : buffConfig.ValueDelta);
+                        delta = float.Parse(deltaText);
                     }
                 }
                 else
