@@ -43,11 +43,11 @@ public partial class Aircraft : Unit
         {
             WingmanConfig config = ConfigManager.GetWingmanConfig(data.config.WingmanID);
             m_wingPlanes = new List<WingPlane>();
-            m_selfSkill = ConfigManager.GetSkillConfig(config.Skill);
             // The wingman list has already been created, so an early return here leaves it empty
             // and skips all later setup in this method.
             if (config == null)
                 return;
+            m_selfSkill = ConfigManager.GetSkillConfig(config.Skill);
             if (m_selfSkill == null)
                 return;
 

@@ -34,6 +34,8 @@ public class AircraftSkin : MonoBehaviour
     Texture killEmissionRef;
     bool shouldSetBasicColor = false;
     bool shouldSetEmissionColor = false;
+    // The tinted copies AdjustChroma made; only these are destroyed when a texture is replaced.
+    HashSet<Texture> tintedCopies = new HashSet<Texture>();
     string aircraftID;
     SceneType eSceneType;
 
@@ -95,8 +97,8 @@ public class AircraftSkin : MonoBehaviour
         this.aircraftID = aircraftID;
         try
         {
-            // When both IDs are unchanged the whole rebuild is skipped, but the material is still
-            // reassigned below.
+            // When both IDs match the shown look the whole rebuild is skipped, but the material is
+            // still reassigned below.
             if (paintID != basecolorID || colorID != currentColorID)
             {
                 basecolorID = paintID;
@@ -123,8 +125,6 @@ public class AircraftSkin : MonoBehaviour
                 if (paintID.Length > 0)
                 {
                     PaintConfig paintCfg = ConfigManager.GetPaintConfig(paintID);
-                    Material paintMat = AssetManager.Load<Material>(paintCfg.Prefab);
-                    CopyRevisionMaterial(AircraftMat, paintMat, false);
 
                     // A paint without its own afterburner keeps whatever flame material was active
                     // before. The check below falls back to the prefab material only when nothing
@@ -141,6 +141,9 @@ public class AircraftSkin : MonoBehaviour
 
                     if (!string.IsNullOrEmpty(paintCfg.Prefab))
                     {
+                        Material paintMat = AssetManager.Load<Material>(paintCfg.Prefab);
+                        CopyRevisionMaterial(AircraftMat, paintMat, false);
+
                         // The config value is cast through int, so it must share its numbering
                         // with ColorTarget. A value outside the three cases leaves both texture
                         // references unchanged.
@@ -178,11 +181,11 @@ public class AircraftSkin : MonoBehaviour
                     switch (baseColor)
                     {
                         case ColorTarget.All:
-                            mainTexRef = AircraftMat.mainTexture as Texture2D;
+                            mainTexRef = defaultMainTex;
                             emissionMapRef = AircraftMat.GetTexture("_EmissionMap") as Texture2D;
                             break;
                         case ColorTarget.Diffuse:
-                            mainTexRef = AircraftMat.mainTexture as Texture2D;
+                            mainTexRef = defaultMainTex;
                             break;
                         case ColorTarget.Emissive:
                             emissionMapRef = AircraftMat.GetTexture("_EmissionMap") as Texture2D;
@@ -253,9 +256,9 @@ public class AircraftSkin : MonoBehaviour
     public void SetupNewMainTex(Texture newTexture)
     {
         Material _material = transform.GetComponent<MeshRenderer>().material;
-        // Only a generated tinted copy is destroyed. The reference texture is shared and must stay
-        // alive so it can be tinted again.
-        if (_material.mainTexture != mainTexRef)
+        // Only a generated tinted copy is destroyed. The reference textures are shared and must
+        // stay alive so they can be shown and tinted again.
+        if (tintedCopies.Remove(_material.mainTexture))
         {
             Destroy(_material.mainTexture);
         }
@@ -272,8 +275,8 @@ public class AircraftSkin : MonoBehaviour
         Material _material = transform.GetComponent<MeshRenderer>().material;
         Texture2D _emissionMap = _material.GetTexture("_EmissionMap") as Texture2D;
 
-        // Same rule as for the main texture: destroy only textures that differ from the reference.
-        if (_emissionMap != emissionMapRef)
+        // Same rule as for the main texture: destroy only a generated tinted copy.
+        if (tintedCopies.Remove(_emissionMap))
         {
             Destroy(_emissionMap);
         }
@@ -303,8 +306,12 @@ public class AircraftSkin : MonoBehaviour
     /// </summary>
     public void PreviewColor(string colorID)
     {
-        // Set the flags so the next SetPaint destroys the preview textures created here.
+        // Set the flags so the next SetPaint destroys the preview textures created here; a preview
+        // without a colour puts the references back and leaves none. The shown colour is noted so
+        // that a SetPaint with the saved colour rebuilds the look.
         Debug.Log("不存在的EM:" + colorID);
+        shouldSetBasicColor = shouldSetEmissionColor = false;
+        currentColorID = colorID;
 
         Texture tempMainTex = null;
         Texture tempEmiMap = null;
@@ -389,7 +396,9 @@ public class AircraftSkin : MonoBehaviour
         // gives 1.0.
         tolerance = Mathf.Lerp(0.5f, 1f, (int)PlayerPrefData.Quality / 2f);
 
-        return sourceTex.ReplaceColor(defaultColor, newColor, tolerance);
+        Texture copy = sourceTex.ReplaceColor(defaultColor, newColor, tolerance);
+        tintedCopies.Add(copy);
+        return copy;
     }
 
     /// <summary>

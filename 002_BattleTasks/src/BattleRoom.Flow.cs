@@ -395,10 +395,8 @@ public partial class BattleRoom : Singleton<BattleRoom>
 
         var mem = new MemoryStream();
         req.WriteDelimitedTo(mem);
-        // The delimited bytes are turned into a string with Encoding.Default, which is not a
-        // lossless mapping for arbitrary bytes, so reading this value back must use the same
-        // encoding and may not restore the exact message.
-        PlayerPrefData.ReqSingleGameEnd = Encoding.Default.GetString(mem.ToArray());
+        // The delimited bytes are kept as Base64 text, which restores them exactly.
+        PlayerPrefData.ReqSingleGameEnd = Convert.ToBase64String(mem.ToArray());
         mem.Close();
 
         // The answer clears the saved copy and opens the results with it, as the re-sent copy's answer does.

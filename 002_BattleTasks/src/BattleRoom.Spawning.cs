@@ -119,13 +119,13 @@ public partial class BattleRoom : Singleton<BattleRoom> {
             string prefabName = "";
             if (turret.name.StartsWith("GunTurret")) {
                 type = "GunTurret";
-                prefabName = "ImplosionTurret";
+                prefabName = "GunTurret";
             } else if (turret.name.StartsWith("ImplosionTurret")) {
                 type = "ImplosionTurret";
-                prefabName = "GunTurret";
+                prefabName = "ImplosionTurret";
             } else if (turret.name.StartsWith("MissleTurret")) {
                 type = "MissleTurret";
-                prefabName = "GunTurret";
+                prefabName = "MissleTurret";
             } else {
                 Debug.LogErrorFormat("unk turret: {0}", turret.name);
                 // Unknown turret names are logged and left in the scene as they are.

@@ -707,8 +707,8 @@ public class CoinPanel : UIControllerBase
             }
             else
             {
-                // The lock stays up through the order request and the store purchase. The
-                // purchase-complete or purchase-failed handler closes it.
+                // The lock stays up through the order request and the store purchase. A refused
+                // order, or the purchase-complete or purchase-failed handler, closes it.
                 UIManager.ShowUI(UIInfo.UILockPanelManual, true);
 
                 ReqOrderForm reqOrderForm = new ReqOrderForm();
@@ -727,6 +727,7 @@ public class CoinPanel : UIControllerBase
                     }
                     else
                     {
+                        UIManager.CloseUI(UIInfo.UILockPanelManual);
                         UIManager.ShowPopup(PopupType.ErrorPopup, StringManager.GetString("Popup_Error_" + ack.transactionState.ToString()), () => { UIManager.CloseUI(UIInfo.ErrorPopup); });
                     }
                 }, 5);

@@ -39,6 +39,7 @@ public class FXChain : FXBase
 		m_LineRenderer2 = transform.Find("linerenderer2").GetComponent<LineRenderer>();
 		m_material = m_LineRenderer.material;
 		m_color = m_material.GetColor("_TintColor");
+		m_width = m_LineRenderer.startWidth;
 		m_LineRenderer2.material = m_material;
 		m_controlPointCount = 20;
 		// Each renderer gets one vertex more than the segment count because t runs from 0 to 1

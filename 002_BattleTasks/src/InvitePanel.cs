@@ -350,13 +350,8 @@ public class InvitePanel : UIControllerBase
                     GlobalData.instance.ltFriendId.Add(playerInfo);
                     BtnArea.SetActive(false);
                 });
-                // Rows are pooled and reused, so an id keeps the first row registered for it.
-                // Later refreshes that place that friend in a different slot do not replace the
-                // entry.
-                if (!GlobalData.instance.dicFriendItemInvitePanel.ContainsKey(playerId))
-                {
-                    GlobalData.instance.dicFriendItemInvitePanel.Add(playerId, gameObject);
-                }
+                // Rows are pooled and reused, so each refresh registers the row this friend now has.
+                GlobalData.instance.dicFriendItemInvitePanel[playerId] = gameObject;
             }
 
         }

@@ -1132,10 +1132,8 @@ public class PlayerManager : Singleton<PlayerManager> {
                     // answer. It is cleared once the server answers.
                     if (PlayerPrefData.ReqSingleGameEnd != string.Empty)
                     {
-                        // The saved result is a length-delimited protobuf stored as text. It is
-                        // read back with the same Encoding.Default it is assumed to have been
-                        // written with.
-                        var stream = new MemoryStream(Encoding.Default.GetBytes(PlayerPrefData.ReqSingleGameEnd));
+                        // The saved result is a length-delimited protobuf stored as Base64 text.
+                        var stream = new MemoryStream(Convert.FromBase64String(PlayerPrefData.ReqSingleGameEnd));
                         var reqSGE = ReqSingleGameEnd.Parser.ParseDelimitedFrom(stream);
                         stream.Close();
                         RequestAndReceiveMessage<ReqSingleGameEnd, AckSingleGameEnd>(reqSGE, (s) =>

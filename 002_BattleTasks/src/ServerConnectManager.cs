@@ -291,7 +291,7 @@ public class ServerConnectManager : SingletonTemplate<ServerConnectManager>
                                         if (ackAction.accountType == AccountType.SelreZoAccount)
                                         {
                                             PlayerPrefData.SelreZoAccount = ackAction.accountID;
-                                            PlayerPrefData.SelreZoPassword = ackAction.password;
+                                            PlayerPrefData.SelreZoPassword = req.account_digest;
                                             PlayerPrefData.AccountUserName = ackAction.accountID;
                                         }
                                         else if (ackAction.accountType == AccountType.GameCenterAccount ||
@@ -381,7 +381,7 @@ public class ServerConnectManager : SingletonTemplate<ServerConnectManager>
                             if (ackChangePassword.error_code == ChangePasswordError.VerificationSucceeded)
                             {
                                 PlayerPrefData.SelreZoAccount = ackAction.accountID;
-                                PlayerPrefData.SelreZoPassword = ackAction.newPassword;
+                                PlayerPrefData.SelreZoPassword = request.newPassword;
                                 UIManager.ShowPopup(PopupType.HintPopup, "ChangePasswordSuccess");
                             }
 
@@ -472,10 +472,17 @@ public class ServerConnectManager : SingletonTemplate<ServerConnectManager>
                     Debug.Log("guestID:" + ackPreLogin.guest_id);
                 }
 
+                // The device keeps the account's salted hash, not the password; a saved login
+                // holds that hash already.
+                if (!password.StartsWith(ackPreLogin.salt))
+                {
+                    password = BCrypt.Net.BCrypt.HashPassword(password, ackPreLogin.salt);
+                }
+
                 var loginRequest = new ReqLogin()
                 {
                     account = account,
-                    digest = EncryptStr(password, ackPreLogin.timestamp, ackPreLogin.salt),
+                    digest = EncryptStr(password, ackPreLogin.timestamp),
                     deviceModel = SystemInfo.deviceModel,
                     version = Utility.GetClientVersion()
                 };
@@ -693,10 +700,9 @@ public class ServerConnectManager : SingletonTemplate<ServerConnectManager>
     }
 
 
-    string EncryptStr(string str, long count, string salt)
+    string EncryptStr(string hashedPassword, long count)
     {
-        string s1 = BCrypt.Net.BCrypt.HashPassword(str, salt);
-        return BCrypt.Net.BCrypt.HashPassword(s1 + count);
+        return BCrypt.Net.BCrypt.HashPassword(hashedPassword + count);
     }
 
     public bool RequestAndReceive<RequestT, AckT>(RequestT request, Action<AckT> onRsp)

@@ -130,17 +130,17 @@ public partial class ShopPanel : UIControllerBase {
         bag.transform.Find("Describe/title/Text").GetComponent<Text>().text = config.Name;
         // The first character of Price picks the currency. 'D' shows price[1] with the diamond
         // icon and 'G' shows price[0] with the gold icon. Any other prefix leaves the old price
-        // text in place. An empty Price would throw at the index.
+        // text in place, as an empty Price does.
         string[] price = Utility.GetMoney(config.Price);
         // 如果是代币
-        if (config.Price[0] == 'D')
+        if (config.Price.StartsWith("D"))
         {
             //第二条price
             bag.transform.Find("Price/diamond/price").GetComponent<Text>().text = price[1];
             bag.transform.Find("Price/diamond/icon").GetComponent<Image>().overrideSprite = m_SpriteDiamond;
         }
         // 如果是金币
-        else if (config.Price[0] == 'G')
+        else if (config.Price.StartsWith("G"))
         {
             bag.transform.Find("Price/diamond/price").GetComponent<Text>().text = price[0];
             bag.transform.Find("Price/diamond/icon").GetComponent<Image>().overrideSprite = m_SpriteGold;

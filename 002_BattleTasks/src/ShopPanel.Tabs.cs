@@ -64,7 +64,7 @@ public partial class ShopPanel : UIControllerBase {
         t_price = Utility.GetMoney(t_config.Price);
         t_str = string.Empty;
 
-        if (t_config.Price[0] == 'G')
+        if (t_config.Price.StartsWith("G"))
         {
             if (Singleton<PlayerManager>.Instance.PlayerData.gold >= int.Parse(t_price[0]))
             {
@@ -76,10 +76,10 @@ public partial class ShopPanel : UIControllerBase {
                 t_str = StringManager.GetString("str_95406");
                 t_action = GoldPanel;
             }
-            m_BuyPopupBtn.transform.Find("str_95482").GetComponent<Image>().overrideSprite = m_SpriteDiamond;
+            m_BuyPopupBtn.transform.Find("str_95482").GetComponent<Image>().overrideSprite = m_SpriteGold;
             m_BuyPopupBtn.transform.Find("str_95502").GetComponent<Text>().text = t_price[0].ToString();
         }
-        else if (t_config.Price[0] == 'D')
+        else if (t_config.Price.StartsWith("D"))
         {
             if (Singleton<PlayerManager>.Instance.PlayerData.diamond >= int.Parse(t_price[1]))
             {
@@ -91,7 +91,7 @@ public partial class ShopPanel : UIControllerBase {
                 t_str = StringManager.GetString("str_95534");
                 t_action = DiamondPanel;
             }
-            m_BuyPopupBtn.transform.Find("str_95482").GetComponent<Image>().overrideSprite = m_SpriteGold;
+            m_BuyPopupBtn.transform.Find("str_95482").GetComponent<Image>().overrideSprite = m_SpriteDiamond;
             m_BuyPopupBtn.transform.Find("str_95502").GetComponent<Text>().text = t_price[1].ToString();
         }
 

@@ -176,8 +176,8 @@ public class UIManager : MonoBehaviour {
             return null;
         }
 
-        // Opening the panel that is already current does nothing, including no reload.
-        if (Instance.m_currentController != null && panelData.name == Instance.m_currentController.panelInfo.name)
+        // Opening the panel that is already current and shown does nothing, including no reload.
+        if (Instance.m_currentController != null && panelData.name == Instance.m_currentController.panelInfo.name && Instance.m_currentController.gameObject.activeSelf)
         {
             return null;
         }

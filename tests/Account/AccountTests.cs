@@ -472,6 +472,8 @@ namespace Tests
                     Assert.True(Game.Click(form + "#73774"));
                     Assert.True(game.RunUntil(() => Game.Shown<MainPanel>(), Net), "the hub is not shown");
                     Assert.Equal("pilot_1", PlayerPrefData.SelreZoAccount);
+                    Assert.NotEqual("aB1_flight", PlayerPrefData.SelreZoPassword);
+                    Assert.True(BCrypt.Net.BCrypt.Verify("aB1_flight", PlayerPrefData.SelreZoPassword));
                     // An id of ten characters or fewer shows its first three in the account tab.
                     OpenAccountTab(game);
                     Assert.Equal("pil****", GameObject.Find(Members + "LoginRoot/UserNameText").GetComponent<Text>().text);
@@ -509,7 +511,9 @@ namespace Tests
                 Assert.True(UIInput.Type(Password + "PasswordAgainInput/Input", "cD2.sky"));
                 Assert.True(Game.Click(Password + "SureButton"));
                 Assert.True(game.RunUntil(() => !Game.Shown<ChangePasswordPopup>(), Net), "the popup stays");
-                Assert.Equal("cD2.sky", PlayerPrefData.SelreZoPassword);
+                // The device keeps the account's salted hash, not the password.
+                Assert.NotEqual("cD2.sky", PlayerPrefData.SelreZoPassword);
+                Assert.True(BCrypt.Net.BCrypt.Verify("cD2.sky", PlayerPrefData.SelreZoPassword));
                 Assert.Equal("ChangePasswordSuccess", Hint());
 
                 game.Start();
@@ -540,7 +544,7 @@ namespace Tests
                 Assert.True(UIInput.Type(Password + "PasswordAgainInput/Input", "cD2.sky"));
                 Assert.True(Game.Click(Password + "SureButton"));
                 Assert.True(game.RunUntil(() => Error("VerifyCodeInput") == "ChangePasswordPopup.ReInput", Net), "no code error");
-                Assert.Equal("aB1_flight", PlayerPrefData.SelreZoPassword);
+                Assert.True(BCrypt.Net.BCrypt.Verify("aB1_flight", PlayerPrefData.SelreZoPassword));
             }
         }
 

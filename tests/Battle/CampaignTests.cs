@@ -18,8 +18,10 @@ namespace Tests
         {
             using (var game = new Game())
             {
-                Hub.Enter(game, gold: 500);
+                StandInServer.Player pilot = Hub.Enter(game, gold: 500);
                 PlayerManager players = Singleton<PlayerManager>.Instance;
+                string saved = null;
+                PlayerPrefData.onChanged.AddListener(key => saved = key == PlayerPrefKey.ReqSingleGameEnd && PlayerPrefData.ReqSingleGameEnd != string.Empty ? PlayerPrefData.ReqSingleGameEnd : saved);
 
                 Protocols.AckSingleGameEnd result = null;
                 Singleton<BattleRoom>.Instance.onSingleGameEnd.AddListener(ack => result = ack);
@@ -43,6 +45,12 @@ namespace Tests
                 Assert.Equal(5, stage.basic_stars + stage.extra_stars1 + stage.extra_stars2);
                 Assert.Equal(500 + result.award.gold, players.PlayerData.gold);
                 Assert.Equal(result.award.exp, players.PlayerInfo.experience);
+
+                // An answer lost with the program (the result still kept at its next start) is sent again after the login.
+                PlayerPrefData.ReqSingleGameEnd = saved;
+                game.Start();
+                Assert.True(game.RunUntil(() => Game.Shown<MainPanel>(), 60));
+                Assert.True(game.RunUntil(() => { lock (game.Server.Lock) { return pilot.Items.campaign_list.Single(d => d.id == "2001").play_time == 2; } }, 60));
             }
         }
     }

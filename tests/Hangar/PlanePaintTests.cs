@@ -61,6 +61,29 @@ namespace Tests
             }
         }
 
+        // Showing a paint and going back to the aircraft's own colours shows its own texture again, unharmed.
+        [Fact]
+        public void TheOwnColoursComeBackAfterAPaintIsShown()
+        {
+            using (var game = new Game())
+            {
+                Hub.SetUp = p => p.Info.vehicle_id = "TNT0001";
+                Hub.Enter(game);
+                Assert.True(Game.Click(Hub.Main + "BottomBtns/HangarBtn"));
+                Assert.True(game.RunUntil(() => Game.Shown<HangarPanel>()));
+                Assert.True(Game.Click("GameMain/bottomUI/HangarPanel(Clone)/IndexWindow/BtnComplete"));
+                Assert.True(game.RunUntil(() => Game.Shown<PlanePaintPanel>()));
+                Material look = GameObject.Find(Panel + "AircraftPreview").GetComponent<AircraftPreview>().GetAircraftItems().GetComponent<MeshRenderer>().material;
+                Texture own = look.mainTexture;
+                Assert.True(Game.Click(Paint + "R_Button"));
+                Assert.Equal("Classic", GameObject.Find(Panel + "AircraftInformation/PaintName").GetComponent<Text>().text);
+                Assert.NotSame(own, look.mainTexture);
+                Assert.True(Game.Click(Paint + "L_Button"));
+                Assert.Same(own, look.mainTexture);
+                Assert.False(own == null, "the own texture was destroyed");
+            }
+        }
+
         // The buy rests on the server's price check: without the gold the code asks to top up and its yes opens the coin
         // panel on gold; the paint stays locked.
         [Fact]

@@ -50,6 +50,9 @@ namespace Tests
                 StandInServer.Player player = Hub.Enter(game, 0, 25);
                 OpenPacks(game);
                 Assert.Equal("Three emojis for the chat.", Text(Shop + "AircraftShopPanel/DesText"));
+                // The buy button's price bears the listing's currency icon (diamonds).
+                Assert.Same(GameObject.Find(Pack + "Price/diamond/icon").GetComponent<Image>().overrideSprite,
+                    GameObject.Find(Shop + "AircraftShopPanel/BuyButton/str_95482").GetComponent<Image>().overrideSprite);
                 Assert.True(Game.Click(Shop + "AircraftShopPanel/BuyButton"));
                 Assert.True(Game.Click(Yes));
                 Assert.True(game.RunUntil(() => Singleton<PlayerManager>.Instance.EmojiDataList.Count == 1));

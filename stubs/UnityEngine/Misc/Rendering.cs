@@ -99,6 +99,11 @@ namespace UnityEngine
         internal Color m_startColor = Color.white;
         internal Color m_endColor = Color.white;
 
+        public float startWidth
+        {
+            get { return m_startWidth; }
+        }
+
         public void SetVertexCount(int count)
         {
             Array.Resize(ref m_positions, count);
