@@ -21,7 +21,13 @@ namespace Tests
                 StandInServer.Player pilot = Hub.Enter(game, gold: 500);
                 PlayerManager players = Singleton<PlayerManager>.Instance;
                 string saved = null;
-                PlayerPrefData.onChanged.AddListener(key => saved = key == PlayerPrefKey.ReqSingleGameEnd && PlayerPrefData.ReqSingleGameEnd != string.Empty ? PlayerPrefData.ReqSingleGameEnd : saved);
+                PlayerPrefData.onChanged.AddListener(key =>
+                {
+                    if (key == PlayerPrefKey.ReqSingleGameEnd && PlayerPrefData.ReqSingleGameEnd != string.Empty)
+                    {
+                        saved = PlayerPrefData.ReqSingleGameEnd;
+                    }
+                });
 
                 Protocols.AckSingleGameEnd result = null;
                 Singleton<BattleRoom>.Instance.onSingleGameEnd.AddListener(ack => result = ack);

@@ -14,16 +14,23 @@ namespace Tests
         private const string Paint = Panel + "ChangeColor/";
         private const string Presets = Paint + "ThemePaintsRegulator/Scroll_View/Viewport/Content/";
 
-        // A pilot flying TNT0003 opens its paints from the hangar; the carousel's right arrow goes twice, past the
-        // aircraft's own colours and the Classic paint, to the Crimson paint for sale.
-        private static StandInServer.Player OpenPaints(Game game, int gold)
+        // A pilot flying the aircraft opens its paints from the hangar.
+        private static StandInServer.Player OpenPaintPanel(Game game, string aircraft, int gold)
         {
-            Hub.SetUp = p => p.Info.vehicle_id = "TNT0003";
+            Hub.SetUp = p => p.Info.vehicle_id = aircraft;
             StandInServer.Player pilot = Hub.Enter(game, gold);
             Assert.True(Game.Click(Hub.Main + "BottomBtns/HangarBtn"));
             Assert.True(game.RunUntil(() => Game.Shown<HangarPanel>()));
             Assert.True(Game.Click("GameMain/bottomUI/HangarPanel(Clone)/IndexWindow/BtnComplete"));
             Assert.True(game.RunUntil(() => Game.Shown<PlanePaintPanel>()));
+            return pilot;
+        }
+
+        // A pilot flying TNT0003 opens its paints; the carousel's right arrow goes twice, past the aircraft's own
+        // colours and the Classic paint, to the Crimson paint for sale.
+        private static StandInServer.Player OpenPaints(Game game, int gold)
+        {
+            StandInServer.Player pilot = OpenPaintPanel(game, "TNT0003", gold);
             Assert.True(Game.Click(Paint + "R_Button"));
             Assert.True(Game.Click(Paint + "R_Button"));
             Assert.Equal("Crimson", GameObject.Find(Panel + "AircraftInformation/PaintName").GetComponent<Text>().text);
@@ -67,12 +74,7 @@ namespace Tests
         {
             using (var game = new Game())
             {
-                Hub.SetUp = p => p.Info.vehicle_id = "TNT0001";
-                Hub.Enter(game);
-                Assert.True(Game.Click(Hub.Main + "BottomBtns/HangarBtn"));
-                Assert.True(game.RunUntil(() => Game.Shown<HangarPanel>()));
-                Assert.True(Game.Click("GameMain/bottomUI/HangarPanel(Clone)/IndexWindow/BtnComplete"));
-                Assert.True(game.RunUntil(() => Game.Shown<PlanePaintPanel>()));
+                OpenPaintPanel(game, "TNT0001", 0);
                 Material look = GameObject.Find(Panel + "AircraftPreview").GetComponent<AircraftPreview>().GetAircraftItems().GetComponent<MeshRenderer>().material;
                 Texture own = look.mainTexture;
                 Assert.True(Game.Click(Paint + "R_Button"));
